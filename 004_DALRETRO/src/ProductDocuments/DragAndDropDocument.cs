@@ -1,0 +1,12 @@
+using DALRETRO.Domain.Models.Catalogs;
+
+namespace DALRETRO.ProductDocuments
+{
+    /// <summary>
+    /// Wrapper carrying one Document as drag-and-drop data.
+    /// </summary>
+    public class DragAndDropDocument
+    {
+        public Document Document { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace DALRETRO.Report {
+    /// <summary>
+    /// Same names and numbers as DALRETRO.Vsklad.Reports.Page but a separate type, so converting needs a
+    /// cast.
+    /// </summary>
+    public enum Page {
+        ChoiceParameters = 1,
+        OrderParameters = 2,
+        SortParameters = 3,
+        ReportType = 4,
+        ReportInfo = 5
+    }
+}

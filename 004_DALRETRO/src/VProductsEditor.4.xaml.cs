@@ -1,0 +1,583 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using DALRETRO.AppServices;
+using DALRETRO.Domain.Models.Documents;
+using DALRETRO.Domain.Expressions;
+using DALRETRO.Domain;
+using DALRETRO.Domain.Enum;
+using DALRETRO.Domain.Models;
+using DevExpress.Xpf.Grid;
+using DevExpress.Xpf;
+using DALRETRO.Domain.Models.Settings;
+
+namespace DALRETRO
+{
+    public partial class VProductsEditor : UserControl
+    {
+        /// <summary>
+        /// Builds the column chooser for the purchase invoice. Menu order is display order, and
+        /// every listed parameter must have a tagged column or GetColumn throws.
+        /// </summary>
+        private void InitColumnsChooserPurchaseInvoicePT()
+        {
+            var contextMenu = new ContextMenu();
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductName));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CodeTNVED));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Count, "Количество"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Unit, "Ед. измерения"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractNumber, "Номер договора"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractDate, "Дата договора"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceNumber, "Номер инвойса"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceDate, "Дата инвойса"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.COOCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPayment));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductType));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductBrand));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductModel));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductArticle));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CountryCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.NomenclatureCode));
+
+            //Пользовательские поля.
+            var listUserFields = Context.GetUserFields();
+
+            // The user-fields submenu is added only when at least one field is defined, so an
+            // empty list leaves no empty submenu.
+            if (listUserFields.Count > 0)
+            {
+                var userFieldsItem = new MenuItem { Header = "Пользовательские поля" };
+                foreach (var item in listUserFields)
+                {
+                    // User-field items are matched by field name; a field with no grid column
+                    // throws here like a fixed parameter would.
+                    GridColumn gc = GetColumn(ParameterType.UserField, item.FieldName);
+                    MenuItem menuItem = new MenuItem() { Header = item.Caption, Tag = gc };
+                    userFieldsItem.Items.Add(menuItem);
+                }
+                contextMenu.Items.Add(userFieldsItem);
+            }
+
+            // The chooser is replaced on every call, so only the last menu built stays attached to
+            // the grid.
+            this.gridColumnsChooser = new Helpers.GridColumnsChooser(this.grid, contextMenu);            
+        }
+
+        /// <summary>
+        /// Column chooser for the expense invoice; several headers are overridden where the enum
+        /// description does not fit this document.
+        /// </summary>
+        private void InitColumnsChooserExpenseInvoice()
+        {
+            var contextMenu = new ContextMenu();
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductName));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Unit, "Ед. изм."));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Count, "Количество прихода по анализу"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyValue));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyRate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CodeTNVED, "Код ТНВЭД товара в ДТ по приходу"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Form));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Grade));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyCode, "Валюта"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.NomenclatureCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsDeclaration));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PackageType));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsDeclarationDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ActualCount));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ExpenseCount));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.RemainingCount));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPayment));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsDutyRate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPaymentVAT));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsVatRate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPenalty));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPenaltyVAT));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPaymentDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsVatPaymentDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPenaltyDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductType));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductBrand));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductModel));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductArticle));
+
+            //Пользовательские поля.
+            var listUserFields = Context.GetUserFields();
+
+            if (listUserFields.Count > 0)
+            {
+                var userFieldsItem = new MenuItem { Header = "Пользовательские поля" };
+                foreach (var item in listUserFields)
+                {
+                    GridColumn gc = GetColumn(ParameterType.UserField, item.FieldName);
+                    MenuItem menuItem = new MenuItem() { Header = item.Caption, Tag = gc };
+                    userFieldsItem.Items.Add(menuItem);
+                }
+                contextMenu.Items.Add(userFieldsItem);
+            }
+
+            this.gridColumnsChooser = new Helpers.GridColumnsChooser(this.grid, contextMenu);
+        }
+
+        /// <summary>
+        /// Column chooser for a free-warehouse receipt. With isPT set, ExecutedCount and
+        /// ActualCount are left out of the menu.
+        /// </summary>
+        private void InitColumnsChooserFSReceipt(bool isPT)
+        {
+            var contextMenu = new ContextMenu();
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.DocumentBookmark));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillBookmark));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillNumber));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CounterpartyBookmark));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CodeTNVED));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductName));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Count));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Unit));
+
+            if (!isPT)
+            {
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ExecutedCount));
+            }
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductVatCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyRate));
+
+            if (!isPT)
+            {
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ActualCount));
+            }
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PackageType));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.OriginCountryCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyAmount));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractNumber, "Номер договора"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceNumber, "Номер инвойса"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceDate, "Дата инвойса"));            
+
+            //Пользовательские поля.
+            var listUserFields = Context.GetUserFields();
+
+            if (listUserFields.Count > 0)
+            {
+                var userFieldsItem = new MenuItem { Header = "Пользовательские поля" };
+                foreach (var item in listUserFields)
+                {
+                    GridColumn gc = GetColumn(ParameterType.UserField, item.FieldName);
+                    MenuItem menuItem = new MenuItem() { Header = item.Caption, Tag = gc };
+                    userFieldsItem.Items.Add(menuItem);
+                }
+                contextMenu.Items.Add(userFieldsItem);
+            }
+
+            this.gridColumnsChooser = new Helpers.GridColumnsChooser(this.grid, contextMenu);
+        }
+
+        /// <summary>
+        /// Receipt variant that groups the customs payment columns under one submenu.
+        /// </summary>
+        private void InitColumnsChooserFSReceipt77()
+        {
+            var contextMenu = new ContextMenu();
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillNumber));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CounterpartyBookmark));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CodeTNVED));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductName));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Count));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Unit));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ExecutedCount));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductVatCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractNumber));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceNumber));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.DeliveryPlace));
+            // The nested submenu holds the same kind of column-tagged items as the top level.
+            var customDuty = new MenuItem() { Header = "Таможенные платежи" };
+            customDuty.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPayment));
+            customDuty.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPaymentVAT));
+            customDuty.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPenalty));
+            customDuty.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPaymentDate));
+            contextMenu.Items.Add(customDuty);
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CarBrand));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CarModel));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.VIN));
+
+            //Пользовательские поля.
+            var listUserFields = Context.GetUserFields();
+
+            if (listUserFields.Count > 0)
+            {
+                var userFieldsItem = new MenuItem { Header = "Пользовательские поля" };
+                foreach (var item in listUserFields)
+                {
+                    GridColumn gc = GetColumn(ParameterType.UserField, item.FieldName);
+                    MenuItem menuItem = new MenuItem() { Header = item.Caption, Tag = gc };
+                    userFieldsItem.Items.Add(menuItem);
+                }
+                contextMenu.Items.Add(userFieldsItem);
+            }
+
+            this.gridColumnsChooser = new Helpers.GridColumnsChooser(this.grid, contextMenu);
+        }
+
+        /// <summary>
+        /// Column chooser for a free-warehouse expense. With isPT set, the cost, VAT, extra-cost,
+        /// actual-count and coefficient columns are left out.
+        /// </summary>
+        private void InitColumnsChooserFSExpense(bool isPT)
+        {
+            var contextMenu = new ContextMenu();
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FinishedProductCode, "Код готовой продукции (VIN)"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CounterpartyBookmark));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillBookmark));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillNumber));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductName));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductDescription));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyRate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ReceivedCount));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CodeTNVED));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Unit));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.NetWeight));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.GrossWeight));
+
+            if (!isPT)
+            {
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ExpenseCustomsCost));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ExpenseCost));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ActualCount));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ExpenseVatCost));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductExtraCost));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CoefSumForCost));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CoefAmountForCost));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CoefCountForCost));
+            }
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PalletCount));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PlacesCount));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PackageType));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.StickerNumber));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsLoadingUnload));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCost));
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractNumber, "Номер договора"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceNumber, "Номер инвойса"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceDate, "Дата инвойса"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.DocumentBookmark, "Предшествующая процедура"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WriteOffBasis));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CarBrand));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CarModel));
+
+
+            //Пользовательские поля.
+            var listUserFields = Context.GetUserFields();
+
+            if (listUserFields.Count > 0)
+            {
+                var userFieldsItem = new MenuItem { Header = "Пользовательские поля" };
+                foreach (var item in listUserFields)
+                {
+                    GridColumn gc = GetColumn(ParameterType.UserField, item.FieldName);
+                    MenuItem menuItem = new MenuItem() { Header = item.Caption, Tag = gc };
+                    userFieldsItem.Items.Add(menuItem);
+                }
+                contextMenu.Items.Add(userFieldsItem);
+            }
+
+            this.gridColumnsChooser = new Helpers.GridColumnsChooser(this.grid, contextMenu);            
+        }
+
+        /// <summary>
+        /// Column chooser for a customs-storage receipt.
+        /// </summary>
+        private void InitColumnsChooserCSReceipt()
+        {
+            var contextMenu = new ContextMenu();
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillNumber));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Code));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductName));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Count));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.VIN));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ExecutedCount));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CountryCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CounterpartyBookmark));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.DeliveryPlace));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CodeTNVED));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Weight));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Unit));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.VatAmount));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CarModel));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PrevDocBookmark, "Предшествующий документ"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractNumber));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceNumber));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceDate));
+
+            //Пользовательские поля.
+            var listUserFields = Context.GetUserFields();
+
+            if (listUserFields.Count > 0)
+            {
+                var userFieldsItem = new MenuItem { Header = "Пользовательские поля" };
+                foreach (var item in listUserFields)
+                {
+                    GridColumn gc = GetColumn(ParameterType.UserField, item.FieldName);
+                    MenuItem menuItem = new MenuItem() { Header = item.Caption, Tag = gc };
+                    userFieldsItem.Items.Add(menuItem);
+                }
+                contextMenu.Items.Add(userFieldsItem);
+            }
+            this.gridColumnsChooser = new Helpers.GridColumnsChooser(this.grid, contextMenu);
+        }
+
+        /// <summary>
+        /// Catalog chooser: a short fixed list with no user-fields submenu.
+        /// </summary>
+        private void InitColumnsChooserMnrProductComplianceCatalog()
+        {
+            var contextMenu = new ContextMenu();
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Code));
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Type));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Brand));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Model));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Article));
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.AmountPTP));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CatalogCurrencyCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CatalogCustomsCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.AttributeTNVED));
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Comment));
+
+            this.gridColumnsChooser = new Helpers.GridColumnsChooser(this.grid, contextMenu);
+        }
+
+        /// <summary>
+        /// Finds the grid column whose GridColumnTagObject matches the parameter; for UserField the
+        /// match is by field name instead. Columns without that tag are never matched. Throws if no
+        /// column matches, so every parameter a menu lists must have a tagged column in the grid,
+        /// or building that menu fails.
+        /// </summary>
+        private GridColumn GetColumn(ParameterType parameterType, string userFieldName = "")
+        {
+            foreach (var item in grid.Columns)
+            {
+                GridColumnTagObject tagObject = item.Tag as GridColumnTagObject;
+                if (parameterType == ParameterType.UserField)
+                {
+                    // For user fields the ParameterType on the tag is not checked, only the field
+                    // name, so a non-user column whose UserField equals the name would also match.
+                    if (tagObject != null && tagObject.UserField == userFieldName)
+                        return item;
+                }
+                else if (tagObject != null && tagObject.ParameterType == parameterType)
+                {
+                    // The first matching column wins; a duplicate tag on a later column is never
+                    // returned.
+                    return item;
+                }
+            }
+            throw new Exception("Не найден столбец " + parameterType.ToString());
+        }
+
+        /// <summary>
+        /// Builds one chooser entry whose Tag holds the target column. An empty header falls back
+        /// to the enum description of the parameter.
+        /// </summary>
+        private MenuItem CreateMenuItemByParameter(ParameterType parameterType, string header = "")
+        {
+            // The lookup runs before the header check, so a parameter with no column throws even
+            // when a header is given.
+            GridColumn gc = GetColumn(parameterType, "");
+            if (string.IsNullOrEmpty(header))
+            {
+                header = Enumerations.GetEnumDescription(parameterType);
+            }
+            return new MenuItem() { Header = header, Tag = gc };
+        }
+
+        /// <summary>
+        /// Same as CreateMenuItemByParameter, but a missing column just leaves the menu unchanged
+        /// instead of throwing, which suits parameters that exist only for some document types.
+        /// </summary>
+        private void AddMenuItemIfColumnExists(ItemsControl menu, ParameterType parameterType, string header = "")
+        {
+            var col = grid.Columns.FirstOrDefault(c =>
+            {
+                var obj = c.Tag as GridColumnTagObject;
+                return (obj != null && parameterType == obj.ParameterType);
+            });
+            if (col is null)
+                return;
+
+            if (string.IsNullOrEmpty(header))
+            {
+                header = Enumerations.GetEnumDescription(parameterType);
+            }
+            menu.Items.Add(new MenuItem { Header = header, Tag = col });
+        }
+
+        private List<ProductNomenclatureStatusObject> GetProductNomenclatureStatusList()
+        {
+            // Two fixed entries, true then false, used as choices for a nomenclature status.
+            return new List<ProductNomenclatureStatusObject>() { new ProductNomenclatureStatusObject { Status = true }, new ProductNomenclatureStatusObject { Status = false } };
+        }
+
+        /// <summary>
+        /// Returns the top-level product lines in displayed order. The filter is cleared and
+        /// restored around the walk, so filter-changed events fire twice per call.
+        /// </summary>
+        public List<Product> GetSortedParentProducts()
+        {
+            List<Product> parentProductsSortedList = new List<Product>();
+
+            // The grid's filter is cleared for the walk because VisibleRowCount and visible
+            // indices cover only rows that pass the filter; keeping it would drop filtered-out
+            // parent lines from the result.
+            string savedFilter = grid.FilterString;
+            if (!string.IsNullOrEmpty(savedFilter))
+                grid.FilterString = null;
+
+            // Visible indices follow the grid's current sort and grouping, so the list comes back
+            // in the order the user sees, not the order of the source collection.
+            for (int i = 0; i < grid.VisibleRowCount; i++)
+            {
+                int rowHandle = grid.GetRowHandleByVisibleIndex(i);
+                // The cast assumes every row in the grid is a Product; any other item type in the
+                // source throws InvalidCastException here.
+                Product row = (Product)grid.GetRow(rowHandle);
+
+                // Only rows without a parent key are collected; child lines are skipped even
+                // though they are visited.
+                if (row.ParentKeyId == null)
+                    parentProductsSortedList.Add(row);
+            }
+
+            // The filter is put back only when one was saved, so an empty or null filter stays
+            // unset. If anything above throws, the filter is not restored.
+            if (!string.IsNullOrEmpty(savedFilter))
+                grid.FilterString = savedFilter;
+
+            return parentProductsSortedList;
+        }
+
+        /// <summary>
+        /// Swaps the expression source. The old handler is removed first so a replaced document no
+        /// longer refreshes headers and is not kept alive by this control. Passing null only
+        /// detaches.
+        /// </summary>
+        public void SetExpression(IExpressionDocument expressionDocument)
+        {
+            if(this.expressionDocument != null)
+            {
+                this.expressionDocument.ExpressionListChanged -= expressionDocument_ExpressionListChanged;
+            }
+            this.expressionDocument = expressionDocument;
+            if (this.expressionDocument != null)
+            {
+                this.expressionDocument.ExpressionListChanged += expressionDocument_ExpressionListChanged;
+            }
+        }
+
+        private void expressionDocument_ExpressionListChanged(object sender, EventArgs e)
+        {
+            this.RefreshHeaders();
+        }
+
+        /// <summary>
+        /// Setting the value always rewrites AllowEditing on every column, even when the value is
+        /// unchanged.
+        /// </summary>
+        public bool IsReadOnly
+        {
+            get { return isReadOnly; }
+            set
+            {
+                isReadOnly = value;
+                SetReadOnlyColumns(value);
+            }
+        }
+
+        /// <summary>
+        /// Applies to all columns present at call time; columns added later keep their own
+        /// AllowEditing setting.
+        /// </summary>
+        private void SetReadOnlyColumns(bool value)
+        {
+            foreach (var item in grid.Columns)
+            {
+                item.AllowEditing = value ? DevExpress.Utils.DefaultBoolean.False : DevExpress.Utils.DefaultBoolean.True;
+            }
+        }
+
+        /// <summary>
+        /// Change callback for the Products dependency property: rebinds the grid to the new
+        /// collection.
+        /// </summary>
+        private static void ProductsPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        {
+            var src = (VProductsEditor)sender;
+
+            src.grid.ItemsSource = e.NewValue;
+
+            // Collection tracking is attached only when custom sort is on at the time of
+            // assignment. The handler is never removed from the previous collection here, so a
+            // replaced collection still raises refreshes.
+            if (src.AllowCustomsSort)
+            {
+                INotifyCollectionChanged collChanged = e.NewValue as INotifyCollectionChanged;
+                if (collChanged != null)
+                {
+                    collChanged.CollectionChanged += src.NotifyCollectionChanged_CollectionChanged;
+                }
+                // The row-handle map is rebuilt at once so positions match the new source before
+                // any change event arrives.
+                src.RefreshDictSourceIndexRowHandle();
+            }
+        }
+
+        /// <summary>
+        /// Every change rebuilds the source-index to row-handle map.
+        /// </summary>
+        private void NotifyCollectionChanged_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            this.RefreshDictSourceIndexRowHandle();
+
+            // After a Reset, PropertyChanged for "Position" is raised on every product so bound
+            // cells reread their positions; other change kinds rely on the rebuilt map alone.
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                // Assumes Products holds only Product items; any other type would throw on the
+                // foreach cast.
+                foreach (DALRETRO.Domain.Models.Documents.Product prod in this.Products)
+                {
+                    prod.OnPropertyChanged("Position");
+                }
+            }
+        }
+    }
+}

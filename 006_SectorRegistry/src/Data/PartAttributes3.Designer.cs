@@ -1,0 +1,28 @@
+namespace Sector.Registry.Data
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.2.0-61023")]
+    public sealed partial class PartAttributes3 : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(PartAttributes3));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201903130412043_PartAttributes3"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

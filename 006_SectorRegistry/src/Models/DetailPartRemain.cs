@@ -1,0 +1,9 @@
+namespace Sector.Registry.Models
+{
+    /// <summary>
+    /// Stock totals per detail-line key.
+    /// </summary>
+    public class DetailPartRemain : RemainTotal<DetailPartDimension, DetailPartResources>
+    {
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace DALRETRO.Core.Entity
+{
+    /// <summary>
+    /// Unit of measure; UnitType holds the type name next to UnitTypeId.
+    /// </summary>
+    public class Unit
+    {
+        public int UnitId { get; set; }
+        public int UnitTypeId { get; set; }
+        public string UnitCode { get; set; }
+        public string UnitName { get; set; }
+        public string Remark { get; set; }
+        public bool IsActive { get; set; }
+        public int BranchId { get; set; }
+        public Nullable<int> UserId { get; set; }
+        public Nullable<System.DateTime> InsertedDateTime { get; set; }
+        public Nullable<int> UpdateUserId { get; set; }
+        public Nullable<System.DateTime> UpdateDateTime { get; set; }
+        public string UnitType { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Sector.Cloud.Commands
+{
+    /// <summary>
+    /// Selects the lookup key used by LoadRequest.
+    /// </summary>
+    public enum LoadType
+    {
+        ByDocId,
+        ByRevId,
+        ByNumber
+    }
+}
