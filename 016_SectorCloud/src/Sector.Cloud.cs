@@ -76,7 +76,7 @@ namespace Sector.Cloud
             // bin is appended to the path unescaped, so it must already be a valid URL path
             // segment.
             var response = await SendRequestAsync<SaveResponse>("/cloud/save/" + bin, request).ConfigureAwait(false);
-            if (response.ResultCode == CloudResult.Ok)
+            if (response.ResultCode == ResultCode.Ok)
             {
                 return response.Revision;
             }
@@ -95,7 +95,7 @@ namespace Sector.Cloud
                 Status = status
             };
             var response = await SendRequestAsync<ChangeStatusResponse>("/cloud/change/" + bin, request).ConfigureAwait(false);
-            if (response.ResultCode == CloudResult.Ok)
+            if (response.ResultCode == ResultCode.Ok)
             {
                 // A false result is returned to the caller, not thrown. Only a non-Ok ResultCode
                 // raises CloudException.
@@ -115,7 +115,7 @@ namespace Sector.Cloud
                 RevisionType = RevisionType.ByDocId
             };
             var response = await SendRequestAsync<RevisionsResponse>("/cloud/revisions/" + bin, request).ConfigureAwait(false);
-            if (response.ResultCode == CloudResult.Ok)
+            if (response.ResultCode == ResultCode.Ok)
             {
                 return response.Revisions;
             }
@@ -133,7 +133,7 @@ namespace Sector.Cloud
                 RevisionType = RevisionType.ByNumber
             };
             var response = await SendRequestAsync<RevisionsResponse>("/cloud/revisions/" + bin, request).ConfigureAwait(false);
-            if (response.ResultCode == CloudResult.Ok)
+            if (response.ResultCode == ResultCode.Ok)
             {
                 return response.Revisions;
             }
@@ -151,7 +151,7 @@ namespace Sector.Cloud
                 ExistsType = ExistsType.ByDocId
             };
             var response = await SendRequestAsync<ExistsResponse>("/cloud/exists/" + bin, request).ConfigureAwait(false);
-            if (response.ResultCode == CloudResult.Ok)
+            if (response.ResultCode == ResultCode.Ok)
             {
                 // The whole response is returned. Ok means only that the call succeeded, so
                 // existence has to be read from the response itself.
@@ -171,7 +171,7 @@ namespace Sector.Cloud
                 ExistsType = ExistsType.ByNumber
             };
             var response = await SendRequestAsync<ExistsResponse>("/cloud/exists/" + bin, request).ConfigureAwait(false);
-            if (response.ResultCode == CloudResult.Ok)
+            if (response.ResultCode == ResultCode.Ok)
             {
                 return response;
             }
@@ -189,7 +189,7 @@ namespace Sector.Cloud
                 LoadType = LoadType.ByDocId
             };
             var response = await SendRequestAsync<LoadResponse>("/cloud/load/" + bin, request).ConfigureAwait(false);
-            if (response.ResultCode == CloudResult.Ok)
+            if (response.ResultCode == ResultCode.Ok)
             {
                 return JsonConvert.DeserializeObject<T>(response.Document);
             }
@@ -207,7 +207,7 @@ namespace Sector.Cloud
                 LoadType = LoadType.ByRevId
             };
             var response = await SendRequestAsync<LoadResponse>("/cloud/load/" + bin, request).ConfigureAwait(false);
-            if (response.ResultCode == CloudResult.Ok)
+            if (response.ResultCode == ResultCode.Ok)
             {
                 return JsonConvert.DeserializeObject<T>(response.Document);
             }
@@ -225,7 +225,7 @@ namespace Sector.Cloud
                 LoadType = LoadType.ByNumber
             };
             var response = await SendRequestAsync<LoadResponse>("/cloud/load/" + bin, request).ConfigureAwait(false);
-            if (response.ResultCode == CloudResult.Ok)
+            if (response.ResultCode == ResultCode.Ok)
             {
                 return JsonConvert.DeserializeObject<T>(response.Document);
             }
@@ -250,7 +250,7 @@ namespace Sector.Cloud
                 Portion = portion
             };
             var response = await SendRequestAsync<SyncResponse>("/cloud/sync/" + bin, request);
-            if (response.ResultCode == CloudResult.Ok)
+            if (response.ResultCode == ResultCode.Ok)
             {
                 result.MaxRowId = response.MaxRowId;
                 result.TotalChanges = response.TotalChanges;
