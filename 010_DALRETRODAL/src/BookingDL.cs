@@ -1,3 +1,4 @@
+using DALRETRO.Core.Common;
 using DALRETRO.Core.Entity;
 using DALRETRO.Core.Repository;
 using DALRETRO.DAL.Entity;
@@ -334,6 +335,79 @@ namespace DALRETRO.DAL
             }
             else
                 return false;
+        }
+        /// <summary>
+        /// Returns the booking with the names of the employee, the source and the destination, or
+        /// null when no booking has this id.
+        /// </summary>
+        public Booking GetBookingDetails(int BookingId)
+        {
+            return (from s in _dbContext.tblBookings
+                    join e in _dbContext.tblEmployees on s.EmployeeId equals e.EmployeeId
+                    join src in _dbContext.tblDestinations on s.SourceId equals src.DestinationId
+                    join dst in _dbContext.tblDestinations on s.DestinationId equals dst.DestinationId
+                    where s.BookingId == BookingId
+                    select new Booking
+                    {
+                        BookingId = s.BookingId,
+                        BookingNo = s.BookingNo,
+                        BookingDate = s.BookingDate,
+                        EmployeeId = s.EmployeeId,
+                        NoofPassanger = s.NoofPassanger,
+                        JourneyDate = s.JourneyDate,
+                        JourneyTime = s.JourneyTime,
+                        SourceId = s.SourceId,
+                        DestinationId = s.DestinationId,
+                        ReturnDate = s.ReturnDate,
+                        ReturnTime = s.ReturnTime,
+                        Purpose = s.Purpose,
+                        IsInProcess = s.IsInProcess,
+                        IsApproved = s.IsApproved,
+                        IsCompleted = s.IsCompleted,
+                        BranchId = s.BranchId,
+                        UserId = s.UserId,
+                        EmployeeName = e.FirstName + " " + e.LastName,
+                        SourceName = src.DestinationName,
+                        DestinationName = dst.DestinationName
+                    }).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Lists the bookings of one branch whose number contains the search text, with the names
+        /// of the employee, the source and the destination, sorted by booking number.
+        /// </summary>
+        public BookingList GetBookingList(string SearchText, int BranchId)
+        {
+            BookingList _BookingList = new BookingList();
+            _BookingList.BookingLists = (from s in _dbContext.tblBookings
+                                         join e in _dbContext.tblEmployees on s.EmployeeId equals e.EmployeeId
+                                         join src in _dbContext.tblDestinations on s.SourceId equals src.DestinationId
+                                         join dst in _dbContext.tblDestinations on s.DestinationId equals dst.DestinationId
+                                         where s.BranchId == BranchId && s.BookingNo.Contains(SearchText)
+                                         select new Booking
+                                         {
+                                             BookingId = s.BookingId,
+                                             BookingNo = s.BookingNo,
+                                             BookingDate = s.BookingDate,
+                                             EmployeeId = s.EmployeeId,
+                                             NoofPassanger = s.NoofPassanger,
+                                             JourneyDate = s.JourneyDate,
+                                             JourneyTime = s.JourneyTime,
+                                             SourceId = s.SourceId,
+                                             DestinationId = s.DestinationId,
+                                             ReturnDate = s.ReturnDate,
+                                             ReturnTime = s.ReturnTime,
+                                             Purpose = s.Purpose,
+                                             IsInProcess = s.IsInProcess,
+                                             IsApproved = s.IsApproved,
+                                             IsCompleted = s.IsCompleted,
+                                             BranchId = s.BranchId,
+                                             UserId = s.UserId,
+                                             EmployeeName = e.FirstName + " " + e.LastName,
+                                             SourceName = src.DestinationName,
+                                             DestinationName = dst.DestinationName
+                                         }).OrderBy(s => s.BookingNo).ToList();
+            return _BookingList;
         }
         /// <summary>
         /// Only the first call disposes the context; later calls just set the flag again.

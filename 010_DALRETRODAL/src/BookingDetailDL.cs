@@ -497,6 +497,136 @@ namespace DALRETRO.DAL
 
  
         /// <summary>
+        /// Lists the bookings of one branch with the names of the employee, the source, the
+        /// destination and the branch, newest first. The text matches the booking number or the
+        /// employee's name; DateTime.MinValue leaves that end of the booking-date range open.
+        /// ProcessId picks the status in the order of the dashboard statistics: 1 new requests (in
+        /// process), 2 approved, 3 not approved, 4 completed; any other value lists them all.
+        /// </summary>
+        public BookingList GetBookingList(string SearchText, DateTime From, DateTime To, int BranchId, int ProcessId)
+        {
+            var query = from s in _dbContext.tblBookings
+                        join e in _dbContext.tblEmployees on s.EmployeeId equals e.EmployeeId
+                        join src in _dbContext.tblDestinations on s.SourceId equals src.DestinationId
+                        join dst in _dbContext.tblDestinations on s.DestinationId equals dst.DestinationId
+                        join b in _dbContext.tblBranches on s.BranchId equals b.BranchId
+                        where s.BranchId == BranchId
+                              && (s.BookingNo.Contains(SearchText) || (e.FirstName + " " + e.LastName).Contains(SearchText))
+                        select new { s, e, src, dst, b };
+
+            if (From != DateTime.MinValue)
+                query = query.Where(x => x.s.BookingDate >= From);
+            if (To != DateTime.MinValue)
+            {
+                // The whole of the last day belongs to the range.
+                DateTime _To = To.Date.AddDays(1);
+                query = query.Where(x => x.s.BookingDate < _To);
+            }
+
+            if (ProcessId == 1)
+                query = query.Where(x => x.s.IsInProcess);
+            else if (ProcessId == 2)
+                query = query.Where(x => x.s.IsApproved);
+            else if (ProcessId == 3)
+                query = query.Where(x => !x.s.IsApproved);
+            else if (ProcessId == 4)
+                query = query.Where(x => x.s.IsCompleted);
+
+            BookingList _BookingList = new BookingList();
+            _BookingList.BookingLists = query.Select(x => new Booking
+            {
+                BookingId = x.s.BookingId,
+                BookingNo = x.s.BookingNo,
+                BookingDate = x.s.BookingDate,
+                EmployeeId = x.s.EmployeeId,
+                NoofPassanger = x.s.NoofPassanger,
+                JourneyDate = x.s.JourneyDate,
+                JourneyTime = x.s.JourneyTime,
+                SourceId = x.s.SourceId,
+                DestinationId = x.s.DestinationId,
+                ReturnDate = x.s.ReturnDate,
+                ReturnTime = x.s.ReturnTime,
+                Purpose = x.s.Purpose,
+                IsInProcess = x.s.IsInProcess,
+                IsApproved = x.s.IsApproved,
+                IsCompleted = x.s.IsCompleted,
+                BranchId = x.s.BranchId,
+                UserId = x.s.UserId,
+                EmployeeName = x.e.FirstName + " " + x.e.LastName,
+                SourceName = x.src.DestinationName,
+                DestinationName = x.dst.DestinationName,
+                BranchName = x.b.BranchName
+            }).OrderByDescending(s => s.BookingDate).ThenByDescending(s => s.BookingId).ToList();
+            return _BookingList;
+        }
+
+        /// <summary>
+        /// Lists the fuel-voucher leaves of the branch's active booklets that can still be handed
+        /// out: the leaf is unused in its booklet and its number is not already allotted and used on
+        /// a booking (the same rule as FillBookletDetailLists).
+        /// </summary>
+        public IList<BookingBookletDetail> FillBookingBookletDetailList(int BranchId)
+        {
+            var usedLeaves = _dbContext.tblBookingBookletDetails.Where(s => s.IsUsed && s.IsAlloted).Select(s => s.BookletLeafNo);
+            return (from d in _dbContext.tblBookletDetails
+                    join b in _dbContext.tblBooklets on d.BookletId equals b.BookletId
+                    where b.BranchId == BranchId && b.IsActive && !d.IsUsed && !usedLeaves.Contains(d.BookletLeafNo)
+                    select new BookingBookletDetail
+                    {
+                        BookletId = d.BookletId,
+                        BookletNo = b.BookletNo,
+                        BookletLeafNo = d.BookletLeafNo,
+                        IsAlloted = false,
+                        IsUsed = d.IsUsed
+                    }).OrderBy(s => s.BookletNo).ThenBy(s => s.BookletLeafNo).ToList();
+        }
+
+        /// <summary>
+        /// Fills the driver list: active employees of the branch who can drive, shown as
+        /// "First Last (Code)" like EmployeeDL.FillEmployeeList.
+        /// </summary>
+        public IEnumerable<Employee> FillEmployeeList(int BranchId)
+        {
+            return _dbContext.tblEmployees.Where(s => s.BranchId == BranchId && s.IsActive && s.CanDrive).Select(s => new Employee()
+            {
+                FirstName = s.FirstName + " " + s.LastName + " (" + s.EmployeeCode + ")",
+                EmployeeId = s.EmployeeId,
+            }).OrderBy(s => s.FirstName).ToList();
+        }
+
+        /// <summary>
+        /// Returns the vehicle with its make and model names for the approval form, or null when no
+        /// vehicle has this id.
+        /// </summary>
+        public Vehicle GetVehicleDetails(int VehicleId)
+        {
+            return (from s in _dbContext.tblVehicles
+                    join m in _dbContext.tblMakes on s.MakeId equals m.MakeId
+                    join mm in _dbContext.tblMakeModels on s.MakeModelId equals mm.MakeModelId
+                    where s.VehicleId == VehicleId
+                    select new Vehicle
+                    {
+                        VehicleId = s.VehicleId,
+                        MakeId = s.MakeId,
+                        MakeModelId = s.MakeModelId,
+                        FuelId = s.FuelId,
+                        ColorId = s.ColorId,
+                        VehicleTypeId = s.VehicleTypeId,
+                        VehicleNo = s.VehicleNo,
+                        VehicleRegistrationName = s.VehicleRegistrationName,
+                        SittingCapacity = s.SittingCapacity,
+                        NoofWheels = s.NoofWheels,
+                        IsAc = s.IsAc,
+                        VehicleAverage = s.VehicleAverage,
+                        InsuranceFrom = s.InsuranceFrom,
+                        InsuranceTo = s.InsuranceTo,
+                        IsActive = s.IsActive,
+                        BranchId = s.BranchId,
+                        MakeName = m.MakeName,
+                        MakeModelName = mm.ModelName
+                    }).FirstOrDefault();
+        }
+        /// <summary>
         /// Standard dispose pattern. The context is released only on an explicit Dispose; repeated
         /// calls do nothing more.
         /// </summary>

@@ -157,6 +157,37 @@ namespace DALRETRO.DAL
 
         }
         /// <summary>
+        /// Lists every branch whose name contains the text, with its country, state and city
+        /// names, sorted by name. Branches are not scoped to a branch, like the download.
+        /// </summary>
+        public BranchList GetBranchList(string SearchText)
+        {
+            BranchList _BranchList = new BranchList();
+            _BranchList.BranchLists = (from s in _dbContext.tblBranches
+                                       join co in _dbContext.tblCountries on s.CountryId equals co.CountryId into cos
+                                       from co in cos.DefaultIfEmpty()
+                                       join st in _dbContext.tblStates on s.StateId equals st.StateId into sts
+                                       from st in sts.DefaultIfEmpty()
+                                       join ci in _dbContext.tblCities on s.CityId equals ci.CityId into cis
+                                       from ci in cis.DefaultIfEmpty()
+                                       where s.BranchName.Contains(SearchText)
+                                       select new Branch
+                                       {
+                                           BranchId = s.BranchId,
+                                           BranchName = s.BranchName,
+                                           Address = s.Address,
+                                           CountryId = s.CountryId,
+                                           StateId = s.StateId,
+                                           CityId = s.CityId,
+                                           Zipcode = s.Zipcode,
+                                           IsActive = s.IsActive,
+                                           CountryName = co.CountryName,
+                                           StateName = st.StateName,
+                                           CityName = ci.CityName
+                                       }).OrderBy(s => s.BranchName).ToList();
+            return _BranchList;
+        }
+        /// <summary>
         /// Unlike the brand and category downloads, this does not filter by the given branch id; it
         /// matches on branch name only. An empty search text matches every branch.
         /// </summary>

@@ -190,6 +190,39 @@ namespace DALRETRO.DAL
         #region CheckListItemGetDownload
 
         /// <summary>
+        /// Lists the items of one branch whose name or product code contains the text, with the
+        /// supplier's name, sorted by item name.
+        /// </summary>
+        public CheckListItemList GetCheckListItemList(string SearchText, int BranchId)
+        {
+            CheckListItemList _CheckListItemList = new CheckListItemList();
+            _CheckListItemList.CheckListItemLists = (from s in _dbContext.tblCheckListItems
+                                                     join sp in _dbContext.tblSuppliers on s.SupplierId equals sp.SupplierId into sps
+                                                     from sp in sps.DefaultIfEmpty()
+                                                     where s.BranchId == BranchId && (s.CheckListItemName.Contains(SearchText) || s.ProductCode.Contains(SearchText))
+                                                     select new CheckListItem
+                                                     {
+                                                         CheckItemId = s.CheckItemId,
+                                                         CheckListItemName = s.CheckListItemName,
+                                                         ProductCode = s.ProductCode,
+                                                         CategoryId = s.CategoryId,
+                                                         SupplierId = s.SupplierId,
+                                                         ContractNumber = s.ContractNumber,
+                                                         BrandId = s.BrandId,
+                                                         Description = s.Description,
+                                                         ProductPrice = s.ProductPrice,
+                                                         PurchasePrice = s.PurchasePrice,
+                                                         SalePrice = s.SalePrice,
+                                                         MinimumStock = s.MinimumStock,
+                                                         ReorderQuantity = s.ReorderQuantity,
+                                                         IsReorder = s.IsReorder,
+                                                         IsActive = s.IsActive,
+                                                         BranchId = s.BranchId,
+                                                         SupplierName = sp.SupplierName
+                                                     }).OrderBy(s => s.CheckListItemName).ToList();
+            return _CheckListItemList;
+        }
+        /// <summary>
         /// Builds a table of one branch's items whose name contains the search text, sorted by
         /// name. On any error it writes the message to the console and returns null.
         /// </summary>

@@ -165,6 +165,28 @@ namespace DALRETRO.DAL
         #region CityGetDownload
 
         /// <summary>
+        /// Lists the cities whose name contains the text, with their state and country names,
+        /// sorted by country, state and city.
+        /// </summary>
+        public CityList GetCityList(string SearchText)
+        {
+            CityList _CityList = new CityList();
+            _CityList.CityLists = (from s in _dbContext.tblCities
+                                   join st in _dbContext.tblStates on s.StateId equals st.StateId
+                                   join co in _dbContext.tblCountries on st.CountryId equals co.CountryId
+                                   where s.CityName.Contains(SearchText)
+                                   select new City
+                                   {
+                                       CityId = s.CityId,
+                                       StateId = s.StateId,
+                                       CityName = s.CityName,
+                                       IsActive = s.IsActive,
+                                       StateName = st.StateName,
+                                       CountryName = co.CountryName
+                                   }).OrderBy(s => s.CountryName).ThenBy(s => s.StateName).ThenBy(s => s.CityName).ToList();
+            return _CityList;
+        }
+        /// <summary>
         /// Exports all cities whose name contains the search text, across every state. On error it
         /// logs to the console and returns null.
         /// </summary>

@@ -174,6 +174,29 @@ namespace DALRETRO.DAL
             }
         }
 
+        /// <summary>
+        /// Lists the models of one branch whose name contains the text, with the make's name,
+        /// sorted by make and then model.
+        /// </summary>
+        public DALRETRO.Core.Entity.MakeModelList GetMakeModelList(String SearchText, int BranchId)
+        {
+            var MakeModelList = new DALRETRO.Core.Entity.MakeModelList();
+            MakeModelList.MakeModelLists = (from i in _dbContext.tblMakeModels
+                                            join m in _dbContext.tblMakes on i.MakeId equals m.MakeId into ms
+                                            from m in ms.DefaultIfEmpty()
+                                            where i.BranchId == BranchId && i.ModelName.Contains(SearchText)
+                                            select new DALRETRO.Core.Entity.MakeModel
+                                            {
+                                                MakeModelId = i.MakeModelId,
+                                                MakeId = i.MakeId,
+                                                ModelName = i.ModelName,
+                                                Remark = i.Remark,
+                                                IsActive = i.IsActive,
+                                                BranchId = i.BranchId,
+                                                MakeName = m.MakeName
+                                            }).OrderBy(x => x.MakeName).ThenBy(x => x.ModelName).ToList();
+            return MakeModelList;
+        }
         public DataTable MakeModelList_Download(String SearchText,int BranchId)
         {
             var MakeModelList = new DALRETRO.Core.Entity.MakeModelList();
@@ -261,6 +284,29 @@ namespace DALRETRO.DAL
 
         #region Notification
 
+        /// <summary>
+        /// Lists the unread notifications addressed to one role, newest first. The writers of
+        /// notifications do not set a branch, so none is filtered on here.
+        /// </summary>
+        public DALRETRO.Core.Entity.NotificationList GetNotifications(int RoleId)
+        {
+            var NotificationList = new DALRETRO.Core.Entity.NotificationList();
+            NotificationList.NotificationLists = _dbContext.tblNotifications.Where(x => x.NotificationForRoleId == RoleId && !x.IsRead)
+            .Select(i => new DALRETRO.Core.Entity.Notification
+            {
+                NotificationId = i.NotificationId,
+                NotificationTypeId = i.NotificationTypeId,
+                NotificationForRoleId = i.NotificationForRoleId,
+                NotificationSubject = i.NotificationSubject,
+                NotificationMessage = i.NotificationMessage,
+                IsRead = i.IsRead,
+                GeneratorUserId = i.GeneratorUserId,
+                InsertedDateTime = i.InsertedDateTime,
+                BranchId = i.BranchId,
+            }).OrderByDescending(x => x.InsertedDateTime).ThenByDescending(x => x.NotificationId).ToList();
+
+            return NotificationList;
+        }
         public DALRETRO.Core.Entity.Notification GetNotificationDetails(int NotificationId)
         {
             return _dbContext.tblNotifications.Where(x => x.NotificationId == NotificationId)
@@ -355,6 +401,35 @@ namespace DALRETRO.DAL
         }
         #endregion
 
+    /// <summary>
+    /// Lists the purchase orders (payments) of one branch whose supplier name or cheque number
+    /// contains the text, with the supplier's name, e-mail and mobile number, newest first.
+    /// </summary>
+    public DALRETRO.Core.Entity.PaymentList FillPaymentList(string SearchText, int BranchId)
+        {
+            var _PaymentList = new DALRETRO.Core.Entity.PaymentList();
+            _PaymentList.PaymentLists = (from p in _dbContext.tblPurchaseOrders
+                                         join s in _dbContext.tblSuppliers on p.SupplierId equals s.SupplierId
+                                         where p.BranchId == BranchId && (s.SupplierName.Contains(SearchText) || p.ChequeNumber.Contains(SearchText))
+                                         select new DALRETRO.Core.Entity.Payment
+                                         {
+                                             PurchaseOrderId = p.PurchaseOrderId,
+                                             SupplierId = p.SupplierId,
+                                             PurchaseDate = p.PurchaseDate,
+                                             TotalAmount = p.TotalAmount,
+                                             PaymentMode = p.PaymentMode,
+                                             ChequeDate = p.ChequeDate,
+                                             ChequeNumber = p.ChequeNumber,
+                                             BankName = p.BankName,
+                                             BranchId = p.BranchId,
+                                             UserId = p.UserId,
+                                             InsertedDateTime = p.InsertedDateTime,
+                                             SupplierName = s.SupplierName,
+                                             EmailId = s.EmailId,
+                                             MobileNo = s.MobileNo
+                                         }).OrderByDescending(x => x.PurchaseDate).ThenByDescending(x => x.PurchaseOrderId).ToList();
+            return _PaymentList;
+        }
     #region PrintPayment
     /// <summary>
     /// Returns a DataSet with two tables, "PaymentHeader" and "PaymentDetails", both filtered by

@@ -320,6 +320,128 @@ namespace DALRETRO.DAL
             return EmployeeList;
         }
 
+        /// <summary>
+        /// Returns the employee with the names of the department, employee type and branch and the
+        /// role of the login, or null when no employee has this id.
+        /// </summary>
+        public Employee EmployeeDetails(int EmployeeId)
+        {
+            return (from s in _dbContext.tblEmployees
+                    join d in _dbContext.tblDepartments on s.DepartmentId equals d.DepartmentId into ds
+                    from d in ds.DefaultIfEmpty()
+                    join t in _dbContext.tblEmployeeTypes on s.EmployeeTypeId equals t.EmployeeTypeId into ts
+                    from t in ts.DefaultIfEmpty()
+                    join b in _dbContext.tblBranches on s.BranchId equals b.BranchId into bs
+                    from b in bs.DefaultIfEmpty()
+                    join u in _dbContext.tblUsers on s.EmployeeId equals u.EmployeeId into us
+                    from u in us.DefaultIfEmpty()
+                    where s.EmployeeId == EmployeeId
+                    select new Employee()
+                    {
+                        EmployeeId = s.EmployeeId,
+                        RoleId = u == null ? 0 : u.RoleId,
+                        DepartmentId = s.DepartmentId,
+                        EmployeeTypeId = s.EmployeeTypeId,
+                        EmployeeCode = s.EmployeeCode,
+                        FirstName = s.FirstName,
+                        MiddleName = s.MiddleName,
+                        LastName = s.LastName,
+                        Address = s.Address,
+                        PhoneNo = s.PhoneNo,
+                        MobileNo = s.MobileNo,
+                        AlternateNo = s.AlternateNo,
+                        EmergencyNo = s.EmergencyNo,
+                        EmailId = s.EmailId,
+                        CanDrive = s.CanDrive,
+                        LicenceNo = s.LicenceNo,
+                        LicenceExpiryDate = s.LicenceExpiryDate,
+                        DriverPhoto = s.DriverPhoto,
+                        IsActive = s.IsActive,
+                        BranchId = s.BranchId,
+                        DepartmentName = d.DepartmentName,
+                        EmployeeTypeName = t.EmployeeTypeName,
+                        BranchName = b.BranchName
+                    }).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Lists the employees of one branch whose name, code or mobile number contains the text,
+        /// with their department and employee type names, sorted by name.
+        /// </summary>
+        public EmployeeList GetEmployeeList(string SearchText, int BranchId)
+        {
+            var list = new EmployeeList();
+            list.EmployeeLists = (from s in _dbContext.tblEmployees
+                                  join d in _dbContext.tblDepartments on s.DepartmentId equals d.DepartmentId into ds
+                                  from d in ds.DefaultIfEmpty()
+                                  join t in _dbContext.tblEmployeeTypes on s.EmployeeTypeId equals t.EmployeeTypeId into ts
+                                  from t in ts.DefaultIfEmpty()
+                                  where s.BranchId == BranchId && ((s.FirstName + " " + s.LastName).Contains(SearchText)
+                                        || s.EmployeeCode.Contains(SearchText) || s.MobileNo.Contains(SearchText))
+                                  select new Employee()
+                                  {
+                                      EmployeeId = s.EmployeeId,
+                                      DepartmentId = s.DepartmentId,
+                                      EmployeeTypeId = s.EmployeeTypeId,
+                                      EmployeeCode = s.EmployeeCode,
+                                      FirstName = s.FirstName,
+                                      MiddleName = s.MiddleName,
+                                      LastName = s.LastName,
+                                      PhoneNo = s.PhoneNo,
+                                      MobileNo = s.MobileNo,
+                                      EmailId = s.EmailId,
+                                      CanDrive = s.CanDrive,
+                                      IsActive = s.IsActive,
+                                      BranchId = s.BranchId,
+                                      DepartmentName = d.DepartmentName,
+                                      EmployeeTypeName = t.EmployeeTypeName
+                                  }).OrderBy(s => s.FirstName).ThenBy(s => s.LastName).ToList();
+            return list;
+        }
+
+        /// <summary>
+        /// Fills the car-manager list: active employees of the branch whose login has role 5,
+        /// shown as "First Last (Code)".
+        /// </summary>
+        public IEnumerable<Employee> FillCarManagerList(int BranchId)
+        {
+            return FillEmployeeListByRole(BranchId, 5);
+        }
+
+        /// <summary>
+        /// Fills the service-chef list: active employees of the branch whose login has role 6,
+        /// shown as "First Last (Code)".
+        /// </summary>
+        public IEnumerable<Employee> FillServiceChefList(int BranchId)
+        {
+            return FillEmployeeListByRole(BranchId, 6);
+        }
+
+        /// <summary>
+        /// Fills the technician list of a job sheet. No role or employee type marks a technician,
+        /// so every active employee of the branch is offered, shown as "First Last (Code)".
+        /// </summary>
+        public IEnumerable<Employee> FillTechniciansList(int BranchId)
+        {
+            return _dbContext.tblEmployees.Where(s => s.BranchId == BranchId && s.IsActive == true).Select(s => new Employee()
+            {
+                FirstName = s.FirstName + " " + s.LastName + " (" + s.EmployeeCode + ")",
+                EmployeeId = s.EmployeeId,
+            }).OrderBy(s => s.FirstName).ToList();
+        }
+
+        private IEnumerable<Employee> FillEmployeeListByRole(int BranchId, int RoleId)
+        {
+            return (from s in _dbContext.tblEmployees
+                    join u in _dbContext.tblUsers on s.EmployeeId equals u.EmployeeId
+                    where s.BranchId == BranchId && s.IsActive == true && u.RoleId == RoleId
+                    select new Employee()
+                    {
+                        FirstName = s.FirstName + " " + s.LastName + " (" + s.EmployeeCode + ")",
+                        EmployeeId = s.EmployeeId,
+                        RoleId = u.RoleId,
+                    }).OrderBy(s => s.FirstName).ToList();
+        }
         public IList<BloodGroup> BloodGroupList()
         {
             List<BloodGroup> bloodGroupLists = new List<BloodGroup>() {

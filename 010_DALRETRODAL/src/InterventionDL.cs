@@ -163,6 +163,91 @@ namespace DALRETRO.DAL
                     }).FirstOrDefault();
         }
         /// <summary>
+        /// Lists the requests of one branch whose vehicle number contains the text, with the
+        /// vehicle number, service type, car manager and service chef names, newest first.
+        /// </summary>
+        public InterventionList GetInterventionList(string SearchText, int BranchId)
+        {
+            InterventionList objInterventionList = new InterventionList();
+            objInterventionList.InterventionLists = (from s in _dbContext.tblInterventions
+                                                     join v in _dbContext.tblVehicles on s.VehicleId equals v.VehicleId
+                                                     join st in _dbContext.tblServiceTypes on s.ServiceTypeId equals st.ServiceTypeId into sts
+                                                     from st in sts.DefaultIfEmpty()
+                                                     join cm in _dbContext.tblEmployees on s.CarManagerId equals cm.EmployeeId into cms
+                                                     from cm in cms.DefaultIfEmpty()
+                                                     join sc in _dbContext.tblEmployees on s.ServiceChefId equals sc.EmployeeId into scs
+                                                     from sc in scs.DefaultIfEmpty()
+                                                     where s.BranchId == BranchId && v.VehicleNo.Contains(SearchText)
+                                                     select new Intervention
+                                                     {
+                                                         InterventionId = s.InterventionId,
+                                                         RequestDate = s.RequestDate,
+                                                         CarManagerId = s.CarManagerId ?? 0,
+                                                         ServiceChefId = s.ServiceChefId ?? 0,
+                                                         ServiceTypeId = s.ServiceTypeId,
+                                                         StructureUnitId = s.StructureUnitId,
+                                                         DeadlineDate = s.DeadlineDate,
+                                                         FindingsRemark = s.FindingsRemark,
+                                                         VehicleId = s.VehicleId,
+                                                         IsApproved = s.IsApproved,
+                                                         IsInProcess = s.IsInProcess,
+                                                         BranchId = s.BranchId,
+                                                         UserId = s.UserId,
+                                                         VehicleNo = v.VehicleNo,
+                                                         ServiceType = st.ServiceTypeName,
+                                                         CarManagerName = cm == null ? string.Empty : cm.FirstName + " " + cm.LastName,
+                                                         ServiceChefName = sc == null ? string.Empty : sc.FirstName + " " + sc.LastName
+                                                     }).OrderByDescending(s => s.RequestDate).ThenByDescending(s => s.InterventionId).ToList();
+            return objInterventionList;
+        }
+
+        /// <summary>
+        /// Lists the checklist items stored on one request, with the item names.
+        /// </summary>
+        public IList<InterventionItems> GetInterventionItems(int InterventionId)
+        {
+            return (from ii in _dbContext.tblInterventionItems
+                    join c in _dbContext.tblCheckListItems on ii.CheckItemId equals c.CheckItemId
+                    where ii.InterventionId == InterventionId
+                    select new InterventionItems
+                    {
+                        InterventionItemId = ii.InterventionItemId,
+                        InterventionId = ii.InterventionId,
+                        CheckItemId = ii.CheckItemId,
+                        ChecklistItemName = c.CheckListItemName
+                    }).OrderBy(s => s.ChecklistItemName).ToList();
+        }
+
+        /// <summary>
+        /// Proposes the items of a new request: the checklist items of the booking, on its trip with
+        /// this vehicle, that came back not proper.
+        /// </summary>
+        public IList<InterventionItems> FillInterventionItems(int VehicleId, int BookingId)
+        {
+            return (from bc in _dbContext.tblBookingCheckLists
+                    join bd in _dbContext.tblBookingDetails on bc.BookingDetailId equals bd.BookingDetailId
+                    join c in _dbContext.tblCheckListItems on bc.CheckListItemId equals c.CheckItemId
+                    where bc.BookingId == BookingId && bd.VehicleId == VehicleId && !bc.IsProperInReturn
+                    select new InterventionItems
+                    {
+                        CheckItemId = bc.CheckListItemId,
+                        ChecklistItemName = c.CheckListItemName
+                    }).OrderBy(s => s.ChecklistItemName).ToList();
+        }
+
+        /// <summary>
+        /// Proposes the items of a new request for a vehicle without a booking: the checklist items
+        /// that came back not proper from the vehicle's latest trip.
+        /// </summary>
+        public IList<InterventionItems> FillInterventionItems_Vehicle(int VehicleId)
+        {
+            var lastDetail = _dbContext.tblBookingDetails.Where(s => s.VehicleId == VehicleId)
+                .OrderByDescending(s => s.BookingDetailId).Select(s => new { s.BookingDetailId, s.BookingId }).FirstOrDefault();
+            if (lastDetail == null)
+                return new List<InterventionItems>();
+            return FillInterventionItems(VehicleId, lastDetail.BookingId);
+        }
+        /// <summary>
         /// Every request of the branch; SearchText is not used as a filter here. Any failure yields
         /// null, not an empty table.
         /// </summary>

@@ -107,6 +107,87 @@ namespace DALRETRO.DAL
             }).FirstOrDefault();
         }
         /// <summary>
+        /// Lists the job sheets of one branch whose number or vehicle number contains the text, with
+        /// the display names of the vehicle, make, model, technician, car manager, service type and
+        /// structure unit, newest first.
+        /// </summary>
+        public JobsheetList GetJobsheetList(string SearchText, int BranchId)
+        {
+            JobsheetList _JobsheetList = new JobsheetList();
+            _JobsheetList.JobsheetLists = JobsheetHeaders(_dbContext, _dbContext.tblJobSheets.Where(s => s.BranchId == BranchId
+                && (s.JobsheetNo.Contains(SearchText) || _dbContext.tblVehicles.Any(v => v.VehicleId == s.VehicleId && v.VehicleNo.Contains(SearchText)))))
+                .OrderByDescending(s => s.JobsheetDate).ThenByDescending(s => s.JobsheetId).ToList();
+            return _JobsheetList;
+        }
+
+        /// <summary>
+        /// Returns one job sheet with the same display names as the list, or null when no job sheet
+        /// has this id.
+        /// </summary>
+        public Jobsheet GetJobsheetDetails(int JobsheetId)
+        {
+            return JobsheetHeaders(_dbContext, _dbContext.tblJobSheets.Where(s => s.JobsheetId == JobsheetId)).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Reads the given job sheets with their display names. The names come from left joins, so
+        /// a missing vehicle, employee, service type or unit leaves its name empty.
+        /// </summary>
+        internal static IList<Jobsheet> JobsheetHeaders(DALRETROEntities _dbContext, IQueryable<tblJobSheet> JobSheets)
+        {
+            var rows = (from s in JobSheets
+                        join v in _dbContext.tblVehicles on s.VehicleId equals v.VehicleId into vs
+                        from v in vs.DefaultIfEmpty()
+                        join m in _dbContext.tblMakes on v.MakeId equals m.MakeId into ms
+                        from m in ms.DefaultIfEmpty()
+                        join mm in _dbContext.tblMakeModels on v.MakeModelId equals mm.MakeModelId into mms
+                        from mm in mms.DefaultIfEmpty()
+                        join t in _dbContext.tblEmployees on s.TechnicianId equals t.EmployeeId into ts
+                        from t in ts.DefaultIfEmpty()
+                        join cm in _dbContext.tblEmployees on s.CarManagerId equals cm.EmployeeId into cms
+                        from cm in cms.DefaultIfEmpty()
+                        join st in _dbContext.tblServiceTypes on s.ServiceTypeId equals st.ServiceTypeId into sts
+                        from st in sts.DefaultIfEmpty()
+                        join u in _dbContext.tblUnits on s.StructureUnitId equals u.UnitId into us
+                        from u in us.DefaultIfEmpty()
+                        select new
+                        {
+                            s,
+                            VehicleNo = v.VehicleNo,
+                            VehicleAverage = v.VehicleAverage,
+                            MakeName = m.MakeName,
+                            MakeModelName = mm.ModelName,
+                            TechnicianName = t.FirstName + " " + t.LastName,
+                            CarManagerName = cm.FirstName + " " + cm.LastName,
+                            ServiceTypeName = st.ServiceTypeName,
+                            StructureUnitName = u.UnitName
+                        }).ToList();
+
+            // VehicleAverage is a number in the table and text in the entity, so it is converted
+            // after the rows are read.
+            return rows.Select(x => new Jobsheet
+            {
+                JobsheetId = x.s.JobsheetId,
+                JobsheetNo = x.s.JobsheetNo,
+                JobsheetDate = x.s.JobsheetDate,
+                VehicleId = x.s.VehicleId,
+                ServiceTypeId = x.s.ServiceTypeId,
+                StructureUnitId = x.s.StructureUnitId,
+                CarManagerId = x.s.CarManagerId,
+                TechnicianId = x.s.TechnicianId,
+                BranchId = x.s.BranchId,
+                UserId = x.s.UserId,
+                VehicleNo = x.VehicleNo,
+                VehicleAverage = x.VehicleAverage.HasValue ? x.VehicleAverage.Value.ToString() : string.Empty,
+                MakeName = x.MakeName,
+                MakeModelName = x.MakeModelName,
+                TechnicianName = x.TechnicianName,
+                CarManagerName = x.CarManagerName,
+                ServiceTypeName = x.ServiceTypeName,
+                StructureUnitName = x.StructureUnitName
+            }).ToList();
+        }
+        /// <summary>
         /// Exports the branch's job sheets whose number contains SearchText, sorted by JobsheetNo,
         /// as a DataTable. Returns null on failure.
         /// </summary>

@@ -263,6 +263,53 @@ namespace DALRETRO.DAL
             }).FirstOrDefault();
         }
         /// <summary>
+        /// Lists the job sheet details of one branch whose job sheet number, vehicle number or
+        /// technician name contains the text, with those names, newest issue first.
+        /// </summary>
+        public JobsheetDetailList GetJobsheetDetailList(string SearchText, int BranchId)
+        {
+            JobsheetDetailList _JobsheetDetailList = new JobsheetDetailList();
+            _JobsheetDetailList.JobsheetDetailLists = (from s in _dbContext.tblJobsheetDetails
+                                                       join j in _dbContext.tblJobSheets on s.JobsheetId equals j.JobsheetId
+                                                       join v in _dbContext.tblVehicles on j.VehicleId equals v.VehicleId into vs
+                                                       from v in vs.DefaultIfEmpty()
+                                                       join t in _dbContext.tblEmployees on j.TechnicianId equals t.EmployeeId into ts
+                                                       from t in ts.DefaultIfEmpty()
+                                                       where s.BranchId == BranchId && (j.JobsheetNo.Contains(SearchText) || v.VehicleNo.Contains(SearchText)
+                                                             || (t.FirstName + " " + t.LastName).Contains(SearchText))
+                                                       select new JobsheetDetail
+                                                       {
+                                                           JobsheetDetailId = s.JobsheetDetailId,
+                                                           JobsheetId = s.JobsheetId,
+                                                           IssueDate = s.IssueDate,
+                                                           IssueTime = s.IssueTime,
+                                                           OutDate = s.OutDate,
+                                                           OutTime = s.OutTime,
+                                                           CauseofFailure = s.CauseofFailure,
+                                                           Diagnostic = s.Diagnostic,
+                                                           LocationofTroubleshooting = s.LocationofTroubleshooting,
+                                                           Note = s.Note,
+                                                           TroubleShooting = s.TroubleShooting,
+                                                           WorkingHours = s.WorkingHours,
+                                                           IsOut = s.IsOut,
+                                                           BranchId = s.BranchId,
+                                                           UserId = s.UserId,
+                                                           JobsheetNo = j.JobsheetNo,
+                                                           VehicleNo = v.VehicleNo,
+                                                           TechnicianName = t.FirstName + " " + t.LastName
+                                                       }).OrderByDescending(s => s.IssueDate).ThenByDescending(s => s.JobsheetDetailId).ToList();
+            return _JobsheetDetailList;
+        }
+
+        /// <summary>
+        /// Returns the header of the job sheet that a detail belongs to, with its display names, or
+        /// null when no job sheet has this id.
+        /// </summary>
+        public Jobsheet GetJobSheetDetails(int JobSheetId)
+        {
+            return JobsheetDL.JobsheetHeaders(_dbContext, _dbContext.tblJobSheets.Where(s => s.JobsheetId == JobSheetId)).FirstOrDefault();
+        }
+        /// <summary>
         /// Returns all detail rows of the branch as a DataTable, or null if the query or the
         /// conversion fails.
         /// </summary>

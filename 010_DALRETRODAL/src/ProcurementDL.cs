@@ -218,6 +218,47 @@ namespace DALRETRO.DAL
         }
 
         /// <summary>
+        /// Lists the procurement lines of one branch for a supplier (0 = every supplier) whose
+        /// procurement date lies in the range, with the item name, oldest first. DateTime.MinValue
+        /// leaves that end of the range open, and the text matches the item name.
+        /// </summary>
+        public ProcurementDetailList GetProcurementDetailList(string SearchText, int SupplierId, DateTime FromDate, DateTime ToDate, int BranchId)
+        {
+            var query = from p in _dbContext.tblProcurements
+                        join d in _dbContext.tblProcurementDetails on p.ProcurementId equals d.ProcurementId
+                        join c in _dbContext.tblCheckListItems on d.ItemId equals c.CheckItemId into cs
+                        from c in cs.DefaultIfEmpty()
+                        where p.BranchId == BranchId && (SupplierId == 0 || p.SupplierId == SupplierId)
+                              && (SearchText == "" || c.CheckListItemName.Contains(SearchText))
+                        select new { p, d, ItemName = c.CheckListItemName };
+
+            if (FromDate != DateTime.MinValue)
+                query = query.Where(x => x.p.ProcurementDate >= FromDate);
+            if (ToDate != DateTime.MinValue)
+            {
+                // The whole of the last day belongs to the range.
+                DateTime _ToDate = ToDate.Date.AddDays(1);
+                query = query.Where(x => x.p.ProcurementDate < _ToDate);
+            }
+
+            ProcurementDetailList _ProcurementDetailList = new ProcurementDetailList();
+            _ProcurementDetailList.ProcurementDetailLists = query.Select(x => new ProcurementDetail()
+            {
+                ProcurementDetailId = x.d.ProcurementDetailId,
+                ProcurementId = x.d.ProcurementId,
+                ItemId = x.d.ItemId,
+                ItemName = x.ItemName,
+                ItemPrice = x.d.ItemPrice,
+                Quantity = x.d.Quantity,
+                TaxId = x.d.TaxId,
+                TaxPrice = x.d.TaxPrice,
+                TotalPrice = x.d.TotalPrice,
+                IsPaid = x.d.IsPaid,
+                ProcurementDate = x.p.ProcurementDate
+            }).OrderBy(x => x.ProcurementDate).ThenBy(x => x.ProcurementDetailId).ToList();
+            return _ProcurementDetailList;
+        }
+        /// <summary>
         /// ProcurementList_Download
         /// </summary>
         /// <param name="SearchText"></param>

@@ -218,6 +218,39 @@ namespace DALRETRO.DAL
 
         #region ProductList_Download
         /// <summary>
+        /// Lists the products of one branch whose name or code contains the text, with the
+        /// supplier's name, sorted by name and then code.
+        /// </summary>
+        public ProductList GetProductList(string SearchText, int BranchId)
+        {
+            ProductList _ProductList = new ProductList();
+            _ProductList.ProductLists = (from s in _dbContext.tblProducts
+                                         join sp in _dbContext.tblSuppliers on s.SupplierId equals sp.SupplierId into sps
+                                         from sp in sps.DefaultIfEmpty()
+                                         where s.BranchId == BranchId && (s.ProductName.Contains(SearchText) || s.ProductCode.Contains(SearchText))
+                                         select new Product
+                                         {
+                                             ProductId = s.ProductId,
+                                             SupplierId = s.SupplierId,
+                                             ContractNumber = s.ContractNumber,
+                                             BranchId = s.BranchId,
+                                             ProductName = s.ProductName,
+                                             ProductCode = s.ProductCode,
+                                             CategoryId = s.CategoryId,
+                                             BrandId = s.BrandId,
+                                             Description = s.Description,
+                                             ProductPrice = s.ProductPrice,
+                                             PurchasePrice = s.PurchasePrice,
+                                             SalePrice = s.SalePrice,
+                                             MinimumStock = s.MinimumStock,
+                                             ReorderQuantity = s.ReorderQuantity,
+                                             IsReorder = s.IsReorder,
+                                             IsActive = s.IsActive,
+                                             SupplierName = sp.SupplierName
+                                         }).OrderBy(s => s.ProductName).ThenBy(s => s.ProductCode).ToList();
+            return _ProductList;
+        }
+        /// <summary>
         /// ProductList_Download
         /// </summary>
         /// <param name="SearchText"></param>

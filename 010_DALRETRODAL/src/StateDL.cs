@@ -108,6 +108,26 @@ namespace DALRETRO.DAL
         }
         #endregion
 
+        /// <summary>
+        /// Lists the states whose name contains the text, with their country name, sorted by
+        /// country and state.
+        /// </summary>
+        public StateList GetStateList(string SearchText)
+        {
+            StateList _stateList = new StateList();
+            _stateList.StateLists = (from s in _dbContext.tblStates
+                                     join co in _dbContext.tblCountries on s.CountryId equals co.CountryId
+                                     where s.StateName.Contains(SearchText)
+                                     select new State
+                                     {
+                                         StateId = s.StateId,
+                                         CountryId = s.CountryId,
+                                         StateName = s.StateName,
+                                         IsActive = s.IsActive,
+                                         CountryName = co.CountryName
+                                     }).OrderBy(s => s.CountryName).ThenBy(s => s.StateName).ToList();
+            return _stateList;
+        }
         #region Serialize Collection Using JSON
         public System.Data.DataTable StateList_Download(string SearchText)
         {

@@ -135,6 +135,30 @@ namespace DALRETRO.DAL
             }
         }
 
+        /// <summary>
+        /// Lists the units of one branch whose code, name or remark contains the text, with the
+        /// unit type's name, sorted by code and then name.
+        /// </summary>
+        public UnitList GetUnitList(string SearchText, int BranchId)
+        {
+            UnitList objUnitList = new UnitList();
+            objUnitList.UnitLists = (from s in _dbContext.tblUnits
+                                     join t in _dbContext.tblUnitTypes on s.UnitTypeId equals t.UnitTypeId into ts
+                                     from t in ts.DefaultIfEmpty()
+                                     where s.BranchId == BranchId && (s.UnitCode.Contains(SearchText) || s.UnitName.Contains(SearchText) || s.Remark.Contains(SearchText))
+                                     select new Unit
+                                     {
+                                         UnitId = s.UnitId,
+                                         UnitTypeId = s.UnitTypeId,
+                                         UnitName = s.UnitName,
+                                         UnitCode = s.UnitCode,
+                                         Remark = s.Remark,
+                                         IsActive = s.IsActive,
+                                         BranchId = s.BranchId,
+                                         UnitType = t.UnitTypeName
+                                     }).OrderBy(s => s.UnitCode).ThenBy(s => s.UnitName).ToList();
+            return objUnitList;
+        }
         public DataTable UnitList_Download(string SearchText, int BranchId)
         {
             try

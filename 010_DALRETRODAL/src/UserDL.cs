@@ -19,6 +19,29 @@ namespace DALRETRO.DAL
             _dbContext = new DALRETROEntities();
         }
 
+        /// <summary>
+        /// Finds the active login with this user name (compared like IsUniqueLoginID, ignoring case
+        /// and outer spaces) and returns its ids, the stored (encrypted) password and the
+        /// employee's photo; the caller checks the password. Null when no such login exists.
+        /// </summary>
+        public LoginCredential ValidateUser(LoginCredential loginCredential)
+        {
+            string _UserName = (loginCredential.UserName ?? string.Empty).Trim().ToLower();
+            return (from u in _dbContext.tblUsers
+                    join e in _dbContext.tblEmployees on u.EmployeeId equals e.EmployeeId
+                    where u.Username.Trim().ToLower() == _UserName && u.IsActive && u.IsLoginActive
+                    select new LoginCredential
+                    {
+                        UserId = u.UserId,
+                        EmployeeId = u.EmployeeId,
+                        RoleId = u.RoleId,
+                        BranchId = u.BranchId,
+                        EmployeeTypeId = e.EmployeeTypeId,
+                        UserName = u.Username,
+                        Password = u.Password,
+                        UserImage = e.DriverPhoto
+                    }).FirstOrDefault();
+        }
         public bool AddUserActivity(UserActivity userActivity)
         {
             try

@@ -225,6 +225,45 @@ namespace DALRETRO.DAL
             }
             return false;
         }
+        /// <summary>
+        /// Lists the vehicles of one branch whose number or registration name contains the text,
+        /// with the make and model names, sorted like the download.
+        /// </summary>
+        public VehicleList GetVehicleList(string SearchText, int BranchId)
+        {
+            VehicleList _Result = new VehicleList();
+            _Result.VehicleLists = (from s in _dbContext.tblVehicles
+                                    join m in _dbContext.tblMakes on s.MakeId equals m.MakeId into ms
+                                    from m in ms.DefaultIfEmpty()
+                                    join mm in _dbContext.tblMakeModels on s.MakeModelId equals mm.MakeModelId into mms
+                                    from mm in mms.DefaultIfEmpty()
+                                    where s.BranchId == BranchId && (s.VehicleNo.Contains(SearchText) || s.VehicleRegistrationName.Contains(SearchText))
+                                    select new Vehicle
+                                    {
+                                        VehicleId = s.VehicleId,
+                                        MakeId = s.MakeId,
+                                        MakeModelId = s.MakeModelId,
+                                        FuelId = s.FuelId,
+                                        ColorId = s.ColorId,
+                                        VehicleNo = s.VehicleNo,
+                                        VehicleRegistrationName = s.VehicleRegistrationName,
+                                        VehicleTypeId = s.VehicleTypeId,
+                                        PermitId = s.PermitId,
+                                        SittingCapacity = s.SittingCapacity,
+                                        NoofWheels = s.NoofWheels,
+                                        IsAc = s.IsAc,
+                                        InsuranceTypeId = s.InsuranceTypeId,
+                                        InsuranceCompanyName = s.InsuranceCompanyName,
+                                        InsuranceFrom = s.InsuranceFrom,
+                                        InsuranceTo = s.InsuranceTo,
+                                        VehicleAverage = s.VehicleAverage,
+                                        IsActive = s.IsActive,
+                                        BranchId = s.BranchId,
+                                        MakeName = m.MakeName,
+                                        MakeModelName = mm.ModelName
+                                    }).OrderBy(s => s.VehicleRegistrationName).ThenBy(s => s.VehicleNo).ToList();
+            return _Result;
+        }
         public System.Data.DataTable VehicleList_Download(string SearchText,int BranchId)
         {
             VehicleList _Result = new VehicleList();

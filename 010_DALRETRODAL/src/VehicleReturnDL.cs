@@ -183,6 +183,141 @@ namespace DALRETRO.DAL
         }
 
 
+        /// <summary>
+        /// Lists the returns of one branch whose booking number or vehicle number contains the
+        /// text, with the booking's source and destination names, newest first. DateTime.MinValue
+        /// leaves that end of the return-date range open.
+        /// </summary>
+        public VehicleReturnList GetVehicleReturnList(string SearchText, DateTime FromDate, DateTime ToDate, int BranchId)
+        {
+            var query = from s in _dbContext.tblVehicleReturns
+                        join b in _dbContext.tblBookings on s.BookingId equals b.BookingId
+                        join bd in _dbContext.tblBookingDetails on s.BookingId equals bd.BookingId into bds
+                        from bd in bds.DefaultIfEmpty()
+                        join v in _dbContext.tblVehicles on bd.VehicleId equals v.VehicleId into vs
+                        from v in vs.DefaultIfEmpty()
+                        join src in _dbContext.tblDestinations on b.SourceId equals src.DestinationId into srcs
+                        from src in srcs.DefaultIfEmpty()
+                        join dst in _dbContext.tblDestinations on b.DestinationId equals dst.DestinationId into dsts
+                        from dst in dsts.DefaultIfEmpty()
+                        where s.BranchId == BranchId && (b.BookingNo.Contains(SearchText) || v.VehicleNo.Contains(SearchText))
+                        select new { s, b, bd, v, src, dst };
+
+            if (FromDate != DateTime.MinValue)
+                query = query.Where(x => x.s.ReturnDate >= FromDate);
+            if (ToDate != DateTime.MinValue)
+            {
+                // The whole of the last day belongs to the range.
+                DateTime _ToDate = ToDate.Date.AddDays(1);
+                query = query.Where(x => x.s.ReturnDate < _ToDate);
+            }
+
+            var vehicleReturnList = new VehicleReturnList();
+            vehicleReturnList.VehicleReturnLists = query.Select(x => new VehicleReturn
+            {
+                VehicleReturnId = x.s.VehicleReturnId,
+                BookingId = x.s.BookingId,
+                BookingDetailId = x.bd == null ? 0 : x.bd.BookingDetailId,
+                ReturnDate = x.s.ReturnDate,
+                IsVehicleInGoodCondition = x.s.IsVehicleInGoodCondition,
+                FinalReading = x.s.FinalReading,
+                BranchId = x.s.BranchId,
+                UserId = x.s.UserId,
+                BookingNo = x.b.BookingNo,
+                VehicleId = x.v == null ? 0 : x.v.VehicleId,
+                VehicleNo = x.v.VehicleNo,
+                SourceName = x.src.DestinationName,
+                DestinationName = x.dst.DestinationName
+            }).OrderByDescending(s => s.ReturnDate).ThenByDescending(s => s.VehicleReturnId).ToList();
+            return vehicleReturnList;
+        }
+
+        /// <summary>
+        /// Returns one return with its booking's names, the checklist as recorded at the return and
+        /// the fuel-voucher leaves of the booking detail, or null when no return has this id.
+        /// </summary>
+        public VehicleReturn GetReturnDetails(int VehicleReturnId, int BookingDetailId)
+        {
+            var _VehicleReturn = (from s in _dbContext.tblVehicleReturns
+                                  join b in _dbContext.tblBookings on s.BookingId equals b.BookingId
+                                  join src in _dbContext.tblDestinations on b.SourceId equals src.DestinationId into srcs
+                                  from src in srcs.DefaultIfEmpty()
+                                  join dst in _dbContext.tblDestinations on b.DestinationId equals dst.DestinationId into dsts
+                                  from dst in dsts.DefaultIfEmpty()
+                                  where s.VehicleReturnId == VehicleReturnId
+                                  select new VehicleReturn
+                                  {
+                                      VehicleReturnId = s.VehicleReturnId,
+                                      BookingId = s.BookingId,
+                                      ReturnDate = s.ReturnDate,
+                                      IsVehicleInGoodCondition = s.IsVehicleInGoodCondition,
+                                      FinalReading = s.FinalReading,
+                                      BranchId = s.BranchId,
+                                      UserId = s.UserId,
+                                      BookingNo = b.BookingNo,
+                                      SourceName = src.DestinationName,
+                                      DestinationName = dst.DestinationName
+                                  }).FirstOrDefault();
+            if (_VehicleReturn == null)
+                return null;
+
+            _VehicleReturn.BookingDetailId = BookingDetailId;
+            var vehicle = (from bd in _dbContext.tblBookingDetails
+                           join v in _dbContext.tblVehicles on bd.VehicleId equals v.VehicleId
+                           where bd.BookingDetailId == BookingDetailId
+                           select new { v.VehicleId, v.VehicleNo }).FirstOrDefault();
+            if (vehicle != null)
+            {
+                _VehicleReturn.VehicleId = vehicle.VehicleId;
+                _VehicleReturn.VehicleNo = vehicle.VehicleNo;
+            }
+
+            _VehicleReturn.VehicleReturnCheckLists = (from tbd in _dbContext.tblBookingCheckLists
+                                                      join b in _dbContext.tblCheckListItems on tbd.CheckListItemId equals b.CheckItemId
+                                                      where tbd.BookingDetailId == BookingDetailId
+                                                      select new VehicleReturnCheckList
+                                                      {
+                                                          BookingId = tbd.BookingId,
+                                                          CheckListItemId = b.CheckItemId,
+                                                          ItemName = b.CheckListItemName,
+                                                          IsProper = tbd.IsProper,
+                                                          IsProperInReturn = tbd.IsProperInReturn
+                                                      }).OrderBy(s => s.ItemName).ToList();
+
+            _VehicleReturn.VehicleReturnBookletDetailLists = (from bb in _dbContext.tblBookingBookletDetails
+                                                              join bk in _dbContext.tblBooklets on bb.BookletId equals bk.BookletId
+                                                              where bb.BookingDetailId == BookingDetailId
+                                                              select new VehicleReturnBookletDetail
+                                                              {
+                                                                  BookingId = bb.BookingId,
+                                                                  BookletId = bb.BookletId,
+                                                                  BookletNo = bk.BookletNo,
+                                                                  BookletLeafNo = bb.BookletLeafNo,
+                                                                  IsAlloted = bb.IsAlloted,
+                                                                  IsUsed = bb.IsUsed
+                                                              }).OrderBy(s => s.BookletNo).ThenBy(s => s.BookletLeafNo).ToList();
+            return _VehicleReturn;
+        }
+
+        /// <summary>
+        /// Lists the fuel-voucher leaves allotted to a booking, with the booklet number, for the
+        /// return form to mark the used ones.
+        /// </summary>
+        public IList<VehicleReturnBookletDetail> FillVehicleReturnBookletDetailList(int BookingId)
+        {
+            return (from bb in _dbContext.tblBookingBookletDetails
+                    join bk in _dbContext.tblBooklets on bb.BookletId equals bk.BookletId
+                    where bb.BookingId == BookingId && bb.IsAlloted
+                    select new VehicleReturnBookletDetail
+                    {
+                        BookingId = bb.BookingId,
+                        BookletId = bb.BookletId,
+                        BookletNo = bk.BookletNo,
+                        BookletLeafNo = bb.BookletLeafNo,
+                        IsAlloted = bb.IsAlloted,
+                        IsUsed = bb.IsUsed
+                    }).OrderBy(s => s.BookletNo).ThenBy(s => s.BookletLeafNo).ToList();
+        }
         public DataTable VehicleReturnList_Download(string SearchText, int BranchId)
         {
             try

@@ -7,6 +7,12 @@ namespace DALRETRO.Core.Entity
     /// </summary>
     public class Role
     {
+        /// <summary>
+        /// Role id of the transport (car) manager, who receives new booking requests and approves
+        /// them; the login sends this role to the car-manager dashboard.
+        /// </summary>
+        public const int TransportMgr = 5;
+
         public int RoleId { get; set; }
         public string RoleName { get; set; }
         public bool IsActive { get; set; }
