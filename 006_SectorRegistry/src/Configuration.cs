@@ -1,5 +1,7 @@
 using System.Data.Entity;
+using System.Data.Entity.Infrastructure.Interception;
 using Sector.Registry.Data;
+using Sector.Registry.Extensions;
 using Sector.Registry.Models;
 
 namespace Sector.Registry {
@@ -8,6 +10,11 @@ namespace Sector.Registry {
   /// Class for configuring and initializing the system.
   /// </summary>
   public static class Configuration {
+
+    /// <summary>
+    /// Turns FullTextRegistry's searches into full-text queries; registered once per process.
+    /// </summary>
+    private static readonly FullTextSearchInterceptor fullTextSearch = new FullTextSearchInterceptor();
 
     /// <summary>
     /// Configures the internal mechanisms to use the connection string provided.
@@ -28,6 +35,8 @@ namespace Sector.Registry {
       // A null initializer opens the existing database without creating, migrating or checking its
       // schema.
       Database.SetInitializer(new NullDatabaseInitializer<StockContext>());
+      DbInterception.Remove(fullTextSearch);
+      DbInterception.Add(fullTextSearch);
       using (StockContext c = Context()) {
         // Forcing initialization here surfaces connection or model errors at configuration time
         // rather than on first query.

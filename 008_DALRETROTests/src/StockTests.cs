@@ -17,7 +17,7 @@ namespace DALRETRO.Tests
         public void InitMigration()
         {
             Configuration.ConfigureContainer(
-                "Persist Security Info=True;Data Source=dbserver.example\\SECTOR2017;Initial Catalog=DALRETROTest1;User ID=sa;Password=<password>;MultipleActiveResultSets=true");
+                "Persist Security Info=True;Data Source=127.0.0.1;Initial Catalog=DALRETROTest1;User ID=sa;Password=<password>;MultipleActiveResultSets=true");
             var registryManager = Configuration.RegistryManager();
             // Recalculates the part registry and then the detail part registry, in that order.
             registryManager.CreatePartRegistry().RecalcPeriod();

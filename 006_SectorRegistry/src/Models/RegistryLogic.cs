@@ -2,7 +2,6 @@ using EntityFramework.Metadata;
 using EntityFramework.Metadata.Extensions;
 using EntityFramework.Utilities;
 using Sector.Registry.Data;
-using Sector.Registry.Enums;
 using Sector.Registry.Extensions;
 using System;
 using System.Collections.Generic;

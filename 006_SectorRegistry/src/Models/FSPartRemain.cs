@@ -1,0 +1,6 @@
+namespace Sector.Registry.Models
+{
+    public class FSPartRemain : RemainTotal<FSPartDimension, FSPartResources>
+    {
+    }
+}

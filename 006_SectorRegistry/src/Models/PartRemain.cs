@@ -1,0 +1,6 @@
+namespace Sector.Registry.Models
+{
+    public class PartRemain : RemainTotal<PartDimension, PartResources>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Sector.Registry.Models
+{
+    public class PartTurnover : TurnoverTotal<PartDimension, PartResources>
+    {
+    }
+}
