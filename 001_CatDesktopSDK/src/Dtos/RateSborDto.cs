@@ -57,6 +57,12 @@ namespace Cat.Desktop.SDK.Dtos
         /// </summary>
         public short? TaxSign { get; set; }
 
+        public string? Comment { get; set; }
+
+        public string CurLat { get; set; }
+
+        public string ShotName { get; set; }
+
         /// <summary>
         /// Зашифрованные поля
         /// </summary>

@@ -108,10 +108,10 @@ namespace Cat.Desktop.SDK.Services
 		decimal GetSborOnDate(DateTime date);
 
 		/// <summary>
-		/// Rates are grouped by tax unit and optional starting age, so the same unit with different
-		/// ages forms separate groups.
+		/// Rates are grouped by the request key's correlation id and the rate type, so one key with
+		/// several rate types forms separate groups.
 		/// </summary>
-		Dictionary<(Guid taxUnitId, short? taxAgeBegin), List<Rate>> GetRatesByTnved(RateByTnvedRequest request);
+		Dictionary<(Guid correlationId, short? rateId), List<Rate>> GetRatesByTnved(RateByTnvedRequest request);
 		List<RateByTnvedQueryResult> GetRatesProducts(RateByTnvedRequest request);
 
 		List<IGovermentResolutions> GetGovernmentResolutions(Guid countryId);

@@ -5,12 +5,12 @@ using System.Collections.Generic;
 namespace Cat.Desktop.SDK.Models
 {
     /// <summary>
-    /// Keys pairs each code with a country. A separate CountryId property also exists, and nothing
-    /// here relates the two.
+    /// Keys pairs each code with the caller's correlation id, which comes back on each result. The
+    /// country is the separate CountryId property.
     /// </summary>
     public class RateByTnvedRequest
     {
-        public List<(Guid countryId, string tnvedCode)> Keys { get; set; }
+        public List<(Guid correlationId, string tnvedCode)> Keys { get; set; }
         public DateTime Date { get; set; }
         public RateByTnvedQueryType QueryType { get; set; }
         public Guid DocumentID { get; set; }

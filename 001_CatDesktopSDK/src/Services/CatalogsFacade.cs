@@ -79,6 +79,9 @@ namespace Cat.Desktop.SDK.Services
                 { typeof(CountryDto), new CountryCatalog(connection) },
                 { typeof(UnitsEECDto), new UnitsECCCatalog(connection) },
                 { typeof(UnitsEECCategoriesDto), new UnitsEECCategoriesCatalog(connection) },
+                { typeof(ContainerTypeDto), new ContainerTypeCatalog(connection) },
+                { typeof(ContainerLengthDto), new ContainerLengthCatalog(connection) },
+                { typeof(ContainerHeightWidthDto), new ContainerHeightWidthCatalog(connection) },
             };
 
             // These catalogs are reached only through their properties, not through GetAll.

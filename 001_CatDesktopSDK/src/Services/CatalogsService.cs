@@ -898,7 +898,7 @@ namespace Cat.Desktop.SDK.Services
                         {
                             File.Delete(resultImageTempFullPath);
                             logExceptionFunc(new InvalidOperationException($"Ошибка при выполнении скриптов для синхронизации: {batchResult.ErrorMessage}"));
-                            return new CatalogsSynchronizationImageResult(null)
+                            return new CatalogsSynchronizationImageResult(image)
                             {
                                 State = CatalogsSynchronizationImageResult.ResultState.UnexpectedError
                             };

@@ -24,8 +24,6 @@ namespace Cat.Desktop.SDK.Services
         /// The AES algorithm instance.
         /// </summary>
         private readonly Aes _aes;
-        
-        private readonly ICryptoTransform _decryptor;
 
         /// <summary>
         /// The size of the encryption key in bits.
@@ -46,7 +44,6 @@ namespace Cat.Desktop.SDK.Services
             _encryptionKey = Convert.FromBase64String(options.Key);
             _encryptionIV = Convert.FromBase64String(options.IV);
             _aes = CreateAes();
-            _decryptor = _aes.CreateDecryptor(_aes.Key, _aes.IV);
         }
 
         /// <summary>
@@ -88,9 +85,12 @@ namespace Cat.Desktop.SDK.Services
                 throw new ArgumentNullException(nameof(data));
             }
 
+            // A fresh decryptor per call, as Encrypt does: a shared one is not reset to the IV after
+            // each value on Mono and is not safe for concurrent calls.
+            using (var decryptor = _aes.CreateDecryptor(_aes.Key, _aes.IV))
             using (var memoryStream = new MemoryStream(data))
             {
-                using (var cryptoStream = new CryptoStream(memoryStream, _decryptor, CryptoStreamMode.Read))
+                using (var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
                 {
                     using (var outputStream = new MemoryStream())
                     {
@@ -119,7 +119,6 @@ namespace Cat.Desktop.SDK.Services
         /// </summary>
         public void Dispose()
         {
-            _decryptor?.Dispose();
             _aes?.Dispose();
         }
     }

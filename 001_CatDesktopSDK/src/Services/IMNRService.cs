@@ -24,7 +24,7 @@ namespace Cat.Desktop.SDK.Services
 		/// <summary>
 		/// Each tuple joins a string with its code, normative act and document.
 		/// </summary>
-		List<(String, IMNRDocsTnvedCode, IMNRNormAct, IMNRDocument)> GetMNRProducts(MNRRequest request);
+		List<(String TnvedIt, IMNRDocsTnvedCode Codes, IMNRNormAct Norm, IMNRDocument Doc)> GetMNRProducts(MNRRequest request);
 
 		List<(Int32, String)> GetExistingDocumentTypes();
 	}

@@ -1,0 +1,33 @@
+using Cat.Desktop.SDK.Catalogs.Abstract;
+using Cat.Desktop.SDK.Dtos;
+using Dapper;
+using Microsoft.Data.Sqlite;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Cat.Desktop.SDK.Catalogs
+{
+    /// <summary>
+    /// Each query opens its own connection and disposes it afterwards.
+    /// </summary>
+    internal class ContainerTypeCatalog : ICatalog<ContainerTypeDto>
+    {
+        private readonly Func<SqliteConnection> _getConnection;
+
+        public ContainerTypeCatalog(Func<SqliteConnection> getConnection)
+        {
+            _getConnection = getConnection;
+        }
+
+        public async Task<IEnumerable<ContainerTypeDto>> GetAllAsync()
+        {
+            using (SqliteConnection connection = _getConnection())
+            {
+                // The result is buffered, so enumerating it later does not touch the closed
+                // connection.
+                return await connection.QueryAsync<ContainerTypeDto>("SELECT * FROM ContainerType");
+            }
+        }
+    }
+}
