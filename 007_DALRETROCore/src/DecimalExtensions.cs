@@ -16,5 +16,10 @@ namespace DALRETRO.Core
         {
             return Math.Round(value, decimals, MidpointRounding.AwayFromZero).Normalize();
         }
+
+        public static decimal? RoundNormalize(this decimal? value, int decimals)
+        {
+            return value.HasValue ? value.Value.RoundNormalize(decimals) : (decimal?)null;
+        }
     }
 }

@@ -17,7 +17,7 @@ namespace DALRETRO.Core
     /// </summary>
     public static class Serializer
     {
-        public static XDocument Serialize(object obj)
+        public static XDocument Serialize(this object obj)
         {
             if (obj == null)
                 throw new ArgumentNullException(nameof(obj));
@@ -25,7 +25,7 @@ namespace DALRETRO.Core
             return new XDocument(SerializeObject(obj, obj.GetType().Name));
         }
 
-        public static void Deserialize(object obj, XDocument document)
+        public static void Deserialize(this object obj, XDocument document)
         {
             if (obj == null)
                 throw new ArgumentNullException(nameof(obj));

@@ -3,6 +3,7 @@ using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Repository;
 using DALRETRO.Domain.Repository.Internal;
+using DALRETRO.Domain.Models.Document;
 
 namespace DALRETRO.Domain
 {

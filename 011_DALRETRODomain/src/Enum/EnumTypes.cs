@@ -21,7 +21,9 @@ namespace DALRETRO.Domain.Enum
         CSExpense = 12,
         ExpressDT = 13,
 VskladGTD,
-MnrProductComplianceCatalog
+MnrProductComplianceCatalog,
+        // FormatDt that moves goods from one free store to another
+        ChangeFreeStore
     }
 
     public enum FormatDTGroupType

@@ -3,7 +3,6 @@ namespace DALRETRO.Domain.Internal
 	using System.Data.Common;
 	using System.Data.Entity;
 	using System.Data.Entity.Infrastructure;
-	using DALRETRO.Domain.Models.Allocate;
 	using DALRETRO.Domain.Models.Documents;
 
 	/// <summary>

@@ -7,6 +7,7 @@ using System.Linq;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Repository;
 using DALRETRO.Domain.Repository.Internal;
+using DALRETRO.Domain.Models.Document;
 
 namespace DALRETRO.Domain.Internal
 {

@@ -1,6 +1,5 @@
 using System.Data.Entity.ModelConfiguration;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.Domain.Models.Product;
 
 namespace DALRETRO.Domain.Mapping
 {

@@ -1,5 +1,6 @@
 using System.Data.Entity.ModelConfiguration;
 using DALRETRO.Domain.Models.Catalogs;
+using DALRETRO.Domain.Models.Document;
 
 namespace DALRETRO.Domain.Mapping
 {

@@ -8,6 +8,7 @@ namespace DALRETRO.Domain.Models
 		Added,
 		Unchanged,
 		Modified,
-		Deleted
+		Deleted,
+		None
 	}
 }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
-using DALRETRO.Core.Entities;
-using DALRETRO.Core.Helpers;
 
 namespace DALRETRO.Domain.XD3;
 

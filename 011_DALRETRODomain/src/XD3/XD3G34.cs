@@ -3,8 +3,6 @@ using Sector.Registry;
 namespace DALRETRO.Domain.XD3;
 
 using System.Xml.Linq;
-using DALRETRO.Core.Helpers;
-using DALRETRO.Core.Entities;
 
 /// <summary>
 /// Reads Code and Name children; a null element or an empty value gives an empty string.

@@ -1,5 +1,3 @@
-using DALRETRO.Core.Entities;
-using DALRETRO.Core.Helpers;
 
 namespace DALRETRO.Domain.XD3;
 

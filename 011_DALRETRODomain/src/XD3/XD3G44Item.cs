@@ -1,6 +1,4 @@
 using System;
-using DALRETRO.Core.Entities;
-using DALRETRO.Core.Helpers;
 
 namespace DALRETRO.Domain.XD3;
 

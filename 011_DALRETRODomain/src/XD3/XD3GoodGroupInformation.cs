@@ -1,8 +1,6 @@
 using System;
 using System.Xml;
 using System.Xml.Linq;
-using DALRETRO.Core.Helpers;
-using DALRETRO.Core.Entities;
 
 namespace DALRETRO.Domain.XD3;
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
-using DALRETRO.Core.Entities;
-using DALRETRO.Core.Helpers;
 
 namespace DALRETRO.Domain.XD3;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data.SqlClient;
 using System.Linq;
+using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Internal;
 using DALRETRO.Domain.Models.Catalogs;
 
@@ -79,7 +80,7 @@ namespace DALRETRO.Domain.Catalog.Internal
                     return false;
                 if (unitOfWork.CSReceiptRepository().GetDocuments(a => a.FreeStoreID == freeStore.ID && a.DocHeader.IsDeleted == false).Count > 0)
                     return false;
-                if (unitOfWork.FormatDtRepository().GetDocuments(a => a.DocHeader.DocTypeInt == (int)DocTypes.ChangeFreeStore && a.FreeStoreID == freeStore.ID && a.DocHeader.IsDeleted == false).Count > 0)
+                if (unitOfWork.FormatDtRepository().GetDocuments(a => a.DocHeader.DocTypeInt == (int)DocType.ChangeFreeStore && a.FreeStoreID == freeStore.ID && a.DocHeader.IsDeleted == false).Count > 0)
                     return false;
             }
             return true;
@@ -99,7 +100,7 @@ namespace DALRETRO.Domain.Catalog.Internal
                     return false;
                 if (unitOfWork.CSReceiptRepository().GetDocuments(a => a.FreeStoreID == freeStore.ID && a.IsHeld == false).Count > 0)
                     return false;
-                if (unitOfWork.FormatDtRepository().GetDocuments(a => a.DocHeader.DocTypeInt == (int)DocTypes.ChangeFreeStore && a.FreeStoreID == freeStore.ID && a.IsHeld == false).Count > 0)
+                if (unitOfWork.FormatDtRepository().GetDocuments(a => a.DocHeader.DocTypeInt == (int)DocType.ChangeFreeStore && a.FreeStoreID == freeStore.ID && a.IsHeld == false).Count > 0)
                     return false;
             }
             return true;

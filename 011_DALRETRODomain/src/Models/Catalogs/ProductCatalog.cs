@@ -1,6 +1,4 @@
-using DALRETRO.Domain.DTO;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.Domain.Models.Layouts;
 using DALRETRO.Domain.UserField;
 using System;
 using System.ComponentModel;

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Xml.Serialization;
 using System.ComponentModel.DataAnnotations.Schema;
-using DALRETRO.Core.ObjectEditor;
 
 namespace DALRETRO.Domain.Models.Catalogs
 {

@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.ComponentModel.DataAnnotations;
-using DALRETRO.Domain.Interfaces;
-using DALRETRO.Core.Attributes;
-using DALRETRO.Core.Extensions;
 using System.Xml.Serialization;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.UserField;
-using DALRETRO.Domain.TNVED;
 using DALRETRO.Core;
 using DALRETRO.Domain.Models.Catalogs;
 

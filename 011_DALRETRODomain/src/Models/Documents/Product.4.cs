@@ -1,10 +1,6 @@
 using Cat.Desktop.SDK.Helpers;
-using DALRETRO.Domain.DynamicTable;
 using DALRETRO.Domain.Enum;
-using DALRETRO.Domain.Messages;
-using DALRETRO.Domain.Services;
 using DALRETRO.Domain.UserField;
-using DALRETRO.ProductMarkingModule.Application;
 using Newtonsoft.Json;
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
@@ -185,9 +181,9 @@ namespace DALRETRO.Domain.Models.Documents
 				case ParameterType.InvoiceDate:
 					return InvoiceDate;
 				case ParameterType.G13a:
-					return g31a;
+					return g13a;
 				case ParameterType.G13b:
-					return g31b;
+					return g13b;
 				case ParameterType.G14a:
 					return g14a;
 				case ParameterType.G14b:

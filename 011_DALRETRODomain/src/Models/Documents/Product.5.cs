@@ -1,12 +1,7 @@
-using Cat.Desktop.Commons.Models;
-using DALRETRO.Domain.AdapterModel;
-using DALRETRO.Domain.Data.Mappings.Base;
-using DALRETRO.Domain.Data.Mappings.Doc;
 using DALRETRO.Domain.Enum;
 using Newtonsoft.Json;
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
-using static DALRETRO.Domain.Models.Documents.Doc;
 
 namespace DALRETRO.Domain.Models.Documents
 {

@@ -6,17 +6,14 @@ using System.Linq;
 using System.Xml.Linq;
 using DALRETRO.Core;
 using DALRETRO.Domain.Enum;
-using DALRETRO.Domain.Exceptions.Types;
 using DALRETRO.Domain.Internal;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Authorize;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.Domain.Repository.Contract;
 using DALRETRO.Domain.XD3;
 using Sector.Registry;
 using ILogger = Sector.Registry.ILogger;
-using XException = DALRETRO.Domain.Exceptions.XException;
 
 namespace DALRETRO.Domain.Repository.Internal
 {

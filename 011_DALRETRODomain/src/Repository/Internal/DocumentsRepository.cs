@@ -1,11 +1,10 @@
 using DALRETRO.Core;
 using DALRETRO.Domain.Enum;
-using DALRETRO.Domain.Exceptions.Types;
 using DALRETRO.Domain.Internal;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.Domain.Repository.Contract;
+using DALRETRO.Domain.Models.Document;
 
 namespace DALRETRO.Domain.Repository.Internal
 {

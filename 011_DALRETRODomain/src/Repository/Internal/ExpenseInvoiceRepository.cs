@@ -8,7 +8,6 @@ using System.Xml.Linq;
 using DALRETRO.Core;
 using DALRETRO.Domain.Catalog;
 using DALRETRO.Domain.Catalog.Internal;
-using DALRETRO.Domain.CatalogNew.Internal;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Internal;
 using DALRETRO.Domain.Models;

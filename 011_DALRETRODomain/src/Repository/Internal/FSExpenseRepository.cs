@@ -498,7 +498,7 @@ namespace DALRETRO.Domain.Repository.Internal
             decimal? amountAnt = SumPaymentAmount(g47, "2050", payableSpecifics);
             decimal? amountNds = SumPaymentAmount(g47, "5060", payableSpecifics);
             string identifier = "";
-            if (goody.G31Type == XMLKedenG31Type.Goods)
+            if (goody.G31Type == XMLKedenG31Type.Goody)
             {
                 foreach (var g31 in goody.G31GoodsGroupInformation)
                 {

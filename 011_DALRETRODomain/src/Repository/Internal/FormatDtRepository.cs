@@ -525,7 +525,7 @@ namespace DALRETRO.Domain.Repository.Internal
       {
         // Dimension and traceable-goods units come from the EEC unit catalogue only when their
         // catalogue type is Eec; an unset type falls back to the ordinary unit catalogue.
-        if (p.DimensionsUnitSprType.HasValue && p.DimensionsUnitSprType.Value == (int)UnitSprType.Eec)
+        if (p.DimensionsUnitSprType.HasValue && p.DimensionsUnitSprType.Value == (int)UnitTypeEnum.EEC)
         {
           p.DimensionsUnit = this.UnitOfWork.Catalogs.UnitEEC.GetById(p.DimensionsUnitID);
         }
@@ -537,7 +537,7 @@ namespace DALRETRO.Domain.Repository.Internal
 
       if (p.TraceableGoodsUnitID.HasValue)
       {
-        if (p.TraceableGoodsUnitSprType.HasValue && p.TraceableGoodsUnitSprType.Value == (int)UnitSprType.Eec)
+        if (p.TraceableGoodsUnitSprType.HasValue && p.TraceableGoodsUnitSprType.Value == (int)UnitTypeEnum.EEC)
         {
           p.TraceableGoodsUnit = this.UnitOfWork.Catalogs.UnitEEC.GetById(p.TraceableGoodsUnitID);
         }

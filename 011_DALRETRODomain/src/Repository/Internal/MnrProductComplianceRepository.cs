@@ -2,6 +2,7 @@ namespace DALRETRO.Domain.Repository.Internal
 {
     using System.Collections.Generic;
     using System.Linq;
+    using DALRETRO.Domain.Enum;
     using DALRETRO.Domain.Internal;
     using DALRETRO.Domain.Models;
     using DALRETRO.Domain.Models.Authorize;
@@ -106,7 +107,7 @@ namespace DALRETRO.Domain.Repository.Internal
             // Only the first header of the MnrProduct type is used; if there is none, the method
             // returns null.
             var header = docHeaderRepo
-                .GetAll(x => x.DocTypeInt == (int)DocTypes.MnrProduct)
+                .GetAll(x => x.DocTypeInt == (int)DocType.MnrProductComplianceCatalog)
                 .Select(e => e).FirstOrDefault();
 
             if (header == null) { return null; }

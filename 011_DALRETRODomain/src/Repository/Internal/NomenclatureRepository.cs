@@ -10,9 +10,6 @@ using DALRETRO.Domain.Internal;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Authorize;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.Domain.Models.Catalog;
-using DALRETRO.Domain.Models.Registry;
-using DALRETRO.Domain.Models.UserDoc;
 
 namespace DALRETRO.Domain.Repository.Internal
 {

@@ -23,7 +23,6 @@ using System.Xml;
 using System.Data.Entity.Validation;
 using System.Data;
 using System.Data.SqlClient;
-using DALRETRO.Domain.DTO;
 
 namespace DALRETRO.Domain.Repository.Internal
 {
