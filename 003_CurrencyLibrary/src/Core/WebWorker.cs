@@ -23,6 +23,14 @@ namespace CurrencyLibrary.Core
         private static List<CurrencyRates> webRates;
 
         /// <summary>
+        /// Адреса лент курсов национальных банков (настройки): адрес Нацбанка РК дополняется датой
+        /// в виде dd.MM.yyyy.
+        /// </summary>
+        public static string KZRatesUrl = "http://nationalbank.kz/rss/get_rates.cfm?fdate=";
+        public static string KGWeeklyRatesUrl = "http://www.nbkr.kg/XML/weekly.xml";
+        public static string KGDailyRatesUrl = "http://www.nbkr.kg/XML/daily.xml";
+
+        /// <summary>
         /// Dispatches on the country program; any other value falls through the switch and nothing
         /// is downloaded or saved.
         /// </summary>
@@ -30,10 +38,10 @@ namespace CurrencyLibrary.Core
         {
             switch (requestCountryProgram.GetCountryProgram()) 
             {
-                case CountryProgram.KZ:
+                case CountryProgram.KZT:
                     SaveFromWebKZ(date, proxy);
                     break;
-                case CountryProgram.KG:
+                case CountryProgram.KGS:
                     SaveFromWebKG(date, proxy);
                     break;
             }
@@ -44,7 +52,7 @@ namespace CurrencyLibrary.Core
             // The list is recreated on every call, so a previous country's rates never leak into
             // this save.
             webRates = new List<CurrencyRates>();
-            string url = "http://nationalbank.kz/rss/get_rates.cfm?fdate=" + date.ToString("dd.MM.yyyy"); /*Получение курсов за выбранную дату*/
+            string url = KZRatesUrl + date.ToString("dd.MM.yyyy"); /*Получение курсов за выбранную дату*/
 
             string xmlString = GetXmlString(url, proxy);
             XmlDocument xmldoc = new XmlDocument();
@@ -93,8 +101,8 @@ namespace CurrencyLibrary.Core
         private static void SaveFromWebKG(DateTime date, IProxy proxy)
         {
             webRates = new List<CurrencyRates>();
-            string weekUrl = "http://www.nbkr.kg/XML/weekly.xml"; /*Получение курсов за каждую  неделя*/
-            string dayUrl = "http://www.nbkr.kg/XML/daily.xml"; /*Получение курсов за каждый день*/
+            string weekUrl = KGWeeklyRatesUrl; /*Получение курсов за каждую  неделя*/
+            string dayUrl = KGDailyRatesUrl; /*Получение курсов за каждый день*/
 
             string weekXMLString = GetXmlString(weekUrl, proxy);
             string dayXMLString = GetXmlString(dayUrl, proxy);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GoodsInfo.Domain;
-using GoodsInfo.Repository.Data;
 using GoodsInfo.Repository.Model;
 using System.Linq;
 
