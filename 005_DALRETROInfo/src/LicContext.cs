@@ -444,59 +444,59 @@ public static class LicContext
         /// The body runs only if the Demand passes; the caller combines the true result with the
         /// expiry check.
         /// </summary>
-        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "DALRETRO")] 
         private static bool CheckDALRETRO()
         {
+            new System.Security.Permissions.PrincipalPermission(null, "DALRETRO").Demand();
             return true;
         }
 
-        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "STS")]
         private static bool CheckSTS()
         {
+            new System.Security.Permissions.PrincipalPermission(null, "STS").Demand();
             return true;
         }
 
-        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "TWEB")]
         private static bool CheckTWEB()
         {
+            new System.Security.Permissions.PrincipalPermission(null, "TWEB").Demand();
             return true;
         }
-        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "SS")]
         private static bool CheckSS()
         {
+            new System.Security.Permissions.PrincipalPermission(null, "SS").Demand();
             return true;
         }
-        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "CC")]
         private static bool CheckCC()
         {
+            new System.Security.Permissions.PrincipalPermission(null, "CC").Demand();
             return true;
         }
-        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "CSNC")]
         private static bool CheckCatSync()
         {
+            new System.Security.Permissions.PrincipalPermission(null, "CSNC").Demand();
             return true;
         }
 
-        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "CLD")]
         private static bool CheckCloud()
         {
+            new System.Security.Permissions.PrincipalPermission(null, "CLD").Demand();
             return true;
         }
-        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "CLDNT")]
         private static bool CheckCloudNetworkEnsure()
         {
+            new System.Security.Permissions.PrincipalPermission(null, "CLDNT").Demand();
             return true;
         }
         
-        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "STZ")]
         private static bool CheckSTZ()
         {
+            new System.Security.Permissions.PrincipalPermission(null, "STZ").Demand();
             return true;
         }
 
-        [System.Security.Permissions.PrincipalPermission(System.Security.Permissions.SecurityAction.Demand, Role = "ESTZ")]
         private static bool CheckEditSTZ()
         {
+            new System.Security.Permissions.PrincipalPermission(null, "ESTZ").Demand();
             return true;
         }
         #endregion

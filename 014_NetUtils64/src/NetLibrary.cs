@@ -7,7 +7,7 @@ using System.Security.Policy;
 
 namespace NetUtils64
 {
-	public unsafe class NetLibrary : IDisposable
+	public unsafe partial class NetLibrary : IDisposable
 	{
 		private CMain* m_main;
 		private List<KeyInfo> m_keys;

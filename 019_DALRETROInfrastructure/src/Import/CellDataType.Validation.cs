@@ -1,0 +1,22 @@
+using DALRETRO.Domain.Enum;
+using DALRETRO.Infrastructure.Import.Validators;
+
+namespace DALRETRO.Infrastructure.Import
+{
+    public partial class CellDataType
+    {
+        partial void ValidateByParameter()
+        {
+            var info = Column == null ? null : Column.ParameterInfo;
+            if (info == null)
+                return;
+
+            switch (info.ParameterType)
+            {
+                case ParameterType.MarkingCodes:
+                    MarkingCodesValidator.Validate(this);
+                    break;
+            }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for the licence record of the maker's native 32-bit key library (written from its callers).
+using System;
+
+namespace NetUtils
+{
+    /// <summary>
+    /// The licence a key connection gives.
+    /// </summary>
+    public class LicenseInfo
+    {
+        public int ProgId { get; set; }
+
+        public uint Id { get; set; }
+
+        public uint Workplace { get; set; }
+
+        public byte LicenseType { get; set; }
+
+        public DateTime LicenseDate { get; set; }
+    }
+}
