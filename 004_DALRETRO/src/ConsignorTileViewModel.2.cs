@@ -11,9 +11,11 @@ namespace DALRETRO
         /// </summary>
         public string OriginalName => OriginalNames[0];
 
+#if false // repeat: DisplayName and OriginalNames stand in ConsignorTileViewModel.cs (the notifying, initialised copies)
         public string DisplayName { get; set; }
 
         public List<string> OriginalNames { get; set; }
+#endif
 
         /// <summary>
         /// Lists at most 20 distinct names, sorted; e.g. 23 distinct names show 20 lines plus a "3

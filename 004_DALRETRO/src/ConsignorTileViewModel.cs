@@ -9,7 +9,7 @@ namespace DALRETRO
     /// One tile in the merge window. It starts with a single original name, and the tile shows the
     /// count of OriginalNames.
     /// </summary>
-    public class ConsignorTileViewModel : INotifyPropertyChanged
+    public partial class ConsignorTileViewModel : INotifyPropertyChanged
     {
         public Point? RippleOrigin { get; set; }
         private string _displayName;

@@ -24,6 +24,7 @@ namespace DALRETRO
     /// </summary>
     public partial class VProductsEditor
     {
+#if false // repeat: these members stand in VProductsEditor.xaml.cs (Products in DocumentProductsEditor.xaml.cs, over ProductsProperty)
         private readonly FormatDTCatalogsManager formatDTCatalogsManager;
 
         public DocHeader DocHeader { get; set; }
@@ -35,6 +36,7 @@ namespace DALRETRO
 
         private bool isReadOnly;
         public ProductsEditorView productsEditorView;
+#endif
 
 
         #region Функции

@@ -25,7 +25,9 @@ namespace DALRETRO
     {
         #region Properties
 
+#if false // repeat: AllowCustomsSort stands in VProductsEditor.xaml.cs
         public bool AllowCustomsSort { get; set; }
+#endif
 
         public bool AllowCustomRowFilter
         {

@@ -22,8 +22,10 @@ namespace DALRETRO
 {
     public partial class VProductsEditor : UserControl
     {
+#if false // repeat: expressionDocument and isReadOnly stand in VProductsEditor.xaml.cs
         IExpressionDocument expressionDocument;
         bool isReadOnly;
+#endif
 
 
         /// <summary>

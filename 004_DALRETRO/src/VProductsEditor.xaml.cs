@@ -52,11 +52,13 @@ namespace DALRETRO
         private bool isSorting = false;
         public bool AllowCustomsSort { get; set; }
 
+#if false // repeat: AllowCustomRowFilter stands in VProductsEditor.16.xaml.cs (the fuller copy, over allowCustomRowFilter)
         /// <summary>
         /// The public switch and the private field below are separate values, and setting one does
         /// not change the other.
         /// </summary>
         public bool AllowCustomRowFilter { get; set; }
+#endif
         private bool allowCustomRowFilter = false;
         private bool isFilterChanging = false;
 

@@ -25,10 +25,12 @@ namespace DALRETRO
     public partial class VRibbon : UserControl
     {
         #region CONSTRUCTOR
+#if false // repeat: the constructor stands in VRibbon.xaml.cs (the fuller copy, which also calls InitializeComponent)
         public VRibbon()
         {
             InitializeComponent();
         }
+#endif
         #endregion
 
         #region LAYOUT
@@ -395,6 +397,32 @@ namespace DALRETRO
             biOpenFile = CreateBackstageButton(biOpenFile_Click);
 
             vCreate = new VCreate();
+            vCreate.ButtonCreateDTClick += vCreate_ButtonCreateDTClick_1;
+            vCreate.ButtonCreateGoodsTS += vCreate_ButtonCreateGoodsTSClick_1;
+            vCreate.ButtonCreateNomenclatureClick += vCreate_ButtonCreateNomenclatureClick;
+            vCreate.ButtonCreateExpressDTClick += vCreate_ButtonCreateExpressDTClick;
+            vCreate.ButtonCreateVskladGTDFromFileClick += vCreate_ButtonCreateVskladGTDFromFileClick;
+            vCreate.ButtonProductInformationClick += vCreate_ButtonProductInformationClick;
+            vCreate.ButtonPurchaseInvoiceNewClick += vCreate_ButtonPurchaseInvoiceNewClick;
+            vCreate.ButtonPurchaseInvoiceFromDTClick += vCreate_ButtonPurchaseInvoiceFromDTClick;
+            vCreate.ButtonExpenseInvoiceNewClick += vCreate_ButtonExpenseInvoiceNewClick;
+            vCreate.ButtonExpenseInvoiceFromDTClick += vCreate_ButtonExpenseInvoiceFromDTClick;
+            vCreate.ButtonReportSTZClick += vCreate_ButtonReportSTZClick;
+            vCreate.ButtonPurchaseInvoicePTNewClick += vCreate_ButtonPurchaseInvoicePTNewClick;
+            vCreate.ButtonFindByIdentifierClick += vCreate_ButtonFindByIdentifierClick;
+            vCreate.ButtonReceiptBalanceNewClick += VCreate_ButtonReceiptBalanceNewClick;
+            vCreate.ButtonReceiptBalanceFromPTClick += vCreate_ButtonReceiptBalanceFromPTClick;
+            vCreate.ButtonReceipt77NewClick += vCreate_ButtonReceipt77NewClick;
+            vCreate.ButtonFSExpenseNewClick += vCreate_ButtonFSExpenseNewClick;
+            vCreate.ButtonFSExpenseFromDTClick += vCreate_ButtonFSExpenseFromDTClick;
+            vCreate.ButtonFSExpenseFromPTClick += vCreate_ButtonFSExpenseFromPTClick;
+            vCreate.ButtonReportFSClick += vCreate_ButtonReportFSClick;
+            vCreate.ButtonFSFindByIdentifierClick += vCreate_ButtonFSFindByIdentifierClick;
+            vCreate.ButtonCSReceiptNewClick += vCreate_ButtonCSReceiptNewClick;
+            vCreate.ButtonCSExpenseNewClick += vCreate_ButtonCSExpenseNewClick;
+            vCreate.ButtonCSExpenseFromDTClick += vCreate_ButtonCSExpenseFromDTClick;
+            vCreate.ButtonCSReportsClick += vCreate_ButtonCSReportsClick;
+            vCreate.ButtonNomenclatureBookClick += vCreate_ButtonNomenclatureBookClick;
             menuTabItemCreate = CreateBackstageTab(vCreate);
             vDictionaries = new VDictionaries();
             menuTabItemDictionaries = CreateBackstageTab(vDictionaries);
@@ -464,6 +492,14 @@ namespace DALRETRO
 
             Content = dockPanel;
         }
+
+        /// <summary>
+        /// The layout is built in code, so there is no BAML to connect: these meet the
+        /// IComponentConnector that the other VRibbon pieces declare.
+        /// </summary>
+        void System.Windows.Markup.IComponentConnector.InitializeComponent() => InitializeComponent();
+
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) { }
 
         /// <summary>
         /// Registers the button with barManager. A null handler leaves the button with no click
@@ -558,6 +594,7 @@ namespace DALRETRO
         }
         #endregion
 
+#if false // repeat: mainMenu_SelectedTabChanged stands in VRibbon.11.xaml.cs (the fuller copy)
         /// <summary>
         /// Runs each time a backstage tab is selected.
         /// </summary>
@@ -572,5 +609,6 @@ namespace DALRETRO
                     Transfer(false);
             }
         }
+#endif
     }
 }

@@ -18,12 +18,16 @@ namespace DALRETRO
 	{
 		#region variables
 
+#if false // repeat: isReadOnly stands in VRibbon.2.xaml.cs
 		private bool isReadOnly;
+#endif
 
 		private DocumentsManagerWindow documentsManagerWindow;
 		private VDocumentsManager vDocumentsManager = new VDocumentsManager();
 		private global::DALRETRO.Search.SearchReplaceWindow replaceWindow;
+#if false // repeat: nomenclatureWindow stands in VRibbon.10.xaml.cs
 		private global::DALRETRO.Spr.NomenclatureWindow nomenclatureWindow;
+#endif
 
 		private CheckBox chkFilterWarnings;
 
@@ -43,7 +47,9 @@ namespace DALRETRO
 
 		#region vsclad variables
 
+#if false // repeat: searchVskladReplaceWindow stands in VRibbon.10.xaml.cs
 		private global::DALRETRO.Vsklad.SearchReplaceWindow searchVskladReplaceWindow;
+#endif
 
 		private TextBlock tbVskladErrors;
 		private TextBlock tbVskladWarnings;

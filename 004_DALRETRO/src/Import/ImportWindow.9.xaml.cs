@@ -742,9 +742,11 @@ namespace DALRETRO.Import
             this.Close();
         }
 
+#if false // repeat: AddedPresentedDocumentsCount and AddedEnsTruIdentifiersCount stand in ImportWindow.xaml.cs
         public int AddedPresentedDocumentsCount { get; set; }
 
         public int AddedEnsTruIdentifiersCount { get; set; }
+#endif
 
         private void presentedDocumentCode_Loaded(object sender, RoutedEventArgs e)
         {

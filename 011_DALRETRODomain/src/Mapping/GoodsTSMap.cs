@@ -14,6 +14,8 @@ namespace DALRETRO.Domain.Mapping
             Property(t => t.HeaderId).HasColumnName("HeaderID");
             Property(t => t.InvCostCurrencyId).HasColumnName("InvCostCurrencyID");
             Property(t => t.CurrencyRate).HasColumnName("CurrencyRate");
+            Property(t => t.CustomsProcedure).HasColumnName("CustomsProcedure");
+            Property(t => t.DocumentStatus).HasColumnName("DocumentStatus");
             Property(t => t.ExpressionsMap).HasColumnName("Expressions");
             Property(t => t.CurrencyRate).HasPrecision(11, 4);
             // Deleting the header cascades to the document.

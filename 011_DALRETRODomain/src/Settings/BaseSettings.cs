@@ -38,7 +38,7 @@ namespace DALRETRO.Domain.Settings
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        public void Load(bool forAllUsers)
+        public void Load(bool forAllUsers = false)
         {
             lastForAllUsers = forAllUsers;
             using (var unitOfWork = SessionManager.UnitOfWork())
@@ -61,7 +61,7 @@ namespace DALRETRO.Domain.Settings
             }
         }
 
-        public void Save(bool forAllUsers)
+        public void Save(bool forAllUsers = false)
         {
             lastForAllUsers = forAllUsers;
             var root = new XElement("Root",

@@ -76,6 +76,7 @@ namespace DALRETRO.Infrastructure.Import
                 for (var c = 0; c < columnCount; c++)
                     columns[c] = table.AddColumn();
 
+                var percent = -1;
                 for (var r = 0; r < rows.Count && !interrupted; r++)
                 {
                     var row = table.NewRow();
@@ -86,7 +87,9 @@ namespace DALRETRO.Infrastructure.Import
                         row[columns[c]] = new CellDataType(columns[c], row, text ?? string.Empty);
                     }
                     table.Rows.Add(row);
-                    OnProgressChanged((int)((r + 1) * 100L / rows.Count));
+                    var done = (int)((r + 1) * 100L / rows.Count);
+                    if (done != percent)
+                        OnProgressChanged(percent = done);
                 }
             }
             finally

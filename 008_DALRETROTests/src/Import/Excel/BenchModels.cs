@@ -1,5 +1,4 @@
 using System;
-using DALRETRO.Domain.Models;
 using DALRETRO.Infrastructure.Import;
 
 namespace DALRETRO.Tests.Import.Excel

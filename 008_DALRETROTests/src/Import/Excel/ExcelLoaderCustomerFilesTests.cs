@@ -61,7 +61,7 @@ namespace DALRETRO.Tests.Import.Excel
         public void FileWithoutBookViews_EveryCellMatchesFileXml()
         {
             string path = Fixture(BrokenWithoutBookViews);
-            string[] sheets = RawSheetReader.SheetNames(path);
+            string[] sheets = RawSheetReader.SheetNames(path).ToArray();
             CollectionAssert.AreEqual(
                 new[] { "Лист1", "Проверка упаковочного" }, sheets);
 

@@ -45,6 +45,12 @@ namespace DALRETRO.Tests.Import.Excel
             }
         }
 
+        /// <summary>Loads the default sheet of a workbook file.</summary>
+        public static Loaded Load(string path)
+        {
+            return Load(path, null);
+        }
+
         public static Loaded Load(string path, string sheet)
         {
             // The date argument is fixed so that every run loads with the same value.

@@ -17,22 +17,22 @@ namespace DALRETRO.Tests.Reports.FS
         {
             // UserFieldsHelper state is static and shared by every test class in the run; if
             // another class already initialized it, its setup is kept.
-            if (Domain.UserField.UserFieldsHelper.IsInitialized)
+            if (DALRETRO.Domain.UserField.UserFieldsHelper.IsInitialized)
                 return;
 
             // Swaps in EmptyUserFields through the private static fields so the merge code finds a
             // user-field type with no public instance fields and needs no database. These field
             // names must track the private names in UserFieldsHelper or GetField returns null and
             // SetValue throws.
-            var field = typeof(Domain.UserField.UserFieldsHelper).GetField("userFieldsType", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            var field = typeof(DALRETRO.Domain.UserField.UserFieldsHelper).GetField("userFieldsType", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
             field.SetValue(null, typeof(EmptyUserFields));
 
-            var fieldsProperty = typeof(Domain.UserField.UserFieldsHelper).GetField("fields", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            var fieldsProperty = typeof(DALRETRO.Domain.UserField.UserFieldsHelper).GetField("fields", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
             fieldsProperty.SetValue(null, typeof(EmptyUserFields).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public));
 
             // The flag is set last so IsInitialized reports true only after both the type and its
             // field list are in place.
-            var initField = typeof(Domain.UserField.UserFieldsHelper).GetField("isInitialized", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            var initField = typeof(DALRETRO.Domain.UserField.UserFieldsHelper).GetField("isInitialized", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
             initField.SetValue(null, true);
         }
 
@@ -60,7 +60,7 @@ namespace DALRETRO.Tests.Reports.FS
             // BProduc row with ParentKeyId pointing to it holds the VIN, invoice cost and contract
             // details. Both carry FSGoodyNum 1 to match the target.
             var procedureProduct = source.Items.Add();
-            procedureProduct.ProductType = ProductType.GLProduct;
+            procedureProduct.ProductType = ProductType.SimpleProduct;
             procedureProduct.KeyId = Guid.NewGuid();
             procedureProduct.FSGoodyNum = 1;
             procedureProduct.Sbor = 10m;
@@ -69,7 +69,7 @@ namespace DALRETRO.Tests.Reports.FS
             procedureProduct.NDSSum = 40m;
 
             var paymentProduct = source.Items.Add();
-            paymentProduct.ProductType = ProductType.BProduc;
+            paymentProduct.ProductType = ProductType.InvoiceProduct;
             paymentProduct.ParentKeyId = procedureProduct.KeyId;
             paymentProduct.FSGoodyNum = 1;
             paymentProduct.FSIdentifier = "VIN-1";
@@ -121,13 +121,13 @@ namespace DALRETRO.Tests.Reports.FS
             // This payment row comes first, with a different VIN and Sbor 99. The assertions prove
             // the merge picks the row by VinCode rather than by position.
             var nonMatchingPayment = source.FormatDt.Items.Add();
-            nonMatchingPayment.ProductType = ProductType.BProduc;
+            nonMatchingPayment.ProductType = ProductType.InvoiceProduct;
             nonMatchingPayment.VinCode = "OTHER";
             nonMatchingPayment.Procedure = "000000";
             nonMatchingPayment.Sbor = 99.0m;
 
             var matchingPayment = source.FormatDt.Items.Add();
-            matchingPayment.ProductType = ProductType.BProduc;
+            matchingPayment.ProductType = ProductType.InvoiceProduct;
             matchingPayment.VinCode = "VIN-2";
             matchingPayment.Procedure = "407800";
             matchingPayment.Sbor = 11.0m;
@@ -166,7 +166,7 @@ namespace DALRETRO.Tests.Reports.FS
             source.PaymentCode = "ВУ";
 
             var sourceProduct = source.FormatDt.Items.Add();
-            sourceProduct.ProductType = ProductType.BProduc;
+            sourceProduct.ProductType = ProductType.InvoiceProduct;
             sourceProduct.OrderNum = 1;
             sourceProduct.VinCode = "VIN-3";
             sourceProduct.Procedure = "407800";
@@ -196,7 +196,7 @@ namespace DALRETRO.Tests.Reports.FS
         {
             var target = CreateFSExpense();
             var targetProduct = target.FormatDt.Items.Add();
-            targetProduct.ProductType = ProductType.BProduc;
+            targetProduct.ProductType = ProductType.InvoiceProduct;
             targetProduct.OrderNum = 1;
             targetProduct.VinCode = "VIN-4";
             targetProduct.Sbor = 15.0m;
@@ -206,7 +206,7 @@ namespace DALRETRO.Tests.Reports.FS
 
             var source = CreateFSExpense();
             var sourceProduct = source.FormatDt.Items.Add();
-            sourceProduct.ProductType = ProductType.BProduc;
+            sourceProduct.ProductType = ProductType.InvoiceProduct;
             sourceProduct.OrderNum = 1;
             sourceProduct.VinCode = "VIN-4";
             sourceProduct.Sbor = 100.0m;

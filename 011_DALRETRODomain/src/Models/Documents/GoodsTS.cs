@@ -11,7 +11,7 @@ namespace DALRETRO.Domain.Models.Documents
     using DALRETRO.Domain.UserField;
 
     /// <summary>
-    /// Goods of the customs union document built on one DocHeader, with the invoice currency, its rate and formulas of user fields.
+    /// Goods of the customs union document built on one DocHeader, with the invoice currency, its rate, the customs procedure, the cost calculation status and formulas of user fields.
     /// </summary>
     public class GoodsTS : EntityBase, IExpressionDocument
     {
@@ -24,6 +24,8 @@ namespace DALRETRO.Domain.Models.Documents
         private Guid? invCostCurrencyId;
         private Currency invCostCurrency;
         private decimal? currencyRate;
+        private string customsProcedure = string.Empty;
+        private int? documentStatus;
 
         private void DocHeaderChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
@@ -105,6 +107,28 @@ namespace DALRETRO.Domain.Models.Documents
                 if (currencyRate == value) return;
                 currencyRate = value;
                 OnPropertyChanged("CurrencyRate");
+            }
+        }
+
+        public string CustomsProcedure
+        {
+            get { return customsProcedure; }
+            set
+            {
+                if (customsProcedure == value) return;
+                customsProcedure = value;
+                OnPropertyChanged("CustomsProcedure");
+            }
+        }
+
+        public int? DocumentStatus
+        {
+            get { return documentStatus; }
+            set
+            {
+                if (documentStatus == value) return;
+                documentStatus = value;
+                OnPropertyChanged("DocumentStatus");
             }
         }
 
@@ -195,6 +219,8 @@ namespace DALRETRO.Domain.Models.Documents
 
             this.InvCostCurrency = entity.InvCostCurrency;
             this.CurrencyRate = entity.CurrencyRate;
+            this.CustomsProcedure = entity.CustomsProcedure;
+            this.DocumentStatus = entity.DocumentStatus;
         }
 
         public GoodsTS Clone()

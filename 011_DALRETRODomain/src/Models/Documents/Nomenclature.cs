@@ -71,6 +71,38 @@ namespace DALRETRO.Domain.Models.Documents
         public ProductItems Items { get; set; }
 
 
+        /// <summary>
+        /// The header's event date; DocHeader must be set before use.
+        /// </summary>
+        [XmlIgnore]
+        [NotMapped]
+        public DateTime Date
+        {
+            get { return DocHeader.EventDate; }
+            set
+            {
+                if (DocHeader.EventDate == value) return;
+                DocHeader.EventDate = value;
+                OnPropertyChangedWithoutState("Date");
+            }
+        }
+
+        /// <summary>
+        /// The header's comment; DocHeader must be set before use.
+        /// </summary>
+        [XmlIgnore]
+        [NotMapped]
+        public string Description
+        {
+            get { return DocHeader.Comment; }
+            set
+            {
+                if (DocHeader.Comment == value) return;
+                DocHeader.Comment = value;
+                OnPropertyChangedWithoutState("Description");
+            }
+        }
+
         private List<ExpressionInfo> expressionList;
 
         [XmlIgnore]

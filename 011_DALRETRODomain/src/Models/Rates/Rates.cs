@@ -11,8 +11,8 @@ namespace DALRETRO.Domain.Models.Rates
     {
         public string GroupeCode { get; set; }
         public string Comment { get; set; }
-        public decimal TaxAdvalor { get; set; }
-        public decimal TaxSpecific { get; set; }
+        public decimal? TaxAdvalor { get; set; }
+        public decimal? TaxSpecific { get; set; }
         public decimal? TaxBase { get; set; }
         public Guid? TaxUnitID { get; set; }
         public Guid? TaxCurrencyID { get; set; }

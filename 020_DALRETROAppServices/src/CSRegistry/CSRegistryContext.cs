@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using DALRETRO.Domain.Models.Documents;
+using Sector.Registry;
+using Sector.Registry.Extensions;
+using Sector.Registry.Models;
+
+namespace DALRETRO.AppServices.CSRegistry
+{
+    /// <summary>
+    /// Customs-warehouse receipts and the registry of their parties (Sector.Registry CSParts).
+    /// </summary>
+    public static class CSRegistryContext
+    {
+        private const string ReceiptTableName = "Documents.CSReceipt";
+
+        #region Quantity checks
+
+        /// <summary>
+        /// Compares every goods row of the declaration with its 31.1 rows: the sum of their
+        /// quantities and their units. Each message is empty when nothing differs. Differences are
+        /// allowed; they are shown when the receipt is loaded and do not block posting.
+        /// </summary>
+        public static void ValidateCSReceiptQtyTransp(CSReceipt document, out string qtyMessage, out string unitMessage)
+        {
+            var qty = new StringBuilder();
+            var unit = new StringBuilder();
+
+            foreach (var parent in document.Items.Where(p => p.ParentKeyId == null).OrderBy(p => p.FSGoodyNum))
+            {
+                var children = document.Items.Where(p => p.ParentKeyId != null && p.ParentKeyId == parent.KeyId).ToList();
+                if (children.Count == 0) continue;
+
+                decimal parentQty = parent.QtyTransp ?? 0;
+                decimal childrenQty = children.Sum(p => p.QtyTransp ?? 0);
+                if (parentQty != childrenQty)
+                {
+                    qty.AppendLine(string.Format("Товар № {0}: не сходится сумма количества строк гр. 31.1 ({1}) с количеством товара ({2})",
+                        parent.FSGoodyNum, childrenQty, parentQty));
+                }
+
+                if (parent.Unit != null && children.Any(p => p.Unit != null && p.Unit.ID != parent.Unit.ID))
+                {
+                    unit.AppendLine(string.Format("Товар № {0}: единица измерения строк гр. 31.1 отличается от единицы измерения товара ({1})",
+                        parent.FSGoodyNum, parent.Unit.Code));
+                }
+            }
+
+            qtyMessage = qty.ToString().TrimEnd();
+            unitMessage = unit.ToString().TrimEnd();
+        }
+
+        /// <summary>
+        /// The warning shown after a receipt is loaded from a declaration; empty when the
+        /// quantities and units agree.
+        /// </summary>
+        public static string GetCSReceiptQtyTranspLoadWarning(CSReceipt document)
+        {
+            ValidateCSReceiptQtyTransp(document, out var qtyMessage, out var unitMessage);
+            return string.Join(Environment.NewLine, new[] { qtyMessage, unitMessage }.Where(m => !string.IsNullOrEmpty(m)));
+        }
+
+        #endregion
+
+        #region Posting
+
+        /// <summary>
+        /// Posts a receipt: one registry party per goods row and article (identifier) of its 31.1
+        /// rows, with their quantities, weights and invoice cost summed. With
+        /// withoutRecalcRemains the remains are left for a later RecalcAllRemains.
+        /// </summary>
+        public static void PoolStackCSReceiptV2(CSReceipt document, bool withoutRecalcRemains)
+        {
+            bool usePackCount = Context.SessionManager.UserSettingsManager.SpecialProcedures.UsePackCountInsteadOfQtyTranspInCustomsStore;
+            var records = CreateReceiptRecords(document, usePackCount);
+
+            var registry = Configuration.RegistryManager().CreateCSPartRegistry();
+            registry.PostAndRecalcScoped(records, ReceiptTableName, document.ID, GetRegistryPeriod(document.DocHeader.EventDate), withoutRecalcRemains, false);
+            document.IsHeld = true;
+        }
+
+        /// <summary>
+        /// Removes a receipt's parties from the registry.
+        /// </summary>
+        public static void UnPoolStackCSReceipt(CSReceipt document, bool withoutRecalcRemains)
+        {
+            var registry = Configuration.RegistryManager().CreateCSPartRegistry();
+            if (withoutRecalcRemains)
+                registry.Unpost(document.DocHeader.EventDate, document.DocHeader.ID, ReceiptTableName, document.ID);
+            else
+                registry.UnpostAndRecalcScoped(document.DocHeader.EventDate, document.DocHeader.ID, ReceiptTableName, document.ID, GetRegistryPeriod(document.DocHeader.EventDate));
+            document.IsHeld = false;
+        }
+
+        /// <summary>
+        /// Removes several receipts from the registry and recalculates the remains once, from the
+        /// earliest of them.
+        /// </summary>
+        public static void UnPoolStackCSReceipts(IEnumerable<CSReceipt> documents)
+        {
+            DateTime? minDate = null;
+            foreach (var document in documents)
+            {
+                UnPoolStackCSReceipt(document, true);
+                if (minDate == null || document.DocHeader.EventDate < minDate) minDate = document.DocHeader.EventDate;
+            }
+            if (minDate != null)
+                RecalcAllRemains(GetRegistryPeriod(minDate.Value), null);
+        }
+
+        /// <summary>
+        /// Recalculates the totals of the registry month by month from the given period.
+        /// </summary>
+        public static void RecalcAllRemains(DateTime startPeriod, IProgress<double> progress)
+        {
+            Configuration.RegistryManager().CreateCSPartRegistry().RecalculateByMonth(startPeriod, progress);
+        }
+
+        private static DateTime GetRegistryPeriod(DateTime date)
+        {
+            return date.EndMonth();
+        }
+
+        private static List<CSPartRegistry> CreateReceiptRecords(CSReceipt document, bool usePackCount)
+        {
+            var records = new List<CSPartRegistry>();
+            string numDT = document.RegNumStringValue;
+            string storeCode = document.FreeStore?.Code;
+
+            foreach (var parent in document.Items.Where(p => p.ParentKeyId == null).OrderBy(p => p.FSGoodyNum))
+            {
+                var children = document.Items.Where(p => p.ParentKeyId != null && p.ParentKeyId == parent.KeyId).ToList();
+                if (children.Count == 0) children.Add(parent);
+
+                foreach (var party in children.GroupBy(p => (p.ArticleDT ?? p.FSIdentifier ?? "").Trim(), StringComparer.OrdinalIgnoreCase))
+                {
+                    var first = party.First();
+                    records.Add(new CSPartRegistry
+                    {
+                        CreateDate = document.DocHeader.EventDate,
+                        Period = GetRegistryPeriod(document.DocHeader.EventDate),
+                        RecorderId = document.DocHeader.ID,
+                        RecordId = first.ID,
+                        MovementKind = MovementKind.Receipt,
+                        Dimensions = new CSPartDimension
+                        {
+                            StoreCode = storeCode,
+                            NumDT = numDT,
+                            GoodyNum = parent.FSGoodyNum ?? 0,
+                            Identifier = party.Key
+                        },
+                        Resources = new CSPartResources
+                        {
+                            Quantity = usePackCount ? party.Sum(p => (decimal)(p.PackCount ?? 0)) : party.Sum(p => p.QtyTransp ?? 0),
+                            Brutto = party.Sum(p => p.Brutto ?? 0),
+                            Netto = party.Sum(p => p.Netto ?? 0),
+                            InvoiceCost = party.Sum(p => p.InvoiceCost ?? 0)
+                        },
+                        Attributes = new CSPartAttribute
+                        {
+                            ReceiptProcedure = document.PrevProcedureCode,
+                            Name = first.Name,
+                            ReceiptDate = document.DocHeader.EventDate,
+                            LimitDate = parent.CSLimitDate ?? document.LimitDate,
+                            ConteinerNumber = document.ConteinerNumber,
+                            IdentifierG31 = first.FSIdentifier,
+                            TnvedCode = parent.TnvedCode,
+                            CurrencyId = document.CurrencyID,
+                            Consignor = document.Consignor,
+                            Brand = first.Brand ?? parent.Brand,
+                            QtyUnitId = usePackCount ? parent.QtyTranspUnitId : first.QtyTranspUnitId,
+                            PackingViewId = parent.PackingViewId,
+                            Manufacturer = first.Manufacturer ?? parent.Manufacturer,
+                            PreviousReceiptNumDt = parent.G40NumDT,
+                            OriginCountryId = first.OriginCountryId ?? parent.OriginCountryId,
+                            RegNoOis = parent.RegNoOIS,
+                            MnrAstana = parent.MnrAstana
+                        }
+                    });
+                }
+            }
+
+            return records;
+        }
+
+        #endregion
+    }
+}
