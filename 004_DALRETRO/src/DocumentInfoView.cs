@@ -55,7 +55,7 @@ namespace DALRETRO
                     PostingStatus = "Не проведен";
 
                 RegNumStringValue = doc_.RegNumStringValue;
-                if (doc_.DocHeader.DocType == DALRETRO.Domain.Enum.DocType.GTD)
+                if (doc_.DocHeader.DocType == DALRETRO.Domain.Enum.DocType.FormatDTDocument)
                 {
                     // The regime is shown only for GTD-type headers; other DT documents leave
                     // GtdRegime null.

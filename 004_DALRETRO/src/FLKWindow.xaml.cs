@@ -23,7 +23,7 @@ namespace DALRETRO
             this.DataContextChanged += (s, e) =>
             {
                 var list = e.NewValue as List<FlkItem>;
-                bProceed.IsEnabled = list == null ? false : list.Where(a => a.ErrorType == FlkErrorTypes.Error).Count() == 0;
+                bProceed.IsEnabled = list == null ? false : list.Where(a => a.ErrorType == FlkErrorTypes.Erorr).Count() == 0;
             };
         }
 

@@ -145,9 +145,9 @@ namespace DALRETRO
         {
             get
             {
-                if (SelectedStore?.FreeStoreType == FreeStoreType.FreeStore)
+                if (SelectedStore?.FreeStoreType == FreeStoreType.SS)
                     return "свободный_склад";
-                else if (SelectedStore?.FreeStoreType == FreeStoreType.Consignment)
+                else if (SelectedStore?.FreeStoreType == FreeStoreType.STZ)
                     return "СТЗ";
                 return string.Empty;
             }
@@ -245,12 +245,12 @@ namespace DALRETRO
                         // For a free store only the Sales report is checked automatically; for a
                         // consignment store every matching report is checked. Other matching
                         // reports keep their current check state.
-                        if (tag == FreeStoreType.FreeStore && currentStore.FreeStoreType == FreeStoreType.FreeStore
+                        if (tag == FreeStoreType.SS && currentStore.FreeStoreType == FreeStoreType.SS
                             && (string)inner.Content == FSReportEnum.Sales.GetEnumDescription())
                         {
                             inner.IsChecked = true;
                         }
-                        else if (tag == FreeStoreType.Consignment && currentStore.FreeStoreType == FreeStoreType.Consignment)
+                        else if (tag == FreeStoreType.STZ && currentStore.FreeStoreType == FreeStoreType.STZ)
                         {
                             inner.IsChecked = true;
                         }

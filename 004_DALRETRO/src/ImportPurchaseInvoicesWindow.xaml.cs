@@ -505,13 +505,13 @@ namespace DALRETRO
                 {
                     // Only this type goes through preview and field selection. The other merges
                     // run straight through with all fields.
-                    case DocType.CounterpartReceived:
+                    case DocType.CSReceipt:
                         await DoLoadCSReceipts();
                         break;
-                    case DocType.RussianReceived:
+                    case DocType.FSReceipt:
                         await DoMergeFSReceipts();
                         break;
-                    case DocType.RussianExpense:
+                    case DocType.FSExpense:
                         await DoMergeFSExpenses();
                         break;
                     default: throw new ArgumentException("unsupported mergeDocType value");

@@ -45,11 +45,11 @@ namespace DALRETRO
         {
             // Only FormatDt is handled. For any other type the list is left as it was, and
             // GetActiveGrid throws when a button is used.
-            if (DocType == DocType.FormatDt)
+            if (DocType == DocType.FormatDTDocument)
             {
                 // Movement-of-goods and acceptance documents are left out, even when deleted, so
                 // this window never restores or purges them.
-                listDocumentInfo = Context.AllFormatDTs(d => d.DocHeader.IsDeleted && d.DocHeader.DocTypeInt != (int)DocType.MovementOfGoods && d.DocHeader.DocTypeInt != (int)DocType.Acceptance).Select(x => new DocumentInfoView(x)).ToList();
+                listDocumentInfo = Context.AllFormatDTs(d => d.DocHeader.IsDeleted && d.DocHeader.DocTypeInt != (int)DocType.ChangeFreeStore && d.DocHeader.DocTypeInt != (int)DocType.Acceptance).Select(x => new DocumentInfoView(x)).ToList();
             }
 
             // The grid gets a new list every time, so earlier selections are lost after each
@@ -160,7 +160,7 @@ namespace DALRETRO
         //------------------------------------------------------------------------------
         private GridControl GetActiveGrid()
         {
-            if (DocType == DocType.FormatDt)
+            if (DocType == DocType.FormatDTDocument)
             {
                 return gridFormatDT;
             }

@@ -153,7 +153,7 @@ namespace DALRETRO
 
 				// Without the edit licence the editor is forced read-only; the posted check below
 				// then only runs for a document that is still editable.
-				if (!Context.AllowLic(Domain.Enum.LicItem.CSReciept, Domain.Enum.LicOper.edit))
+				if (!Context.AllowLic(Domain.Enum.LicItem.CSReciept, Domain.Enum.LicOper.Edit))
 					vCSReceipt.IsReadOnly = true;
 				if (!vCSReceipt.IsReadOnly)
 					vCSReceipt.IsReadOnly = (csReceipt.IsHeld == true);
@@ -203,7 +203,7 @@ namespace DALRETRO
 		private void Header_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
 			// Without the edit licence, header edits do not refresh the titles or buttons.
-			if (!Context.AllowLic(Domain.Enum.LicItem.CSReciept, Domain.Enum.LicOper.edit))
+			if (!Context.AllowLic(Domain.Enum.LicItem.CSReciept, Domain.Enum.LicOper.Edit))
 				return;
 
 			if (e.PropertyName == "Number" || e.PropertyName == "EventDate" || e.PropertyName == "Comment")
@@ -253,7 +253,7 @@ namespace DALRETRO
 				bool isLock = Context.CheckIsLockingDocumet(csReceipt.DocHeader, out errmessage, out username);
 				LockUser = username;
 				if (!isLock)
-					isLock = !Context.AllowLic(Domain.Enum.LicItem.CSReciept, Domain.Enum.LicOper.edit);
+					isLock = !Context.AllowLic(Domain.Enum.LicItem.CSReciept, Domain.Enum.LicOper.Edit);
 
 				mw.Title = string.Format("[Приход в ТС (ИМ-70)]-{0} от {1} {2}", csReceipt.DocHeader.Number == 0 ? "Новый" : csReceipt.DocHeader.NumberView, csReceipt.DocHeader.EventDate.ToString("dd.MM.yyyy"), isLock ? ("(" + errmessage + ")") : string.Empty);
 				
@@ -391,7 +391,7 @@ namespace DALRETRO
 		{
 			ribbon.bImport.IsEnabled = value;
 			if (ribbon.bImport.IsEnabled)
-				ribbon.bImport.IsEnabled = Context.AllowLic(Domain.Enum.LicItem.CSReciept, Domain.Enum.LicOper.import);
+				ribbon.bImport.IsEnabled = Context.AllowLic(Domain.Enum.LicItem.CSReciept, Domain.Enum.LicOper.Import);
 		}
 
 		/// <summary>

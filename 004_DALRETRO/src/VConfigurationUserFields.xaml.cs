@@ -130,8 +130,8 @@ namespace DALRETRO
                             e.Value = "Дата";
                             break;
 
-                        case UserColumnType.Numno3:
-                        case UserColumnType.Integer:
+                        case UserColumnType.Double:
+                        case UserColumnType.Int:
                             string dopInfo;
                             if (maxDecimalCount == 0)
                                 dopInfo = "целое";

@@ -753,9 +753,9 @@ namespace DALRETRO
         {
             // Stays Undefined when the selected item has no stored documents or nothing is
             // selected, and is passed on as is.
-            DALRETRO.Domain.Enum.DocType docType = DocType.Undefined;
+            DALRETRO.Domain.Enum.DocType docType = DocType.None;
             if (this.itemFormatDT.IsSelected)
-                docType = DocType.FormatDT;
+                docType = DocType.FormatDTDocument;
             else if (this.itemGoodsTS.IsSelected)
                 docType = DocType.GoodsTS;
             else if (this.itemNomenclature.IsSelected)
@@ -769,11 +769,11 @@ namespace DALRETRO
             else if (this.itemExpenseInvoice.IsSelected)
                 docType = DocType.ExpenseInvoice;
             else if (this.itemReceiptBalance.IsSelected)
-                docType = DocType.ReceiptBalance;
+                docType = DocType.FSReceipt;
             else if (this.itemReceipt77.IsSelected)
-                docType = DocType.Receipt77;
+                docType = DocType.FSReceipt77;
             else if (this.itemFSExpense.IsSelected)
-                docType = DocType.ExpenseBalance;
+                docType = DocType.FSExpense;
             else if (this.itemCSReceipt.IsSelected)
                 docType = DocType.CSReceipt;
             else if (this.itemCSExpense.IsSelected)

@@ -28,15 +28,15 @@ namespace DALRETRO
             // shows when its special procedures are not hidden by the user setting and at least
             // one of its lists has rows, or when the requested type belongs to it.
             bool isSTZ = (!SessionManager.UserSettingsManager.SpecialProcedures.NotVisibleTasksSpecialProcedures && (PurchaseInvoiceDocuments.Count > 0 || PurchaseInvoicePTDocuments.Count > 0 || ExpenseInvoiceDocuments.Count > 0)) ||
-                docType == DocType.ПриходнаяНакладная || docType == DocType.ПриходнаяНакладнаяПТ || docType == DocType.РасходнаяНакладная;
+                docType == DocType.PurchaseInvoice || docType == DocType.PurchaseInvoicePT || docType == DocType.ExpenseInvoice;
             // Same rule for the free trade group: its three receipt and expense lists, or one of
             // its three document types.
             bool isFreeStore = (!SessionManager.UserSettingsManager.SpecialProcedures.NotVisibleTasksSpecialProcedures && (FSReceiptDocuments.Count > 0 || FSReceipt77Documents.Count > 0 || FSExpenseDocuments.Count > 0)) ||
-                docType == DocType.ПриходнаяНакладнаяСвободнаяТорговля || docType == DocType.ПриходнаяНакладнаяСвободнаяТорговляФЗ77 || docType == DocType.РасходнаяНакладнаяСвободнаяТорговля;
+                docType == DocType.FSReceipt || docType == DocType.FSReceipt77 || docType == DocType.FSExpense;
             // Same rule for the customs control zone group, which has only a receipt list and an
             // expense list and two document types.
             bool isCustomStore = (!SessionManager.UserSettingsManager.SpecialProcedures.NotVisibleTasksSpecialProcedures && (CSReceiptDocuments.Count > 0 || CSExpenseDocuments.Count > 0)) ||
-                docType == DocType.ПриходнаяНакладнаяЗоныТаможенногоКонтроля || docType == DocType.РасходнаяНакладнаяЗоныТаможенногоКонтроля;
+                docType == DocType.CSReceipt || docType == DocType.CSExpense;
 
             // В том случае если модуль платный
             // При запуске приложения видимость группы СТЗ
@@ -56,7 +56,7 @@ namespace DALRETRO
             switch (docType)
             {
                 // Форматно-логические документы
-                case DocType.ФорматноЛогическийДокумент:
+                case DocType.FormatDTDocument:
                     rbTypicalTasks.IsChecked = true;
                     // Setting IsChecked raises Checked only when the value changes, so the handler
                     // is called directly as well. This makes the group switch run even when this
@@ -69,84 +69,84 @@ namespace DALRETRO
                     break;
 
                 // Товарно-сопроводительные документы
-                case DocType.ТоварноСопроводительныеДокументы:
+                case DocType.GoodsTS:
                     rbTypicalTasks.IsChecked = true;
                     RbGroup_Checked(rbTypicalTasks, new RoutedEventArgs());
                     tabGoodsTS.IsSelected = true;
                     break;
 
                 // Готовые документы ВСклад ГТД
-                case DocType.ГотовыйДокументВСкладГТД:
+                case DocType.VskladGTD:
                     rbTypicalTasks.IsChecked = true;
                     RbGroup_Checked(rbTypicalTasks, new RoutedEventArgs());
                     tabVskladGTD.IsSelected = true;
                     break;
 
                 // Номенклатура
-                case DocType.Номенклатура:
+                case DocType.Nomenclature:
                     rbTypicalTasks.IsChecked = true;
                     RbGroup_Checked(rbTypicalTasks, new RoutedEventArgs());
                     tabNomenclatures.IsSelected = true;
                     break;
 
                 // Справочники к форматно-логическим документам
-                case DocType.СправочникиКФорматноЛогическимДокументам:
+                case DocType.ExpressDT:
                     rbTypicalTasks.IsChecked = true;
                     RbGroup_Checked(rbTypicalTasks, new RoutedEventArgs());
                     tabExpressDT.IsSelected = true;
                     break;
 
                 // Приходные накладные (СТЗ)
-                case DocType.ПриходнаяНакладная:
+                case DocType.PurchaseInvoice:
                     rbSTZ.IsChecked = true;
                     RbGroup_Checked(rbSTZ, new RoutedEventArgs());
                     tabPurchaseInvoice.IsSelected = true;
                     break;
 
                 // Приходные накладные ПТ (СТЗ)
-                case DocType.ПриходнаяНакладнаяПТ:
+                case DocType.PurchaseInvoicePT:
                     rbSTZ.IsChecked = true;
                     RbGroup_Checked(rbSTZ, new RoutedEventArgs());
                     tabPurchaseInvoicePT.IsSelected = true;
                     break;
 
                 // Расходные накладные (СТЗ)
-                case DocType.РасходнаяНакладная:
+                case DocType.ExpenseInvoice:
                     rbSTZ.IsChecked = true;
                     RbGroup_Checked(rbSTZ, new RoutedEventArgs());
                     tabExpenseInvoice.IsSelected = true;
                     break;
 
                 // Приходные накладные Свободная торговля
-                case DocType.ПриходнаяНакладнаяСвободнаяТорговля:
+                case DocType.FSReceipt:
                     rbFreeStore.IsChecked = true;
                     RbGroup_Checked(rbFreeStore, new RoutedEventArgs());
                     tabFSReceipt.IsSelected = true;
                     break;
 
                 // Приходные накладные Свободная торговля ФЗ77
-                case DocType.ПриходнаяНакладнаяСвободнаяТорговляФЗ77:
+                case DocType.FSReceipt77:
                     rbFreeStore.IsChecked = true;
                     RbGroup_Checked(rbFreeStore, new RoutedEventArgs());
                     tabFSReceipt77.IsSelected = true;
                     break;
 
                 // Расходные накладные Свободная торговля
-                case DocType.РасходнаяНакладнаяСвободнаяТорговля:
+                case DocType.FSExpense:
                     rbFreeStore.IsChecked = true;
                     RbGroup_Checked(rbFreeStore, new RoutedEventArgs());
                     tabFSExpense.IsSelected = true;
                     break;
 
                 // Приходные накладные Зоны таможенного контроля
-                case DocType.ПриходнаяНакладнаяЗоныТаможенногоКонтроля:
+                case DocType.CSReceipt:
                     rbCustomStore.IsChecked = true;
                     RbGroup_Checked(rbCustomStore, new RoutedEventArgs());
                     tabCSReceipt.IsSelected = true;
                     break;
 
                 // Расходные накладные Зоны таможенного контроля
-                case DocType.РасходнаяНакладнаяЗоныТаможенногоКонтроля:
+                case DocType.CSExpense:
                     rbCustomStore.IsChecked = true;
                     RbGroup_Checked(rbCustomStore, new RoutedEventArgs());
                     tabCSExpense.IsSelected = true;

@@ -134,7 +134,7 @@ namespace DALRETRO
                 checkEditFilter.IsChecked = true;
                 // Without the P1 feature the all-documents and specific tabs are hidden, and the
                 // FormatDT tab is selected so a hidden tab is not left as the current one.
-                if (!Context.AllowFeature(Feature.P1))
+                if (!Context.AllowFeature(Feature.BaseSpecification))
                 {
                     tabAllDocuments.Visibility = Visibility.Collapsed;
                     tabSpecific.Visibility = Visibility.Collapsed;

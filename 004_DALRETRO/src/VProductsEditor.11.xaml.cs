@@ -115,7 +115,7 @@ namespace DALRETRO
 			grid.Columns.Add(CreateColumn(ParameterType.ValuationMethodCode, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.CustomsValueAmount, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.ManufacturerName, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.TradeMark, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Trademark, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.GoodsModel, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.GoodsSort, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.TsMark, "", ""));

@@ -206,7 +206,7 @@ namespace DALRETRO
             grid.Columns.Add(CreateColumn(ParameterType.RealChemicalComposition));
             grid.Columns.Add(CreateColumn(ParameterType.Manufacturer));
             grid.Columns.Add(CreateColumn(ParameterType.RealManufacturer));
-            grid.Columns.Add(CreateColumn(ParameterType.Brand));
+            grid.Columns.Add(CreateColumn(ParameterType.ProductBrand));
             grid.Columns.Add(CreateColumn(ParameterType.Precursor));
             grid.Columns.Add(CreateColumn(ParameterType.BasicPrecursor));
             grid.Columns.Add(CreateColumn(ParameterType.SpecificPrecursor));

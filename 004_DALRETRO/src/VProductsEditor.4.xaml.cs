@@ -362,8 +362,8 @@ namespace DALRETRO
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Code));
 
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Type));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Brand));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Model));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductBrand));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductModel));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Article));
 
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.AmountPTP));

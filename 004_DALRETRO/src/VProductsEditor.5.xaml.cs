@@ -127,13 +127,13 @@ namespace DALRETRO
             FormatDTGroupManager groupManager = GroupManager.GetGroupManager(documentFormatDt);
             // Attribute-key fields are skipped entirely when the group manager is set to ignore
             // group attributes.
-            if ((fieldType & GroupingFieldMask.AttributesKey) == GroupingFieldMask.AttributesKey && groupManager.IsIgnoreGroupAttrField)
+            if ((fieldType & GroupingFieldMask.GroupAttr) == GroupingFieldMask.GroupAttr && groupManager.IsIgnoreGroupAttrField)
             {
                 return;
             }
             // TNVED and name changes go to the group manager's own handlers and skip the per-field
             // mismatch check below.
-            if (fieldType == GroupingFieldMask.Tnved)
+            if (fieldType == GroupingFieldMask.TnvedCode)
             {
                 groupManager.HandleTnvedChange(tovar);
                 return;

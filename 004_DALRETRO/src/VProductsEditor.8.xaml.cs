@@ -98,7 +98,7 @@ namespace DALRETRO
                     // Positions are shown but not editable here.
                     column.ReadOnly = true;
                     break;
-                case ParameterType.ProductName:
+                case ParameterType.Name:
                     column.Name = "clmName";
                     column.FieldName = "Name";
                     column.Width = 300;
@@ -121,7 +121,7 @@ namespace DALRETRO
                         productsEditorView == ProductsEditorView.ExpenseInvoice)
                         ((MemoEditSettings) column.EditSettings).TextWrapping = TextWrapping.Wrap;
                     break;
-                case ParameterType.ProductReceiptName:
+                case ParameterType.ReceiptName:
                     column.Name = "clmReceiptName";
                     column.FieldName = "ReceiptName";
                     column.Width = 300;
@@ -152,7 +152,7 @@ namespace DALRETRO
                     };
                     column.EditSettings = shortNameMemoEditSettings;
                     break;
-                case ParameterType.ArticleDT:
+                case ParameterType.Article:
                     column.Name = "clmArticle";
                     column.FieldName = "Article";
                     column.Width = 150;
@@ -172,7 +172,7 @@ namespace DALRETRO
                     // chooser.
                     column.Visible = false;
                     break;
-                case ParameterType.ArticleDT1:
+                case ParameterType.ArticleDT:
                     column.Name = "clmArticleDT";
                     column.FieldName = "ArticleDT";
                     column.Width = 150;
@@ -182,7 +182,7 @@ namespace DALRETRO
                         MaxLength = Context.GetMaxLength<Product>(a => a.ArticleDT)
                     };
                     break;
-                case ParameterType.TNVEDCode:
+                case ParameterType.TnvedCode:
                     column.Name = "clmTnved";
                     column.FieldName = "TnvedCode";
                     column.Width = 120;
@@ -202,7 +202,7 @@ namespace DALRETRO
                         MaxLength = Context.GetMaxLength<Product>(a => a.IntellectPropertySign)
                     };
                     break;
-                case ParameterType.InvoiceCost:
+                case ParameterType.Cost:
                     column.Name = "clmInvoiceCost";
                     column.FieldName = "Cost";
                     column.Width = 150;
@@ -218,7 +218,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("qtyTranspTemplate");
                     break;
-                case ParameterType.AdditionalUnit:
+                case ParameterType.QtyTranspUnit:
                     column.Name = "clmUnit";
                     column.FieldName = "Unit";
                     column.Width = 150;
@@ -258,7 +258,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("physicalQtyUnit2Template");
                     break;
-                case ParameterType.CurrencyCode:
+                case ParameterType.InvoiceCostCurrency:
                     column.Name = "clmCurrency";
                     column.FieldName = "Currency";
                     column.Width = 150;
@@ -266,14 +266,14 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("costCurrencyTemplate");
                     break;
-                case ParameterType.GoodOrigin:
+                case ParameterType.OriginCountry:
                     column.Name = "clmOriginCountry";
                     column.FieldName = "Country";
                     column.Width = 150;
                     column.AllowSorting = DefaultBoolean.True;
                     column.CellTemplate = (DataTemplate) grid.FindResource("counrtyEditTemplate");
                     break;
-                case ParameterType.TnvedDopCode:
+                case ParameterType.DopCode:
                     column.Name = "clmDopCode";
                     column.FieldName = "DopCode";
                     column.Width = 150;
@@ -281,7 +281,7 @@ namespace DALRETRO
                     column.CellTemplate = (DataTemplate) grid.FindResource("tnvedDopCodeEditTemplate");
                     column.Visible = false;
                     break;
-                case ParameterType.Graph4Attribute:
+                case ParameterType.GroupAttr:
                     column.Name = "clmGroupField";
                     column.FieldName = "GroupAttr";
                     column.Width = 300;
@@ -291,7 +291,7 @@ namespace DALRETRO
                         MaxLength = Context.GetMaxLength<Product>(a => a.GroupAttr)
                     };
                     break;
-                case ParameterType.ProcessingProductsCost:
+                case ParameterType.InvoiceCost:
                     // The Name matches the InvoiceCost column, but the field bound is InvoiceCost
                     // rather than Cost.
                     column.Name = "clmInvoiceCost";
@@ -325,7 +325,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("bruttoTemplate");
                     break;
-                case ParameterType.IsPack:
+                case ParameterType.IsPacking:
                     column.Name = "clmIsPacking";
                     column.FieldName = "IsPacking";
                     column.Width = 200;
@@ -361,7 +361,7 @@ namespace DALRETRO
                         column.Width = 200;
                     }
                     break;
-                case ParameterType.DTGoodPackType:
+                case ParameterType.PackingView:
                     column.Name = "clmDtGoodPackType";
                     column.FieldName = "PackingView";
                     column.Width = 150;
@@ -369,7 +369,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("dtGoodPackTypeTemplate");
                     break;
-                case ParameterType.DTCodePack:
+                case ParameterType.CodePack:
                     column.Name = "clmCodePack";
                     column.FieldName = "CodePack";
                     column.Width = 150;
@@ -393,7 +393,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("dtGoodIndivPackTemplate");
                     break;
-                case ParameterType.TamozhSbor:
+                case ParameterType.PrefSbor:
                     column.Name = "clmPreferenceSbor";
                     column.FieldName = "PreferenceSbor";
                     column.Width = 170;
@@ -401,7 +401,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("preferenceSborTemplate");
                     break;
-                case ParameterType.UtilizationTax:
+                case ParameterType.PrefDuty:
                     column.Name = "clmPreferenceDuty";
                     column.FieldName = "PreferenceDuty";
                     column.Width = 170;
@@ -409,7 +409,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("preferenceDutyTemplate");
                     break;
-                case ParameterType.ExciseDuty:
+                case ParameterType.PrefExcise:
                     column.Name = "clmPreferenceExcise";
                     column.FieldName = "PreferenceExcice";
                     column.Width = 170;
@@ -417,7 +417,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("preferenceExciseTemplate");
                     break;
-                case ParameterType.NDSCollection:
+                case ParameterType.PrefNds:
                     column.Name = "clmPreferenceNDS";
                     column.FieldName = "PreferenceNds";
                     column.Width = 170;
@@ -466,7 +466,7 @@ namespace DALRETRO
                     };
 
                     break;
-                case ParameterType.Brand:
+                case ParameterType.ProductBrand:
                     column.Name = "clmProductBrand";
                     column.FieldName = "Brand";
                     column.Width = 150;
@@ -476,7 +476,7 @@ namespace DALRETRO
                         MaxLength = Context.GetMaxLength<Product>(a => a.Brand)
                     };
                     break;
-                case ParameterType.Model:
+                case ParameterType.ProductModel:
                     column.Name = "clmProductModel";
                     column.FieldName = "Model";
                     column.Width = 150;
@@ -486,14 +486,14 @@ namespace DALRETRO
                         MaxLength = Context.GetMaxLength<Product>(a => a.Model)
                     };
                     break;
-                case ParameterType.SerialNumber:
+                case ParameterType.SerialNum:
                     column.Name = "clmSerialNumbers";
                     column.FieldName = "SerialNum";
                     column.AllowSorting = DefaultBoolean.True;
                     column.Width = 200;
                     // SerialNum also has no explicit editor or length limit.
                     break;
-                case ParameterType.Trademarks:
+                case ParameterType.Trademark:
                     column.Name = "clmTrademark";
                     column.FieldName = "Trademark";
                     column.Width = 150;
@@ -503,7 +503,7 @@ namespace DALRETRO
                         MaxLength = Context.GetMaxLength<Product>(a => a.Trademark)
                     };
                     break;
-                case ParameterType.Rank:
+                case ParameterType.Dimension:
                     column.Name = "clmDimension";
                     column.FieldName = "Dimension";
                     column.Width = 150;
@@ -561,7 +561,7 @@ namespace DALRETRO
                         (DataTemplate)grid.FindResource("traceableGoodsUnitTemplate");
                     break;
 
-                case ParameterType.ProductionDate:
+                case ParameterType.ReleaseDate:
                     column.Name = "clmReleaseDate";
                     column.FieldName = "ReleaseDate";
                     column.Width = 110;
@@ -578,7 +578,7 @@ namespace DALRETRO
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.Gost) };
                     column.Visible = false;
                     break;
-                case ParameterType.FlourClassification:
+                case ParameterType.Grade:
                     column.Name = "clmGrade";
                     column.FieldName = "Grade";
                     column.Width = 150;
@@ -586,7 +586,7 @@ namespace DALRETRO
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.Grade) };
                     column.Visible = false;
                     break;
-                case ParameterType.CropClassificationGost:
+                case ParameterType.Grades4403:
                     column.Name = "clmGrades4403";
                     column.FieldName = "Grades4403";
                     column.Width = 235;
@@ -602,7 +602,7 @@ namespace DALRETRO
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a=>a.KindOfWood) };
                     column.Visible = false;
                     break;
-                case ParameterType.Mark:
+                case ParameterType.AutoBrand:
                     // Mark and Brand both bind to the Brand field with the same length limit. Only
                     // the column name differs.
                     column.Name = "clmAutoBrand";
@@ -611,7 +611,7 @@ namespace DALRETRO
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.Brand) };
                     break;
-                case ParameterType.Model1:
+                case ParameterType.AutoModel:
                     column.Name = "clmAutoModel";
                     // Model1 and Model both bind to the Model field.
                     column.FieldName = "Model";
@@ -619,14 +619,14 @@ namespace DALRETRO
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.Model) };
                     break;
-                case ParameterType.ManufactureYear:
+                case ParameterType.YearOfConstruct:
                     column.Name = "clmYearOfConstruction";
                     column.FieldName = "YearOfConstruct";
                     column.AllowSorting = DefaultBoolean.True;
                     column.CellTemplate = (DataTemplate) grid.FindResource("yearOfConstructTemplate");
                     column.Width = 150;
                     break;
-                case ParameterType.EngineCapacity:
+                case ParameterType.EngineVolume:
                     column.Name = "clmEngineVolume";
                     column.FieldName = "EngineVolume";
                     column.Width = 120;
@@ -641,7 +641,7 @@ namespace DALRETRO
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.VinCode) };
                     break;
-                case ParameterType.FrameNumber:
+                case ParameterType.BodyNumber:
                     column.Name = "clmBodyNumber";
                     column.FieldName = "BodyNumber";
                     column.Width = 120;
@@ -655,14 +655,14 @@ namespace DALRETRO
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.EngineNumber) };
                     break;
-                case ParameterType.FrameworksNumber:
+                case ParameterType.ChassisNumber:
                     column.Name = "clmChassisNumber";
                     column.FieldName = "ChassisNumber";
                     column.Width = 120;
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.ChassisNumber) };
                     break;
-                case ParameterType.CabinOfNumber:
+                case ParameterType.CabinNumber:
                     column.Name = "clmCabinNumber";
                     column.FieldName = "CabinNumber";
                     column.Width = 120;
@@ -677,7 +677,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("energyValueTemplate");
                     break;
-                case ParameterType.EnergyValueUnit:
+                case ParameterType.EnergyEdIzm:
                     // The unit list is fixed in code rather than loaded from a catalog.
                     ComboBoxEditSettings unitOfEnergyValueCombobox = new ComboBoxEditSettings();
                     unitOfEnergyValueCombobox.Items.Add("ЛС");
@@ -708,7 +708,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("mileageUnitTemplate");
                     break;
-                case ParameterType.LoadCapacity:
+                case ParameterType.CarryingCapacity:
                     column.Name = "clmCarryingCapacity";
                     column.FieldName = "CarryingCapacity";
                     column.Width = 150;
@@ -716,7 +716,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("carryingCapacityTemplate");
                     break;
-                case ParameterType.LoadCapacityUnit:
+                case ParameterType.CarryingCapacityUnit:
                     column.Name = "clmCarryingCapacityUnit";
                     column.FieldName = "CarryingCapacityUnit";
                     column.Width = 150;
@@ -731,7 +731,7 @@ namespace DALRETRO
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.ModelAutomobile) };
                     break;
-                case ParameterType.Attribute66:
+                case ParameterType.RestrictionSign:
                     column.Name = "clmRestrictionSign";
                     column.FieldName = "RestrictionSign";
                     column.Width = 150;
@@ -739,7 +739,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("restrictionSignTemplate");
                     break;
-                case ParameterType.Action:
+                case ParameterType.G13a:
                     column.Name = "clmG13a";
                     column.FieldName = "G13a";
                     column.Width = 250;
@@ -750,7 +750,7 @@ namespace DALRETRO
                     // resource.
                     column.Visible = false;
                     break;
-                case ParameterType.Depth:
+                case ParameterType.G13b:
                     column.Name = "clmG13b";
                     column.FieldName = "G13b";
                     column.Width = 250;
@@ -759,7 +759,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("g13bTemplate");
                     column.Visible = false;
                     break;
-                case ParameterType.OriginOrderDT:
+                case ParameterType.G14a:
                     column.Name = "clmG14a";
                     column.FieldName = "G14a";
                     column.Width = 250;
@@ -768,7 +768,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("g14aTemplate");
                     column.Visible = false;
                     break;
-                case ParameterType.OriginCountryDT:
+                case ParameterType.G14b:
                     column.Name = "clmG14b";
                     column.FieldName = "G14b";
                     column.Width = 250;
@@ -777,7 +777,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("g14bTemplate");
                     column.Visible = false;
                     break;
-                case ParameterType.OriginCountryVT:
+                case ParameterType.G14v:
                     column.Name = "clmG14v";
                     column.FieldName = "G14v";
                     column.Width = 250;
@@ -786,7 +786,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("g14vTemplate");
                     column.Visible = false;
                     break;
-                case ParameterType.OriginCountryGoods:
+                case ParameterType.G14g:
                     column.Name = "clmG14g";
                     column.FieldName = "G14g";
                     column.Width = 250;
@@ -795,7 +795,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("g14gTemplate");
                     column.Visible = false;
                     break;
-                case ParameterType.DepartureCountry:
+                case ParameterType.G15:
                     column.Name = "clmG15";
                     column.FieldName = "G15";
                     column.Width = 250;
@@ -874,7 +874,7 @@ namespace DALRETRO
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.InvoiceNumber) };
                     break;
-                case ParameterType.InvoiceDate1:
+                case ParameterType.InvoiceDate:
                     column.Name = "clmInvoiceDate";
                     column.FieldName = "InvoiceDate";
                     column.Width = 110;
@@ -898,7 +898,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("palletePackTemplate");
                     break;
-                case ParameterType.PalletePackDescription:
+                case ParameterType.PalleteDescription:
                     column.Name = "clmPalleteDescription";
                     column.FieldName = "PalleteDescription";
                     column.Width = 150;
@@ -915,7 +915,7 @@ namespace DALRETRO
                     // Tariff rate attributes are shown through a template but marked read-only.
                     column.ReadOnly = true;
                     break;
-                case ParameterType.ManufacturingKZ:
+                case ParameterType.MadeInKaz:
                     column.Name = "clmMadeInKaz";
                     column.FieldName = "MadeInKaz";
                     column.Width = 180;
@@ -954,7 +954,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("carCostCurrencyTemplate");
                     break;
-                case ParameterType.TIRProductNumber:
+                case ParameterType.DTGoodsNumeric:
                     // The parentheses around the string have no effect.
                     column.Name =("clmDTGoodsNumeric");
                     column.FieldName = "DTGoodsNumeric";
@@ -963,7 +963,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("dtGoodsNumericTemplate");
                     break;
-                case ParameterType.TIRProductNumberInResultRecords:
+                case ParameterType.DTListNumeric:
                     column.Name = ("clmDTListNumeric");
                     column.FieldName = "DTListNumeric";
                     column.Width = 110;
@@ -971,7 +971,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("dtListNumericTemplate");
                     break;
-                case ParameterType.Graph31Identifier:
+                case ParameterType.IdentifierG31:
                     column.Name = "clmIdentifierG31";
                     column.FieldName = "IdentifierG31";
                     column.Width = 150;
@@ -987,35 +987,35 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("customsCostTemplate");
                     break;
-                case ParameterType.ContractName:
+                case ParameterType.G44ContractName:
                     column.Name = "clmG44ContractName";
                     column.FieldName = "G44ContractName";
                     column.Width = 150;
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.G44ContractName)};
                     break;
-                case ParameterType.ContractDate:
+                case ParameterType.G44ContractDate:
                     column.Name = "clmG44ContractDate";
                     column.FieldName = "G44ContractDate";
                     column.Width = 110;
                     column.AllowSorting = DefaultBoolean.True;
                     column.CellTemplate = (DataTemplate) grid.FindResource("g44ContractDate");
                     break;
-                case ParameterType.InfoPaymentDocument:
+                case ParameterType.G44InvoiceName:
                     column.Name = "clmG44InvoiceName";
                     column.FieldName = "G44InvoiceName";
                     column.Width = 150;
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.G44InvoiceName) };
                     break;
-                case ParameterType.PaymentInvoiceDate:
+                case ParameterType.G44InvoiceDate:
                     column.Name = "clmG44InvoiceDate";
                     column.FieldName = "G44InvoiceDate";
                     column.Width = 110;
                     column.AllowSorting = DefaultBoolean.True;
                     column.CellTemplate = (DataTemplate) grid.FindResource("g44InvoiceDate");
                     break;
-                case ParameterType.IncassoFee:
+                case ParameterType.Sbor:
                     column.Name = "clmSbor";
                     column.FieldName = "Sbor";
                     column.Width = 150;
@@ -1032,7 +1032,7 @@ namespace DALRETRO
                     column.EditSettings = new TextEditSettings() { MaxLength = 100 };
                     column.ReadOnly = true;
                     break;
-                case ParameterType.ConsignorInfo:
+                case ParameterType.Contractor:
                     column.Name = "clmContractor";
                     column.FieldName = "Contractor";
                     column.Width = 150;
@@ -1047,7 +1047,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("qtyWriteOffTemplate");
                     break;
-                case ParameterType.ServiceRateWriteOff:
+                case ParameterType.RateWriteOff:
                     column.Name = "clmRateWriteOff";
                     column.FieldName = "RateWriteOff";
                     column.Width = 150;
@@ -1055,7 +1055,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("rateWriteOffTemplate");
                     break;
-                case ParameterType.NumberDTForWriteOff:
+                case ParameterType.ReceiptNumDT:
                     column.Name = "clmReceiptNumDT";
                     column.FieldName = "ReceiptNumDT";
                     column.Width = 150;
@@ -1063,7 +1063,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("receiptNumDTTemplate");
                     break;
-                case ParameterType.ReceiptTotalPrice:
+                case ParameterType.TotalInvoicePrice:
                     column.Name = "clmTotalInvoicePrice";
                     column.FieldName = "TotalInvoicePrice";
                     column.Width = 150;
@@ -1095,7 +1095,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("priceWriteOffTemplate");
                     break;
-                case ParameterType.CustomsServicesCostInWriteOff:
+                case ParameterType.CustomsCostWriteOff:
                     column.Name = "clmCustomsCostWriteOff";
                     column.FieldName = "CustomsCostWriteOff";
                     column.Width = 150;
@@ -1127,7 +1127,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("weightWriteOffTemplate");
                     break;
-                case ParameterType.ReceiptPTNum:
+                case ParameterType.NumPT:
                     column.Name = "clmNumPT";
                     column.FieldName = "NumPT";
                     column.Width = 150;
@@ -1155,7 +1155,7 @@ namespace DALRETRO
                     // This uses the same style as RemainTotalQty.
                     column.CellStyle = (Style) grid.FindResource("remainQtyCellStyle");
                     break;
-                case ParameterType.ReceiptPTDate:
+                case ParameterType.DatePT:
                     column.Name = "clmDatePT";
                     column.FieldName = "DatePT";
                     column.Width = 110;
@@ -1163,7 +1163,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("datePTTemplate");
                     break;
-                case ParameterType.GoodMNR:
+                case ParameterType.MnrAstana:
                     column.Name = "clmMnrAstana";
                     column.FieldName = "MnrAstana";
                     column.Width = 150;
@@ -1171,7 +1171,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("mnrTemplate");
                     break;
-                case ParameterType.WriteOffBruttoAmount:
+                case ParameterType.BruttoWriteOff:
                     column.Name = "clmBruttoWriteOff";
                     column.FieldName = "BruttoWriteOff";
                     column.Width = 150;
@@ -1186,7 +1186,7 @@ namespace DALRETRO
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.DutyRate) };
                     break;
-                case ParameterType.ImportDutySum:
+                case ParameterType.DutySum:
                     column.Name = "clmDutySum";
                     column.FieldName = "DutySum";
                     column.Width = 150;
@@ -1194,14 +1194,14 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("dutySumTemplate");
                     break;
-                case ParameterType.DumpingRate:
+                case ParameterType.AntidempingRate:
                     column.Name = "clmAntidempingRate";
                     column.FieldName = "AntidempingRate";
                     column.Width = 150;
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.AntidempingRate) };
                     break;
-                case ParameterType.DumpingSum:
+                case ParameterType.AntidempingSum:
                     column.Name = "clmAntidempingSum";
                     column.FieldName = "AntidempingSum";
                     column.Width = 150;
@@ -1224,21 +1224,21 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("ndsSumTemplate");
                     break;
-                case ParameterType.DTProcedure:
+                case ParameterType.Procedure:
                     column.Name = "clmProcedure";
                     column.FieldName = "Procedure";
                     column.Width = 150;
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.Procedure) };
                     break;
-                case ParameterType.DTNum:
+                case ParameterType.NumDogovor:
                     column.Name = "clmNumDogovor";
                     column.FieldName = "NumDogovor";
                     column.Width = 150;
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings{ MaxLength = Context.GetMaxLength<Product>(a => a.NumDogovor) };
                     break;
-                case ParameterType.Doc1:
+                case ParameterType.DocumentCode1:
                     column.Name = "clmDoc1";
                     column.FieldName = "Doc1";
                     column.Width = 90;
@@ -1246,14 +1246,14 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("doc1Template");
                     break;
-                case ParameterType.DocNum1:
+                case ParameterType.DocumentNumber1:
                     column.Name = "clmDocumentNumber1";
                     column.FieldName = "DocumentNumber1";
                     column.Width = 90;
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.DocumentNumber1) };
                     break;
-                case ParameterType.DocDate1:
+                case ParameterType.DocumentDate1:
                     column.Name = "clmDocumentDate1";
                     column.FieldName = "DocumentDate1";
                     column.Width = 90;
@@ -1261,7 +1261,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("documentDate1Template");
                     break;
-                case ParameterType.DocDateStart1:
+                case ParameterType.DocumentStartDate1:
                     column.Name = "clmDocumentStartDate1";
                     column.FieldName = "DocumentStartDate1";
                     column.Width = 90;
@@ -1269,7 +1269,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("documentStartDate1Template");
                     break;
-                case ParameterType.DocDateStop1:
+                case ParameterType.DocumentStopDate1:
                     column.Name = "clmDocumentStopDate1";
                     column.FieldName = "DocumentStopDate1";
                     column.Width = 90;
@@ -1277,7 +1277,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("documentStopDate1Template");
                     break;
-                case ParameterType.DocPresentDate1:
+                case ParameterType.DocumentPresentingDate1:
                     column.Name = "clmDocumentPresentingDate1";
                     column.FieldName = "DocumentPresentingDate1";
                     column.Width = 120;
@@ -1285,7 +1285,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("documentPresentingDate1Template");
                     break;
-                case ParameterType.Doc2:
+                case ParameterType.DocumentCode2:
                     column.Name = "clmDoc2";
                     column.FieldName = "Doc2";
                     column.Width = 90;
@@ -1296,7 +1296,7 @@ namespace DALRETRO
                     // Each block has type, number, date, start, stop and presenting date.
                     column.Visible = false;
                     break;
-                case ParameterType.DocNum2:
+                case ParameterType.DocumentNumber2:
                     column.Name = "clmDocumentNumber2";
                     column.FieldName = "DocumentNumber2";
                     column.Width = 90;
@@ -1304,7 +1304,7 @@ namespace DALRETRO
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.DocumentNumber2) };
                     column.Visible = false;
                     break;
-                case ParameterType.DocDate2:
+                case ParameterType.DocumentDate2:
                     column.Name = "clmDocumentDate2";
                     column.FieldName = "DocumentDate2";
                     column.Width = 90;
@@ -1313,7 +1313,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentDate2Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStart2:
+                case ParameterType.DocumentStartDate2:
                     column.Name = "clmDocumentStartDate2";
                     column.FieldName = "DocumentStartDate2";
                     column.Width = 90;
@@ -1322,7 +1322,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStartDate2Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStop2:
+                case ParameterType.DocumentStopDate2:
                     column.Name = "clmDocumentStopDate2";
                     column.FieldName = "DocumentStopDate2";
                     column.Width = 90;
@@ -1331,7 +1331,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStopDate2Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocPresentDate2:
+                case ParameterType.DocumentPresentingDate2:
                     column.Name = "clmDocumentPresentingDate2";
                     column.FieldName = "DocumentPresentingDate2";
                     column.Width = 120;
@@ -1340,7 +1340,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentPresentingDate2Template");
                     column.Visible = false;
                     break;
-                case ParameterType.Doc3:
+                case ParameterType.DocumentCode3:
                     column.Name = "clmDoc3";
                     column.FieldName = "Doc3";
                     column.Width = 90;
@@ -1349,7 +1349,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("doc3Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocNum3:
+                case ParameterType.DocumentNumber3:
                     column.Name = "clmDocumentNumber3";
                     column.FieldName = "DocumentNumber3";
                     column.Width = 90;
@@ -1357,7 +1357,7 @@ namespace DALRETRO
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.DocumentNumber3) };
                     column.Visible = false;
                     break;
-                case ParameterType.DocDate3:
+                case ParameterType.DocumentDate3:
                     column.Name = "clmDocumentDate3";
                     column.FieldName = "DocumentDate3";
                     column.Width = 90;
@@ -1366,7 +1366,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentDate3Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStart3:
+                case ParameterType.DocumentStartDate3:
                     column.Name = "clmDocumentStartDate3";
                     column.FieldName = "DocumentStartDate3";
                     column.Width = 90;
@@ -1375,7 +1375,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStartDate3Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStop3:
+                case ParameterType.DocumentStopDate3:
                     column.Name = "clmDocumentStopDate3";
                     column.FieldName = "DocumentStopDate3";
                     column.Width = 90;
@@ -1384,7 +1384,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStopDate3Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocPresentDate3:
+                case ParameterType.DocumentPresentingDate3:
                     column.Name = "clmDocumentPresentingDate3";
                     column.FieldName = "DocumentPresentingDate3";
                     column.Width = 120;
@@ -1393,7 +1393,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentPresentingDate3Template");
                     column.Visible = false;
                     break;
-                case ParameterType.Doc4:
+                case ParameterType.DocumentCode4:
                     column.Name = "clmDoc4";
                     column.FieldName = "Doc4";
                     column.Width = 90;
@@ -1402,7 +1402,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("doc4Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocNum4:
+                case ParameterType.DocumentNumber4:
                     column.Name = "clmDocumentNumber4";
                     column.FieldName = "DocumentNumber4";
                     column.Width = 90;
@@ -1410,7 +1410,7 @@ namespace DALRETRO
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.DocumentNumber4) };
                     column.Visible = false;
                     break;
-                case ParameterType.DocDate4:
+                case ParameterType.DocumentDate4:
                     column.Name = "clmDocumentDate4";
                     column.FieldName = "DocumentDate4";
                     column.Width = 90;
@@ -1419,7 +1419,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentDate4Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStart4:
+                case ParameterType.DocumentStartDate4:
                     column.Name = "clmDocumentStartDate4";
                     column.FieldName = "DocumentStartDate4";
                     column.Width = 90;
@@ -1428,7 +1428,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStartDate4Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStop4:
+                case ParameterType.DocumentStopDate4:
                     column.Name = "clmDocumentStopDate4";
                     column.FieldName = "DocumentStopDate4";
                     column.Width = 90;
@@ -1437,7 +1437,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStopDate4Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocPresentDate4:
+                case ParameterType.DocumentPresentingDate4:
                     column.Name = "clmDocumentPresentingDate4";
                     column.FieldName = "DocumentPresentingDate4";
                     column.Width = 120;
@@ -1446,7 +1446,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentPresentingDate4Template");
                     column.Visible = false;
                     break;
-                case ParameterType.Doc5:
+                case ParameterType.DocumentCode5:
                     column.Name = "clmDoc5";
                     column.FieldName = "Doc5";
                     column.Width = 90;
@@ -1455,7 +1455,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("doc5Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocNum5:
+                case ParameterType.DocumentNumber5:
                     column.Name = "clmDocumentNumber5";
                     column.FieldName = "DocumentNumber5";
                     column.Width = 90;
@@ -1463,7 +1463,7 @@ namespace DALRETRO
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.DocumentNumber5) };
                     column.Visible = false;
                     break;
-                case ParameterType.DocDate5:
+                case ParameterType.DocumentDate5:
                     column.Name = "clmDocumentDate5";
                     column.FieldName = "DocumentDate5";
                     column.Width = 90;
@@ -1472,7 +1472,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentDate5Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStart5:
+                case ParameterType.DocumentStartDate5:
                     column.Name = "clmDocumentStartDate5";
                     column.FieldName = "DocumentStartDate5";
                     column.Width = 90;
@@ -1481,7 +1481,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStartDate5Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStop5:
+                case ParameterType.DocumentStopDate5:
                     column.Name = "clmDocumentStopDate5";
                     column.FieldName = "DocumentStopDate5";
                     column.Width = 90;
@@ -1490,7 +1490,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStopDate5Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocPresentDate5:
+                case ParameterType.DocumentPresentingDate5:
                     column.Name = "clmDocumentPresentingDate5";
                     column.FieldName = "DocumentPresentingDate5";
                     column.Width = 120;
@@ -1499,7 +1499,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentPresentingDate5Template");
                     column.Visible = false;
                     break;
-                case ParameterType.Doc6:
+                case ParameterType.DocumentCode6:
                     column.Name = "clmDoc6";
                     column.FieldName = "Doc6";
                     column.Width = 90;
@@ -1508,7 +1508,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("doc6Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocNum6:
+                case ParameterType.DocumentNumber6:
                     column.Name = "clmDocumentNumber6";
                     column.FieldName = "DocumentNumber6";
                     column.Width = 90;
@@ -1516,7 +1516,7 @@ namespace DALRETRO
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.DocumentNumber6) };
                     column.Visible = false;
                     break;
-                case ParameterType.DocDate6:
+                case ParameterType.DocumentDate6:
                     column.Name = "clmDocumentDate6";
                     column.FieldName = "DocumentDate6";
                     column.Width = 90;
@@ -1525,7 +1525,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentDate6Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStart6:
+                case ParameterType.DocumentStartDate6:
                     column.Name = "clmDocumentStartDate6";
                     column.FieldName = "DocumentStartDate6";
                     column.Width = 90;
@@ -1534,7 +1534,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStartDate6Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStop6:
+                case ParameterType.DocumentStopDate6:
                     column.Name = "clmDocumentStopDate6";
                     column.FieldName = "DocumentStopDate6";
                     column.Width = 90;
@@ -1543,7 +1543,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStopDate6Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocPresentDate6:
+                case ParameterType.DocumentPresentingDate6:
                     column.Name = "clmDocumentPresentingDate6";
                     column.FieldName = "DocumentPresentingDate6";
                     column.Width = 120;
@@ -1552,7 +1552,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentPresentingDate6Template");
                     column.Visible = false;
                     break;
-                case ParameterType.Doc7:
+                case ParameterType.DocumentCode7:
                     column.Name = "clmDoc7";
                     column.FieldName = "Doc7";
                     column.Width = 90;
@@ -1561,7 +1561,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("doc7Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocNum7:
+                case ParameterType.DocumentNumber7:
                     column.Name = "clmDocumentNumber7";
                     column.FieldName = "DocumentNumber7";
                     column.Width = 90;
@@ -1569,7 +1569,7 @@ namespace DALRETRO
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.DocumentNumber7) };
                     column.Visible = false;
                     break;
-                case ParameterType.DocDate7:
+                case ParameterType.DocumentDate7:
                     column.Name = "clmDocumentDate7";
                     column.FieldName = "DocumentDate7";
                     column.Width = 90;
@@ -1578,7 +1578,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentDate7Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStart7:
+                case ParameterType.DocumentStartDate7:
                     column.Name = "clmDocumentStartDate7";
                     column.FieldName = "DocumentStartDate7";
                     column.Width = 90;
@@ -1587,7 +1587,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStartDate7Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStop7:
+                case ParameterType.DocumentStopDate7:
                     column.Name = "clmDocumentStopDate7";
                     column.FieldName = "DocumentStopDate7";
                     column.Width = 90;
@@ -1596,7 +1596,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStopDate7Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocPresentDate7:
+                case ParameterType.DocumentPresentingDate7:
                     column.Name = "clmDocumentPresentingDate7";
                     column.FieldName = "DocumentPresentingDate7";
                     column.Width = 120;
@@ -1605,7 +1605,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentPresentingDate7Template");
                     column.Visible = false;
                     break;
-                case ParameterType.Doc8:
+                case ParameterType.DocumentCode8:
                     column.Name = "clmDoc8";
                     column.FieldName = "Doc8";
                     column.Width = 90;
@@ -1614,7 +1614,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("doc8Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocNum8:
+                case ParameterType.DocumentNumber8:
                     column.Name = "clmDocumentNumber8";
                     column.FieldName = "DocumentNumber8";
                     column.Width = 90;
@@ -1622,7 +1622,7 @@ namespace DALRETRO
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.DocumentNumber8) };
                     column.Visible = false;
                     break;
-                case ParameterType.DocDate8:
+                case ParameterType.DocumentDate8:
                     column.Name = "clmDocumentDate8";
                     column.FieldName = "DocumentDate8";
                     column.Width = 90;
@@ -1631,7 +1631,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentDate8Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStart8:
+                case ParameterType.DocumentStartDate8:
                     column.Name = "clmDocumentStartDate8";
                     column.FieldName = "DocumentStartDate8";
                     column.Width = 90;
@@ -1640,7 +1640,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStartDate8Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStop8:
+                case ParameterType.DocumentStopDate8:
                     column.Name = "clmDocumentStopDate8";
                     column.FieldName = "DocumentStopDate8";
                     column.Width = 90;
@@ -1649,7 +1649,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStopDate8Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocPresentDate8:
+                case ParameterType.DocumentPresentingDate8:
                     column.Name = "clmDocumentPresentingDate8";
                     column.FieldName = "DocumentPresentingDate8";
                     column.Width = 120;
@@ -1658,7 +1658,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentPresentingDate8Template");
                     column.Visible = false;
                     break;
-                case ParameterType.Doc9:
+                case ParameterType.DocumentCode9:
                     column.Name = "clmDoc9";
                     column.FieldName = "Doc9";
                     column.Width = 90;
@@ -1667,7 +1667,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("doc9Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocNum9:
+                case ParameterType.DocumentNumber9:
                     column.Name = "clmDocumentNumber9";
                     column.FieldName = "DocumentNumber9";
                     column.Width = 90;
@@ -1675,7 +1675,7 @@ namespace DALRETRO
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.DocumentNumber9) };
                     column.Visible = false;
                     break;
-                case ParameterType.DocDate9:
+                case ParameterType.DocumentDate9:
                     column.Name = "clmDocumentDate9";
                     column.FieldName = "DocumentDate9";
                     column.Width = 90;
@@ -1684,7 +1684,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentDate9Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStart9:
+                case ParameterType.DocumentStartDate9:
                     column.Name = "clmDocumentStartDate9";
                     column.FieldName = "DocumentStartDate9";
                     column.Width = 90;
@@ -1693,7 +1693,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStartDate9Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStop9:
+                case ParameterType.DocumentStopDate9:
                     column.Name = "clmDocumentStopDate9";
                     column.FieldName = "DocumentStopDate9";
                     column.Width = 90;
@@ -1702,7 +1702,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStopDate9Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocPresentDate9:
+                case ParameterType.DocumentPresentingDate9:
                     column.Name = "clmDocumentPresentingDate9";
                     column.FieldName = "DocumentPresentingDate9";
                     column.Width = 120;
@@ -1711,7 +1711,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentPresentingDate9Template");
                     column.Visible = false;
                     break;
-                case ParameterType.Doc10:
+                case ParameterType.DocumentCode10:
                     column.Name = "clmDoc10";
                     column.FieldName = "Doc10";
                     column.Width = 90;
@@ -1720,7 +1720,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("doc10Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocNum10:
+                case ParameterType.DocumentNumber10:
                     column.Name = "clmDocumentNumber10";
                     column.FieldName = "DocumentNumber10";
                     column.Width = 90;
@@ -1728,7 +1728,7 @@ namespace DALRETRO
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.DocumentNumber10) };
                     column.Visible = false;
                     break;
-                case ParameterType.DocDate10:
+                case ParameterType.DocumentDate10:
                     column.Name = "clmDocumentDate10";
                     column.FieldName = "DocumentDate10";
                     column.Width = 90;
@@ -1737,7 +1737,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentDate10Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStart10:
+                case ParameterType.DocumentStartDate10:
                     column.Name = "clmDocumentStartDate10";
                     column.FieldName = "DocumentStartDate10";
                     column.Width = 90;
@@ -1746,7 +1746,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStartDate10Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocDateStop10:
+                case ParameterType.DocumentStopDate10:
                     column.Name = "clmDocumentStopDate10";
                     column.FieldName = "DocumentStopDate10";
                     column.Width = 90;
@@ -1755,7 +1755,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentStopDate10Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocPresentDate10:
+                case ParameterType.DocumentPresentingDate10:
                     column.Name = "clmDocumentPresentingDate10";
                     column.FieldName = "DocumentPresentingDate10";
                     column.Width = 120;
@@ -1764,7 +1764,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("documentPresentingDate10Template");
                     column.Visible = false;
                     break;
-                case ParameterType.DocCountry1:
+                case ParameterType.DocumentCountry1:
                     column.Name = "clmDocumentCountry1";
                     column.FieldName = "DocumentCountry1";
                     column.Width = 150;
@@ -1774,7 +1774,7 @@ namespace DALRETRO
                     // Document country columns are visible for all ten blocks, unlike the other
                     // fields of blocks 2 to 10.
                     break;
-                case ParameterType.DocCountry2:
+                case ParameterType.DocumentCountry2:
                     column.Name = "clmDocumentCountry2";
                     column.FieldName = "DocumentCountry2";
                     column.Width = 150;
@@ -1782,7 +1782,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("documentCountry2Template");
                     break;
-                case ParameterType.DocCountry3:
+                case ParameterType.DocumentCountry3:
                     column.Name = "clmDocumentCountry3";
                     column.FieldName = "DocumentCountry3";
                     column.Width = 150;
@@ -1790,7 +1790,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("documentCountry3Template");
                     break;
-                case ParameterType.DocCountry4:
+                case ParameterType.DocumentCountry4:
                     column.Name = "clmDocumentCountry4";
                     column.FieldName = "DocumentCountry4";
                     column.Width = 150;
@@ -1798,7 +1798,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("documentCountry4Template");
                     break;
-                case ParameterType.DocCountry5:
+                case ParameterType.DocumentCountry5:
                     column.Name = "clmDocumentCountry5";
                     column.FieldName = "DocumentCountry5";
                     column.Width = 150;
@@ -1806,7 +1806,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("documentCountry5Template");
                     break;
-                case ParameterType.DocCountry6:
+                case ParameterType.DocumentCountry6:
                     column.Name = "clmDocumentCountry6";
                     column.FieldName = "DocumentCountry6";
                     column.Width = 150;
@@ -1814,7 +1814,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("documentCountry6Template");
                     break;
-                case ParameterType.DocCountry7:
+                case ParameterType.DocumentCountry7:
                     column.Name = "clmDocumentCountry7";
                     column.FieldName = "DocumentCountry7";
                     column.Width = 150;
@@ -1822,7 +1822,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("documentCountry7Template");
                     break;
-                case ParameterType.DocCountry8:
+                case ParameterType.DocumentCountry8:
                     column.Name = "clmDocumentCountry8";
                     column.FieldName = "DocumentCountry8";
                     column.Width = 150;
@@ -1830,7 +1830,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("documentCountry8Template");
                     break;
-                case ParameterType.DocCountry9:
+                case ParameterType.DocumentCountry9:
                     column.Name = "clmDocumentCountry9";
                     column.FieldName = "DocumentCountry9";
                     column.Width = 150;
@@ -1838,7 +1838,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("documentCountry9Template");
                     break;
-                case ParameterType.DocCountry10:
+                case ParameterType.DocumentCountry10:
                     column.Name = "clmDocumentCountry10";
                     column.FieldName = "DocumentCountry10";
                     column.Width = 150;
@@ -1846,7 +1846,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("documentCountry10Template");
                     break;
-                case ParameterType.G40Doc:
+                case ParameterType.G40DocCode:
                     column.Name = "clmG40Doc";
                     column.FieldName = "G40Doc";
                     column.Width = 90;
@@ -1869,7 +1869,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("g40NumProductTemplate");
                     break;
-                case ParameterType.G40NettoWriteOffInDT:
+                case ParameterType.G40NettoWriteOff:
                     column.Name = "clmG40NettoWriteOff";
                     column.FieldName = "G40NettoWriteOff";
                     column.Width = 90;
@@ -1939,7 +1939,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("fsDateDTTemplate");
                     break;
-                case ParameterType.FSGoodNum:
+                case ParameterType.FSGoodyNum:
                     column.Name = "clmFSGoodyNum";
                     column.FieldName = "FSGoodyNum";
                     column.Width = 80;
@@ -1963,14 +1963,14 @@ namespace DALRETRO
                     break;
                 // QtyRemainings binds to the IsEquipment flag with a check box, whatever the enum
                 // name suggests.
-                case ParameterType.QtyRemainings:
+                case ParameterType.IsEquipment:
                     column.Name = "clmIsEquipment";
                     column.FieldName = "IsEquipment";
                     column.Width = 120;
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new CheckEditSettings();
                     break;
-                case ParameterType.RemainsQty:
+                case ParameterType.QtyRemainder:
                     column.Name = "clmQtyRemainder";
                     column.FieldName = "QtyRemainder";
                     column.Width = 150;
@@ -1978,7 +1978,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("qtyRemainderTemplate");
                     break;
-                case ParameterType.QtyForWriteOff:
+                case ParameterType.QtyAfterWriteOff:
                     // The column name repeats "Qty" while the field is QtyAfterWriteOff. Lookups
                     // by name must use it as written.
                     column.Name = "clmQtyQtyAfterWriteOff";
@@ -2012,7 +2012,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("bruttoAfterWriteOffTemplate");
                     break;
-                case ParameterType.NettoWriteOff:
+                case ParameterType.NettoAfterWriteOff:
                     column.Name = "clmNettoAfterWriteOff";
                     column.FieldName = "NettoAfterWriteOff";
                     column.Width = 150;
@@ -2020,7 +2020,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("nettoAfterWriteOffTemplate");
                     break;
-                case ParameterType.CostRemainProd:
+                case ParameterType.InvoiceCostRemainder:
                     column.Name = "clmInvoiceCostRemainder";
                     column.FieldName = "InvoiceCostRemainder";
                     column.Width = 150;
@@ -2028,7 +2028,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("invoiceCostRemainderTemplate");
                     break;
-                case ParameterType.CostProdWriteOf:
+                case ParameterType.InvoiceCostAfterWriteOff:
                     column.Name = "clmInvoiceCostAfterWriteOff";
                     column.FieldName = "InvoiceCostAfterWriteOff";
                     column.Width = 150;
@@ -2044,7 +2044,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("customsCostRemainderTemplate");
                     break;
-                case ParameterType.CustomsCostWriteOff:
+                case ParameterType.CustomsCostAfterWriteOff:
                     column.Name = "clmCustomsCostAfterWriteOff";
                     column.FieldName = "CustomsCostAfterWriteOff";
                     column.Width = 150;
@@ -2092,14 +2092,14 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("orderNumTemplate");
                     break;
-                case ParameterType.NomerDTPrevDT:
+                case ParameterType.NumPrevDT:
                     column.Name = "clmNumPrevDT";
                     column.FieldName = "NumPrevDT";
                     column.Width = 150;
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.NumPrevDT) };
                     break;
-                case ParameterType.ProcedurePrevDT:
+                case ParameterType.ProcPrevDT:
                     column.Name = "clmProcPrevDT";
                     column.FieldName = "ProcPrevDT";
                     column.Width = 150;
@@ -2122,14 +2122,14 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("calcInG47Template");
                     break;
-                case ParameterType.Container:
+                case ParameterType.ConteinerNumber:
                     column.Name = "clmConteinerNumber";
                     column.FieldName = "ConteinerNumber";
                     column.Width = 150;
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.ConteinerNumber) };
                     break;
-                case ParameterType.ProductNationalCost:
+                case ParameterType.InvoiceCostNat:
                     column.Name = "clmInvoiceCostNat";
                     column.FieldName = "InvoiceCostNat";
                     column.Width = 150;
@@ -2172,7 +2172,7 @@ namespace DALRETRO
                     column.CellTemplate =
                         (DataTemplate) grid.FindResource("costPriceWithoutNDSTemplate");
                     break;
-                case ParameterType.ForSaleOS:
+                case ParameterType.OS:
                     column.Name = "clmOS";
                     column.FieldName = "OSBind";
                     column.Width = 150;
@@ -2200,7 +2200,7 @@ namespace DALRETRO
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.ConsignorCity) };
                     break;
-                case ParameterType.ConsignorStreet:
+                case ParameterType.ConsignorStreetHouse:
                     column.Name = "clmConsignorStreetHouse";
                     column.FieldName = "ConsignorStreetHouse";
                     column.Width = 150;
@@ -2236,14 +2236,14 @@ namespace DALRETRO
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.ConsigneeCity) };
                     break;
-                case ParameterType.ConsigneeStreet:
+                case ParameterType.ConsigneeStreetHouse:
                     column.Name = "clmConsigneeStreetHouse";
                     column.FieldName = "ConsigneeStreetHouse";
                     column.Width = 150;
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.ConsigneeStreetHouse) };
                     break;
-                case ParameterType.ContainerNumbers:
+                case ParameterType.ContainerNumber:
                     column.Name = "clmContainerNumbers";
                     column.FieldName = "ContainerNumbers";
                     column.Width = 200;
@@ -2306,7 +2306,7 @@ namespace DALRETRO
                     column.AllowSorting = DefaultBoolean.True;
                     column.EditSettings = new TextEditSettings { MaxLength = Context.GetMaxLength<Product>(a => a.CarIdNumber) };
                     break;
-                case ParameterType.TraceableListDate:
+                case ParameterType.CSLimitDate:
                     column.Name = "clmCSLimitDate";
                     column.FieldName = "CSLimitDate";
                     column.Width = 90;
@@ -2315,7 +2315,7 @@ namespace DALRETRO
                         (DataTemplate) grid.FindResource("csLimitDateTemplate");
                     // The date columns use 90 to 110 pixel widths, and presenting dates use 120.
                     break;
-                case ParameterType.ProcessingProductsCost1:
+                case ParameterType.ProcessingProductsCost:
                     column.Name = "clmProcessingProductsCost";
                     column.FieldName = "ProcessingProductsCost";
                     column.Width = 120;

@@ -118,7 +118,7 @@ namespace DALRETRO
                         column.CellTemplate = CreateIntEditTemplate(column.FieldName);
                         break;
 
-                    case UserColumnType.Date:
+                    case UserColumnType.DateTime:
                         column.CellTemplate = CreateDateEditTemplate(column.FieldName);
                         break;
 

@@ -115,11 +115,11 @@ namespace DALRETRO
                 products = document.Products;
 
                 dtProducts = products
-                    .Where(e => (e.ProductType == VskladProductType.DT || e.ProductType == VskladProductType.DTxml))
+                    .Where(e => (e.ProductType == VskladProductType.DTProduct || e.ProductType == VskladProductType.DTTotalProduct))
                     .ToList();
 
                 specProducts = products
-                    .Where(g => (g.ProductType == VskladProductType.Specification))
+                    .Where(g => (g.ProductType == VskladProductType.SpecificationProduct))
                     .ToList();
 
                 // sortedProducts sets the order that status navigation walks. Each DT or DTxml
@@ -127,13 +127,13 @@ namespace DALRETRO
                 // containers come next, each followed by that container's own specification lines.
                 // Containers under DTxml lines are never included.
                 sortedProducts.Clear();
-                foreach (var product in products.Where(e => (e.ProductType == VskladProductType.DT || e.ProductType == VskladProductType.DTxml)).OrderBy(a => a.DTProductNumber))
+                foreach (var product in products.Where(e => (e.ProductType == VskladProductType.DTProduct || e.ProductType == VskladProductType.DTTotalProduct)).OrderBy(a => a.DTProductNumber))
                 {
                     sortedProducts.Add(product);
                     AddSpecProductsToSortedProductsList(product);
 
-                    if (product.ProductType == VskladProductType.DT)
-                        foreach (var containerItem in products.Where(a => (a.ProductType == VskladProductType.Container && a.ParentKey == product.Key)).OrderBy(a => a.DTProductNumber))
+                    if (product.ProductType == VskladProductType.DTProduct)
+                        foreach (var containerItem in products.Where(a => (a.ProductType == VskladProductType.DTSubProduct && a.ParentKey == product.Key)).OrderBy(a => a.DTProductNumber))
                         {
                             sortedProducts.Add(containerItem);
                             AddSpecProductsToSortedProductsList(containerItem);
@@ -170,7 +170,7 @@ namespace DALRETRO
 
         private void AddSpecProductsToSortedProductsList(Product dtProduct)
         {
-            foreach (var product in products.Where(a => (a.ProductType == VskladProductType.Specification && a.ParentKey == dtProduct.Key)).OrderBy(a => a.SpecificationProductNumber))
+            foreach (var product in products.Where(a => (a.ProductType == VskladProductType.SpecificationProduct && a.ParentKey == dtProduct.Key)).OrderBy(a => a.SpecificationProductNumber))
                 sortedProducts.Add(product);
         }
 
@@ -447,20 +447,20 @@ namespace DALRETRO
                     switch (uf.FieldType)
                     {
 
-                        case VskladUserFieldType.Logical:
+                        case VskladUserFieldType.Bool:
                             column.EditSettings = new DevExpress.Xpf.Editors.Settings.CheckEditSettings();
                             break;
 
-                        case VskladUserFieldType.Date:
+                        case VskladUserFieldType.DateTime:
                             column.EditSettings = new DevExpress.Xpf.Editors.Settings.DateEditSettings();
                             break;
 
-                        case VskladUserFieldType.Number:
-                        case VskladUserFieldType.Real:
+                        case VskladUserFieldType.Double:
+                        case VskladUserFieldType.Decimal:
                             column.CellTemplate = CreateNumericEditCellTemplate("RowData.Row.UserFieldsObject." + uf.FieldName, uf.MaxDecimalCount);
                             break;
 
-                        case VskladUserFieldType.Integer:
+                        case VskladUserFieldType.Int:
                             column.CellTemplate = CreateIntEditCellTemplate("RowData.Row.UserFieldsObject." + uf.FieldName);
                             break;
 
@@ -1277,7 +1277,7 @@ namespace DALRETRO
 
         private void ContextMenu_Opened(object sender, RoutedEventArgs e)
         {
-            miDetails.IsEnabled = view.FocusedRow != null && ((Product)view.FocusedRow).ProductType == VskladProductType.Specification;
+            miDetails.IsEnabled = view.FocusedRow != null && ((Product)view.FocusedRow).ProductType == VskladProductType.SpecificationProduct;
         }
 
         private void InitSequentialNumber()

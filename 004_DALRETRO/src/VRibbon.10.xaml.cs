@@ -88,7 +88,7 @@ namespace DALRETRO
 
                 switch (type)
                 {
-                    case DocType.Specification:
+                    case DocType.SpecificDocument:
 
                         // The tab is added first and filled at ApplicationIdle, so the empty tab
                         // can render before the file is loaded.
@@ -109,13 +109,13 @@ namespace DALRETRO
                         mainMenu.IsOpen = false;
                         break;
 
-                    case DocType.FormatDT:
-                    case DocType.Norma2040:
+                    case DocType.FormatDTDocument:
+                    case DocType.CSExpense:
 
                         BeginWaitCursor();
                         // Norma2040 files open in the same FormatDT tab; the first flag marks the
                         // Norma2040 variant.
-                        VFormatDTTabItem tabDT = AddFormatDTTabItem(type == DocType.Norma2040, false);
+                        VFormatDTTabItem tabDT = AddFormatDTTabItem(type == DocType.CSExpense, false);
                         Application.Current.Dispatcher.
                             BeginInvoke(DispatcherPriority.ApplicationIdle, new Action (
                                                                             () =>
@@ -438,7 +438,7 @@ namespace DALRETRO
                 // selected, the second for any other inner tab.
                 if (((VExpressDTTabItem)tabs.SelectedItem).VExpressDTDocument.tabGeneral.IsSelected)
                 {
-                    type = ReportType.ExpressDT;
+                    type = ReportType.ExpressDT1;
                     builder = new ExpressDTDocumentReportBuilder(((VExpressDTTabItem)tabs.SelectedItem).ExpressDT);
                 }
                 else

@@ -249,11 +249,11 @@ namespace DALRETRO
                 var formatDT = (tabs.SelectedItem as VFormatDTTabItem).FormatDT;
 
                 // Определяем применение ФЛК для ДС
-                formatDT.UseFLKCSExpense = (formatDT.DocHeader.DocType == DocType.DT_Export113 && formatDT.IsHeld != true);
+                formatDT.UseFLKCSExpense = (formatDT.DocHeader.DocType == DocType.CSExpense && formatDT.IsHeld != true);
                 documentForFLK = formatDT;
 
                 // Пересчитываем данные ДС перед ФЛК
-                if (formatDT.DocHeader.DocType == DocType.DT_Export113 && formatDT.IsHeld != true)
+                if (formatDT.DocHeader.DocType == DocType.CSExpense && formatDT.IsHeld != true)
                     CSRegistryContext.RecalcCSExpense(formatDT, formatDT.Items.ToList(), true);
 
                 countWarnings = (tabs.SelectedItem as VFormatDTTabItem).ErrorsNavigator.WarningsCount;

@@ -88,7 +88,7 @@ namespace DALRETRO
             // other tab, or another doc type, falls through to the exception below.
             if (SessionManager.UserSettingsManager.SpecialProcedures.EnablePickUpDtInCSExpense && tabs.SelectedItem is VFormatDTTabItem tab)
             {
-                if (tab.FormatDT.DocHeader?.DocType == DocType.Произвольная_ведомость)
+                if (tab.FormatDT.DocHeader?.DocType == DocType.CSExpense)
                 {
                     var formatDT = tab.FormatDT;
                     var usePack = SessionManager.UserSettingsManager.SpecialProcedures.UsePackCountInsteadOfQtyTranspInCustomsStore;
@@ -483,7 +483,7 @@ namespace DALRETRO
         {
             switch (searchResult.DocType)
             {
-                case DocType.Приходная:
+                case DocType.PurchaseInvoice:
                     foreach (DXTabItem tabItem in tabs.Items)
                     {
                         if (tabItem is VPurchaseInvoiceTabItem
@@ -500,7 +500,7 @@ namespace DALRETRO
                     OpenPurchaseInvoice(document, searchResult.ProducID);
                     mainMenu.IsOpen = false;
                     break;
-                case DocType.Возвратная:
+                case DocType.PurchaseInvoicePT:
                     foreach (DXTabItem tabItem in tabs.Items)
                     {
                         if (tabItem is VPurchaseInvoicePTTabItem
@@ -516,7 +516,7 @@ namespace DALRETRO
                     OpenPurchaseInvoicePT(purchaseInvoicePT, searchResult.ProducID);
                     mainMenu.IsOpen = false;
                     break;
-                case DocType.Расходная:
+                case DocType.ExpenseInvoice:
                     foreach (DXTabItem tabItem in tabs.Items)
                     {
                         if (tabItem is VExpenseInvoiceTabItem

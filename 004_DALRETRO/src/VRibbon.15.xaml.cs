@@ -341,7 +341,7 @@ namespace DALRETRO
                     }
 
                     dtProductsCount = document.Products.Count(
-                        product => product.ProductType == VskladProductType.ДТ
+                        product => product.ProductType == VskladProductType.DTProduct
                     );
                 }
                 else
@@ -383,7 +383,7 @@ namespace DALRETRO
                     }
 
                     dtProductsCount = document.Products.Count(
-                        product => product.ProductType == VskladProductType.ДТ
+                        product => product.ProductType == VskladProductType.DTProduct
                     );
                 }
 
@@ -832,7 +832,7 @@ namespace DALRETRO
                 {
                     // Only declaration product rows are changed; other row types and rows with no
                     // visible node are skipped.
-                    if (product.ProductType == VskladProductType.ДТ)
+                    if (product.ProductType == VskladProductType.DTProduct)
                     {
                         var node = view.GetNodeByContent(product);
                         if (node != null)

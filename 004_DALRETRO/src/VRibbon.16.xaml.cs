@@ -647,7 +647,7 @@ namespace DALRETRO
 
             // Only a document whose status is LoadedToCloud is pulled from the cloud first; in any
             // other state the local copy is used as it is.
-            if (Context.SessionManager.UserSettingsManager.VskladSettings.SyncCloudEnabled && docInfo.SyncDocStatus == Domain.Enum.SyncStatus.LoadedToCloud)
+            if (Context.SessionManager.UserSettingsManager.VskladSettings.SyncCloudEnabled && docInfo.SyncDocStatus == Domain.Enum.SyncStatus.Cloud)
             {
                 AppServices.Vsklad.DocumentsManager.CloudErrorInfo cloudErrorInfo = new AppServices.Vsklad.DocumentsManager.CloudErrorInfo();
 
@@ -750,7 +750,7 @@ namespace DALRETRO
             // With cloud sync turned off, the local copy is always opened without any cloud check.
             if (Context.SessionManager.UserSettingsManager.VskladSettings.SyncCloudEnabled)
             {
-                if (docInfo.SyncDocStatus == Domain.Enum.SyncStatus.LoadedToCloud)
+                if (docInfo.SyncDocStatus == Domain.Enum.SyncStatus.Cloud)
                 {
                     BeginWaitCursor();
                     try
@@ -779,7 +779,7 @@ namespace DALRETRO
                     }
                 }
 
-                if (docInfo.SyncDocStatus == Domain.Enum.SyncStatus.NewVersionInCloud)
+                if (docInfo.SyncDocStatus == Domain.Enum.SyncStatus.NotSync)
                 {
                     AppServices.Vsklad.CloudModels.RevisionDescription revisionDescription;
 

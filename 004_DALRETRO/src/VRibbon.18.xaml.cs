@@ -209,14 +209,14 @@ namespace DALRETRO
             ReportBuilder reportBuilder;
             if (tabs.SelectedItem is VFormatDTTabItem tabItem)
             {
-                reportType = ReportType.KedenExcelReportTransit;
+                reportType = ReportType.FormatDTKedenTransit;
                 reportBuilder = new FormatDTKedenTransitReportBuilder(tabItem.FormatDT);
 
                 var emptyTnvedUnits = new List<string>();
                 // Rows are numbered 1-based in display order: plain items when ungrouped,
                 // otherwise only top-level group rows (no ParentKeyId). A row is listed when its
                 // TNVED unit differs by name from its own unit and no TNVED quantity was given.
-                if (tabItem.FormatDT.GroupingType == FormatDTGroupType.NotGroup)
+                if (tabItem.FormatDT.GroupingType == FormatDTGroupType.UnGroup)
                 {
                     emptyTnvedUnits = tabItem.FormatDT.Items
                         .Select((item, index) => new { Product = item, Index = index })
@@ -388,7 +388,7 @@ namespace DALRETRO
                     MessageBoxImage.Question) == MessageBoxResult.Yes)
                     {
                         Window win = new ImportPurchaseInvoicesWindow(openFileDialog.FileNames, false,
-                            DocType.CSReceiptFromCustoms, forceBackup)
+                            DocType.CSReceipt, forceBackup)
                         {
                             Owner = WindowHelper.GetWindow(this)
                         };

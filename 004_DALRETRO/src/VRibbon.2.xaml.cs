@@ -467,7 +467,7 @@ namespace DALRETRO
             bToolbarSaveSpecification.IsVisible = true;
             // The save button is always shown but stays disabled without write rights on the
             // specification licence.
-            bToolbarSaveSpecification.IsEnabled = Context.AllowLic(LicItem.addDocSpecification, LicOper.write);
+            bToolbarSaveSpecification.IsEnabled = Context.AllowLic(LicItem.addDocSpecification, LicOper.Write);
             pageSpecificationDocument.IsVisible = true;
             pageSpecificationService.IsVisible = true;
             pageSpecificationReports.IsVisible = true;
@@ -489,12 +489,12 @@ namespace DALRETRO
             {
                 bToolbarSaveFSExpense.IsVisible = true;
                 // The FS expense save button is checked against the FormatDT licence item as well.
-                bToolbarSaveFSExpense.IsEnabled = Context.AllowLic(LicItem.addDocFormatDT, LicOper.write);
+                bToolbarSaveFSExpense.IsEnabled = Context.AllowLic(LicItem.addDocFormatDT, LicOper.Write);
             }
             else
             {
                 bToolbarSaveFormatDT.IsVisible = true;
-                bToolbarSaveFormatDT.IsEnabled = Context.AllowLic(LicItem.addDocFormatDT, LicOper.write);
+                bToolbarSaveFormatDT.IsEnabled = Context.AllowLic(LicItem.addDocFormatDT, LicOper.Write);
             }
             pageFormatDTDocument.IsVisible = true;
             pageFormatDTService.IsVisible = true;

@@ -566,7 +566,7 @@ namespace DALRETRO
                 doc = Context.LoadFormatDt(doc);
                 // An ExportCSExpense document needs the tab built in its CS-expense mode; every
                 // other type uses the default.
-                Components.FormatDTComponents.VFormatDTTabItem tab = AddFormatDTTabItem(doc.DocHeader.DocType == DocType.ExportCSExpense);
+                Components.FormatDTComponents.VFormatDTTabItem tab = AddFormatDTTabItem(doc.DocHeader.DocType == DocType.CSExpense);
                 // The copy is deferred until the dispatcher is idle so the new tab can render
                 // first. The delegate runs after this method returns: after EndWaitCursor and
                 // after the menu closes. An exception inside it is not covered by this

@@ -161,7 +161,7 @@ namespace DALRETRO
         {
             // The first flag is true only for the XiFile document type; every other FormatDt opens
             // with it false.
-            VFormatDTTabItem tab = AddFormatDTTabItem(formatDT.DocHeader.DocType == Domain.Enum.DocType.XiFile, false);
+            VFormatDTTabItem tab = AddFormatDTTabItem(formatDT.DocHeader.DocType == Domain.Enum.DocType.CSExpense, false);
 
             Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ApplicationIdle, new Action(() =>
             {

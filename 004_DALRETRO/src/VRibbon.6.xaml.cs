@@ -220,7 +220,7 @@ namespace DALRETRO
                     {
                         // This enumerates SelectedDocuments again rather than reusing docHeaders,
                         // so it acts on whatever is selected at this moment.
-                        await Context.DeleteDocumentsToTrashAsync(vDocumentsManager.SelectedDocuments.Select(x => x.Document).ToList(), Domain.Enum.DocType.FormatDT);
+                        await Context.DeleteDocumentsToTrashAsync(vDocumentsManager.SelectedDocuments.Select(x => x.Document).ToList(), Domain.Enum.DocType.FormatDTDocument);
                     }
                     finally
                     {
@@ -339,23 +339,23 @@ namespace DALRETRO
                 // variants share one counter.
                 switch(fDt.GroupingType)
                 {
-                    case Domain.Enum.FormatDTGroupType.NotGroup:
-                    case Domain.Enum.FormatDTGroupType.NotGroup_EEU:
+                    case Domain.Enum.FormatDTGroupType.UnGroup:
+                    case Domain.Enum.FormatDTGroupType.None:
                         Metrics.Inc("dalretro_formatdt_ungroup");
                         break;
-                    case Domain.Enum.FormatDTGroupType.GroupByTnvd:
+                    case Domain.Enum.FormatDTGroupType.Tnved:
                         Metrics.Inc("dalretro_formatdt_group_tnved");
                         break;
-                    case Domain.Enum.FormatDTGroupType.GroupByTnvd_Annex_1:
+                    case Domain.Enum.FormatDTGroupType.TnvedAndAnnex1:
                         Metrics.Inc("dalretro_formatdt_group_tnved_annex1");
                         break;
-                    case Domain.Enum.FormatDTGroupType.GroupByAttribute:
+                    case Domain.Enum.FormatDTGroupType.UseGroupAttribute:
                         Metrics.Inc("dalretro_formatdt_group_attr");
                         break;
-                    case Domain.Enum.FormatDTGroupType.GroupByAttribute_Annex_1:
+                    case Domain.Enum.FormatDTGroupType.UseGroupAttributeAndAnnex1:
                         Metrics.Inc("dalretro_formatdt_group_attr_annex1");
                         break;
-                    case Domain.Enum.FormatDTGroupType.GroupByListDistinct:
+                    case Domain.Enum.FormatDTGroupType.WriteOffGroup:
                         Metrics.Inc("dalretro_formatdt_group_write_off");
                         break;
                 }

@@ -123,7 +123,7 @@ namespace DALRETRO
 
                 // None and FrequencyUsed keep the flat item list. Any other grouping type reads
                 // GroupItems instead, so a new grouping type lands in the else branch by default.
-                if (vFormatDTTabItem.FormatDT.GroupingType == FormatDTGroupType.None || vFormatDTTabItem.FormatDT.GroupingType == FormatDTGroupType.FrequencyUsed)
+                if (vFormatDTTabItem.FormatDT.GroupingType == FormatDTGroupType.None || vFormatDTTabItem.FormatDT.GroupingType == FormatDTGroupType.UnGroup)
                     vFormatDTTabItem.FormatDT.Items.ToList().ForEach(p => products.Add(p));
                 else
                     vFormatDTTabItem.FormatDT.GroupItems.Where(p => !p.IsVirtual).OrderBy(p => p.Position).ToList().ForEach(p => products.Add(p));
@@ -138,7 +138,7 @@ namespace DALRETRO
             {
                 var vfsTabItem = (VFSExpenseTabItem)tabs.SelectedItem;
 
-                if (vfsTabItem.FSExpense.FormatDt.GroupingType == FormatDTGroupType.None || vfsTabItem.FSExpense.FormatDt.GroupingType == FormatDTGroupType.FrequencyUsed)
+                if (vfsTabItem.FSExpense.FormatDt.GroupingType == FormatDTGroupType.None || vfsTabItem.FSExpense.FormatDt.GroupingType == FormatDTGroupType.UnGroup)
                     vfsTabItem.FSExpense.FormatDt.Items.ToList().ForEach(p => products.Add(p));
                 else
                     vfsTabItem.FSExpense.FormatDt.GroupItems.Where(p => !p.IsVirtual).OrderBy(p => p.Position).ToList().ForEach(p => products.Add(p));
@@ -356,40 +356,40 @@ namespace DALRETRO
                     // not from grid columns. Each flag adds its matching cost parameter, so
                     // turning on slots 1 and 3 adds Cost1 and Cost3 and nothing else.
                     if (formatDt.VisibleAddExpenses1)
-                        visibleRequiredParameters.Add(ParameterType.AccompanyingCustomsExpensesCost1);
+                        visibleRequiredParameters.Add(ParameterType.AddExpenses1);
 
                     if (formatDt.VisibleAddExpenses2)
-                        visibleRequiredParameters.Add(ParameterType.AccompanyingCustomsExpensesCost2);
+                        visibleRequiredParameters.Add(ParameterType.AddExpenses2);
 
                     if (formatDt.VisibleAddExpenses3)
-                        visibleRequiredParameters.Add(ParameterType.AccompanyingCustomsExpensesCost3);
+                        visibleRequiredParameters.Add(ParameterType.AddExpenses3);
 
                     if (formatDt.VisibleAddExpenses4)
-                        visibleRequiredParameters.Add(ParameterType.AccompanyingCustomsExpensesCost4);
+                        visibleRequiredParameters.Add(ParameterType.AddExpenses4);
 
                     if (formatDt.VisibleAddExpenses5)
-                        visibleRequiredParameters.Add(ParameterType.AccompanyingCustomsExpensesCost5);
+                        visibleRequiredParameters.Add(ParameterType.AddExpenses5);
 
                     if (formatDt.VisibleAddExpenses6)
-                        visibleRequiredParameters.Add(ParameterType.AccompanyingCustomsExpensesCost6);
+                        visibleRequiredParameters.Add(ParameterType.AddExpenses6);
 
                     if (formatDt.VisibleAddExpenses7)
-                        visibleRequiredParameters.Add(ParameterType.AccompanyingCustomsExpensesCost7);
+                        visibleRequiredParameters.Add(ParameterType.AddExpenses7);
 
                     if (formatDt.VisibleAddExpenses8)
-                        visibleRequiredParameters.Add(ParameterType.AccompanyingCustomsExpensesCost8);
+                        visibleRequiredParameters.Add(ParameterType.AddExpenses8);
 
                     if (formatDt.VisibleAddExpenses9)
-                        visibleRequiredParameters.Add(ParameterType.AccompanyingCustomsExpensesCost9);
+                        visibleRequiredParameters.Add(ParameterType.AddExpenses9);
 
                     if (formatDt.VisibleAddExpenses10)
-                        visibleRequiredParameters.Add(ParameterType.AccompanyingCustomsExpensesCost10);
+                        visibleRequiredParameters.Add(ParameterType.AddExpenses10);
 
                     // With no grouping, or grouping by frequency of use, the flat item list is
                     // sent. Otherwise grouped items are sent, ordered by Position. Virtual group
                     // rows are not filtered out here, unlike in bMNR_ItemClick, so the payments
                     // view gets them as well.
-                    if (formatDt.GroupingType == FormatDTGroupType.None || formatDt.GroupingType == FormatDTGroupType.FrequencyUsed)                    
+                    if (formatDt.GroupingType == FormatDTGroupType.None || formatDt.GroupingType == FormatDTGroupType.UnGroup)                    
                         formatDt.Items.ToList().ForEach(p => products.Add(p));
                     else
                         formatDt.GroupItems.OrderBy(p => p.Position).ToList().ForEach(p => products.Add(p));

@@ -538,9 +538,9 @@ namespace DALRETRO
                     // Each pass spreads one total over the rows by their QuantityTransp share, net
                     // and gross to 6 decimals and cost to 2. Three rows with quantities 1, 1 and 2
                     // and a cost of 100 receive 25, 25 and 50.
-                    allocator.Allocate(Domain.Enum.ParameterType.ReceiptedQuantity, Domain.Enum.ParameterType.QuantityTransp, 6);
-                    allocator.Allocate(Domain.Enum.ParameterType.IDocGrossQuantity, Domain.Enum.ParameterType.QuantityTransp, 6);
-                    allocator.Allocate(Domain.Enum.ParameterType.IDocCustCost, Domain.Enum.ParameterType.QuantityTransp, 2);
+                    allocator.Allocate(Domain.Enum.ParameterType.Netto, Domain.Enum.ParameterType.QtyTransp, 6);
+                    allocator.Allocate(Domain.Enum.ParameterType.Brutto, Domain.Enum.ParameterType.QtyTransp, 6);
+                    allocator.Allocate(Domain.Enum.ParameterType.InvoiceCost, Domain.Enum.ParameterType.QtyTransp, 2);
                 }
                 finally
                 {
@@ -576,11 +576,11 @@ namespace DALRETRO
                 try
                 {
                     // This mirrors the free store allocation, but the cost pass distributes
-                    // CustCost rather than IDocCustCost.
+                    // CustomsCost rather than InvoiceCost.
                     var allocator = new PurchaseInvoiceDistributor(tabItem.CSReceipt.Items);
-                    allocator.Allocate(Domain.Enum.ParameterType.ReceiptedQuantity, Domain.Enum.ParameterType.QuantityTransp, 6);
-                    allocator.Allocate(Domain.Enum.ParameterType.IDocGrossQuantity, Domain.Enum.ParameterType.QuantityTransp, 6);
-                    allocator.Allocate(Domain.Enum.ParameterType.CustCost, Domain.Enum.ParameterType.QuantityTransp, 2);
+                    allocator.Allocate(Domain.Enum.ParameterType.Netto, Domain.Enum.ParameterType.QtyTransp, 6);
+                    allocator.Allocate(Domain.Enum.ParameterType.Brutto, Domain.Enum.ParameterType.QtyTransp, 6);
+                    allocator.Allocate(Domain.Enum.ParameterType.CustomsCost, Domain.Enum.ParameterType.QtyTransp, 2);
                 }
                 finally
                 {

@@ -125,7 +125,7 @@ namespace DALRETRO
         /// </summary>
         private void RefreshTemplatesEditorSelectedProduct()
         {
-            if (mainProduct.PaymentSborAllocationAlgorithm == AllocationAlgorithm.ByWeight)
+            if (mainProduct.PaymentSborAllocationAlgorithm == AllocationAlgorithm.Brutto)
             {
                 vTemplatesEditorSelectedProduct.SetEnabledSbor(false);
                 vTemplatesEditorSelectedProduct.RefreshSborAlgorithms(true);
@@ -149,7 +149,7 @@ namespace DALRETRO
             {
                 // ToList takes a snapshot, so handlers raised by the setters below cannot change
                 // the sequence being iterated.
-                foreach (Product dtProduct in document.Products.Where(p => p.ProductType == VskladProductType.Spec || p.ProductType == VskladProductType.DT).ToList())
+                foreach (Product dtProduct in document.Products.Where(p => p.ProductType == VskladProductType.SpecificationProduct || p.ProductType == VskladProductType.DTProduct).ToList())
                 {
                     // The case strings must match the property names raised by Product and checked
                     // in p_PropertyChanged; a name that matches no case is ignored.
@@ -253,26 +253,26 @@ namespace DALRETRO
             lockSetPaymentsAllocationForAllProducts = true;
             try
             {
-                var dtProducts = document.Products.Where(p => p.ProductType == VskladProductType.Spec || p.ProductType == VskladProductType.DT).ToList();
+                var dtProducts = document.Products.Where(p => p.ProductType == VskladProductType.SpecificationProduct || p.ProductType == VskladProductType.DTProduct).ToList();
                 // For each payment kind, mainProduct gets the common value only when all Spec and
                 // DT products agree; if they differ, or there are none, it shows
-                // AllocationAlgorithm.Undefined. Example: three products with ByWeight, ByWeight
+                // AllocationAlgorithm.None. Example: three products with ByWeight, ByWeight
                 // and another method give Undefined.
-                mainProduct.PaymentSborAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentSborAllocationAlgorithm == dtProducts[0].PaymentSborAllocationAlgorithm) ? dtProducts[0].PaymentSborAllocationAlgorithm : AllocationAlgorithm.Undefined;
+                mainProduct.PaymentSborAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentSborAllocationAlgorithm == dtProducts[0].PaymentSborAllocationAlgorithm) ? dtProducts[0].PaymentSborAllocationAlgorithm : AllocationAlgorithm.None;
 
-                mainProduct.PaymentDutyAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentDutyAllocationAlgorithm == dtProducts[0].PaymentDutyAllocationAlgorithm) ? dtProducts[0].PaymentDutyAllocationAlgorithm : AllocationAlgorithm.Undefined;
+                mainProduct.PaymentDutyAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentDutyAllocationAlgorithm == dtProducts[0].PaymentDutyAllocationAlgorithm) ? dtProducts[0].PaymentDutyAllocationAlgorithm : AllocationAlgorithm.None;
 
-                mainProduct.PaymentExciseAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentExciseAllocationAlgorithm == dtProducts[0].PaymentExciseAllocationAlgorithm) ? dtProducts[0].PaymentExciseAllocationAlgorithm : AllocationAlgorithm.Undefined;
+                mainProduct.PaymentExciseAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentExciseAllocationAlgorithm == dtProducts[0].PaymentExciseAllocationAlgorithm) ? dtProducts[0].PaymentExciseAllocationAlgorithm : AllocationAlgorithm.None;
 
-                mainProduct.PaymentNDSAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentNDSAllocationAlgorithm == dtProducts[0].PaymentNDSAllocationAlgorithm) ? dtProducts[0].PaymentNDSAllocationAlgorithm : AllocationAlgorithm.Undefined;
+                mainProduct.PaymentNDSAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentNDSAllocationAlgorithm == dtProducts[0].PaymentNDSAllocationAlgorithm) ? dtProducts[0].PaymentNDSAllocationAlgorithm : AllocationAlgorithm.None;
 
-                mainProduct.PaymentSafeDutyAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentSafeDutyAllocationAlgorithm == dtProducts[0].PaymentSafeDutyAllocationAlgorithm) ? dtProducts[0].PaymentSafeDutyAllocationAlgorithm : AllocationAlgorithm.Undefined;
+                mainProduct.PaymentSafeDutyAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentSafeDutyAllocationAlgorithm == dtProducts[0].PaymentSafeDutyAllocationAlgorithm) ? dtProducts[0].PaymentSafeDutyAllocationAlgorithm : AllocationAlgorithm.None;
 
-                mainProduct.PaymentAntidempingAllocationAlgoritm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentAntidempingAllocationAlgoritm == dtProducts[0].PaymentAntidempingAllocationAlgoritm) ? dtProducts[0].PaymentAntidempingAllocationAlgoritm : AllocationAlgorithm.Undefined;
+                mainProduct.PaymentAntidempingAllocationAlgoritm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentAntidempingAllocationAlgoritm == dtProducts[0].PaymentAntidempingAllocationAlgoritm) ? dtProducts[0].PaymentAntidempingAllocationAlgoritm : AllocationAlgorithm.None;
 
-                mainProduct.PaymentSpecialAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentSpecialAllocationAlgorithm == dtProducts[0].PaymentSpecialAllocationAlgorithm) ? dtProducts[0].PaymentSpecialAllocationAlgorithm : AllocationAlgorithm.Undefined;
+                mainProduct.PaymentSpecialAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.PaymentSpecialAllocationAlgorithm == dtProducts[0].PaymentSpecialAllocationAlgorithm) ? dtProducts[0].PaymentSpecialAllocationAlgorithm : AllocationAlgorithm.None;
 
-                mainProduct.CustomsCostAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.CustomsCostAllocationAlgorithm == dtProducts[0].CustomsCostAllocationAlgorithm) ? dtProducts[0].CustomsCostAllocationAlgorithm : AllocationAlgorithm.Undefined;
+                mainProduct.CustomsCostAllocationAlgorithm = dtProducts.Count > 0 && dtProducts.All(p => p.CustomsCostAllocationAlgorithm == dtProducts[0].CustomsCostAllocationAlgorithm) ? dtProducts[0].CustomsCostAllocationAlgorithm : AllocationAlgorithm.None;
             }
             finally
             {

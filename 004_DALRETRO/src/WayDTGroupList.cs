@@ -175,40 +175,40 @@ namespace DALRETRO
         {
             WayDTGroupItem item = new WayDTGroupItem();
             item.Name = "Не объединять товары";
-            item.GroupType = FormatDTGroupType.NotGrouping;
+            item.GroupType = FormatDTGroupType.UnGroup;
             this.Add(item);
 
             item = new WayDTGroupItem();
             item.Name = "Объединение товаров по признаку группировки с учетом Приложения №1 к Решению КТС №257 от 20.05.2010 г.";
             item.Fields = new List<String>() { "Код ТН ВЭД", "Доп. код ТН ВЭД", "Страна происхождения", "Режим", "Преференция акциза", "Преференция НДС", "Преференция сбора", "Преференция пошлины", "Признак группировки", "Признак запретов", "Интеллектуальная собственность", "МНР АСТАНА-1", "Рег. номер ОИС" };
-            item.GroupType = FormatDTGroupType.BySignWithClassifier;
+            item.GroupType = FormatDTGroupType.UseGroupAttributeAndAnnex1;
             this.Add(item);
 
             item = new WayDTGroupItem();
             // Same fields as the entry above; only GroupType differs.
             item.Name = "Объединение товаров по признаку группировки";
             item.Fields = new List<String>() { "Код ТН ВЭД", "Доп. код ТН ВЭД", "Страна происхождения", "Режим", "Преференция акциза", "Преференция НДС", "Преференция сбора", "Преференция пошлины", "Признак группировки", "Признак запретов", "Интеллектуальная собственность", "МНР АСТАНА-1", "Рег. номер ОИС" };
-            item.GroupType = FormatDTGroupType.BySign;
+            item.GroupType = FormatDTGroupType.UseGroupAttribute;
             this.Add(item);
 
             item = new WayDTGroupItem();
             item.Name = "Объединение товаров по коду ТН ВЭД с учетом Приложения №1 к Решению КТС №257 от 20.05.2010 г.";
             // Same as the grouping-sign lists, minus "Признак группировки".
             item.Fields = new List<string>() { "Код ТН ВЭД", "Доп. код ТН ВЭД", "Страна происхождения", "Режим", "Преференция акциза", "Преференция НДС", "Преференция сбора", "Преференция пошлины", "Признак запретов", "Интеллектуальная собственность", "МНР АСТАНА-1", "Рег. номер ОИС" };
-            item.GroupType = FormatDTGroupType.TNVEDWithClassifier;
+            item.GroupType = FormatDTGroupType.TnvedAndAnnex1;
             this.Add(item);
 
             item = new WayDTGroupItem();
             // Same fields as the entry above; only GroupType differs.
             item.Name = "Объединение товаров по коду ТН ВЭД";
             item.Fields = new List<string>() { "Код ТН ВЭД", "Доп. код ТН ВЭД", "Страна происхождения", "Режим", "Преференция акциза", "Преференция НДС", "Преференция сбора", "Преференция пошлины", "Признак запретов", "Интеллектуальная собственность", "МНР АСТАНА-1", "Рег. номер ОИС" };
-            item.GroupType = FormatDTGroupType.TNVED;
+            item.GroupType = FormatDTGroupType.Tnved;
             this.Add(item);
 
             item = new WayDTGroupItem();
             item.Name = "Объединение товаров для списания";
             item.Fields = new List<string>() { "Код ТН ВЭД", "Вес нетто", "Вес брутто", "Фактурная стоимость" };
-            item.GroupType = FormatDTGroupType.ForWriteOff;
+            item.GroupType = FormatDTGroupType.WriteOffGroup;
             this.Add(item);
 
         }

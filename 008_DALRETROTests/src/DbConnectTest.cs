@@ -35,7 +35,7 @@ namespace DALRETRO.Tests
         {
             // Expects an import regime with code 40 in the regime catalog.
             var rec = Context.SessionManager.Catalogs.GtdRegime
-                .FindRegime(DALRETRO.Domain.Enum.GtdDirectionEnum.Imported, 40);
+                .FindRegime(DALRETRO.Domain.Enum.GtdDirectionEnum.Import, 40);
             Assert.IsNotNull(rec);
             Assert.AreEqual(40, (int)rec.Code);
         }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using DALRETRO.Core;
 using DALRETRO.Domain;
@@ -69,6 +70,19 @@ namespace DALRETRO.AppServices
         }
 
         /// <summary>
+        /// Заголовки, строки которых загружены из базы (или только что записаны): у них строка,
+        /// которой нет в списке, убрана пользователем. У документов из списков (All*) строки не
+        /// загружаются, и отсутствие строк ничего не значит.
+        /// </summary>
+        private static readonly ConditionalWeakTable<DocHeader, object> headersWithRows = new ConditionalWeakTable<DocHeader, object>();
+
+        private static void MarkRowsLoaded(DocHeader header)
+        {
+            headersWithRows.Remove(header);
+            headersWithRows.Add(header, null);
+        }
+
+        /// <summary>
         /// Загруженный документ блокируется текущей сессией, если его не держит другая
         /// </summary>
         private static T Opened<T>(T document, params Func<T, DocHeader>[] headers) where T : class
@@ -77,14 +91,17 @@ namespace DALRETRO.AppServices
                 return null;
 
             foreach (var header in headers.Select(h => h(document)).Where(h => h != null))
+            {
+                MarkRowsLoaded(header);
                 LockDocument(header);
+            }
 
             return document;
         }
 
         /// <summary>
         /// Сохранение документа одной транзакцией: заголовки, сама сущность, товары; товары,
-        /// убранные из документа, удаляются. Документ, заблокированный другой сессией, не сохраняется.
+        /// убранные из загруженного документа, удаляются (у удаляемого документа — все). Документ, заблокированный другой сессией, не сохраняется.
         /// После сохранения неудалённый документ остаётся заблокированным текущей сессией.
         /// </summary>
         private static void SaveParts(params DocumentPart[] parts)
@@ -105,7 +122,8 @@ namespace DALRETRO.AppServices
                 // Rows taken out of a stored document are deleted first, in their own pass, so that
                 // the rows loaded here are not tied to the header attached below.
                 var removed = 0;
-                foreach (var part in parts.Where(p => p.Header != null && p.Header.State != PersistentState.Added))
+                foreach (var part in parts.Where(p => p.Header != null && p.Header.State != PersistentState.Added &&
+                                                      (p.IsDeleted || headersWithRows.TryGetValue(p.Header, out _))))
                 {
                     var headerId = part.Header.ID;
                     var keep = part.IsDeleted ? new List<Guid>() : part.Header.Products.Select(p => p.ID).ToList();
@@ -156,7 +174,10 @@ namespace DALRETRO.AppServices
             }
 
             foreach (var part in parts.Where(p => p.Header != null && !p.IsDeleted))
+            {
+                MarkRowsLoaded(part.Header);
                 LockDocument(part.Header);
+            }
         }
 
         /// <summary>
@@ -859,6 +880,28 @@ namespace DALRETRO.AppServices
 
         #endregion
 
+        #region ===== Сопоставление МНР =====
+
+        /// <summary>
+        /// Справочник сопоставления товаров МНР: он один в базе; пока его нет, создаётся новый
+        /// </summary>
+        public static MnrProductComplianceCatalog LoadMnrProductComplianceCatalog()
+        {
+            var document = WithUnitOfWork(u => u.MnrProductComplianceRepository().GetMnrProductComplianceCatalog());
+            if (document != null)
+                return Opened(document, d => d.DocHeader);
+
+            var header = CreateHeader("Сопоставление МНР", DocType.MnrProductComplianceCatalog);
+            return new MnrProductComplianceCatalog { DocHeader = header, Items = new ProductItems(header, true) };
+        }
+
+        public static void SaveMnrProductComplianceCatalog(MnrProductComplianceCatalog document)
+        {
+            SaveParts(GetParts(document));
+        }
+
+        #endregion
+
         #region ===== Удаление и корзина =====
 
         /// <summary>
@@ -994,6 +1037,8 @@ namespace DALRETRO.AppServices
                 case FSExpense d: return new[] { Part(d, d.DocHeader) };
                 case CSReceipt d: return new[] { Part(d, d.DocHeader) };
                 case ExpressDT d: return new[] { Part(d, d.Header1), Part<ExpressDT>(null, d.Header2) };
+                // The compliance catalog has no table of its own: it is its header and rows.
+                case MnrProductComplianceCatalog d: return new[] { Part<MnrProductComplianceCatalog>(null, d.DocHeader) };
                 case DocHeader h: return new[] { Part<DocHeader>(null, h) };
                 default:
                     throw new ArgumentException($"Неизвестный вид документа: {document.GetType().Name}", nameof(document));

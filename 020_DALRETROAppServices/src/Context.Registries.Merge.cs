@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DALRETRO.Domain.Models.Documents;
+using Sector.Registry.Extensions;
 using DALRETRO.Domain.Enum;
 
 namespace DALRETRO.AppServices
@@ -41,8 +42,20 @@ namespace DALRETRO.AppServices
                         continue;
                     }
 
-                    MergeCSReceiptWithDt(target, source, parameters, skipNonEmptyValues);
+                    // A declaration that cannot be paired is refused before anything changes.
+                    string refusal = MergeCSReceiptWithDt(target, source, parameters, skipNonEmptyValues);
+                    if (refusal != null)
+                    {
+                        item.Message = refusal;
+                        continue;
+                    }
+                    // A posted receipt carries its values into the registry parties, so it is
+                    // taken out of the registry and posted again; the remains are recalculated
+                    // once at the end.
+                    bool isHeld = target.IsHeld == true;
+                    if (isHeld) CSRegistry.CSRegistryContext.UnPoolStackCSReceipt(target, true);
                     SaveCSReceipt(target);
+                    if (isHeld) CSRegistry.CSRegistryContext.PoolStackCSReceiptV2(target, true);
 
                     item.DocumentID = target.ID;
                     item.IsOK = true;
@@ -58,9 +71,12 @@ namespace DALRETRO.AppServices
             if (minDate != null)
             {
                 progress?.RefreshStep("Пересчет остатков...");
-                CSRegistry.CSRegistryContext.RecalcAllRemains(minDate.Value, null);
+                CSRegistry.CSRegistryContext.RecalcAllRemains(minDate.Value.EndMonth(), progress == null ? null : new RefreshProgress(progress));
             }
-            progress?.Refresh(100);
+            else
+            {
+                progress?.Refresh(100);
+            }
 
             return result;
         }
@@ -143,7 +159,7 @@ namespace DALRETRO.AppServices
                     {
                         merged++;
                         if (MergeFSExpenseWithDt(target, source, skipNonEmptyValues))
-                            SaveFSExpense(target, true, false);
+                            SaveFSExpense(target, false, false);
                         item.DocumentID = target.ID;
                     }
 
@@ -210,6 +226,24 @@ namespace DALRETRO.AppServices
                         && d.DocHeader.Products.Any(p => numDTs.Contains(p.FSNumDT) && p.FSDateWriteOff >= begin && p.FSDateWriteOff < end))
                     .Select(d => repository.GetDocumentByIdForXD3Merge(d.ID))
                     .ToList();
+            }
+        }
+
+        /// <summary>
+        /// Passes the percent of the registry recalculation to the import progress as it comes.
+        /// </summary>
+        private class RefreshProgress : IProgress<double>
+        {
+            private readonly IProgressImportPurchaseInvoice progress;
+
+            public RefreshProgress(IProgressImportPurchaseInvoice progress)
+            {
+                this.progress = progress;
+            }
+
+            public void Report(double value)
+            {
+                progress.Refresh((int)Math.Round(value));
             }
         }
     }

@@ -254,8 +254,18 @@ namespace DALRETRO.AppServices
             }
         }
 
-        private static void MergeCSReceiptWithDt(CSReceipt target, CSReceipt source, List<MergeParameterType> parameters, bool skipNonEmptyValues)
+        /// <summary>
+        /// Merges the chosen fields of a declaration into a receipt, product by product: a goods
+        /// row and a 31.1 row are paired by their role, goods number and article. Returns null, or
+        /// the reason the declaration cannot be merged (then the receipt is left untouched).
+        /// </summary>
+        private static string MergeCSReceiptWithDt(CSReceipt target, CSReceipt source, List<MergeParameterType> parameters, bool skipNonEmptyValues)
         {
+            var targetKeys = target.Items.Select(CSReceiptMergeKey).OrderBy(k => k, StringComparer.Ordinal).ToList();
+            var sourceKeys = source.Items.Select(CSReceiptMergeKey).OrderBy(k => k, StringComparer.Ordinal).ToList();
+            if (!targetKeys.SequenceEqual(sourceKeys))
+                return "В ДТ и в приходе различается набор артикулов товаров";
+
             if (parameters.Contains(MergeParameterType.Consignor)
                 && !string.IsNullOrWhiteSpace(source.Consignor)
                 && !(skipNonEmptyValues && !string.IsNullOrWhiteSpace(target.Consignor)))
@@ -266,19 +276,23 @@ namespace DALRETRO.AppServices
                 && !(skipNonEmptyValues && target.Currency != null))
                 target.Currency = source.Currency;
 
-            var sourceParents = source.Items.Where(p => p.ParentKeyId == null).ToList();
-            foreach (var targetParent in target.Items.Where(p => p.ParentKeyId == null).ToList())
+            var sourceByKey = source.Items.GroupBy(CSReceiptMergeKey).ToDictionary(g => g.Key, g => g.OrderBy(p => p.OrderView).ToList());
+            foreach (var group in target.Items.GroupBy(CSReceiptMergeKey))
             {
-                var sourceParent = sourceParents.FirstOrDefault(p => p.FSGoodyNum == targetParent.FSGoodyNum);
-                if (sourceParent == null) continue;
-
-                MergeSelectedCSReceiptProductFields(targetParent, sourceParent, parameters, skipNonEmptyValues);
-
-                var sourceChildren = GetChildren(source.Items, sourceParent);
-                var targetChildren = GetChildren(target.Items, targetParent);
-                for (int i = 0; i < targetChildren.Count && i < sourceChildren.Count; i++)
-                    MergeSelectedCSReceiptProductFields(targetChildren[i], sourceChildren[i], parameters, skipNonEmptyValues);
+                var sourceProducts = sourceByKey[group.Key];
+                int i = 0;
+                foreach (var targetProduct in group.OrderBy(p => p.OrderView))
+                    MergeSelectedCSReceiptProductFields(targetProduct, sourceProducts[i++], parameters, skipNonEmptyValues);
             }
+            return null;
+        }
+
+        /// <summary>
+        /// The business key of a receipt row: goods row (P) or 31.1 row (C), goods number, article.
+        /// </summary>
+        private static string CSReceiptMergeKey(Product product)
+        {
+            return (product.ParentKeyId == null ? "P" : "C") + ":" + product.FSGoodyNum + ":" + (product.ArticleDT ?? string.Empty).Trim().ToUpperInvariant();
         }
 
         #endregion

@@ -26,17 +26,12 @@ namespace DALRETRO.AppServices
         /// </summary>
         public const string UdlFileName = "default.udl";
 
-        /// <summary>
-        /// Версия структуры образа справочников SQLite, с которой работает программа
-        /// </summary>
-        private const int SqliteDbStructVersion = 7;
-
         #region ===== Сессия =====
 
         /// <summary>
         /// Сессия работы с базой данных
         /// </summary>
-        public static SessionManager SessionManager { get; private set; }
+        public static SessionManager SessionManager { get; internal set; }
 
         /// <summary>
         /// Текущий пользователь (null до входа)
@@ -65,12 +60,16 @@ namespace DALRETRO.AppServices
             catch (Exception ex)
             {
                 exception = ex;
-                session.Disconnect();
+                // Disconnect also stops the ping thread of every session; without a connection
+                // there is nothing to close.
+                if (session.Connection != null)
+                    session.Disconnect();
                 return false;
             }
 
             SessionManager = session;
             gridLayoutManager = null;
+            rights = null;
             return true;
         }
 
@@ -82,6 +81,7 @@ namespace DALRETRO.AppServices
             if (SessionManager == null || !SessionManager.IsConnected)
                 throw new Exception("Нет подключения к базе данных");
 
+            rights = null;
             return SessionManager.UserManager.Login(userName, password);
         }
 
@@ -139,23 +139,31 @@ namespace DALRETRO.AppServices
             if (user.IsAdmin())
                 return true;
 
-            var roleIds = (user.RoleLinks ?? new List<RoleLink>()).Select(r => r.RoleID).ToList();
-            if (roleIds.Count == 0)
-                return false;
+            return GetUserRights(user).Contains(item + "." + oper);
+        }
 
-            var className = item.ToString();
-            var actionName = oper.ToString();
+        private static Guid rightsUserId;
+        private static HashSet<string> rights;
+
+        /// <summary>
+        /// Действия, данные ролям пользователя, в виде "Класс.Действие"; читаются один раз на пользователя
+        /// </summary>
+        private static HashSet<string> GetUserRights(User user)
+        {
+            if (rights != null && rightsUserId == user.ID)
+                return rights;
+
+            var roleIds = (user.RoleLinks ?? new List<RoleLink>()).Select(r => r.RoleID).ToList();
             using (var unitOfWork = SessionManager.UnitOfWork())
             {
-                var classIds = unitOfWork.GenericRepository<Class>().GetAll(c => c.Name == className).Select(c => c.ID).ToList();
-                if (classIds.Count == 0)
-                    return false;
+                var actionIds = unitOfWork.GenericRepository<ActionLink>().GetAll(l => roleIds.Contains(l.RoleID)).Select(l => l.ActionID).ToList();
+                var actions = unitOfWork.GenericRepository<DALRETRO.Domain.Models.Authorize.Rights.Action>().GetAll(a => actionIds.Contains(a.ID)).ToList();
+                var classIds = actions.Select(a => a.ClassID).Distinct().ToList();
+                var classes = unitOfWork.GenericRepository<Class>().GetAll(c => classIds.Contains(c.ID)).ToDictionary(c => c.ID, c => c.Name);
 
-                var actionIds = unitOfWork.GenericRepository<DALRETRO.Domain.Models.Authorize.Rights.Action>()
-                    .GetAll(a => classIds.Contains(a.ClassID) && a.Name == actionName).Select(a => a.ID).ToList();
-
-                return unitOfWork.GenericRepository<ActionLink>()
-                    .GetAll(l => roleIds.Contains(l.RoleID) && actionIds.Contains(l.ActionID)).Any();
+                rights = new HashSet<string>(actions.Where(a => classes.ContainsKey(a.ClassID)).Select(a => classes[a.ClassID] + "." + a.Name));
+                rightsUserId = user.ID;
+                return rights;
             }
         }
 
@@ -318,10 +326,23 @@ namespace DALRETRO.AppServices
             return LicContext.LicenseData.IsAllowCatSync;
         }
 
+        /// <summary>
+        /// Версия структуры образа справочников SQLite: образа сессии, а пока он не выбран — та,
+        /// что записана в базе (свойство SqliteDbStructVer); 0, если неизвестна
+        /// </summary>
         public static int GetSqliteDbStructVersion()
         {
-            return SqliteDbStructVersion;
+            if (SessionManager == null)
+                return 0;
+
+            if (SessionManager.CatalogsImageStructVersion > 0)
+                return SessionManager.CatalogsImageStructVersion;
+
+            int version;
+            return SessionManager.IsConnected && int.TryParse(DbProperties.GetValue(SqliteDbStructVersionProperty), out version) ? version : 0;
         }
+
+        private const string SqliteDbStructVersionProperty = "SqliteDbStructVer";
 
         /// <summary>
         /// Каталог программы

@@ -36,7 +36,7 @@ namespace DALRETRO.CommonControls
         }
         public void UpdateEECMode(bool isEECMode)
         {
-            var unitType = isEECMode ? UnitTypeEnum.EEC : UnitTypeEnum.General;
+            var unitType = isEECMode ? UnitTypeEnum.EEC : UnitTypeEnum.Origin;
             FilterCriteria = new BinaryOperator("Type", unitType, BinaryOperatorType.Equal);
         }
 
@@ -169,7 +169,7 @@ namespace DALRETRO.CommonControls
 		}
 		public void UpdateEECMode(bool isEECMode)
 		{
-			var unitType = isEECMode ? UnitTypeEnum.EEC : UnitTypeEnum.General;
+			var unitType = isEECMode ? UnitTypeEnum.EEC : UnitTypeEnum.Origin;
 			FilterCriteria = new BinaryOperator("Type", unitType, BinaryOperatorType.Equal);
 		}
 

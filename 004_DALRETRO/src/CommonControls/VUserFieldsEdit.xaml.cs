@@ -76,7 +76,7 @@ namespace DALRETRO.CommonControls
                             Source = obj
                         });
                         break;
-                    case UserColumnType.Integer:
+                    case UserColumnType.Int:
                         // The numeric editors bind NumericValue instead of EditValue.
                         // AllowNullInput lets the user clear the field to null.
                         border2.Child = new VIntEdit
@@ -106,7 +106,7 @@ namespace DALRETRO.CommonControls
                             Source = obj
                         });
                         break;
-                    case UserColumnType.Date:
+                    case UserColumnType.DateTime:
                         // The fixed width and left alignment stop the date editor from stretching
                         // across the whole column.
                         border2.Child = new VDateEdit

@@ -69,11 +69,11 @@ namespace DALRETRO.ExpressionEditors
             switch (mode)
             {
                 case ExpressionEditorMode.GoodsTS:
-                    AddToDictGoodsTS(ParameterType.GoodsName, "Полное наименование товара");
-                    AddToDictGoodsTS(ParameterType.GoodsShortName);
-                    AddToDictGoodsTS(ParameterType.InsurerNonResidentInspectionArticles);
-                    AddToDictGoodsTS(ParameterType.GoodsManufacturerCode);
-                    AddToDictGoodsTS(ParameterType.GoodsArticle);
+                    AddToDictGoodsTS(ParameterType.Name, "Полное наименование товара");
+                    AddToDictGoodsTS(ParameterType.ShortName);
+                    AddToDictGoodsTS(ParameterType.ArticleDT);
+                    AddToDictGoodsTS(ParameterType.Manufacturer);
+                    AddToDictGoodsTS(ParameterType.Article);
                     // The combo is filled from the dictionary's Values, and OK maps SelectedIndex
                     // back through Keys.ToList(). This relies on the two sequences keeping the
                     // same order, which holds for a dictionary that only ever has entries added.
@@ -210,24 +210,24 @@ namespace DALRETRO.ExpressionEditors
                         
                         switch (paramTS)
                         {
-                            case ParameterType.GoodsName:
+                            case ParameterType.Name:
                                 product.Name = val;
                                 break;
-                            case ParameterType.GoodsShortName:
+                            case ParameterType.ShortName:
                                 product.ShortName = val;
                                 break;
                             // TnvedCode is never offered in the combo, so this branch is not
                             // reached from this dialog.
-                            case ParameterType.GoodsTnvedCode:
+                            case ParameterType.TnvedCode:
                                 product.TnvedCode = val;
                                 break;
-                            case ParameterType.InsurerNonResidentInspectionArticles:
+                            case ParameterType.ArticleDT:
                                 product.ArticleDT = val;
                                 break;
-                            case ParameterType.GoodsManufacturerCode:
+                            case ParameterType.Manufacturer:
                                 product.Manufacturer = val;
                                 break;
-                            case ParameterType.GoodsArticle:
+                            case ParameterType.Article:
                                 product.Article = val;
                                 break;
                         }

@@ -204,7 +204,7 @@ namespace DALRETRO.Import
 			DevExpress.Xpf.Bars.BarSubItem itemSizeGroup = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Характеристики" };
 			this.AddMenuItem(itemSizeGroup, ParameterType.Sign, "", 0);
 			this.AddMenuItem(itemSizeGroup, ParameterType.Article, "", 0);
-			this.AddMenuItem(itemSizeGroup, ParameterType.Model, "", 0);
+			this.AddMenuItem(itemSizeGroup, ParameterType.ProductModel, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemSizeGroup);
 
 			this.AddChooserUserFields();
@@ -221,7 +221,7 @@ namespace DALRETRO.Import
 			this.AddMenuItem(this.view, ParameterType.Manufacturer);
 			this.AddMenuItem(this.view, ParameterType.GoodsQuantityUom);
 			this.AddMenuItem(this.view, ParameterType.Sign);
-			this.AddMenuItem(this.view, ParameterType.Model);
+			this.AddMenuItem(this.view, ParameterType.ProductModel);
 			this.AddMenuItem(this.view, ParameterType.Article);
 			this.AddMenuItem(this.view, ParameterType.Marking);
 
@@ -348,7 +348,7 @@ namespace DALRETRO.Import
 			this.view.ColumnMenuCustomizations.Add(itemWeightGroup);
 
 			DevExpress.Xpf.Bars.BarSubItem itemSizeGroup = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Характеристики" };
-			this.AddMenuItem(itemSizeGroup, ParameterType.Model, "", 0);
+			this.AddMenuItem(itemSizeGroup, ParameterType.ProductModel, "", 0);
 			this.AddMenuItem(itemSizeGroup, ParameterType.GoodsCode, "", 0);
 			this.AddMenuItem(itemSizeGroup, ParameterType.GoodsPrice, "", 0);
 			this.AddMenuItem(itemSizeGroup, ParameterType.GoodsSum, "", 0);

@@ -647,13 +647,13 @@ namespace DALRETRO.Import
                 if (column.ParameterInfo == null) continue;
                 switch (column.ParameterInfo.ParameterType)
                 {
-                    case ParameterType.PresentedDocumentsCode:
+                    case ParameterType.PresentedDocumentCode:
                         codeColumn = column;
                         break;
-                    case ParameterType.PresentedDocumentsName:
+                    case ParameterType.PresentedDocumentName:
                         nameColumn = column;
                         break;
-                    case ParameterType.PresentedDocumentsNumber:
+                    case ParameterType.PresentedDocumentNumber:
                         numberColumn = column;
                         break;
                 }

@@ -121,7 +121,7 @@ namespace DALRETRO.Import
             List<string> fieldList = new List<string>();
             foreach (ExDataColumn col in dataTable.Columns)
             {
-                if (col.ParameterInfo == null || col.ParameterInfo.ParameterType == ParameterType.String)
+                if (col.ParameterInfo == null || col.ParameterInfo.ParameterType == ParameterType.None)
                 {
                     fieldList.Add(String.Format("[{0}]", col.ColumnName));
                 }

@@ -156,8 +156,8 @@ namespace DALRETRO.MNR
             // Only Direction 2 maps to ToCU. Every other value, including unknown ones, maps to
             // FromCU.
             var direction = regime.GtdRegime != null && regime.GtdRegime.Direction == 2
-            ? GtdDirectionEnum.ToCU
-            : GtdDirectionEnum.FromCU;
+            ? GtdDirectionEnum.Export
+            : GtdDirectionEnum.Import;
 
             var codeGtdRegime = regime.GtdRegime.Code.ToString();
             // The result is kept for the export, which saves this list rather than rerunning the
@@ -379,19 +379,19 @@ namespace DALRETRO.MNR
                 MNRGroupType groupType;
                 if (rbNone.IsChecked == true)
                 {
-                    groupType = MNRGroupType.NoGroup;
+                    groupType = MNRGroupType.None;
                 }
                 else if (rbCodeMera.IsChecked == true)
                 {
-                    groupType = MNRGroupType.GroupByCodeMera;
+                    groupType = MNRGroupType.CodeMera;
                 }
                 else if (rbResolution.IsChecked == true)
                 {
-                    groupType = MNRGroupType.GroupByResolution;
+                    groupType = MNRGroupType.Resolution;
                 }
                 else if (rbProduct.IsChecked == true)
                 {
-                    groupType = MNRGroupType.GroupByProduct;
+                    groupType = MNRGroupType.Product;
                 }
                 else
                 {

@@ -158,7 +158,7 @@ namespace DALRETRO.ProductCatalog
                     gridColumn.Width = 120.0;
                     gridColumn.Name = "clmArticle";
                     break;
-                case ParameterType.ManufacturerName:
+                case ParameterType.Manufacturer:
                     {
                         // Both paths point at ManufacturerObject.Name, so the two rows of a
                         // differing manufacturer cell show the same value. The plain cell also
@@ -171,7 +171,7 @@ namespace DALRETRO.ProductCatalog
                         gridColumn.Name = "clmManufacturer";
                         break;
                     }
-                case ParameterType.Model:
+                case ParameterType.ProductModel:
                     cellDataTemplate = CreateEqualCellTemplate("RowData.Row.Product.Model");
                     cellModifiedDataTemplate = CreateDifferentCellTemplate("RowData.Row.Product.Model", "RowData.Row.ProductCatalog.Model");
                     gridColumn.Header = new HeaderObj
@@ -183,7 +183,7 @@ namespace DALRETRO.ProductCatalog
                     gridColumn.Name = "clmModel";
                     gridColumn.HeaderTemplate = headerTemplate;
                     break;
-                case ParameterType.Brand:
+                case ParameterType.ProductBrand:
                     cellDataTemplate = CreateEqualCellTemplate("RowData.Row.Product.Brand");
                     cellModifiedDataTemplate = CreateDifferentCellTemplate("RowData.Row.Product.Brand", "RowData.Row.ProductCatalog.Brand");
                     gridColumn.Width = 160.0;
@@ -334,7 +334,7 @@ namespace DALRETRO.ProductCatalog
                 AllowAutoFilter = false
             });
             grid.Columns.Add(CreateColumn(ParameterType.Article));
-            grid.Columns.Add(CreateColumn(ParameterType.ManufacturerName));
+            grid.Columns.Add(CreateColumn(ParameterType.Manufacturer));
             grid.Columns.Add(CreateColumn(ParameterType.ArticleDT));
             grid.Columns.Add(CreateColumn(ParameterType.TnvedCode));
             grid.Columns.Add(CreateColumn(ParameterType.DopCode));
@@ -344,8 +344,8 @@ namespace DALRETRO.ProductCatalog
             if (productCatalogMode == ProductCatalogMode.FormatDT)
             {
                 grid.Columns.Add(CreateColumn(ParameterType.GoodyName));
-                grid.Columns.Add(CreateColumn(ParameterType.Model));
-                grid.Columns.Add(CreateColumn(ParameterType.Brand));
+                grid.Columns.Add(CreateColumn(ParameterType.ProductModel));
+                grid.Columns.Add(CreateColumn(ParameterType.ProductBrand));
                 grid.Columns.Add(CreateColumn(ParameterType.Trademark));
             }
             DataTemplate headerTemplate = (DataTemplate)grid.FindResource("headerTmp");
@@ -365,7 +365,7 @@ namespace DALRETRO.ProductCatalog
                 userFieldColumn.Width = 120.0;
                 userFieldColumn.Tag = new ColumnInfo
                 {
-                    ParameterType = ParameterType.NomenclatureUserFild,
+                    ParameterType = ParameterType.UserField,
                     UserFieldName = userFieldSettings.FieldName,
                     UserFieldType = userFieldSettings.FieldType
                 };
@@ -632,7 +632,7 @@ namespace DALRETRO.ProductCatalog
                             flag = false;
                         }
                     }
-                    if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.Model))
+                    if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.ProductModel))
                     {
                         if (lst.All((ProductCatalogAggregate a) => a.Product.Model == firstItem.Product.Model))
                         {
@@ -648,7 +648,7 @@ namespace DALRETRO.ProductCatalog
                             flag = false;
                         }
                     }
-                    if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.Brand))
+                    if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.ProductBrand))
                     {
                         if (lst.All((ProductCatalogAggregate a) => a.Product.Brand == firstItem.Product.Brand))
                         {
@@ -758,7 +758,7 @@ namespace DALRETRO.ProductCatalog
                     // its columns from Context.GetUserFields.
                     foreach (UserFieldSettings userField in UserFieldsHelper.ConfigurationManager.Settings)
                     {
-                        if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.NomenclatureUserFild && a.UserFieldName == userField.FieldName))
+                        if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.UserField && a.UserFieldName == userField.FieldName))
                         {
                             if (lst.All((ProductCatalogAggregate a) => UserFieldsHelper.IsEqualUserField(firstItem.Product.UserFieldsObject, a.Product.UserFieldsObject, userField.FieldName)))
                             {
@@ -908,7 +908,7 @@ namespace DALRETRO.ProductCatalog
                             showMessage = true;
                         }
                         break;
-                    case ParameterType.Model:
+                    case ParameterType.ProductModel:
                         if (lst.All((ProductCatalogAggregate a) => a.Product.Model == firstItem.Product.Model))
                         {
                             firstItem.ProductCatalog.Model = firstItem.Product.Model;
@@ -922,7 +922,7 @@ namespace DALRETRO.ProductCatalog
                             showMessage = true;
                         }
                         break;
-                    case ParameterType.Brand:
+                    case ParameterType.ProductBrand:
                         if (lst.All((ProductCatalogAggregate a) => a.Product.Brand == firstItem.Product.Brand))
                         {
                             firstItem.ProductCatalog.Brand = firstItem.Product.Brand;
@@ -1022,7 +1022,7 @@ namespace DALRETRO.ProductCatalog
                             showMessage = true;
                         }
                         break;
-                    case ParameterType.NomenclatureUserFild:
+                    case ParameterType.UserField:
                         // The loop covers every user field, not only this column's, so one header
                         // button syncs all agreeing user fields.
                         foreach (UserFieldSettings userField in UserFieldsHelper.ConfigurationManager.Settings)
@@ -1081,7 +1081,7 @@ namespace DALRETRO.ProductCatalog
                         i.Product.ArticleDT = i.ProductCatalog.ArticleDT;
                     });
                     break;
-                case ParameterType.ManufacturerName:
+                case ParameterType.Manufacturer:
                     list.ForEach(delegate (ProductCatalogAggregate i)
                     {
                         // This copies the Manufacturer property only. Dead code for now: Article
@@ -1090,13 +1090,13 @@ namespace DALRETRO.ProductCatalog
                         i.Product.Manufacturer = i.ProductCatalog.Manufacturer;
                     });
                     break;
-                case ParameterType.Model:
+                case ParameterType.ProductModel:
                     list.ForEach(delegate (ProductCatalogAggregate i)
                     {
                         i.Product.Model = i.ProductCatalog.Model;
                     });
                     break;
-                case ParameterType.Brand:
+                case ParameterType.ProductBrand:
                     list.ForEach(delegate (ProductCatalogAggregate i)
                     {
                         i.Product.Brand = i.ProductCatalog.Brand;
@@ -1143,7 +1143,7 @@ namespace DALRETRO.ProductCatalog
                         i.Product.GoodyName = i.ProductCatalog.GoodyName;
                     });
                     break;
-                case ParameterType.NomenclatureUserFild:
+                case ParameterType.UserField:
                     // Unlike the down direction, only this column's user field is copied.
                     list.ForEach(delegate (ProductCatalogAggregate i)
                     {
@@ -1179,7 +1179,7 @@ namespace DALRETRO.ProductCatalog
             }
             // The record is marked Update so that SaveProductCatalogByID writes it as an existing
             // record.
-            productCatalogAggregate.ProductCatalog.State = PersistentState.Update;
+            productCatalogAggregate.ProductCatalog.State = PersistentState.Modified;
             productCatalogContext.SaveProductCatalogByID(productCatalogAggregate.ProductCatalog);
             Reload(document);
             OnNeedRefreshStateButtons();
@@ -1206,7 +1206,7 @@ namespace DALRETRO.ProductCatalog
             // Article and ManufacturerName cannot be excluded, because they identify the match.
             // Columns without a ColumnInfo Tag, such as the status and position columns, never
             // offer the item.
-            itemHideColumn.IsVisible = (activeColumn.Tag != null && ((ColumnInfo)activeColumn.Tag).ParameterType != ParameterType.ManufacturerName && ((ColumnInfo)activeColumn.Tag).ParameterType != ParameterType.Article);
+            itemHideColumn.IsVisible = (activeColumn.Tag != null && ((ColumnInfo)activeColumn.Tag).ParameterType != ParameterType.Manufacturer && ((ColumnInfo)activeColumn.Tag).ParameterType != ParameterType.Article);
         }
 
         private readonly ProductCatalogMode productCatalogMode;

@@ -34,11 +34,11 @@ namespace DALRETRO.ProductDocuments
 
             var types = new List<DocumentIconType>
                             {
-                                DocumentIconType.Photo,
-                                DocumentIconType.Synthesis,
-                                DocumentIconType.Certificate,
-                                DocumentIconType.Order,
-                                DocumentIconType.Other
+                                DocumentIconType.IconType1,
+                                DocumentIconType.IconType2,
+                                DocumentIconType.IconType3,
+                                DocumentIconType.IconType4,
+                                DocumentIconType.IconType5
                             };
 
             var bind = new Binding("DocumentIconType") { Source = tempDocument };
@@ -73,7 +73,7 @@ namespace DALRETRO.ProductDocuments
 
             // The state of doc at open decides the title, and bOK_Click reads it again to keep a
             // new document new.
-            Title = doc.State == PersistentState.New ? "Добавление документа" : "Правка документа";
+            Title = doc.State == PersistentState.Added ? "Добавление документа" : "Правка документа";
 
             // Hooked after the bindings are set, so loading the existing code does not fire the
             // handler and overwrite the saved name.
@@ -120,7 +120,7 @@ namespace DALRETRO.ProductDocuments
             // Confirmation is asked only for an already saved document that context reports as
             // attached; the icon is not among the compared fields, so changing only the icon never
             // asks.
-            if (temp != PersistentState.New && context.IsAttachedDocument(document))
+            if (temp != PersistentState.Added && context.IsAttachedDocument(document))
             {
                 if (document.DocumentCode != tempDocument.DocumentCode
                     || document.Number != tempDocument.Number
@@ -149,10 +149,10 @@ namespace DALRETRO.ProductDocuments
 
             // A new document stays New; any other state becomes Changed so the save treats it as
             // an update.
-            if (temp == PersistentState.New)
-                document.State = PersistentState.New;
+            if (temp == PersistentState.Added)
+                document.State = PersistentState.Added;
             else
-                document.State = PersistentState.Changed;
+                document.State = PersistentState.Modified;
 
             context.SaveDocument(document);
 

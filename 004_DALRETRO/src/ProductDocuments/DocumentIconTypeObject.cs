@@ -22,19 +22,19 @@ namespace DALRETRO.ProductDocuments
             {
                 switch (DocumentIconType)
                 {
-                    case DocumentIconType.type1:
+                    case DocumentIconType.IconType1:
                         return imgIcon1;
 
-                    case DocumentIconType.type2:
+                    case DocumentIconType.IconType2:
                         return imgIcon2;
 
-                    case DocumentIconType.type3:
+                    case DocumentIconType.IconType3:
                         return imgIcon3;
 
-                    case DocumentIconType.type4:
+                    case DocumentIconType.IconType4:
                         return imgIcon4;
 
-                    case DocumentIconType.type5:
+                    case DocumentIconType.IconType5:
                         return imgIcon5;
 
                     default:

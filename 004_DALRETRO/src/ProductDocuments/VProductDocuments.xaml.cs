@@ -77,9 +77,9 @@ namespace DALRETRO.ProductDocuments {
 
 		private List<DocumentStatusObject> GetStatusList() {
 			List<DocumentStatusObject> statusList = new List<DocumentStatusObject> {
-				new DocumentStatusObject { Status = DocumentStatus.Valid, Name = "Действующий" },
-				new DocumentStatusObject { Status = DocumentStatus.Expires, Name = "Предупреждение" },
-				new DocumentStatusObject { Status = DocumentStatus.Invalid, Name = "Просроченный документ" }
+				new DocumentStatusObject { Status = DocumentStatus.Actual, Name = "Действующий" },
+				new DocumentStatusObject { Status = DocumentStatus.Warning, Name = "Предупреждение" },
+				new DocumentStatusObject { Status = DocumentStatus.Error, Name = "Просроченный документ" }
 			};
 
 			return statusList;
@@ -87,11 +87,11 @@ namespace DALRETRO.ProductDocuments {
 
 		private List<DocumentIconTypeObject> GetIconTypeList() {
 			List<DocumentIconTypeObject> iconTypeList = new List<DocumentIconTypeObject> {
-				new DocumentIconTypeObject { DocumentIconType = DocumentIconType.Avia },
-				new DocumentIconTypeObject { DocumentIconType = DocumentIconType.Auto },
-				new DocumentIconTypeObject { DocumentIconType = DocumentIconType.Sea },
-				new DocumentIconTypeObject { DocumentIconType = DocumentIconType.Rail },
-				new DocumentIconTypeObject { DocumentIconType = DocumentIconType.Common }
+				new DocumentIconTypeObject { DocumentIconType = DocumentIconType.IconType1 },
+				new DocumentIconTypeObject { DocumentIconType = DocumentIconType.IconType2 },
+				new DocumentIconTypeObject { DocumentIconType = DocumentIconType.IconType3 },
+				new DocumentIconTypeObject { DocumentIconType = DocumentIconType.IconType4 },
+				new DocumentIconTypeObject { DocumentIconType = DocumentIconType.IconType5 }
 			};
 
 			return iconTypeList;
@@ -395,13 +395,13 @@ namespace DALRETRO.ProductDocuments {
 					gridColumn.Name = "clmManufacturer";
 					gridColumn.AutoFilterCondition = AutoFilterCondition.Contains;
 					break;
-				case ParameterType.Model:
+				case ParameterType.ProductModel:
 					gridColumn.FieldName = "Model";
 					gridColumn.Width = 120;
 					gridColumn.Name = "clmModel";
 					gridColumn.AutoFilterCondition = AutoFilterCondition.Contains;
 					break;
-				case ParameterType.Brand:
+				case ParameterType.ProductBrand:
 					gridColumn.FieldName = "Brand";
 					gridColumn.Width = 120;
 					gridColumn.Name = "clmBrand";
@@ -459,7 +459,7 @@ namespace DALRETRO.ProductDocuments {
 			gridProducts.Columns.Add(CreateColumn(ParameterType.TnvedCode));
 			gridProducts.Columns.Add(CreateColumn(ParameterType.Manufacturer));
 			gridProducts.Columns.Add(CreateColumn(ParameterType.OriginCountry));
-			gridProducts.Columns.Add(CreateColumn(ParameterType.Brand));
+			gridProducts.Columns.Add(CreateColumn(ParameterType.ProductBrand));
 
 			// User-defined fields bind through UserFieldsObject and have the auto-filter turned
 			// off. Boolean and date fields get check and date editors; other types use the default
@@ -475,8 +475,8 @@ namespace DALRETRO.ProductDocuments {
 				column.FilterPopupMode = FilterPopupMode.List;
 				column.ImmediateUpdateAutoFilter = true;
 				column.ImmediateUpdateColumnFilter = true;
-				if(userField.FieldType == UserColumnType.Boolean) column.EditSettings = new CheckEditSettings();
-				else if(userField.FieldType == UserColumnType.Date) column.EditSettings = new DateEditSettings();
+				if(userField.FieldType == UserColumnType.Bool) column.EditSettings = new CheckEditSettings();
+				else if(userField.FieldType == UserColumnType.DateTime) column.EditSettings = new DateEditSettings();
 				gridProducts.Columns.Add(column);
 			}
 

@@ -180,7 +180,7 @@ namespace DALRETRO.Report
                     // stored record, so exactly one match is allowed. A renamed template must
                     // match none. For example, renaming "Sales" to "sales" is treated as unchanged
                     // and needs one match.
-                    bool flag = (this.reportTemplate.State == PersistentState.New) ? (num == 0) : ((string.Compare(this.originalName, this.reportTemplate.Name, true) == 0) ? (num == 1) : (num == 0));
+                    bool flag = (this.reportTemplate.State == PersistentState.Added) ? (num == 0) : ((string.Compare(this.originalName, this.reportTemplate.Name, true) == 0) ? (num == 1) : (num == 0));
                     if (!flag)
                     {
                         DXMessageBox.Show(this, "Шаблон отчета с таким названием уже существует.", "Внимание!", MessageBoxButton.OK, MessageBoxImage.Exclamation);

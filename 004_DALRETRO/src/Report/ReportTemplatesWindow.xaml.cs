@@ -68,7 +68,7 @@ namespace DALRETRO.Report
         private void DoEdit(ReportTemplate reportTemplate)
         {
             ReportTemplate reportTemplateEdit;
-            if (reportTemplate.State == PersistentState.New)
+            if (reportTemplate.State == PersistentState.Added)
             {
                 reportTemplate.ReportType = this.reportType;
                 reportTemplateEdit = reportTemplate;
@@ -79,20 +79,20 @@ namespace DALRETRO.Report
                 reportTemplateEdit.Assign(reportTemplate);
                 // The copy is marked Changed so the master window treats it as an existing
                 // template; the title below still reads the original's state.
-                reportTemplateEdit.State = PersistentState.Changed;
+                reportTemplateEdit.State = PersistentState.Modified;
             }
 
             var wnd = new ReportMasterWindow(reportTemplateEdit, this.reportBuilder)
             {
                 Owner = this,
-                Title = reportTemplate.State == PersistentState.New ? "Создание нового шаблона" : "Правка шаблона",
+                Title = reportTemplate.State == PersistentState.Added ? "Создание нового шаблона" : "Правка шаблона",
             };
 
             // Nothing is saved unless the master window returns true; a cancelled new template is
             // simply dropped.
             if (wnd.ShowDialog() == true)
             {
-                if (reportTemplate.State == PersistentState.New)
+                if (reportTemplate.State == PersistentState.Added)
                 {
                     // The new template is saved before it is added to the grid, so a failing save
                     // leaves it out of the list.

@@ -222,13 +222,13 @@ namespace DALRETRO.Spr
                         ValueMember = "ID"
                     };
                     break;
-                case ParameterType.Model:
+                case ParameterType.ProductModel:
                     result.FieldName = "Model";
                     result.Width = 120;
                     result.Name = "clmModel";
                     result.EditSettings = new DevExpress.Xpf.Editors.Settings.TextEditSettings { TextWrapping = TextWrapping.Wrap };
                     break;
-                case ParameterType.Brand:
+                case ParameterType.ProductBrand:
                     result.FieldName = "Brand";
                     result.Width = 120;
                     result.Name = "clmBrand";
@@ -270,8 +270,8 @@ namespace DALRETRO.Spr
             this.grid.Columns.Add(this.CreateColumn(ParameterType.TnvedCode));
             this.grid.Columns.Add(this.CreateColumn(ParameterType.Name));
             this.grid.Columns.Add(this.CreateColumn(ParameterType.GoodyName));
-            this.grid.Columns.Add(this.CreateColumn(ParameterType.Model));
-            this.grid.Columns.Add(this.CreateColumn(ParameterType.Brand));
+            this.grid.Columns.Add(this.CreateColumn(ParameterType.ProductModel));
+            this.grid.Columns.Add(this.CreateColumn(ParameterType.ProductBrand));
 
             // Each user-defined field binds through the UserFieldsObject path. Auto-filter is
             // turned off for these columns, and only YesNo and Date types get a dedicated editor;
@@ -288,11 +288,11 @@ namespace DALRETRO.Spr
                     AllowAutoFilter = false
                 };
 
-                if (userFieldSettings.FieldType == UserColumnType.YesNo)
+                if (userFieldSettings.FieldType == UserColumnType.Bool)
                 {
                     column.EditSettings = new DevExpress.Xpf.Editors.Settings.CheckEditSettings();
                 }
-                else if (userFieldSettings.FieldType == UserColumnType.Date)
+                else if (userFieldSettings.FieldType == UserColumnType.DateTime)
                 {
                     column.EditSettings = new DevExpress.Xpf.Editors.Settings.DateEditSettings();
                 }

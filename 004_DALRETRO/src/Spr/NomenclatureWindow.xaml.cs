@@ -133,12 +133,12 @@ namespace DALRETRO.Spr
                         ValueMember = "ID"
                     };
                     break;
-                case ParameterType.Model:
+                case ParameterType.ProductModel:
                     column.FieldName = "Model";
                     column.Width = 120;
                     column.Name = "clmModel";
                     break;
-                case ParameterType.Brand:
+                case ParameterType.ProductBrand:
                     column.FieldName = "Brand";
                     column.Width = 120;
                     column.Name = "clmBrand";
@@ -189,8 +189,8 @@ namespace DALRETRO.Spr
             this.grid.Columns.Add(this.CreateColumn(ParameterType.DopCode));
             this.grid.Columns.Add(this.CreateColumn(ParameterType.Name));
             this.grid.Columns.Add(this.CreateColumn(ParameterType.GoodyName));
-            this.grid.Columns.Add(this.CreateColumn(ParameterType.Model));
-            this.grid.Columns.Add(this.CreateColumn(ParameterType.Brand));
+            this.grid.Columns.Add(this.CreateColumn(ParameterType.ProductModel));
+            this.grid.Columns.Add(this.CreateColumn(ParameterType.ProductBrand));
             this.grid.Columns.Add(this.CreateColumn(ParameterType.Trademark));
 
             var userFields = Context.GetUserFields();
@@ -207,11 +207,11 @@ namespace DALRETRO.Spr
                     AllowAutoFilter = false
                 };
 
-                if (userField.FieldType == UserColumnType.Check)
+                if (userField.FieldType == UserColumnType.Bool)
                 {
                     column.EditSettings = new CheckEditSettings();
                 }
-                else if (userField.FieldType == UserColumnType.Date)
+                else if (userField.FieldType == UserColumnType.DateTime)
                 {
                     column.EditSettings = new DateEditSettings();
                 }

@@ -61,7 +61,7 @@ namespace DALRETRO.TnvedInstructions
 
                 // The commodity code is read-only here and is shown only for reference next to the
                 // editable details.
-                case DALRETRO.Domain.Enum.ParameterType.Tnved:
+                case DALRETRO.Domain.Enum.ParameterType.TnvedCode:
                     column.Name = "clmTnved";
                     column.FieldName = "Product.TnvedCode";
                     column.Width = 110f;
@@ -161,7 +161,7 @@ namespace DALRETRO.TnvedInstructions
 
                 // Serial numbers get no explicit editor settings and so use the grid's default
                 // editor with no length limit set here.
-                case DALRETRO.Domain.Enum.ParameterType.SerialNumbers:
+                case DALRETRO.Domain.Enum.ParameterType.SerialNum:
                     column.Name = "clmSerialNumbers";
                     column.FieldName = "Product.SerialNum";
                     column.AllowSorting = DevExpress.Utils.DefaultBoolean.True;
@@ -272,14 +272,14 @@ namespace DALRETRO.TnvedInstructions
                 };
                 this.grid.Columns.Add(column);
                 this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.Position));
-                this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.Tnved));
+                this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.TnvedCode));
                 this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.Name));
                 this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.Manufacturer));
                 this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.Trademark));
                 this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.ProductBrand));
                 this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.ProductModel));
                 this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.ArticleDT));
-                this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.SerialNumbers));
+                this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.SerialNum));
                 this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.Gost));
                 this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.Grade));
                 this.grid.Columns.Add(this.CreateColumn(DALRETRO.Domain.Enum.ParameterType.Grades4403));

@@ -63,19 +63,19 @@ namespace DALRETRO.UserConfiguration
 
 			// Each list holds only the preferences of that kind valid today; a stored preference
 			// not in the list may not show as selected.
-			this.vPreferenceSbor.ItemsSource = Context.SessionManager.Catalogs.Preference.GetByKind(Domain.Enum.PreferenceKind.PreferenceSbor_10, DateTime.Today);
+			this.vPreferenceSbor.ItemsSource = Context.SessionManager.Catalogs.Preference.GetByKind(Domain.Enum.PreferenceKind.Sbor, DateTime.Today);
 			this.vPreferenceSbor.EditValue = Context.SessionManager.UserSettingsManager.FileDTSettings.PreferenceSbor;
 			this.vPreferenceSbor.EditValueChanged += vPreferenceSbor_EditValueChanged;
 
-			this.vPreferenceDuty.ItemsSource = Context.SessionManager.Catalogs.Preference.GetByKind(Domain.Enum.PreferenceKind.PreferenceDuty_2, DateTime.Today);
+			this.vPreferenceDuty.ItemsSource = Context.SessionManager.Catalogs.Preference.GetByKind(Domain.Enum.PreferenceKind.Duty, DateTime.Today);
 			this.vPreferenceDuty.EditValue = Context.SessionManager.UserSettingsManager.FileDTSettings.PreferenceDuty;
 			this.vPreferenceDuty.EditValueChanged += vPreferenceDuty_EditValueChanged;
 
-			this.vPreferenceExcise.ItemsSource = Context.SessionManager.Catalogs.Preference.GetByKind(Domain.Enum.PreferenceKind.PreferenceExcise_3, DateTime.Today);
+			this.vPreferenceExcise.ItemsSource = Context.SessionManager.Catalogs.Preference.GetByKind(Domain.Enum.PreferenceKind.Excise, DateTime.Today);
 			this.vPreferenceExcise.EditValue = Context.SessionManager.UserSettingsManager.FileDTSettings.PreferenceExcice;
 			this.vPreferenceExcise.EditValueChanged += vPreferenceExcise_EditValueChanged;
 
-			this.vPreferenceNDS.ItemsSource = Context.SessionManager.Catalogs.Preference.GetByKind(Domain.Enum.PreferenceKind.PreferenceNDS_4, DateTime.Today);
+			this.vPreferenceNDS.ItemsSource = Context.SessionManager.Catalogs.Preference.GetByKind(Domain.Enum.PreferenceKind.NDS, DateTime.Today);
 			this.vPreferenceNDS.EditValue = Context.SessionManager.UserSettingsManager.FileDTSettings.PreferenceNds;
 			this.vPreferenceNDS.EditValueChanged += vPreferenceNDS_EditValueChanged;
 

@@ -56,7 +56,7 @@ namespace DALRETRO.Vsklad
             this.sortedProducts = sortedProducts;
             // Only specification rows are previewed and written; other product types are never
             // evaluated.
-            this.specProducts = sortedProducts.Where(a => a.ProductType == VskladProductType.Specification).ToList();
+            this.specProducts = sortedProducts.Where(a => a.ProductType == VskladProductType.SpecificationProduct).ToList();
             expressionConverter = new ExpressionConverter();
             var availableColumns = GetAvailableColumns();
             eResultColumn.ItemsSource = availableColumns;

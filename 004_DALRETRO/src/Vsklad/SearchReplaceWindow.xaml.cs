@@ -175,7 +175,7 @@ namespace DALRETRO.Vsklad
         // Only Document products end the loop. This relies on sortedProducts being ordered by
         // DTProductNumber: the first Document numbered above end stops the scan, and rows before
         // it still go through the lower-bound check.
-        if (product.ProductType == VskladProductType.Document)
+        if (product.ProductType == VskladProductType.DTProduct)
         {
           if (product.DTProductNumber > end)
           {

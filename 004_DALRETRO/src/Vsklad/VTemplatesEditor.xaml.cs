@@ -35,36 +35,36 @@ namespace DALRETRO.Vsklad
             allocationAlgorithmListForCustomsCost.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Cost, Name = "Пропорционально стоимости" });
             allocationAlgorithmListForCustomsCost.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Brutto, Name = "Пропорционально весу брутто" });
             allocationAlgorithmListForCustomsCost.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Netto, Name = "Пропорционально весу нетто" });
-            allocationAlgorithmListForCustomsCost.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Equally, Name = "Равномерно" });
+            allocationAlgorithmListForCustomsCost.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Evenly, Name = "Равномерно" });
 
             allocationAlgorithmList.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Cost, Name = "Пропорционально стоимости" });
-            allocationAlgorithmList.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.CostCustoms, Name = "Пропорционально таможенной стоимости" });
+            allocationAlgorithmList.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.CustomsCost, Name = "Пропорционально таможенной стоимости" });
             allocationAlgorithmList.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Brutto, Name = "Пропорционально весу брутто" });
             allocationAlgorithmList.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Netto, Name = "Пропорционально весу нетто" });
-            allocationAlgorithmList.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Equally, Name = "Равномерно" });
+            allocationAlgorithmList.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Evenly, Name = "Равномерно" });
 
             allocationAlgorithmListForExcise.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Cost, Name = "Пропорционально стоимости" });
-            allocationAlgorithmListForExcise.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.CostCustoms, Name = "Пропорционально таможенной стоимости" });
+            allocationAlgorithmListForExcise.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.CustomsCost, Name = "Пропорционально таможенной стоимости" });
             allocationAlgorithmListForExcise.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Brutto, Name = "Пропорционально весу брутто" });
             allocationAlgorithmListForExcise.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Netto, Name = "Пропорционально весу нетто" });
-            allocationAlgorithmListForExcise.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Equally, Name = "Равномерно" });
+            allocationAlgorithmListForExcise.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Evenly, Name = "Равномерно" });
             // Volume appears only in the excise list; a product whose other payments hold Volume
             // would show an empty selection there.
-            allocationAlgorithmListForExcise.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Volume, Name = "Пропорционально объему двигателя" });
+            allocationAlgorithmListForExcise.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.EngineVolume, Name = "Пропорционально объему двигателя" });
 
             // CostBaseNDS is offered only for VAT and is placed first in its list.
-            allocationAlgorithmListForNDS.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.CostBaseNDS, Name = "Пропорционально основе начисления НДС" });
+            allocationAlgorithmListForNDS.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.AccrualBasis, Name = "Пропорционально основе начисления НДС" });
             allocationAlgorithmListForNDS.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Cost, Name = "Пропорционально стоимости" });
-            allocationAlgorithmListForNDS.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.CostCustoms, Name = "Пропорционально таможенной стоимости" });
+            allocationAlgorithmListForNDS.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.CustomsCost, Name = "Пропорционально таможенной стоимости" });
             allocationAlgorithmListForNDS.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Brutto, Name = "Пропорционально весу брутто" });
             allocationAlgorithmListForNDS.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Netto, Name = "Пропорционально весу нетто" });
-            allocationAlgorithmListForNDS.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Equally, Name = "Равномерно" });
+            allocationAlgorithmListForNDS.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Evenly, Name = "Равномерно" });
 
             allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Cost, Name = "Пропорционально стоимости в товаре ДТ" });
-            allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.CostCustoms, Name = "Пропорционально таможенной стоимости" });
+            allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.CustomsCost, Name = "Пропорционально таможенной стоимости" });
             allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Brutto, Name = "Пропорционально весу брутто" });
             allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Netto, Name = "Пропорционально весу нетто" });
-            allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Equally, Name = "Равномерно" });
+            allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Evenly, Name = "Равномерно" });
             // Quantity and CostAllProductsDT are offered only for fees.
             allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Quantity, Name = "По количеству товара" });
             allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.CostAllProductsDT, Name = "Пропорционально стоимости по всем товарам ДТ" });
@@ -93,10 +93,10 @@ namespace DALRETRO.Vsklad
             eSbor.ItemsSource = null;
             allocationAlgorithmListForSbor.Clear();
             allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Cost, Name = "Пропорционально стоимости в товаре ДТ" });
-            allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.CostCustoms, Name = "Пропорционально таможенной стоимости" });
+            allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.CustomsCost, Name = "Пропорционально таможенной стоимости" });
             allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Brutto, Name = "Пропорционально весу брутто" });
             allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Netto, Name = "Пропорционально весу нетто" });
-            allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Equally, Name = "Равномерно" });
+            allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Evenly, Name = "Равномерно" });
             allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Quantity, Name = "По количеству товара" });
             // CostAllProductsDT is offered only when the caller allows it, and it stays last so
             // the order of the other entries matches the constructor's list.

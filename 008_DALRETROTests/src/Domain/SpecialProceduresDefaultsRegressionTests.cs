@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Xml.Linq;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using DALRETRO.Domain.Models.Settings;
 using DALRETRO.Domain.Settings;
 using Microsoft.VisualStudio.TestTools.UnitTesting;

@@ -101,10 +101,10 @@ namespace DALRETRO.Tests.Domain
             // Document types other than these two are ignored without any error.
             switch (doctype)
             {
-                case DocType.Specification:
+                case DocType.SpecificDocument:
                     DeleteDoc(AppServices.Context.LoadSpecification(id));
                     break;
-                case DocType.DesctinationTemplate:
+                case DocType.FormatDTDocument:
                     DeleteDoc(AppServices.Context.LoadFormatDt(id));
                     break;
             }

@@ -309,7 +309,7 @@ namespace DALRETRO.Tests.FSRegistry
                 ParameterType.УведомлениеГодностиНомерСтроки,
                 ParameterType.УведомлениеНомерДТ,
                 ParameterType.УведомлениеСтатьяРасходаОтчета,
-                ParameterType.Артикул);
+                ParameterType.ArticleDT);
         }
 
         private FSExpense CreateExpenseFromExcelNumDTLast()
@@ -319,7 +319,7 @@ namespace DALRETRO.Tests.FSRegistry
             return CreateExpenseFromExcel(
                 ExcelNumDTLastFileName,
                 ParameterType.УведомлениеГодностиНомерСтроки,
-                ParameterType.Артикул,
+                ParameterType.ArticleDT,
                 ParameterType.УведомлениеСтатьяРасходаОтчета,
                 ParameterType.УведомлениеНомерДТ);
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using DALRETRO.AppServices;
+using DALRETRO.AppServices.Reports.STZ;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Domain.UserField;
@@ -45,7 +45,7 @@ namespace DALRETRO.Tests.FSRegistry
         private static Product AddDtProduct(ProductItems items, decimal? brutto, decimal qty)
         {
             Product product = items.Add();
-            product.ProductType = ProductType.Temporary; // Временная ДТ.
+            product.ProductType = ProductType.SimpleProduct; // Временная ДТ.
             product.KeyId = Guid.NewGuid();
             product.Brutto = brutto;
             product.QtyTransp = qty;
@@ -55,7 +55,7 @@ namespace DALRETRO.Tests.FSRegistry
         private static Product AddInvoiceProduct(ProductItems items, Product parent, decimal qty)
         {
             Product product = items.Add();
-            product.ProductType = ProductType.Purchse; // Инвойс по приобретению.
+            product.ProductType = ProductType.InvoiceProduct; // Инвойс по приобретению.
             product.KeyId = Guid.NewGuid();
             // The link to the parent is only by KeyId, so the parent must have its KeyId set
             // before children are added.

@@ -2,7 +2,7 @@ using System;
 using System.Data.SqlClient;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using DALRETRO.AppServices.FSRegistry;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;
 

@@ -28,7 +28,7 @@ namespace DALRETRO.Tests.Grouping
             // Each test uses its own format name, so data created here does not mix with the other
             // export tests in the shared database.
             FormatDt format = Context.CreateFormatDt("ElCopyBuilder_Containers");
-            format.GroupingType = FormatDTGroupType.NotGroup;
+            format.GroupingType = FormatDTGroupType.UnGroup;
 
             // Two numbers in one string, separated by a comma, must come out as one container
             // group holding two ContainerNumber elements and a quantity of 2.

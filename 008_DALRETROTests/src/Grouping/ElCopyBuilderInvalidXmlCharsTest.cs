@@ -25,7 +25,7 @@ namespace DALRETRO.Tests.Grouping
         public void Build_FieldsWithInvalidXmlChars_CreatesFileWithoutThem()
         {
             FormatDt format = Context.CreateFormatDt("ElCopyBuilder_Invalid_Xml_Chars");
-            format.GroupingType = FormatDTGroupType.NotGroup;
+            format.GroupingType = FormatDTGroupType.UnGroup;
 
             Product product = TestDomainHelper.CreateProduct(1, "8205909000");
             product.Name = "ИНСТРУМЕНТЫ РУЧНЫЕ";

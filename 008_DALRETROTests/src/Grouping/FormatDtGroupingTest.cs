@@ -8,7 +8,6 @@ using DALRETRO.AppServices.Grouping;
 using DALRETRO.Core;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models;
-using DALRETRO.Domain.Models.ContactsAndRequisites;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Tests.Domain;

@@ -105,7 +105,7 @@ namespace DALRETRO.Tests.Import
 
             // старые имена оставлены как есть
             Assert.AreEqual("Тип контейнера", Enumerations.GetEnumDescription(ParameterType.ContainerType));
-            Assert.AreEqual("Часть контейнера", Enumerations.GetEnumDescription(ParameterType.PartOfContainer));
+            Assert.AreEqual("Часть контейнера", Enumerations.GetEnumDescription(ParameterType.ContainerFullIndicator));
         }
 
         #endregion
@@ -195,8 +195,8 @@ namespace DALRETRO.Tests.Import
         [TestMethod]
         public void ParameterInfo_UnknownAndRetiredParameters_AreNotImportable()
         {
-            Assert.IsFalse(ParameterInfo.IsImportable(ParameterType.ContainerTypeLen));
-            Assert.IsFalse(ParameterInfo.IsImportable(ParameterType.ContainerHeightWidthCodes));
+            Assert.IsFalse(ParameterInfo.IsImportable(ParameterType.ContainerLength));
+            Assert.IsFalse(ParameterInfo.IsImportable(ParameterType.ContainerHeightWidth));
             Assert.IsFalse(ParameterInfo.IsImportable(ParameterType.ContainerQuantity));
             // An undefined enum value is reported as not importable instead of throwing, so
             // unknown columns in old schemas are skipped.
@@ -207,16 +207,16 @@ namespace DALRETRO.Tests.Import
             Assert.IsTrue(ParameterInfo.IsImportable(ParameterType.ContainerTypeCode));
             Assert.IsTrue(ParameterInfo.IsImportable(ParameterType.ContainerFullIndicator));
 
-            Assert.IsTrue(ParameterInfo.IsRetired(ParameterType.ContainerTypeLen));
-            Assert.IsTrue(ParameterInfo.IsRetired(ParameterType.ContainerHeightWidthCodes));
+            Assert.IsTrue(ParameterInfo.IsRetired(ParameterType.ContainerLength));
+            Assert.IsTrue(ParameterInfo.IsRetired(ParameterType.ContainerHeightWidth));
             // ContainerQuantity is not importable, yet it is not retired: the product still
             // computes it from the container list.
             Assert.IsFalse(ParameterInfo.IsRetired(ParameterType.ContainerQuantity));
             Assert.IsFalse(ParameterInfo.IsRetired(ParameterType.ContainerSizeCodes));
 
             // номера старых параметров не сдвинуты
-            Assert.AreEqual(307, (int)ParameterType.ContainerTypeLen);
-            Assert.AreEqual(308, (int)ParameterType.ContainerHeightWidthCodes);
+            Assert.AreEqual(307, (int)ParameterType.ContainerLength);
+            Assert.AreEqual(308, (int)ParameterType.ContainerHeightWidth);
             Assert.AreEqual(309, (int)ParameterType.ContainerSizeCodes);
             Assert.AreEqual(310, (int)ParameterType.ContainerTypeCode);
             Assert.AreEqual(311, (int)ParameterType.ContainerFullIndicator);
@@ -227,7 +227,7 @@ namespace DALRETRO.Tests.Import
         {
             Assert.AreEqual(258, (int)ParameterType.ContainerType);
             Assert.AreEqual(259, (int)ParameterType.ContainerNumber);
-            Assert.AreEqual(260, (int)ParameterType.PartOfContainer);
+            Assert.AreEqual(260, (int)ParameterType.ContainerFullIndicator);
 
             // вид упаковки контейнеров у товара больше не хранится - в старые схемы не подставляется
             Assert.IsFalse(ParameterInfo.IsImportable(ParameterType.ContainerType));
@@ -236,13 +236,13 @@ namespace DALRETRO.Tests.Import
             Assert.IsTrue(ParameterInfo.IsRetired(ParameterType.ContainerType));
 
             // признак часть контейнера оставлен как был
-            Assert.IsTrue(ParameterInfo.IsImportable(ParameterType.PartOfContainer));
-            Assert.IsFalse(ParameterInfo.IsRetired(ParameterType.PartOfContainer));
-            Assert.IsTrue(ParameterInfo.IsLegacy(ParameterType.PartOfContainer));
+            Assert.IsTrue(ParameterInfo.IsImportable(ParameterType.ContainerFullIndicator));
+            Assert.IsFalse(ParameterInfo.IsRetired(ParameterType.ContainerFullIndicator));
+            Assert.IsTrue(ParameterInfo.IsLegacy(ParameterType.ContainerFullIndicator));
             Assert.IsFalse(ParameterInfo.IsLegacy(ParameterType.ContainerFullIndicator));
 
             // старые поля контейнера принадлежат слоту, который задаёт код типа контейнера
-            Assert.IsTrue(ParameterInfo.HasSlots(ParameterType.PartOfContainer));
+            Assert.IsTrue(ParameterInfo.HasSlots(ParameterType.ContainerFullIndicator));
             Assert.IsFalse(ParameterInfo.HasSlots(ParameterType.ContainerType));
         }
 
@@ -255,14 +255,14 @@ namespace DALRETRO.Tests.Import
         {
             foreach (var value in new[] { "1", "да", "Да", "TRUE" })
             {
-                var cell = Validate(ParameterType.PartOfContainer, value);
+                var cell = Validate(ParameterType.ContainerFullIndicator, value);
                 Assert.AreEqual(ErrortType.Success, cell.ErrortType, value);
                 Assert.AreEqual(true, cell.ValidValue, value);
             }
 
             foreach (var value in new[] { "", "0", "нет", "false", "2" })
             {
-                var cell = Validate(ParameterType.PartOfContainer, value);
+                var cell = Validate(ParameterType.ContainerFullIndicator, value);
                 Assert.AreEqual(ErrortType.Success, cell.ErrortType, value);
                 // The legacy field treats any unrecognised value, including "2", as false without
                 // an error. The new full indicator instead rejects unknown values.
@@ -505,7 +505,7 @@ namespace DALRETRO.Tests.Import
             var containers = ContainerImportBuilder.Build(new[]
             {
                 Validate(ParameterType.ContainerNumber, "CSQU3054383, TGHU1234567"),
-                Validate(ParameterType.PartOfContainer, "1")
+                Validate(ParameterType.ContainerFullIndicator, "1")
             });
 
             Assert.AreEqual(2, containers.Count);
@@ -547,7 +547,7 @@ namespace DALRETRO.Tests.Import
             // Comparing with null returns false rather than throwing.
             Assert.IsFalse(info.IsSame(null));
             Assert.IsTrue(ParameterInfo.HasSlots(ParameterType.ContainerNumber));
-            Assert.IsFalse(ParameterInfo.HasSlots(ParameterType.GrossWeight));
+            Assert.IsFalse(ParameterInfo.HasSlots(ParameterType.Brutto));
         }
 
         [TestMethod]
@@ -696,7 +696,7 @@ namespace DALRETRO.Tests.Import
             // ("2"), the second whole ("1"). Type and size codes collapse to one value because
             // both containers share G1 and only one has K6.
             Assert.AreEqual("2, 1", product.GetValue(ParameterType.ContainerFullIndicator, "", false));
-            Assert.AreEqual("2, 1", product.GetValue(ParameterType.PartOfContainer, "", false), "в старых выражениях признак остаётся читаемым");
+            Assert.AreEqual("2, 1", product.GetValue(ParameterType.ContainerFullIndicator, "", false), "в старых выражениях признак остаётся читаемым");
         }
 
         [TestMethod]
@@ -810,8 +810,8 @@ namespace DALRETRO.Tests.Import
             var product = new Product();
             product.SetContainers(new[] { new ProductContainer { Number = "CSQU3054383", TypeCode = "G1", SizeCodes = "K6" } });
 
-            Assert.AreEqual("", product.GetValue(ParameterType.ContainerTypeLen, "", false));
-            Assert.AreEqual("", product.GetValue(ParameterType.ContainerHeightWidthCodes, "", false));
+            Assert.AreEqual("", product.GetValue(ParameterType.ContainerLength, "", false));
+            Assert.AreEqual("", product.GetValue(ParameterType.ContainerHeightWidth, "", false));
             // Retired parameters return an empty string even when containers carry matching data,
             // so old expressions do not pick up values from the new fields.
             Assert.AreEqual("", product.GetValue(ParameterType.ContainerType, "", false), "вид упаковки контейнеров у товара не хранится");

@@ -76,9 +76,9 @@ namespace DALRETRO.Tests.Import
             ExDataColumn column1 = table.AddColumn();
             ExDataColumn column2 = table.AddColumn();
             ExDataColumn column3 = table.AddColumn();
-            column1.ParameterInfo = ParameterInfo.Create(ColumnParameterType.Number);
+            column1.ParameterInfo = ParameterInfo.Create(ColumnParameterType.ContainerNumber);
             column2.ParameterInfo = ParameterInfo.Create(ColumnParameterType.ContainerType);
-            column3.ParameterInfo = ParameterInfo.Create(ColumnParameterType.ContainerPartIndicator);
+            column3.ParameterInfo = ParameterInfo.Create(ColumnParameterType.ContainerFullIndicator);
             DataRow row = table.AddRow();
 
             // The Guid suffix gives each run its own schema name, so this test never loads or
@@ -88,11 +88,11 @@ namespace DALRETRO.Tests.Import
             try
             {
                 Assert.IsNotNull(new ImportSchema().ApplySchema(schema.Name, table));
-                Assert.AreEqual(ColumnParameterType.Number, column1.ParameterInfo.ParameterType);
+                Assert.AreEqual(ColumnParameterType.ContainerNumber, column1.ParameterInfo.ParameterType);
                 // The old schema stored ContainerType for the middle column. After applying it,
                 // that column gets no parameter, while the columns around it keep theirs.
                 Assert.IsNull(column2.ParameterInfo, "Вид упаковки из старой схемы не назначается столбцу");
-                Assert.AreEqual(ColumnParameterType.ContainerPartIndicator, column3.ParameterInfo.ParameterType);
+                Assert.AreEqual(ColumnParameterType.ContainerFullIndicator, column3.ParameterInfo.ParameterType);
 
                 var cells = new List<CellDataType>
                 {

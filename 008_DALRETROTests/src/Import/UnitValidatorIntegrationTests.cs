@@ -30,7 +30,7 @@ namespace DALRETRO.Tests.Import
         {
             var table = new ExDataTable(Date);
             var column = table.AddColumn();
-            column.ParameterInfo = ParameterInfo.Create(ParameterType.Unit);
+            column.ParameterInfo = ParameterInfo.Create(ParameterType.QtyTranspUnit);
             var cell = (CellDataType)table.AddRow()[column];
             cell.StrValue = value;
             return cell;
@@ -106,7 +106,7 @@ namespace DALRETRO.Tests.Import
             // Import starts one row after the first product row (IndexOf is zero-based, so +1
             // gives the position).
             table.StartRowImport = table.Rows.IndexOf(rows[0]) + 1;
-            ((ExDataColumn)table.Columns["D"]).ParameterInfo = ParameterInfo.Create(ParameterType.Unit);
+            ((ExDataColumn)table.Columns["D"]).ParameterInfo = ParameterInfo.Create(ParameterType.QtyTranspUnit);
             // Validation must run after the column is assigned, otherwise column D is not checked
             // as units.
             table.Validate();

@@ -104,9 +104,9 @@ namespace DALRETRO.Tests.OpenXML
       dt.Rows[0].Delete();
       dt.Rows[0].Delete();
       dt.Rows[dt.Rows.Count - 1].Delete();
-      ((ExDataColumn)dt.Columns[2]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.ProductArticul };
-      ((ExDataColumn)dt.Columns[3]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.ProductName };
-      ((ExDataColumn)dt.Columns[4]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.TnVedCode };
+      ((ExDataColumn)dt.Columns[2]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.ArticleDT };
+      ((ExDataColumn)dt.Columns[3]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.Name };
+      ((ExDataColumn)dt.Columns[4]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.TnvedCode };
 
       using var document = new ImportDocument(dt);
       // 706 is the 709 loaded rows minus the three deleted above, so each remaining row is
@@ -124,9 +124,9 @@ namespace DALRETRO.Tests.OpenXML
       dt.Rows[0].Delete();
       dt.Rows[0].Delete();
       dt.Rows[dt.Rows.Count - 1].Delete();
-      ((ExDataColumn)dt.Columns[2]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.ProductArticul };
-      ((ExDataColumn)dt.Columns[3]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.ProductName };
-      ((ExDataColumn)dt.Columns[4]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.TnVedCode };
+      ((ExDataColumn)dt.Columns[2]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.ArticleDT };
+      ((ExDataColumn)dt.Columns[3]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.Name };
+      ((ExDataColumn)dt.Columns[4]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.TnvedCode };
       var schemaName = new SchemaName
       {
         Name = "TestSchema"
@@ -144,7 +144,7 @@ namespace DALRETRO.Tests.OpenXML
       Assert.AreEqual(newSchema.SchemaFields.Count, dt.Columns.Count);
       ImportSchema.DeleteSchema(newSchema);
 
-      ((ExDataColumn)dt.Columns[5]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.ProductCount };
+      ((ExDataColumn)dt.Columns[5]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.QtyTransp };
       var schema = new SchemaName
       {
         Name = "TestSchema"

@@ -23,9 +23,9 @@ namespace DALRETRO.Tests.OpenXML
       dt.Rows[0].Delete();
       dt.Rows[0].Delete();
       dt.Rows[dt.Rows.Count - 1].Delete();
-      ((ExDataColumn)dt.Columns[2]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.ProductArticul };
-      ((ExDataColumn)dt.Columns[3]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.ProductName };
-      ((ExDataColumn)dt.Columns[4]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.TnVedCode };
+      ((ExDataColumn)dt.Columns[2]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.ArticleDT };
+      ((ExDataColumn)dt.Columns[3]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.Name };
+      ((ExDataColumn)dt.Columns[4]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.TnvedCode };
       var name = "TestSchema";
       var schemaName = new SchemaName
       {
@@ -47,9 +47,9 @@ namespace DALRETRO.Tests.OpenXML
       dt.Rows[0].Delete();
       dt.Rows[0].Delete();
       dt.Rows[dt.Rows.Count - 1].Delete();
-      ((ExDataColumn)dt.Columns[2]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.ProductArticul };
-      ((ExDataColumn)dt.Columns[3]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.ProductName };
-      ((ExDataColumn)dt.Columns[4]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.TnVedCode };
+      ((ExDataColumn)dt.Columns[2]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.ArticleDT };
+      ((ExDataColumn)dt.Columns[3]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.Name };
+      ((ExDataColumn)dt.Columns[4]).ParameterInfo = new ParameterInfo() { ParameterType = ParameterType.TnvedCode };
       // A GUID suffix keeps the name unique, so ApplySchema cannot pick up a schema left behind by
       // another test under "TestSchema".
       var schemaName = "TestSchema-" + Guid.NewGuid().ToString();
@@ -63,9 +63,9 @@ namespace DALRETRO.Tests.OpenXML
       var list = ImportSchema.SchemaList();
       var importSchema = new ImportSchema();
       Assert.AreEqual(importSchema.ApplySchema(schemaName, dt).Name, schemaName);
-      Assert.AreEqual(((ExDataColumn)dt.Columns[2]).ParameterInfo.ParameterType, ParameterType.ProductArticul);
-      Assert.AreEqual(((ExDataColumn)dt.Columns[3]).ParameterInfo.ParameterType, ParameterType.ProductName);
-      Assert.AreEqual(((ExDataColumn)dt.Columns[4]).ParameterInfo.ParameterType, ParameterType.TnVedCode);
+      Assert.AreEqual(((ExDataColumn)dt.Columns[2]).ParameterInfo.ParameterType, ParameterType.ArticleDT);
+      Assert.AreEqual(((ExDataColumn)dt.Columns[3]).ParameterInfo.ParameterType, ParameterType.Name);
+      Assert.AreEqual(((ExDataColumn)dt.Columns[4]).ParameterInfo.ParameterType, ParameterType.TnvedCode);
 
       // Deletes the first listed schema rather than the one saved above. This removes this test's
       // schema only when it is first in the list.
@@ -86,11 +86,11 @@ namespace DALRETRO.Tests.OpenXML
         dt.Rows[0].Delete();
         dt.Rows[dt.Rows.Count - 1].Delete();
         ((ExDataColumn)dt.Columns[2]).ParameterInfo = new ParameterInfo()
-          {ParameterType = ParameterType.ProductArticul};
+          {ParameterType = ParameterType.ArticleDT};
         ((ExDataColumn)dt.Columns[3]).ParameterInfo = new ParameterInfo()
-          {ParameterType = ParameterType.ProductName};
+          {ParameterType = ParameterType.Name};
         ((ExDataColumn)dt.Columns[4]).ParameterInfo = new ParameterInfo()
-          {ParameterType = ParameterType.TnVedCode};
+          {ParameterType = ParameterType.TnvedCode};
         // Adds a calculated column whose expression refers to a column by bracketed name. The
         // count taken after adding it includes this extra column.
         var excresssion = "[столбец3]";
@@ -119,9 +119,9 @@ namespace DALRETRO.Tests.OpenXML
         // Applying the schema must recreate the calculated column, so the column count matches the
         // table that was saved.
         Assert.AreEqual(count, dt.Columns.Count, "table.Columns.Count is unexpected after load scheme!");
-        Assert.AreEqual(((ExDataColumn) dt.Columns[2]).ParameterInfo.ParameterType, ParameterType.ProductArticul);
-        Assert.AreEqual(((ExDataColumn) dt.Columns[3]).ParameterInfo.ParameterType, ParameterType.ProductName);
-        Assert.AreEqual(((ExDataColumn) dt.Columns[4]).ParameterInfo.ParameterType, ParameterType.TnVedCode);
+        Assert.AreEqual(((ExDataColumn) dt.Columns[2]).ParameterInfo.ParameterType, ParameterType.ArticleDT);
+        Assert.AreEqual(((ExDataColumn) dt.Columns[3]).ParameterInfo.ParameterType, ParameterType.Name);
+        Assert.AreEqual(((ExDataColumn) dt.Columns[4]).ParameterInfo.ParameterType, ParameterType.TnvedCode);
 
         ImportSchema.DeleteSchema(list[0]);
       }

@@ -42,7 +42,7 @@ namespace DALRETRO.Tests.OpenXML
         [TestMethod]
         public void ParameterInfo_MarkingCodes_LengthIsNotLimited()
         {
-            var info = ParameterInfo.Create(ParameterType.MarkingCodesGroup);
+            var info = ParameterInfo.Create(ParameterType.MarkingCodes);
             // A MaxLength of 0 means no limit on the whole value; Length is 0 as well.
             Assert.AreEqual(0, info.MaxLength, "Общая длина кодов маркировки не должна ограничиваться: в БД nvarchar(max).");
             Assert.AreEqual(0, info.Length);
@@ -58,7 +58,7 @@ namespace DALRETRO.Tests.OpenXML
             // the length being checked.
             Assert.IsTrue(markingCodes.Length > 2500, "Тестовое значение должно превышать старое ограничение в 2500 символов.");
 
-            var cell = CreateCell(ParameterType.MarkingCodesGroup, markingCodes);
+            var cell = CreateCell(ParameterType.MarkingCodes, markingCodes);
 
             Assert.AreEqual(ErrortType.None, cell.ErrortType, cell.ErrorContent);
             Assert.AreEqual(string.Empty, cell.ErrorContent);
@@ -71,7 +71,7 @@ namespace DALRETRO.Tests.OpenXML
         {
             var markingCodes = BuildCodes(3);
 
-            var cell = CreateCell(ParameterType.MarkingCodesGroup, markingCodes);
+            var cell = CreateCell(ParameterType.MarkingCodes, markingCodes);
 
             Assert.AreEqual(ErrortType.None, cell.ErrortType, cell.ErrorContent);
             Assert.AreEqual(markingCodes, cell.ValidValue);
@@ -82,7 +82,7 @@ namespace DALRETRO.Tests.OpenXML
         {
             // Whitespace alone counts as an empty value: it raises no error and ValidValue is
             // null.
-            var cell = CreateCell(ParameterType.MarkingCodesGroup, "   ");
+            var cell = CreateCell(ParameterType.MarkingCodes, "   ");
 
             Assert.AreEqual(ErrortType.None, cell.ErrortType, cell.ErrorContent);
             Assert.IsNull(cell.ValidValue);
@@ -93,7 +93,7 @@ namespace DALRETRO.Tests.OpenXML
         {
             // Commas, line breaks and single spaces are all separators; the result always joins
             // the codes with ", ".
-            var cell = CreateCell(ParameterType.MarkingCodesGroup, "4871495611066, 4871495609421\r\n4871495608233 4871495606307");
+            var cell = CreateCell(ParameterType.MarkingCodes, "4871495611066, 4871495609421\r\n4871495608233 4871495606307");
 
             Assert.AreEqual(ErrortType.None, cell.ErrortType, cell.ErrorContent);
             Assert.AreEqual("4871495611066, 4871495609421, 4871495608233, 4871495606307", cell.ValidValue);
@@ -105,7 +105,7 @@ namespace DALRETRO.Tests.OpenXML
             // 100 characters is the largest length still allowed for one code.
             var code = new string('1', 100);
 
-            var cell = CreateCell(ParameterType.MarkingCodesGroup, "4871495611066, " + code);
+            var cell = CreateCell(ParameterType.MarkingCodes, "4871495611066, " + code);
 
             Assert.AreEqual(ErrortType.None, cell.ErrortType, cell.ErrorContent);
             Assert.AreEqual("4871495611066, " + code, cell.ValidValue);
@@ -116,7 +116,7 @@ namespace DALRETRO.Tests.OpenXML
         {
             var code = new string('1', 101);
 
-            var cell = CreateCell(ParameterType.MarkingCodesGroup, "4871495611066, " + code);
+            var cell = CreateCell(ParameterType.MarkingCodes, "4871495611066, " + code);
 
             Assert.AreEqual(ErrortType.Error, cell.ErrortType);
             // The error names the 1-based position of the bad code in the list.
@@ -129,7 +129,7 @@ namespace DALRETRO.Tests.OpenXML
         {
             var code = new string('1', 101);
 
-            var cell = CreateCell(ParameterType.MarkingCodesGroup, "4871495611066, " + code + ", 4871495609421");
+            var cell = CreateCell(ParameterType.MarkingCodes, "4871495611066, " + code + ", 4871495609421");
 
             Assert.AreEqual(ErrortType.Error, cell.ErrortType);
             Assert.AreEqual("Коды не должны превышать 100 символов. (порядковый номер некорректного кода: 2).", cell.ErrorContent);
@@ -143,7 +143,7 @@ namespace DALRETRO.Tests.OpenXML
 
             // Positions 1 and 3 are too long; the message lists them comma-separated, in list
             // order.
-            var cell = CreateCell(ParameterType.MarkingCodesGroup, code + ", 4871495611066, " + code + ", 4871495609421");
+            var cell = CreateCell(ParameterType.MarkingCodes, code + ", 4871495611066, " + code + ", 4871495609421");
 
             Assert.AreEqual(ErrortType.Error, cell.ErrortType);
             Assert.AreEqual("Коды не должны превышать 100 символов. (порядковый номер некорректного кода: 1, 3).", cell.ErrorContent);
@@ -165,7 +165,7 @@ namespace DALRETRO.Tests.OpenXML
             excelLoader.Close();
             var column = (ExDataColumn)table.Columns[MarkingCodesColumnIndex];
             // The column type is assigned by hand, as the user does it after opening the file.
-            column.ParameterInfo = ParameterInfo.Create(ParameterType.MarkingCodesGroup);
+            column.ParameterInfo = ParameterInfo.Create(ParameterType.MarkingCodes);
 
             var cells = table.Rows.Cast<System.Data.DataRow>().Select(r => (CellDataType)r[column]).ToList();
             var maxLength = cells.Max(c => c.StrValue == null ? 0 : c.StrValue.Length);

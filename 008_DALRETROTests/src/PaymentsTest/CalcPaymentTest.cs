@@ -16,6 +16,8 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace DALRETRO.Tests.PaymentsTest
 {
+    using Rates = DALRETRO.Domain.Models.Rates.Rates;
+
     public delegate bool SelectOneRate(List<RateInfo> rates, out RateInfo selectedItem);
     
     /// <summary>

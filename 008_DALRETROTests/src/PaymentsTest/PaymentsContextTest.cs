@@ -23,7 +23,7 @@ namespace DALRETRO.Tests.PaymentsTest
             Specification spec = Context.CreateSpecification("Новый");
             spec.DocHeader.Name = "INIT_DOC";
 
-            spec.GtdRegime = Session.Catalogs.GtdRegime.FindRegime(GtdDirectionEnum._ЭК, 40);
+            spec.GtdRegime = Session.Catalogs.GtdRegime.FindRegime(GtdDirectionEnum.Export, 40);
             Country country = Session.Catalogs.Country.GetByCode("004");
             Currency currency = Session.Catalogs.Currency.GetByAlpha3Code("EUR");
             List<string> tnvedlist = new List<string> { "7305110001", "0304425000", "0406301000", "0603191000", "2710122509", "3702319800", "4106920000", "6506999010", "8486400001", "9504908009" };
@@ -45,7 +45,7 @@ namespace DALRETRO.Tests.PaymentsTest
             product3.QtyTransp = qtyTranspPiece;
             product3.Unit = PaymentHelper.GetPiece(Session);
 
-            spec.GtdRegime = Context.SessionManager.Catalogs.GtdRegime.FindRegime(GtdDirectionEnum._ЭК, 40);
+            spec.GtdRegime = Context.SessionManager.Catalogs.GtdRegime.FindRegime(GtdDirectionEnum.Export, 40);
 
             PaymentsContext paymentsContext = new PaymentsContext(Session);
             List<IPaymentProduct> list = spec.Items.Cast<IPaymentProduct>().ToList();

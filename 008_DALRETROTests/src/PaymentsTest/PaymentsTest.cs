@@ -13,10 +13,11 @@ using DALRETRO.Domain.Models.CurrencyRates;
 using DALRETRO.Domain.Models.Rates;
 using DALRETRO.Tests.Domain;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
-using Rates = DALRETRO.Domain.Models.Rates.Rates;
 
 namespace DALRETRO.Tests.PaymentsTest
 {
+	using Rates = DALRETRO.Domain.Models.Rates.Rates;
+
 	static class PaymentHelper
 	{
 		internal static Unit GetKG(SessionManager session)
@@ -26,6 +27,19 @@ namespace DALRETRO.Tests.PaymentsTest
 		internal static Unit GetPiece(SessionManager session)
 		{
 			return session.Catalogs.Unit.GetByCode("796");
+		}
+		/// <summary>
+		/// Gives the document and its items ids, as a save would, so a calculation can refer to them.
+		/// </summary>
+		internal static void LocDbSetId(DALRETRO.Domain.Models.Documents.Specification spec)
+		{
+			if (spec.ID == Guid.Empty)
+				spec.ID = Guid.NewGuid();
+			foreach (var product in spec.Items)
+			{
+				if (product.ID == Guid.Empty)
+					product.ID = Guid.NewGuid();
+			}
 		}
 		/// <summary>
 		/// This returns a selector for tests whose rate summary holds one rate per payment kind, so

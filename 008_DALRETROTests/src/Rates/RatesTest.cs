@@ -105,49 +105,49 @@ namespace DALRETRO.Tests.Rates
 			RatesContext ratesContext = new RatesContext(Session);
 			// A date past the sample periods must still return the current, non-archived record
 			// for this code.
-			List<RateInfo> rates = ratesContext.GetRates(RateType.Import, "9999900000", null, new DateTime(2050, 12, 31));
+			List<RateInfo> rates = ratesContext.GetRates(RateType.ImpTax, "9999900000", null, new DateTime(2050, 12, 31));
 			//если дата больше ост. дат !!!
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("5000C38B-C9C4-46C3-A484-F64E89E1A2C5"))))
 				Assert.Fail("Не выбрана запись из не архивной таблицы.");
 			DateTime thisDate = new DateTime(2050, 12, 31);
-			rates = ratesContext.GetRates(RateType.Import, "9999900000", null, thisDate);
+			rates = ratesContext.GetRates(RateType.ImpTax, "9999900000", null, thisDate);
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("5000C38B-C9C4-46C3-A484-F64E89E1A2C5"))))
 				Assert.Fail("Не выбрана импортная пошлина.");
-			rates = ratesContext.GetRates(RateType.ImportExcise, "9999900000", null, thisDate);
+			rates = ratesContext.GetRates(RateType.ImpExise, "9999900000", null, thisDate);
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("60531DD8-6476-4B99-A2AD-29BB5A2B0757"))))
 				Assert.Fail("Не выбран импортный акциз.");
-			rates = ratesContext.GetRates(RateType.Export, "9999900000", null, thisDate);
+			rates = ratesContext.GetRates(RateType.ExpTax, "9999900000", null, thisDate);
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("8A4E18EA-BFAC-4DC6-8D1F-06B9B861466A"))))
 				Assert.Fail("Не выбрана экспортная пошлина.");
-			rates = ratesContext.GetRates(RateType.OriginatorExcise, "9999900000", null, thisDate);
+			rates = ratesContext.GetRates(RateType.ExpExcise, "9999900000", null, thisDate);
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("8F4503CD-78D8-416B-8153-AFA3C9A09204"))))
 				Assert.Fail("Не выбран акциз для товаропроизводителей.");
-			rates = ratesContext.GetRates(RateType.ImportProtective, "9999900000", null, thisDate);
+			rates = ratesContext.GetRates(RateType.ImpTaxSafe, "9999900000", null, thisDate);
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("2DFEBCE2-B45C-4935-9421-E12CBFAE2B3C"))))
 				Assert.Fail("Не выбрана защитная пошлина.");
-			rates = ratesContext.GetRates(RateType.ImportAntiDumping, "9999900000", null, thisDate);
+			rates = ratesContext.GetRates(RateType.Antideping, "9999900000", null, thisDate);
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("B5F427A7-FBDE-4013-A21F-D045208E7746"))))
 				Assert.Fail("Не выбрана антидемпинговая пошлина.");
-			rates = ratesContext.GetRates(RateType.ImportSpecial, "9999900000", null, thisDate);
+			rates = ratesContext.GetRates(RateType.Special, "9999900000", null, thisDate);
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("0ED23263-669D-4425-9392-664F41191FB0"))))
 				Assert.Fail("Не выбрана специальная пошлина.");
 			// Code 9999900001 has a rate whose period starts the next day, so a query one day
 			// before must not return it.
-			rates = ratesContext.GetRates(RateType.Import, "9999900001", null, new DateTime(2050, 12, 31));
+			rates = ratesContext.GetRates(RateType.ImpTax, "9999900001", null, new DateTime(2050, 12, 31));
 			if (rates.Any(r => r.ID.Equals(Guid.Parse("36740E2A-7D3F-46E8-B438-0A5610E73D04"))))
 				Assert.Fail("Время действия ставки еще не наступило, записей не должно быть");
 			// The start day itself is inclusive: a query on 2051-01-01 must return the record.
-			rates = ratesContext.GetRates(RateType.Import, "9999900001", null, new DateTime(2051, 1, 1));
+			rates = ratesContext.GetRates(RateType.ImpTax, "9999900001", null, new DateTime(2051, 1, 1));
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("36740E2A-7D3F-46E8-B438-0A5610E73D04"))))
 				Assert.Fail("Ставка начала действовать с этого дня, должна быть одна запись");
 			// The end day is inclusive as well: a query on 2051-12-31 must still return the
 			// record.
-			rates = ratesContext.GetRates(RateType.Import, "9999900001", null, new DateTime(2051, 12, 31));
+			rates = ratesContext.GetRates(RateType.ImpTax, "9999900001", null, new DateTime(2051, 12, 31));
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("36740E2A-7D3F-46E8-B438-0A5610E73D04"))))
 				Assert.Fail("Ставка действует по сегодняйший день включительно, должна быть одна запись");
 			// A query twenty years past the others checks that the record for 9999900000 has no
 			// end date that cuts it off.
-			rates = ratesContext.GetRates(RateType.Import, "9999900000", null, new DateTime(2071, 12, 31));
+			rates = ratesContext.GetRates(RateType.ImpTax, "9999900000", null, new DateTime(2071, 12, 31));
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("5000C38B-C9C4-46C3-A484-F64E89E1A2C5"))))
 				Assert.Fail("Ставка действует по сегодняйший день включительно, должна быть одна запись");
 			//страны по дате указания действия ставки страны
@@ -158,32 +158,32 @@ namespace DALRETRO.Tests.Rates
 			Guid kazakhstanCountry = Guid.Parse("CB260BDC-9CC0-46CC-87B6-756EC8FC43F9");			
 			// Passing null for the country must skip country filtering entirely rather than match
 			// only rows with no country.
-			rates = ratesContext.GetRates(RateType.ImportAntiDumping, "9999900000", null, thisDate);
+			rates = ratesContext.GetRates(RateType.Antideping, "9999900000", null, thisDate);
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("B5F427A7-FBDE-4013-A21F-D045208E7746"))))
 				Assert.Fail("если входящий параметр \"страна\" не указан, то страна не обрабатывается, должна быть одна запись (антидемпинговая пошлина)");
-			rates = ratesContext.GetRates(RateType.ImportAntiDumping, "9999900000", chinaCountry, thisDate);
+			rates = ratesContext.GetRates(RateType.Antideping, "9999900000", chinaCountry, thisDate);
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("B5F427A7-FBDE-4013-A21F-D045208E7746"))))
 				Assert.Fail("интидемпинговая ставка действует для китая, должна быть одна запись");
-			rates = ratesContext.GetRates(RateType.ImportAntiDumping, "9999900000", chinaCountryPastDate, thisDate);
+			rates = ratesContext.GetRates(RateType.Antideping, "9999900000", chinaCountryPastDate, thisDate);
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("B5F427A7-FBDE-4013-A21F-D045208E7746"))))
 				Assert.Fail("интидемпинговая ставка действует для китая, должна быть одна запись");
 			// A country the rate is not set for must exclude the rate, even though the code, type
 			// and date all match.
-			rates = ratesContext.GetRates(RateType.ImportAntiDumping, "9999900000", kazakhstanCountry, thisDate);
+			rates = ratesContext.GetRates(RateType.Antideping, "9999900000", kazakhstanCountry, thisDate);
 			if (rates.Any(r => r.ID.Equals(Guid.Parse("B5F427A7-FBDE-4013-A21F-D045208E7746"))))
 				Assert.Fail("интидемпинговая ставка не действует для Казахстана, не должно быть записей");
-			rates = ratesContext.GetRates(RateType.ImportSpecial, "9999900000", null, thisDate);
+			rates = ratesContext.GetRates(RateType.Special, "9999900000", null, thisDate);
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("0ED23263-669D-4425-9392-664F41191FB0"))))
 				Assert.Fail("если входящий параметр \"страна\" не указан, то страна не обрабатывается, должна быть одна запись (специальная пошлина)");
-			rates = ratesContext.GetRates(RateType.ImportSpecial, "9999900000", chinaCountry, thisDate);
+			rates = ratesContext.GetRates(RateType.Special, "9999900000", chinaCountry, thisDate);
 			if (!rates.Any(r => r.ID.Equals(Guid.Parse("0ED23263-669D-4425-9392-664F41191FB0"))))
 				Assert.Fail("специальная ставка действует для китая, должна быть одна запись");
-			rates = ratesContext.GetRates(RateType.ImportSpecial, "9999900000", kazakhstanCountry, thisDate);
+			rates = ratesContext.GetRates(RateType.Special, "9999900000", kazakhstanCountry, thisDate);
 			if (rates.Any(r => r.ID.Equals(Guid.Parse("0ED23263-669D-4425-9392-664F41191FB0"))))
 				Assert.Fail("специальная ставка не действует для Казахстана, не должно быть записей");
 			//коды тнп
 			//по виду 1 и от меньшего к большему
-			rates = ratesContext.GetRates(RateType.Import, "9915180000", null, thisDate);
+			rates = ratesContext.GetRates(RateType.ImpTax, "9915180000", null, thisDate);
 			// Both the general record and the exception for this code must come back, and nothing
 			// else; a count other than 2 means exceptions were dropped or extra records slipped
 			// in.

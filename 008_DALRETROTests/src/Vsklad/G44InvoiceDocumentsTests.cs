@@ -21,7 +21,7 @@ namespace DALRETRO.Tests.Vsklad
             var groupedProduct = new Product
             {
                 Key = 10,
-                ProductType = VskladProductType.TOTAL,
+                ProductType = VskladProductType.DTTotalProduct,
                 Document = document,
                 GoodsQuantity = goodsQuantity,
             };
@@ -29,7 +29,7 @@ namespace DALRETRO.Tests.Vsklad
             {
                 Key = 11,
                 ParentKey = 10,
-                ProductType = VskladProductType.SPECIFICATION,
+                ProductType = VskladProductType.SpecificationProduct,
                 Document = document,
                 InvoiceNumber = "INV-40",
                 InvoiceDate = new DateTime(2026, 2, 9),
@@ -75,8 +75,8 @@ namespace DALRETRO.Tests.Vsklad
             Assert.AreEqual<decimal?>(8, specificationProduct.GoodsQuantity);
             // The numeric values of both parameter types are fixed because saved templates store
             // them as numbers; renumbering would change what old templates select.
-            Assert.AreEqual(53, (int)VskladParameterType.INVOICE_DOCUMENTS);
-            Assert.AreEqual(54, (int)VskladParameterType.CUSTOMS_INVOICES);
+            Assert.AreEqual(53, (int)VskladParameterType.InvoiceNumber);
+            Assert.AreEqual(54, (int)VskladParameterType.InvoiceDate);
         }
 
         /// Документы самого товара не заменяются скалярами выбранной ведомости (SPEC-заявки 20261212, 20261213).
@@ -85,7 +85,7 @@ namespace DALRETRO.Tests.Vsklad
         {
             var product = new Product
             {
-                ProductType = VskladProductType.TOTAL,
+                ProductType = VskladProductType.DTTotalProduct,
                 InvoiceNumber = "LEGACY",
                 InvoiceDate = new DateTime(2026, 2, 9),
             };
@@ -120,14 +120,14 @@ namespace DALRETRO.Tests.Vsklad
             var groupedProduct = new Product
             {
                 Key = 1,
-                ProductType = VskladProductType.TOTAL,
+                ProductType = VskladProductType.DTTotalProduct,
                 Document = document,
             };
             var specification = new Product
             {
                 Key = 2,
                 ParentKey = 1,
-                ProductType = VskladProductType.SPECIFICATION,
+                ProductType = VskladProductType.SpecificationProduct,
                 Document = document,
                 InvoiceNumber = "SPEC-INV",
             };
@@ -138,7 +138,7 @@ namespace DALRETRO.Tests.Vsklad
             var template = new ReportTemplate { Name = "Сохранённый шаблон" };
             template.Parameters.Add(new ParameterInfo
             {
-                Parameter = VskladParameterType.INVOICE_DOCUMENTS,
+                Parameter = VskladParameterType.InvoiceNumber,
                 Name = "Номер инвойса",
             });
             // A unique temp file name keeps parallel or repeated runs from colliding; the finally
@@ -174,7 +174,7 @@ namespace DALRETRO.Tests.Vsklad
         public void ListGoods_UsesNearestDeclarationRowForSpecificationReport()
         {
             var document = new Document();
-            var declaration = new Product { Key = 1, ProductType = VskladProductType.DECLARATION, Document = document };
+            var declaration = new Product { Key = 1, ProductType = VskladProductType.DTProduct, Document = document };
             var listGoods = new Product
             {
                 Key = 2,
@@ -186,7 +186,7 @@ namespace DALRETRO.Tests.Vsklad
             {
                 Key = 3,
                 ParentKey = 2,
-                ProductType = VskladProductType.SPECIFICATION,
+                ProductType = VskladProductType.SpecificationProduct,
                 Document = document,
             };
             declaration.G44Data.List.Add(new G44Item { DocumentCode = "04021", DocumentNum = "TOTAL" });
@@ -208,12 +208,12 @@ namespace DALRETRO.Tests.Vsklad
         public void EditingDeclarationList_UpdatesG44AndDirtyState_WithoutChangingOtherDocumentsOrSpecification()
         {
             var document = new Document();
-            var grouped = new Product { Key = 1, ProductType = VskladProductType.TOTAL, Document = document };
+            var grouped = new Product { Key = 1, ProductType = VskladProductType.DTTotalProduct, Document = document };
             var specification = new Product
             {
                 Key = 2,
                 ParentKey = 1,
-                ProductType = VskladProductType.SPECIFICATION,
+                ProductType = VskladProductType.SpecificationProduct,
                 Document = document,
                 InvoiceNumber = "OLD-SCALAR",
             };
@@ -248,7 +248,7 @@ namespace DALRETRO.Tests.Vsklad
 
             // Setting only the serialized G44 string, with no Document or parent, must give the
             // same text, so the displayed list is rebuilt from G44 alone.
-            var productFromZip = new Product { ProductType = VskladProductType.TOTAL, G44 = grouped.G44 };
+            var productFromZip = new Product { ProductType = VskladProductType.DTTotalProduct, G44 = grouped.G44 };
             Assert.AreEqual(grouped.InvoiceDocumentsText, productFromZip.InvoiceDocumentsText);
 
             document.IsChanged = false;
@@ -264,7 +264,7 @@ namespace DALRETRO.Tests.Vsklad
         [TestMethod]
         public void InvalidInvoiceText_DoesNotPartiallyChangeG44()
         {
-            var product = new Product { ProductType = VskladProductType.TOTAL };
+            var product = new Product { ProductType = VskladProductType.DTTotalProduct };
             product.G44Data.List.Add(new G44Item { DocumentCode = "04021", DocumentNum = "ORIGINAL" });
             string original = product.G44;
 
@@ -292,7 +292,7 @@ namespace DALRETRO.Tests.Vsklad
         [TestMethod]
         public void InvoiceNumberWithComma_RoundTripsThroughTextEditor()
         {
-            var product = new Product { ProductType = VskladProductType.TOTAL };
+            var product = new Product { ProductType = VskladProductType.DTTotalProduct };
             product.G44Data.List.Add(new G44Item { DocumentCode = "04021", DocumentNum = "PART, A" });
 
             string shown = product.InvoiceDocumentsText;

@@ -71,7 +71,7 @@ namespace DALRETRO.Tests.Vsklad
             // added because the load below runs on a document that has it.
             PrepareHeaderOnlyLoad(elcopy);
 
-            Domain.Models.Vsklad.Document document = SbuhLoader.LoadDTElCopy(
+            DALRETRO.Domain.Models.Vsklad.Document document = SbuhLoader.LoadDTElCopy(
                 elcopy, false, false, false, false, false, " ", 20m);
 
             // 50526/080526/1234321 is split into three fields: the office, the date 8 May 2026,

@@ -56,8 +56,8 @@ namespace DALRETRO.Tests.Vsklad
         /// Every call reads the fixture again, so each conversion gets its own fresh XDocument that
         /// no other test has changed.
         /// </summary>
-        private static XDocument Convert(string name) => DALRETRO.TemplateXform.Converter.Convert(LoadFixture(name));
-        private static XDocument ConvertDocument(XDocument document) => DALRETRO.TemplateXform.Converter.Convert(document);
+        private static XDocument Convert(string name) => TemplateXform.Converter.Convert(LoadFixture(name));
+        private static XDocument ConvertDocument(XDocument document) => TemplateXform.Converter.Convert(document);
         private static Document ConvertAndLoad(string name) => LoadDocument(Convert(name));
         private static Document ConvertAndLoad(XDocument document) => LoadDocument(ConvertDocument(document));
         /// <summary>
@@ -262,19 +262,19 @@ namespace DALRETRO.Tests.Vsklad
 
         [TestMethod]
         public void IsNewFormat_KedenWrapped_ReturnsTrue() {
-            Assert.IsTrue(DALRETRO.TemplateXform.Converter.IsNewFormatDeclaration(LoadFixture(FixtureSok)));
+            Assert.IsTrue(TemplateXform.Converter.IsNewFormatDeclaration(LoadFixture(FixtureSok)));
         }
 
         [TestMethod]
         public void IsNewFormat_GoodsDeclarationDirect_ReturnsTrue() {
-            Assert.IsTrue(DALRETRO.TemplateXform.Converter.IsNewFormatDeclaration(LoadFixture(FixtureSmall)));
-            Assert.IsTrue(DALRETRO.TemplateXform.Converter.IsNewFormatDeclaration(LoadFixture(FixtureAuto)));
+            Assert.IsTrue(TemplateXform.Converter.IsNewFormatDeclaration(LoadFixture(FixtureSmall)));
+            Assert.IsTrue(TemplateXform.Converter.IsNewFormatDeclaration(LoadFixture(FixtureAuto)));
         }
 
         [TestMethod]
         public void IsNewFormat_OldEsadOutCu_ReturnsFalse() {
             var oldDoc = new XDocument(new XElement("ESADout_CU"));
-            Assert.IsFalse(DALRETRO.TemplateXform.Converter.IsNewFormatDeclaration(oldDoc));
+            Assert.IsFalse(TemplateXform.Converter.IsNewFormatDeclaration(oldDoc));
         }
 
         [TestMethod]

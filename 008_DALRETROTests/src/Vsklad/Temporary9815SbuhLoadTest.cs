@@ -1,6 +1,6 @@
 using System;
 using System.Xml.Linq;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using DALRETRO.AppServices.Vsklad;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Vsklad;

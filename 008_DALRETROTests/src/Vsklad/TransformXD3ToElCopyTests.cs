@@ -213,7 +213,7 @@ namespace DALRETRO.Tests.Vsklad
                         "</SpecificationData>"))));
 
             Document document = SbuhLoader.LoadDTElCopy(TransformXD3ToElCopy.Transform(converted), false, false, false, false, false, " ", 20m, false, false, null);
-            Product main = document.Products.Single(p => p.ProductType == VskladProductType.Product);
+            Product main = document.Products.Single(p => p.ProductType == VskladProductType.DTProduct);
             List<Product> specificationProducts = document.Products
                 .Where(p => p.ProductType == VskladProductType.SpecificationProduct)
                 .OrderBy(p => p.SpecificationProductNumber)

@@ -127,7 +127,7 @@ namespace DALRETRO.Tests.Vsklad
         private static List<Domain.Models.Vsklad.Product> SpecificationProductsOf(Domain.Models.Vsklad.Document document, int dtProductNumber)
         {
             return document.Products
-                .Where(p => p.ProductType == Domain.Enum.VskladProductType.ProductOfSpecification
+                .Where(p => p.ProductType == Domain.Enum.VskladProductType.SpecificationProduct
                             && p.DTProductNumber == dtProductNumber)
                 .ToList();
         }
@@ -137,7 +137,7 @@ namespace DALRETRO.Tests.Vsklad
             // Single throws if the number is missing or appears twice, so this also checks that
             // specification numbers are unique across the whole document.
             return document.Products
-                .Single(p => p.ProductType == Domain.Enum.VskladProductType.ProductOfSpecification
+                .Single(p => p.ProductType == Domain.Enum.VskladProductType.SpecificationProduct
                              && p.SpecificationProductNumber == specificationProductNumber)
                 .MarkingCode;
         }
@@ -211,7 +211,7 @@ namespace DALRETRO.Tests.Vsklad
         {
             Domain.Models.Vsklad.Document document = LoadFixture(GroupedRowsFixture);
             Domain.Models.Vsklad.Product dtProduct = document.Products.Single(p =>
-                p.ProductType == Domain.Enum.VskladProductType.ProductOfDt && p.DTProductNumber == GoodsWithChangedWeight);
+                p.ProductType == Domain.Enum.VskladProductType.DTProduct && p.DTProductNumber == GoodsWithChangedWeight);
             List<Domain.Models.Vsklad.Product> specificationProducts = SpecificationProductsOf(document, GoodsWithChangedWeight);
             Microsoft.VisualStudio.TestTools.UnitTesting.Assert.AreEqual(15, specificationProducts.Count);
 
@@ -242,7 +242,7 @@ namespace DALRETRO.Tests.Vsklad
         public void LoadFromXD3_GroupedRows_KeepsNoMarkingCodesOnDTProducts()
         {
             List<Domain.Models.Vsklad.Product> dtProducts = LoadFixture(GroupedRowsFixture).Products
-                .Where(p => p.ProductType != Domain.Enum.VskladProductType.ProductOfSpecification).ToList();
+                .Where(p => p.ProductType != Domain.Enum.VskladProductType.SpecificationProduct).ToList();
             // Ten matches the DT item count in the grouped fixture, which has no other product
             // types.
             Microsoft.VisualStudio.TestTools.UnitTesting.Assert.AreEqual(10, dtProducts.Count);

@@ -5,7 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using DALRETRO.AppServices.Vsklad;
 using DALRETRO.AppServices.Vsklad.Reports;
 using DALRETRO.Domain.Enum;
@@ -422,14 +422,8 @@ namespace DALRETRO.Tests.Vsklad
         {
             // Нумерация кодов начинается заново с каждого списочного товара
             var document = Load(BuildElCopyWithListGoods(
-                new[]
-                {
-                    new[] { Row.Of(new[] { 1, 2 }, "MARK-001", "MARK-002") },
-                },
-                new[]
-                {
-                    new[] { Row.Of(new[] { 3 }, "MARK-003") },
-                }));
+                new[] { Row.Of(new[] { 1, 2 }, "MARK-001", "MARK-002") },
+                new[] { Row.Of(new[] { 3 }, "MARK-003") }));
 
             var lists = document.Products
                 .Where(p => p.ProductType == VskladProductType.ProductList)
@@ -446,14 +440,8 @@ namespace DALRETRO.Tests.Vsklad
         {
             // Нумерация кодов начинается заново с каждого товара (его GoodsNumeric)
             var document = Load(BuildElCopy(
-                new[]
-                {
-                    new[] { Row.Of(new[] { 1, 2 }, "MARK-001", "MARK-002") },
-                },
-                new[]
-                {
-                    new[] { Row.Of(new[] { 3, 4 }, "MARK-003", "MARK-004") },
-                }));
+                new[] { Row.Of(new[] { 1, 2 }, "MARK-001", "MARK-002") },
+                new[] { Row.Of(new[] { 3, 4 }, "MARK-003", "MARK-004") }));
 
             CollectionAssert.AreEqual(new[] { "MARK-001", "MARK-002" }, MarkingCodesOf(document, 1));
             CollectionAssert.AreEqual(new[] { "MARK-003", "MARK-004" }, MarkingCodesOf(document, 2));

@@ -36,8 +36,8 @@ namespace DALRETRO.Tests.XD3
         /// </summary>
         private static readonly HashSet<MergeParameterType> DocumentLevelParameters = new HashSet<MergeParameterType>
         {
-            MergeParameterType.SkipProductNumbering,
-            MergeParameterType.ManagingDocId
+            MergeParameterType.Consignor,
+            MergeParameterType.Currency
         };
 
         [TestMethod]

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using DALRETRO.AppServices;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using DALRETRO.AppServices.CSRegistry;
 using DALRETRO.AppServices.Reports.CS;
 using DALRETRO.Domain;
@@ -114,14 +114,14 @@ namespace DALRETRO.Tests.XD3
                 try
                 {
                     var parent = document.Items.Single(p =>
-                        p.ProductType == ProductType.ProductSpecificationMain &&
+                        p.ProductType == ProductType.SimpleProduct &&
                         p.FSGoodyNum == 1);
                     // Gives the last child of goody 1 a lowercase article with spaces around it.
                     // The test then expects one batch keyed "0110-ASV50LA48", so article matching
                     // must ignore case and surrounding whitespace.
                     document.Items
                         .Where(p =>
-                            p.ProductType == ProductType.ProductSpecificationDetail &&
+                            p.ProductType == ProductType.InvoiceProduct &&
                             p.ParentKeyId == parent.KeyId)
                         .OrderBy(p => p.OrderView)
                         .Last().ArticleDT = "  0110-asv50la48  ";
@@ -202,10 +202,10 @@ namespace DALRETRO.Tests.XD3
                     // packing view, previous DT, MNR and OIS number into every child. After
                     // posting, it checks that those values reach each registry batch.
                     var parent = document.Items.Single(p =>
-                        p.ProductType == ProductType.ProductSpecificationMain);
+                        p.ProductType == ProductType.SimpleProduct);
                     var details = document.Items
                         .Where(p =>
-                            p.ProductType == ProductType.ProductSpecificationDetail &&
+                            p.ProductType == ProductType.InvoiceProduct &&
                             p.ParentKeyId == parent.KeyId)
                         .OrderBy(p => p.ArticleDT)
                         .ToList();
@@ -257,10 +257,10 @@ namespace DALRETRO.Tests.XD3
                 try
                 {
                     var parent = document.Items.Single(p =>
-                        p.ProductType == ProductType.ProductSpecificationMain);
+                        p.ProductType == ProductType.SimpleProduct);
                     var details = document.Items
                         .Where(p =>
-                            p.ProductType == ProductType.ProductSpecificationDetail &&
+                            p.ProductType == ProductType.InvoiceProduct &&
                             p.ParentKeyId == parent.KeyId)
                         .OrderBy(p => p.ArticleDT)
                         .ToList();
@@ -317,7 +317,7 @@ namespace DALRETRO.Tests.XD3
                     foreach (var row in rows)
                     {
                         var sourceProduct = document.Items.Single(p =>
-                            p.ProductType == ProductType.ProductSpecificationMain &&
+                            p.ProductType == ProductType.SimpleProduct &&
                             p.FSGoodyNum == row.GoodyNum);
                         Assert.IsTrue(sourceProduct.PackCount.HasValue,
                             "В исходной ДТ должно быть заполнено количество мест");
@@ -334,7 +334,7 @@ namespace DALRETRO.Tests.XD3
                         .SingleOrDefault(item => item.ReceiptNumDT == document.RegNumStringValue);
                     Assert.IsNotNull(remainItem, "Проведённая партия должна попасть в отчёт по остаткам");
                     Assert.AreEqual((decimal)document.Items.Single(p =>
-                        p.ProductType == ProductType.ProductSpecificationMain &&
+                        p.ProductType == ProductType.SimpleProduct &&
                         p.FSGoodyNum == 1).PackCount.Value, remainItem.RemainQty,
                         "В отчёте должно сохраниться количество мест из графы 31");
                     Assert.IsTrue(remainItem.RemainNetto > 0 && remainItem.RemainBrutto > 0,
@@ -364,11 +364,11 @@ namespace DALRETRO.Tests.XD3
                     RunPoolStackWithMergeSetting(document, false);
 
                     var parent = document.Items.Single(p =>
-                        p.ProductType == ProductType.ProductSpecificationMain &&
+                        p.ProductType == ProductType.SimpleProduct &&
                         p.FSGoodyNum == 1);
                     var detailRows = document.Items
                         .Where(p =>
-                            p.ProductType == ProductType.ProductSpecificationDetail &&
+                            p.ProductType == ProductType.InvoiceProduct &&
                             p.ParentKeyId == parent.KeyId)
                         .ToList();
                     // Child rows with no PackCount count as 0 in the expected sum.
@@ -625,11 +625,11 @@ WHERE EXISTS (SELECT 1 FROM Documents.CSReceipt cs WHERE cs.HeaderID = p.Documen
             // 11.7, 19.7 and 67.85, are stated for this allocation, so it must run before posting.
             var distributor = new PurchaseInvoiceDistributor(document.Items);
             distributor.Allocate(ParameterType.Netto,
-                ParameterType.Quantity, 6);
+                ParameterType.QtyTransp, 6);
             distributor.Allocate(ParameterType.Brutto,
-                ParameterType.Quantity, 6);
+                ParameterType.QtyTransp, 6);
             distributor.Allocate(ParameterType.InvoiceCost,
-                ParameterType.Quantity, 2);
+                ParameterType.QtyTransp, 2);
         }
 
         private static void RunPoolStackWithMergeSetting(CSReceipt document, bool mergeSetting)

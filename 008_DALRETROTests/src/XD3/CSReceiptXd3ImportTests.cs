@@ -5,7 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using DALRETRO;
 using DALRETRO.AppServices;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using DALRETRO.AppServices.CSRegistry;
 using DALRETRO.AppServices.FLK;
 using DALRETRO.Domain;
@@ -45,7 +45,7 @@ namespace DALRETRO.Tests.XD3
 
             foreach (var child in children)
             {
-                Assert.AreEqual(ProductType.CSGroup, child.ProductType);
+                Assert.AreEqual(ProductType.SimpleProduct, child.ProductType);
                 Assert.AreEqual(parents[0].FSGoodyNum, child.FSGoodyNum,
                     "Строка 31.1 несёт № товара ДТ своего родителя");
             }
@@ -653,7 +653,7 @@ WHERE EXISTS (SELECT 1 FROM Documents.CSReceipt cs WHERE cs.HeaderID = p.Documen
         {
             // Parents are ordered by FSGoodyNum, so index 0 is always the goody with the lowest
             // number, whatever order Items holds them in.
-            return document.Items.Where(p => p.ProductType == ProductType.CSItem).OrderBy(p => p.FSGoodyNum).ToList();
+            return document.Items.Where(p => p.ProductType == ProductType.InvoiceProduct).OrderBy(p => p.FSGoodyNum).ToList();
         }
 
         private static List<Product> Children(CSReceipt document, Product parent)

@@ -407,13 +407,13 @@ namespace DALRETRO.Tests.XD3
             var receipt = CreateReceipt(1);
 
             dtProduct = receipt.Items.Add();
-            dtProduct.ProductType = ProductType.FSItemParent;
+            dtProduct.ProductType = ProductType.SimpleProduct;
             dtProduct.KeyId = Guid.NewGuid();
             dtProduct.FSGoodyNum = 1;
             dtProduct.InvoiceCost = 1000;
 
             invoiceRow = receipt.Items.Add();
-            invoiceRow.ProductType = ProductType.FSItem;
+            invoiceRow.ProductType = ProductType.InvoiceProduct;
             // The 31.1 row is tied to its parent by KeyId and shares its FSGoodyNum and
             // FSIdentifier, which the merge uses to pair rows.
             invoiceRow.ParentKeyId = dtProduct.KeyId;

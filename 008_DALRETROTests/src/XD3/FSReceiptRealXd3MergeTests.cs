@@ -127,17 +127,17 @@ namespace DALRETRO.Tests.XD3
             foreach (var parent in Parents(source))
             {
                 var copy = target.Items.Add();
-                copy.ProductType = ProductType.GoodsGroupFS;
+                copy.ProductType = ProductType.SimpleProduct;
                 copy.KeyId = Guid.NewGuid();
                 copy.FSGoodyNum = parent.FSGoodyNum;
                 // Maps the source parent's KeyId to its copy so that children can be relinked; a
                 // source parent without a KeyId throws here.
                 parentMap[parent.KeyId.Value] = copy;
             }
-            foreach (var child in source.Items.Where(x => x.ProductType == ProductType.FSReceiptDt77_Detail))
+            foreach (var child in source.Items.Where(x => x.ProductType == ProductType.InvoiceProduct))
             {
                 var copy = target.Items.Add();
-                copy.ProductType = ProductType.FSReceiptDt77_Detail;
+                copy.ProductType = ProductType.InvoiceProduct;
                 // Throws KeyNotFoundException if a child points to a parent that is not a
                 // GoodsGroupFS row in the source.
                 copy.ParentKeyId = parentMap[child.ParentKeyId.Value].KeyId;
@@ -151,7 +151,7 @@ namespace DALRETRO.Tests.XD3
             // OrderView breaks ties between parents that share a group number, so both receipts
             // list them in the same order.
             return receipt.Items
-                .Where(x => x.ProductType == ProductType.GoodsGroupFS)
+                .Where(x => x.ProductType == ProductType.SimpleProduct)
                 .OrderBy(x => x.FSGoodyNum)
                 .ThenBy(x => x.OrderView)
                 .ToList();
@@ -160,7 +160,7 @@ namespace DALRETRO.Tests.XD3
         private static List<Product> Children(FSReceipt receipt, Product parent)
         {
             return receipt.Items
-                .Where(x => x.ProductType == ProductType.FSReceiptDt77_Detail && x.ParentKeyId == parent.KeyId)
+                .Where(x => x.ProductType == ProductType.InvoiceProduct && x.ParentKeyId == parent.KeyId)
                 .OrderBy(x => x.OrderView)
                 .ToList();
         }

@@ -23,7 +23,9 @@ namespace DALRETRO.Domain.Enum
 VskladGTD,
 MnrProductComplianceCatalog,
         // FormatDt that moves goods from one free store to another
-        ChangeFreeStore
+        ChangeFreeStore,
+        Acceptance = 17,
+        SelectedGTD = 18
     }
 
     public enum FormatDTGroupType
@@ -34,7 +36,9 @@ MnrProductComplianceCatalog,
         UseGroupAttributeAndAnnex1 = 3,
         Tnved = +4,
         TnvedAndAnnex1 = 5,
-        WriteOffGroup = 6
+        WriteOffGroup = 6,
+        GroupDT = 7,
+        GroupExport = 8
     }
 
     public enum FlkErrorTypes
@@ -48,7 +52,9 @@ MnrProductComplianceCatalog,
     public enum GtdDirectionEnum : byte
     {
         Import = 1,
-        Export = 2
+        Export = 2,
+        TransitImport = 3,
+        TransitExport = 4
     }
 
     public enum LicItem
@@ -60,7 +66,32 @@ MnrProductComplianceCatalog,
         Config = 4,
         Canalogs = 5,
         Users = 6,
-        Updater = 7
+        Updater = 7,
+        CSReciept = 8,
+        Coming = 9,
+        DALRETRO = 10,
+        DocSpecification = 11,
+        Docs = 12,
+        DocumentEditing = 13,
+        DocumentsCatalog = 14,
+        E_StackExpenseInvoice = 15,
+        ExpressDT = 16,
+        FormatDT = 17,
+        GTD = 18,
+        Invoice = 19,
+        Kaspi = 20,
+        Lic_113 = 21,
+        NomenclatureForDt = 22,
+        Program = 23,
+        PurchaseInvoice = 24,
+        Registry = 25,
+        RsTovarMain = 26,
+        Spec = 27,
+        SpecData = 28,
+        Spr = 29,
+        Vsklad = 30,
+        addDocFormatDT = 31,
+        addDocSpecification = 32
     }
 
     public enum LicOper
@@ -77,7 +108,29 @@ MnrProductComplianceCatalog,
         Load = 9,
         Save = 10,
         Exec = 11,
-        Check = 12
+        Check = 12,
+        Add = 13,
+        All = 14,
+        CopyProduct = 15,
+        EditDocument = 16,
+        Execute = 17,
+        Import = 18,
+        ImportUpd = 19,
+        Insert = 20,
+        Log_11 = 21,
+        Log_3 = 22,
+        NSI = 23,
+        Read = 24,
+        Redact = 25,
+        Saveas = 26,
+        Select = 27,
+        Update = 28,
+        ViewDocument = 29,
+        Watch = 30,
+        Write = 31,
+        WriteData = 32,
+        addDocDataBase = 33,
+        modify = 34
     }
 
     public enum AllocationAlgorithm

@@ -24,6 +24,9 @@ namespace DALRETRO.Domain.Enum
         /// <summary>
         /// Простой товар
         /// </summary>
-        SimpleProduct = 4
+        SimpleProduct = 4,
+        Complex = 5,
+        Two = 6,
+        Категоризированный = 7
     }
 }

@@ -58,5 +58,7 @@ namespace DALRETRO.Domain.Enum
         /// Свод документов на списание (Keden Transit)
         /// </summary>
         FormatDTKedenTransit = 13,
+
+        None = 0,
     }
 }

@@ -186,5 +186,154 @@ namespace DALRETRO.AppServices.CSRegistry
         }
 
         #endregion
+
+        #region Expense
+
+        private const string ExpenseTableName = "Documents.FormatDT";
+
+        /// <summary>
+        /// Fills the rows of an expense (a DT of export from the warehouse) with what is left of
+        /// their parties (graph 40 DT, goods number, article) on the expense date, less what the
+        /// rows above them take, and with what is left after this row. With checkProductExists the
+        /// rows also say whether the DT and the party were found.
+        /// </summary>
+        public static void RecalcCSExpense(FormatDt document, List<Product> products, bool checkProductExists)
+        {
+            bool usePackCount = Context.SessionManager.UserSettingsManager.SpecialProcedures.UsePackCountInsteadOfQtyTranspInCustomsStore;
+            string storeCode = document.FreeStore?.Code;
+            DateTime end = document.DocHeader.EventDate.Date.AddDays(1);
+            Guid recorderId = document.DocHeader.ID;
+            var numDTs = document.Items.Select(p => p.G40NumDT).Where(n => !string.IsNullOrEmpty(n)).Distinct().ToList();
+
+            var records = Configuration.RegistryManager().CreateCSPartRegistry().SelectRegistry(r =>
+                r.Dimensions.StoreCode == storeCode && r.CreateDate < end && r.RecorderId != recorderId && numDTs.Contains(r.Dimensions.NumDT));
+            var parties = records.GroupBy(r => PartyKey(r.Dimensions.NumDT, r.Dimensions.GoodyNum, r.Dimensions.Identifier))
+                .ToDictionary(g => g.Key, g => new CSPartResources
+                {
+                    Quantity = g.Sum(r => Signed(r, r.Resources.Quantity)),
+                    Brutto = g.Sum(r => Signed(r, r.Resources.Brutto)),
+                    Netto = g.Sum(r => Signed(r, r.Resources.Netto)),
+                    InvoiceCost = g.Sum(r => Signed(r, r.Resources.InvoiceCost))
+                });
+            var receiptNumDTs = new HashSet<string>(records.Select(r => (r.Dimensions.NumDT ?? "").Trim().ToUpper()));
+
+            var used = new Dictionary<string, CSPartResources>();
+            var toRecalc = new HashSet<Product>(products);
+            foreach (var product in document.Items.OrderBy(p => p.OrderView))
+            {
+                string key = PartyKey(product.G40NumDT, product.G40NumProduct ?? 0, product.ArticleDT);
+                parties.TryGetValue(key, out var party);
+                if (!used.TryGetValue(key, out var taken)) used[key] = taken = new CSPartResources();
+                decimal qty = usePackCount ? (product.PackCount ?? 0) : (product.QtyTransp ?? 0);
+
+                if (toRecalc.Contains(product))
+                {
+                    product.QtyRemainder = (party?.Quantity ?? 0) - taken.Quantity;
+                    product.NettoRemainder = (party?.Netto ?? 0) - taken.Netto;
+                    product.BruttoRemainder = (party?.Brutto ?? 0) - taken.Brutto;
+                    product.InvoiceCostRemainder = (party?.InvoiceCost ?? 0) - taken.InvoiceCost;
+                    product.QtyAfterWriteOff = product.QtyRemainder - qty;
+                    product.NettoAfterWriteOff = product.NettoRemainder - (product.Netto ?? 0);
+                    product.BruttoAfterWriteOff = product.BruttoRemainder - (product.Brutto ?? 0);
+                    product.InvoiceCostAfterWriteOff = product.InvoiceCostRemainder - (product.InvoiceCost ?? 0);
+                    if (checkProductExists)
+                    {
+                        product.ReceiptNumDTExists = receiptNumDTs.Contains((product.G40NumDT ?? "").Trim().ToUpper());
+                        product.ReceiptIdentifierExists = party != null;
+                    }
+                }
+
+                taken.Quantity += qty;
+                taken.Netto += product.Netto ?? 0;
+                taken.Brutto += product.Brutto ?? 0;
+                taken.InvoiceCost += product.InvoiceCost ?? 0;
+            }
+        }
+
+        /// <summary>
+        /// Posts an expense: an expense record of its party for every row.
+        /// </summary>
+        public static void PoolStackCSExpense(FormatDt document)
+        {
+            bool usePackCount = Context.SessionManager.UserSettingsManager.SpecialProcedures.UsePackCountInsteadOfQtyTranspInCustomsStore;
+            DateTime date = document.DocHeader.EventDate;
+            string procedure = document.GtdRegime == null ? null : document.GtdRegime.DirectCode + document.GtdRegime.Code;
+
+            var records = document.Items.Where(p => !string.IsNullOrEmpty(p.G40NumDT)).Select(p => new CSPartRegistry
+            {
+                CreateDate = date,
+                Period = GetRegistryPeriod(date),
+                RecorderId = document.DocHeader.ID,
+                RecordId = p.ID,
+                MovementKind = MovementKind.Expense,
+                Dimensions = new CSPartDimension
+                {
+                    StoreCode = document.FreeStore?.Code,
+                    NumDT = p.G40NumDT,
+                    GoodyNum = p.G40NumProduct ?? 0,
+                    Identifier = p.ArticleDT
+                },
+                Resources = new CSPartResources
+                {
+                    Quantity = usePackCount ? (p.PackCount ?? 0) : (p.QtyTransp ?? 0),
+                    Brutto = p.Brutto ?? 0,
+                    Netto = p.Netto ?? 0,
+                    InvoiceCost = p.InvoiceCost ?? 0
+                },
+                Attributes = new CSPartAttribute
+                {
+                    Name = p.Name,
+                    TnvedCode = p.TnvedCode,
+                    ExpenseDate = date,
+                    ExpenseNumDT = document.RegNumStringValue,
+                    ExpenseProcedure = procedure,
+                    IdentifierG31 = p.FSIdentifier,
+                    Brand = p.Brand,
+                    Manufacturer = p.Manufacturer
+                }
+            }).ToList();
+
+            Configuration.RegistryManager().CreateCSPartRegistry()
+                .PostAndRecalcScoped(records, ExpenseTableName, document.ID, GetRegistryPeriod(date), false, false);
+            document.IsHeld = true;
+        }
+
+        public static void UnPoolStackCSExpense(FormatDt document)
+        {
+            DateTime date = document.DocHeader.EventDate;
+            Configuration.RegistryManager().CreateCSPartRegistry()
+                .UnpostAndRecalcScoped(date, document.DocHeader.ID, ExpenseTableName, document.ID, GetRegistryPeriod(date));
+            document.IsHeld = false;
+        }
+
+        /// <summary>
+        /// Removes several expenses from the registry and recalculates the remains once, from the
+        /// earliest of them.
+        /// </summary>
+        public static void UnPoolStackCSExpenses(IEnumerable<FormatDt> documents)
+        {
+            DateTime? minDate = null;
+            var registry = Configuration.RegistryManager().CreateCSPartRegistry();
+            foreach (var document in documents)
+            {
+                registry.Unpost(document.DocHeader.EventDate, document.DocHeader.ID, ExpenseTableName, document.ID);
+                document.IsHeld = false;
+                if (minDate == null || document.DocHeader.EventDate < minDate) minDate = document.DocHeader.EventDate;
+            }
+            if (minDate != null)
+                RecalcAllRemains(GetRegistryPeriod(minDate.Value), null);
+        }
+
+        private static decimal Signed(CSPartRegistry record, decimal value)
+        {
+            return record.MovementKind == MovementKind.Receipt ? value : -value;
+        }
+
+        private static string PartyKey(string numDT, int goodyNum, string identifier)
+        {
+            return (numDT ?? "").Trim().ToUpper() + "|" + goodyNum + "|" + (identifier ?? "").Trim().ToUpper();
+        }
+
+        #endregion
     }
 }

@@ -77,7 +77,7 @@ namespace DALRETRO.AppServices.Grouping
         protected bool IsAnnexGroupType => currentGroupType == FormatDTGroupType.UseGroupAttributeAndAnnex1 || currentGroupType == FormatDTGroupType.TnvedAndAnnex1;
 
         /// <summary>
-        /// Разгруппировать (None, UnGroup) или сгруппировать товары заданным способом
+        /// Сгруппировать товары заданным способом; способ без группировки (None, UnGroup) - разгруппировать
         /// </summary>
         public void Execute(FormatDTGroupType groupType)
         {
@@ -377,9 +377,12 @@ namespace DALRETRO.AppServices.Grouping
             return sum;
         }
 
+        /// <summary>
+        /// Способ объединяет товары; прочие значения (None, UnGroup) - без группировки
+        /// </summary>
         private static bool IsGroupingType(FormatDTGroupType groupType)
         {
-            return groupType != FormatDTGroupType.None && groupType != FormatDTGroupType.UnGroup;
+            return GetFields(groupType) != GroupingFieldMask.None;
         }
 
         private static GroupingFieldMask GetFields(FormatDTGroupType groupType)

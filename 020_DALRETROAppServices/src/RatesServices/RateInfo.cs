@@ -46,6 +46,11 @@ namespace DALRETRO.AppServices.RatesServices
         public GovermentResolutions Resolution { get; }
 
         public string Tnved => Rate.GroupeCode;
+
+        /// <summary>
+        /// Код группы тарифа, к которой относится ставка
+        /// </summary>
+        public string Group => Rate.GroupeCode;
         public string Comment => Rate.Comment;
         public string RateDetail => Rate.RateDetail;
         public DateTime? BeginDate => Rate.BeginDate;

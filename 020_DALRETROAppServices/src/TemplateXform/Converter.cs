@@ -118,7 +118,7 @@ namespace TemplateXform
                 : xdoc.Root.Elements().First(e => e.Name.LocalName == "GoodsDeclaration");
 
             var conversion = new Conversion(report);
-            XDocument result = conversion.Build(xdoc.Root, declaration);
+            XDocument result = conversion.Build(xdoc, declaration);
             if (report != null)
             {
                 conversion.Report(declaration, "GoodsDeclaration");
@@ -140,8 +140,9 @@ namespace TemplateXform
                 this.report = report;
             }
 
-            public XDocument Build(XElement root, XElement declaration)
+            public XDocument Build(XDocument source, XElement declaration)
             {
+                XElement root = source.Root;
                 var esad = new XElement(NsMain + "ESADout_CU",
                     new XAttribute(XNamespace.Xmlns + "cat_ru", NsCatRu.NamespaceName),
                     new XAttribute(XNamespace.Xmlns + "catESAD_cu", NsCatESAD.NamespaceName),
@@ -149,7 +150,8 @@ namespace TemplateXform
 
                 // Processing instructions (the specification the declaration was made from) go
                 // over as they are.
-                foreach (XProcessingInstruction instruction in root.Nodes().OfType<XProcessingInstruction>()
+                foreach (XProcessingInstruction instruction in source.Nodes().OfType<XProcessingInstruction>()
+                    .Concat(root.Nodes().OfType<XProcessingInstruction>())
                     .Concat(declaration == root ? Enumerable.Empty<XProcessingInstruction>() : declaration.Nodes().OfType<XProcessingInstruction>()))
                 {
                     esad.Add(new XProcessingInstruction(instruction.Target, instruction.Data));

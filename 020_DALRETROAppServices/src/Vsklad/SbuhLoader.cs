@@ -177,6 +177,7 @@ namespace DALRETRO.AppServices.Vsklad
                     document.GtdRegistryNumber3 = info.GtdRegistryNumber3;
                     document.Consignor = info.Consignor ?? string.Empty;
                     document.Consignee = info.Consignee ?? string.Empty;
+                    document.DocumentType = info.DocumentType;
                 }
                 document.CustomsProcedure = (string)root.Element(NsMain + "CustomsProcedure") ?? string.Empty;
 

@@ -1,13 +1,6 @@
 // Stand-in for DevExpress 12.2 namespaces that DALRETRO's files name only in using directives: each holds one
 // internal marker type so that the directive resolves. Nothing in them is used.
 
-namespace DevExpress.Xpf.Core.Commands
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
 namespace DevExpress.Xpf.Core.DataSources
 {
     internal static class NamespaceMarker
@@ -71,22 +64,8 @@ namespace DevExpress.Xpf.Editors.Validation
     }
 }
 
-// The following stand for namespaces of other DevExpress 12.2 assemblies (Docking, Printing, Mvvm) of which DALRETRO uses
+// The following stand for namespaces of other DevExpress 12.2 assemblies (Printing, Mvvm) of which DALRETRO uses
 // nothing but the using directive; they are kept here rather than in projects of their own.
-
-namespace DevExpress.Xpf.Docking
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace DevExpress.Xpf.Docking.Base
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
 
 namespace DevExpress.Xpf.Printing
 {

@@ -245,7 +245,7 @@ namespace DALRETRO.Components.FormatDTComponents
                 // None and FrontProductWithoutFooter count as no grouping: only top-level products
                 // then get rows.
                 bool grouping = document.GroupingType != Domain.Enum.FormatDTGroupType.None
-                    && document.GroupingType != Domain.Enum.FormatDTGroupType.FrontProductWithoutFooter;
+                    && document.GroupingType != Domain.Enum.FormatDTGroupType.UnGroup;
 
                 // Assign sequential numbers to top-level products (grid row numbering).
                 Dictionary<Product, int> numbers = new Dictionary<Product, int>();

@@ -407,7 +407,7 @@ namespace DALRETRO.Components.FormatDTComponents
                 // Declaration. First throws if the list has no Declaration entry.
                 wayDTGrouping = wayDTGroupList.FirstOrDefault(a => document.GroupingType == a.GroupType);
 
-                if (wayDTGrouping == null) wayDTGrouping = wayDTGroupList.First(a => a.GroupType == FormatDTGroupType.Declaration);
+                if (wayDTGrouping == null) wayDTGrouping = wayDTGroupList.First(a => a.GroupType == FormatDTGroupType.UnGroup);
 
                 this.DataContext = document;
                 vDTProductsEditor.DocHeader = document.DocHeader;
@@ -417,7 +417,7 @@ namespace DALRETRO.Components.FormatDTComponents
 
                 // None and Declaration show the flat Items list. Every other way shows the
                 // GroupItems tree.
-                if (document.GroupingType == FormatDTGroupType.None || document.GroupingType == FormatDTGroupType.Declaration)
+                if (document.GroupingType == FormatDTGroupType.None || document.GroupingType == FormatDTGroupType.UnGroup)
                 {
                     if (isCSExpense)
                     {
@@ -602,7 +602,7 @@ namespace DALRETRO.Components.FormatDTComponents
                 // to regroup, so the same way can be reapplied on purpose. This line dereferences
                 // wayDTGrouping, so it relies on the Document setter having assigned it before the
                 // combo binding can push a value.
-                if (value.GroupType == FormatDTGroupType.Declaration && wayDTGrouping.GroupType == FormatDTGroupType.Declaration) return;
+                if (value.GroupType == FormatDTGroupType.UnGroup && wayDTGrouping.GroupType == FormatDTGroupType.UnGroup) return;
 
                 var view = vDTProductsEditor.grid.View as TableView;
 
@@ -618,7 +618,7 @@ namespace DALRETRO.Components.FormatDTComponents
 
                     // The grouping check runs only when leaving an ungrouped state (Declaration or
                     // None). Moving from one grouped way to another skips it.
-                    bool needCheck = wayDTGrouping.GroupType == FormatDTGroupType.Declaration || wayDTGrouping.GroupType == FormatDTGroupType.None;
+                    bool needCheck = wayDTGrouping.GroupType == FormatDTGroupType.UnGroup || wayDTGrouping.GroupType == FormatDTGroupType.None;
                     bool doGroup = true;
 
                     if (needCheck)
@@ -681,7 +681,7 @@ namespace DALRETRO.Components.FormatDTComponents
 
                             formatDTGroupManager.Execute(value.GroupType);
 
-                            if (value.GroupType == FormatDTGroupType.Declaration || value.GroupType == FormatDTGroupType.None)
+                            if (value.GroupType == FormatDTGroupType.UnGroup || value.GroupType == FormatDTGroupType.None)
                             {
                                 vDTProductsEditor.SetProductsEditorView(ProductsEditorView.DTProducts, false);
                                 vDTAutoEditor.SetProductsEditorView(ProductsEditorView.DTProductsAuto, false);
@@ -742,7 +742,7 @@ namespace DALRETRO.Components.FormatDTComponents
 
         private void RefreshStatusBar()
         {
-            if (document.GroupingType == FormatDTGroupType.None || document.GroupingType == FormatDTGroupType.Declaration)
+            if (document.GroupingType == FormatDTGroupType.None || document.GroupingType == FormatDTGroupType.UnGroup)
             {
                 ribbon.statusCountProducts.Content = string.Format("Кол-во товаров: {0}", document.Items.Count);
             }
@@ -1078,20 +1078,20 @@ namespace DALRETRO.Components.FormatDTComponents
             // The "?" button sits in the combo item template, so its WayDTGroupItem comes from the
             // enclosing Border's DataContext.
             var item = UIHelper.FindVisualParent<Border>(sender as DependencyObject).DataContext as WayDTGroupItem;
-            bool isAdvanced = item.GroupType == FormatDTGroupType.DeclarationAdvanced || item.GroupType == FormatDTGroupType.DoubleAdvanced;
+            bool isAdvanced = item.GroupType == FormatDTGroupType.UseGroupAttributeAndAnnex1 || item.GroupType == FormatDTGroupType.TnvedAndAnnex1;
 
             string exceptionTextWay = string.Empty;
             if(isAdvanced)
             {
-                if(item.GroupType == FormatDTGroupType.DeclarationAdvanced)
+                if(item.GroupType == FormatDTGroupType.UseGroupAttributeAndAnnex1)
                 {
                     // Single throws unless the list holds exactly one Single way and exactly one
                     // Double way.
-                    exceptionTextWay = wayDTGroupList.Single(a => a.GroupType == FormatDTGroupType.Single).Name;
+                    exceptionTextWay = wayDTGroupList.Single(a => a.GroupType == FormatDTGroupType.UseGroupAttribute).Name;
                 }
-                else if (item.GroupType == FormatDTGroupType.DoubleAdvanced)
+                else if (item.GroupType == FormatDTGroupType.TnvedAndAnnex1)
                 {
-                    exceptionTextWay = wayDTGroupList.Single(a => a.GroupType == FormatDTGroupType.Double).Name;
+                    exceptionTextWay = wayDTGroupList.Single(a => a.GroupType == FormatDTGroupType.Tnved).Name;
                 }
             }
 

@@ -506,7 +506,7 @@
               // The status bar is shared between tabs, so only the selected tab writes to it.
               if (Equals(tabs.SelectedItem, this))
               {
-                  if (formatDT.GroupingType == FormatDTGroupType.WithoutGroup || formatDT.GroupingType == FormatDTGroupType.Hierarchy)
+                  if (formatDT.GroupingType == FormatDTGroupType.UnGroup || formatDT.GroupingType == FormatDTGroupType.None)
                   {
                       ribbon.statusCountProducts.Content = string.Format("Кол-во товаров: {0}", formatDT.Items.Count);
                   }
@@ -529,7 +529,7 @@
                   // except no grouping and hierarchy, that is, when rows are grouped items shown
                   // as a tree. In that mode adding, copying, cutting, pasting and deleting
                   // products is switched off.
-                  bool isHierarchy = (formatDT.GroupingType != FormatDTGroupType.WithoutGroup && formatDT.GroupingType != FormatDTGroupType.Hierarchy);
+                  bool isHierarchy = (formatDT.GroupingType != FormatDTGroupType.UnGroup && formatDT.GroupingType != FormatDTGroupType.None);
                   string strLockState;
                   string strLockUser;
                   // Lock state is built up in order: a lock held by another user first, then the

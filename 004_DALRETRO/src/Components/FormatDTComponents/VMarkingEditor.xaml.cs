@@ -171,7 +171,7 @@ namespace DALRETRO.Components.FormatDTComponents
                     // and ByProductDescription. Otherwise only top-level products contribute.
                     bool isGroup =
                         document.GroupingType != FormatDTGroupType.None
-                        && document.GroupingType != FormatDTGroupType.ByProductDescription;
+                        && document.GroupingType != FormatDTGroupType.UnGroup;
                     // First pass: numbers top-level products 1, 2, 3… in collection order. For
                     // example, with products A, a1 (child of A) and B, A gets 1, B gets 2, and a1
                     // later takes 1 from its parent.

@@ -320,7 +320,7 @@ namespace DALRETRO.Components.FreeStoreComponents
 			      tbHeader.Text += " проведен";
 			else tbHeader.Text += " не проведен";
 
-            if (fsExpense.State != PersistentState.UnModified)
+            if (fsExpense.State != PersistentState.Unchanged)
                 tbHeader.Text += "*";
 
             // A null comment adds nothing beyond the trailing space, because string concatenation
@@ -365,7 +365,7 @@ namespace DALRETRO.Components.FreeStoreComponents
 				if (fsExpense.IsHeld == true)
 					mainWindow.Title += " проведен";
 
-				if (fsExpense.State != PersistentState.UnModified)
+				if (fsExpense.State != PersistentState.Unchanged)
 					mainWindow.Title += "*";
 
 				if (fsExpense.DocHeader.Comment != null && fsExpense.DocHeader.Comment.Trim().Length > 0)
@@ -386,7 +386,7 @@ namespace DALRETRO.Components.FreeStoreComponents
 			// licence, no lock, and either not held or a partial reserve. This is the same rule
 			// that enables the save buttons. In every other case unsaved changes are dropped
 			// without asking.
-			if (fsExpense.State != PersistentState.UnModified)
+			if (fsExpense.State != PersistentState.Unchanged)
 			{
                 string msg;
                 string lockuser;

@@ -63,7 +63,7 @@ namespace DALRETRO.Import.DataConverter
                 {
                     exists1 = true;
                 }
-                if (userField.FieldName == InvoiceDate && userField.FieldType == UserColumnType.Date)
+                if (userField.FieldName == InvoiceDate && userField.FieldType == UserColumnType.DateTime)
                 {
                     exists2 = true;
                 }
@@ -102,7 +102,7 @@ namespace DALRETRO.Import.DataConverter
                     UserFieldSettings userField2 = Context.CreateUserField();
                     userField2.FieldName = InvoiceDate;
                     userField2.Caption = "Дата инвойса";
-                    userField2.FieldType = UserColumnType.Date;
+                    userField2.FieldType = UserColumnType.DateTime;
                     Context.SaveUserField(userField2);
                 }
 
@@ -232,7 +232,7 @@ namespace DALRETRO.Import.DataConverter
             if (isAllUserFieldsExists)
             {
                 ((ExDataColumn)spesDataTable.Columns[11]).ParameterInfo = ParameterInfo.Create(ParameterType.UserField);
-                ((ExDataColumn)spesDataTable.Columns[11]).ParameterInfo.UserFieldType = UserColumnType.Date;
+                ((ExDataColumn)spesDataTable.Columns[11]).ParameterInfo.UserFieldType = UserColumnType.DateTime;
                 ((ExDataColumn)spesDataTable.Columns[11]).ParameterInfo.UserFieldName = InvoiceDate;
             }
 

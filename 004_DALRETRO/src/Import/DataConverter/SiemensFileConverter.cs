@@ -57,7 +57,7 @@ namespace DALRETRO.Import.DataConverter
 
             foreach (var userField in Session.UserFieldConfigurationManager.Settings)
             {
-                if (userField.FieldName == PositionField && userField.FieldType == UserColumnType.Integer)
+                if (userField.FieldName == PositionField && userField.FieldType == UserColumnType.Int)
                 {
                     exists1 = true;
                 }
@@ -65,7 +65,7 @@ namespace DALRETRO.Import.DataConverter
                 {
                     exists2 = true;
                 }
-                if (userField.FieldName == OrderDateField && userField.FieldType == UserColumnType.Date)
+                if (userField.FieldName == OrderDateField && userField.FieldType == UserColumnType.DateTime)
                 {
                     exists3 = true;
                 }
@@ -98,7 +98,7 @@ namespace DALRETRO.Import.DataConverter
                     UserFieldSettings usrField1 = Context.CreateUserField();
                     usrField1.FieldName = PositionField;
                     usrField1.Caption = "Позиция";
-                    usrField1.FieldType = UserColumnType.Integer;
+                    usrField1.FieldType = UserColumnType.Int;
                     Context.SaveUserField(usrField1);
                 }
                 if (!exists2)
@@ -114,7 +114,7 @@ namespace DALRETRO.Import.DataConverter
                     UserFieldSettings usrField3 = Context.CreateUserField();
                     usrField3.FieldName = OrderDateField;
                     usrField3.Caption = "Дата заказа";
-                    usrField3.FieldType = UserColumnType.Date;
+                    usrField3.FieldType = UserColumnType.DateTime;
                     Context.SaveUserField(usrField3);
                 }
 
@@ -265,7 +265,7 @@ namespace DALRETRO.Import.DataConverter
             if (isAllUserFieldsExists)
             {
                 ((ExDataColumn)spesDataTable.Columns[0]).ParameterInfo = ParameterInfo.Create(ParameterType.UserField);
-                ((ExDataColumn)spesDataTable.Columns[0]).ParameterInfo.UserFieldType = UserColumnType.Integer;
+                ((ExDataColumn)spesDataTable.Columns[0]).ParameterInfo.UserFieldType = UserColumnType.Int;
                 ((ExDataColumn)spesDataTable.Columns[0]).ParameterInfo.UserFieldName = PositionField;
             }
             ((ExDataColumn)spesDataTable.Columns[1]).ParameterInfo = ParameterInfo.Create(ParameterType.ManufacturerName);
@@ -286,7 +286,7 @@ namespace DALRETRO.Import.DataConverter
             if (isAllUserFieldsExists)
             {
                 ((ExDataColumn)spesDataTable.Columns[13]).ParameterInfo = ParameterInfo.Create(ParameterType.UserField);
-                ((ExDataColumn)spesDataTable.Columns[13]).ParameterInfo.UserFieldType = UserColumnType.Date;
+                ((ExDataColumn)spesDataTable.Columns[13]).ParameterInfo.UserFieldType = UserColumnType.DateTime;
                 ((ExDataColumn)spesDataTable.Columns[13]).ParameterInfo.UserFieldName = OrderDateField;
             }
             ((ExDataColumn)spesDataTable.Columns[10]).ParameterInfo = ParameterInfo.Create(ParameterType.OrderNumber);

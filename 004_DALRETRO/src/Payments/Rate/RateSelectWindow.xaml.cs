@@ -80,25 +80,25 @@ namespace DALRETRO.Payments.Rate
             if (rateInfo != null)
                 switch (rateInfo.RateType)
                 {
-                    case RateType.ImportTax:
+                    case RateType.ImpTax:
                         Title = "Выберите ставку импортной пошлины";
                         break;
-                    case RateType.ImportExcise:
+                    case RateType.ImpExise:
                         Title = "Выберите ставку импортного акциза";
                         break;
-                    case RateType.ExportTax:
+                    case RateType.ExpTax:
                         Title = "Выберите ставку экспортной пошлины";
                         break;
-                    case RateType.ExciseTax:
+                    case RateType.ExpExcise:
                         Title = "Выберите ставку акциза для товаропроизводителей";
                         break;
-                    case RateType.ProtectiveTax:
+                    case RateType.ImpTaxSafe:
                         Title = "Выберите ставку защитной пошлины";
                         break;
-                    case RateType.AntidumpingTax:
+                    case RateType.Antideping:
                         Title = "Выберите ставку антидемпинговой пошлины";
                         break;
-                    case RateType.SpecialTax:
+                    case RateType.Special:
                         Title = "Выберите ставку специальной пошлины";
                         break;
                     default:

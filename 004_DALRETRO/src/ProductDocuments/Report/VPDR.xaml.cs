@@ -92,7 +92,7 @@ namespace DALRETRO.ProductDocuments.Report {
 		{
 			switch (groupType)
 			{
-				case PDReportGroupType.WOD:
+				case PDReportGroupType.WoDocument:
 					return pdResultWoDocs;
 				default:
 					return pdResult;
@@ -333,15 +333,15 @@ namespace DALRETRO.ProductDocuments.Report {
 		/// </summary>
 		private void UpdateGroupType() {
 			if (rbNone.IsChecked == true)
-				groupType = PDReportGroupType.NoGroup;
+				groupType = PDReportGroupType.None;
 			else if (rbDocument.IsChecked == true)
-				groupType = PDReportGroupType.ByDocument;
+				groupType = PDReportGroupType.Document;
 			else if (rbDocumentCode.IsChecked == true)
-				groupType = PDReportGroupType.ByDocumentCode;
+				groupType = PDReportGroupType.DocumentCode;
 			else if (rbProduct.IsChecked == true)
-				groupType = PDReportGroupType.ByProduct;
+				groupType = PDReportGroupType.Product;
 			else if (rbNoDocument.IsChecked == true)
-				groupType = PDReportGroupType.WOD;
+				groupType = PDReportGroupType.WoDocument;
 			else
 				throw new Exception("Неопределен тип группировки.");
 		}

@@ -673,10 +673,10 @@ namespace DALRETRO.Vsklad.MergeInvoice
                     switch (uf.FieldType)
                     {
                         case VskladUserFieldType.Bool: pi.ParameterType = typeof(bool); break;
-                        case VskladUserFieldType.Date: pi.ParameterType = typeof(DateTime?); break;
+                        case VskladUserFieldType.DateTime: pi.ParameterType = typeof(DateTime?); break;
                         case VskladUserFieldType.Decimal:
-                        case VskladUserFieldType.Currency: pi.ParameterType = typeof(decimal?); break;
-                        case VskladUserFieldType.Numeric: pi.ParameterType = typeof(int?); break;
+                        case VskladUserFieldType.Double: pi.ParameterType = typeof(decimal?); break;
+                        case VskladUserFieldType.Int: pi.ParameterType = typeof(int?); break;
                         case VskladUserFieldType.String: pi.ParameterType = typeof(string); break;
                         default: break;
                     }
@@ -696,7 +696,7 @@ namespace DALRETRO.Vsklad.MergeInvoice
             var notAssignItem = new BarButtonItem
             {
                 Content = "Не присвоено наименование",
-                Tag = ParameterInfo.Create(VskladParameterType.Unassigned, isKeys)
+                Tag = ParameterInfo.Create(VskladParameterType.None, isKeys)
             };
             notAssignItem.ItemClick += item_ItemClick;
             view.ColumnMenuCustomizations.Add(notAssignItem);
@@ -752,7 +752,7 @@ namespace DALRETRO.Vsklad.MergeInvoice
                     // Clearing an assignment also resets the error flag on every cell of that
                     // column on the matching side, so the error counters no longer count this
                     // column.
-                    if (pi.Parameter == VskladParameterType.Unassigned)
+                    if (pi.Parameter == VskladParameterType.None)
                     {
                         if (pi.IsKey)
                         {
@@ -958,7 +958,7 @@ namespace DALRETRO.Vsklad.MergeInvoice
                     {
                         // The "Unassigned" item is never checked or disabled, so it stays
                         // available for every column.
-                        if (((ParameterInfo)barButtonItem.Tag).Parameter != VskladParameterType.Unassigned)
+                        if (((ParameterInfo)barButtonItem.Tag).Parameter != VskladParameterType.None)
                         {
                             // A parameter already assigned to any column on the same side is shown
                             // checked and disabled. This keeps two columns from mapping to the

@@ -1,4 +1,4 @@
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using DALRETRO.Domain.Catalog.Internal;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Repository;

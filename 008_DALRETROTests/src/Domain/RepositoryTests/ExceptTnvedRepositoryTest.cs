@@ -1,7 +1,7 @@
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 using DALRETRO.Domain.Models.Catalogs;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 namespace DALRETRO.Tests.Domain.RepositoryTests
 {
     [TestClass]

@@ -2,7 +2,7 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 using DALRETRO.Domain.Models.Settings;
 using System.Linq;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using System;
 
 namespace DALRETRO.Tests.Domain.RepositoryTests

@@ -2,7 +2,7 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 using DALRETRO.Domain.Models.Catalogs;
 using System.Linq;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 
 namespace DALRETRO.Tests.Domain.RepositoryTests
 {

@@ -2,7 +2,7 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 using DALRETRO.Domain.Models.Catalogs;
 using System.Linq;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 namespace DALRETRO.Tests.Domain.RepositoryTests
 {
     [TestClass]
@@ -23,12 +23,12 @@ namespace DALRETRO.Tests.Domain.RepositoryTests
         [TestMethod, TestCategory("RepositoryAccess")]
         public void PreferenceRepository_GetByKind()
         {
-            // Every returned item must carry a kind equal to Cursor; an empty result passes
+            // Every returned item must carry a kind equal to Duty; an empty result passes
             // without any check.
-            foreach (Preference in_el in SessionManager.Catalogs.Preference.GetByKind(DALRETRO.Domain.Enum.PreferenceKind.Cursor, System.DateTime.Now.Date))
+            foreach (Preference in_el in SessionManager.Catalogs.Preference.GetByKind(DALRETRO.Domain.Enum.PreferenceKind.Duty, System.DateTime.Now.Date))
             {
                 Assert.IsNotNull(in_el.Kind);
-                Assert.AreEqual<DALRETRO.Domain.Enum.PreferenceKind>(DALRETRO.Domain.Enum.PreferenceKind.Cursor, (DALRETRO.Domain.Enum.PreferenceKind)in_el.Kind);
+                Assert.AreEqual<DALRETRO.Domain.Enum.PreferenceKind>(DALRETRO.Domain.Enum.PreferenceKind.Duty, (DALRETRO.Domain.Enum.PreferenceKind)in_el.Kind);
             }
         }
     }

@@ -1,4 +1,4 @@
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Tests;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
@@ -87,7 +87,7 @@ namespace DALRETRO.Tests.Domain.RepositoryTests
             var parentCode = "0123456789";
 
             // A null item must give NotMatchInCatalogs, whatever the parent code is.
-            if (SessionManager.Catalogs.TnvedTree.ValidateDopCode(parentCode, item) != DALRETRO.Domain.Enum.DopCodeStatus.NotMatchInCatalogs)
+            if (SessionManager.Catalogs.TnvedTree.ValidateDopCode(parentCode, item) != DALRETRO.Domain.Enum.DopCodeStatus.NotMatchCatalogs)
             {
                 Assert.Fail("Статус должен быть NotMatchCatalogs");              
             }

@@ -9,7 +9,7 @@ using System.Text;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 namespace DALRETRO.Tests.Domain.RepositoryTests
 {
     [TestClass]

@@ -73,11 +73,11 @@ namespace DALRETRO.Tests.Import.Excel
                 {
                     { "A", ParameterType.Position },
                     { "B", ParameterType.Name },
-                    { "C", ParameterType.TNVED },
-                    { "F", ParameterType.Unit },
-                    { "G", ParameterType.Qty },
+                    { "C", ParameterType.TnvedCode },
+                    { "F", ParameterType.QtyTranspUnit },
+                    { "G", ParameterType.QtyTransp },
                     { "I", ParameterType.Netto },
-                    { "J", ParameterType.Gross },
+                    { "J", ParameterType.Brutto },
                 },
                 out errors);
 
@@ -122,10 +122,10 @@ namespace DALRETRO.Tests.Import.Excel
                 {
                     { "A", ParameterType.Position },
                     { "E", ParameterType.PartNumber },
-                    { "G", ParameterType.TNVED },
+                    { "G", ParameterType.TnvedCode },
                     { "H", ParameterType.Name },
-                    { "I", ParameterType.Qty },
-                    { "J", ParameterType.Unit },
+                    { "I", ParameterType.QtyTransp },
+                    { "J", ParameterType.QtyTranspUnit },
                     { "K", ParameterType.Cost },
                 },
                 out errors);
@@ -207,7 +207,7 @@ namespace DALRETRO.Tests.Import.Excel
 
                 ((ExDataColumn)table.Columns["A"]).ParameterInfo = new ParameterInfo { ParameterType = ParameterType.Position };
                 ((ExDataColumn)table.Columns["B"]).ParameterInfo = new ParameterInfo { ParameterType = ParameterType.Name };
-                ((ExDataColumn)table.Columns["C"]).ParameterInfo = new ParameterInfo { ParameterType = ParameterType.TNVED };
+                ((ExDataColumn)table.Columns["C"]).ParameterInfo = new ParameterInfo { ParameterType = ParameterType.TnvedCode };
                 ((ExDataColumn)table.Columns["D"]).ParameterInfo = new ParameterInfo { ParameterType = ParameterType.Netto };
 
                 table.StartRowImport = 2;     // Excel row 1 holds the header

@@ -94,8 +94,8 @@ namespace DALRETRO.Tests.Reports.CS
                     List<Product> sourceProducts = source.Items.GroupBy(p => p.ID)
                         .Select(g => g.First()).ToList();
                     Assert.AreEqual(2, sourceProducts.Count, "После миграции контрольный документ должен содержать parent и child");
-                    Product parent = sourceProducts.Single(p => p.ProductType == Domain.Enum.ProductType.Parent);
-                    Product child = sourceProducts.Single(p => p.ProductType == Domain.Enum.ProductType.Child);
+                    Product parent = sourceProducts.Single(p => p.ProductType == Domain.Enum.ProductType.SimpleProduct);
+                    Product child = sourceProducts.Single(p => p.ProductType == Domain.Enum.ProductType.InvoiceProduct);
                     Assert.IsTrue(parent.KeyId.HasValue, "У parent должен быть KeyId");
                     Assert.AreEqual(parent.KeyId, child.ParentKeyId,
                         "Child должен ссылаться на KeyId мигрированного parent");
@@ -178,8 +178,8 @@ namespace DALRETRO.Tests.Reports.CS
                     Assert.AreEqual(2, products.Count, "Контрольный документ должен быть мигрирован в parent+child");
                     Assert.IsTrue(products.All(p => p.KeyId.HasValue),
                         "Post-migration suite запрещено запускать на строках без KeyId");
-                    Product parent = products.Single(p => p.ProductType == Domain.Enum.ProductType.Parent);
-                    Product child = products.Single(p => p.ProductType == Domain.Enum.ProductType.Child);
+                    Product parent = products.Single(p => p.ProductType == Domain.Enum.ProductType.SimpleProduct);
+                    Product child = products.Single(p => p.ProductType == Domain.Enum.ProductType.InvoiceProduct);
                     Assert.AreEqual(parent.KeyId, child.ParentKeyId,
                         "Миграция должна сформировать корректную связь parent/child");
 
@@ -275,7 +275,7 @@ namespace DALRETRO.Tests.Reports.CS
                         TestProgress progress = new TestProgress();
                         List<ImportPurchaseInvoiceInfo> result = Context.MergeCSReceiptsWithDt(
                             new List<ImportCSReceiptInfo> { importInfo },
-                            new List<Domain.Enum.MergeParameterType> { Domain.Enum.MergeParameterType.UpdateBrand },
+                            new List<Domain.Enum.MergeParameterType> { Domain.Enum.MergeParameterType.ProductBrand },
                             false,
                             progress);
 
@@ -363,7 +363,7 @@ namespace DALRETRO.Tests.Reports.CS
                             new List<ImportCSReceiptInfo> { importInfo },
                             new List<Domain.Enum.MergeParameterType>
                             {
-                                Domain.Enum.MergeParameterType.UpdateBrand
+                                Domain.Enum.MergeParameterType.ProductBrand
                             },
                             false,
                             new TestProgress());
@@ -438,10 +438,10 @@ namespace DALRETRO.Tests.Reports.CS
                         };
                         List<Domain.Enum.MergeParameterType> fieldParameters = new List<Domain.Enum.MergeParameterType>
                         {
-                            Domain.Enum.MergeParameterType.UpdateG44ContractName,
-                            Domain.Enum.MergeParameterType.UpdateG44ContractDate,
-                            Domain.Enum.MergeParameterType.UpdateG44InvoiceName,
-                            Domain.Enum.MergeParameterType.UpdateG44InvoiceDate
+                            Domain.Enum.MergeParameterType.G44ContractName,
+                            Domain.Enum.MergeParameterType.G44ContractDate,
+                            Domain.Enum.MergeParameterType.G44InvoiceName,
+                            Domain.Enum.MergeParameterType.G44InvoiceDate
                         };
 
                         // With skip set to true, only the empty target fields take values from the
@@ -537,7 +537,7 @@ namespace DALRETRO.Tests.Reports.CS
                         Assert.AreEqual(2, ReadReceiptRows(receipt.DocHeader.ID).Count, "Предусловие: проведены две child-партии");
 
                         // ДТ с другим набором child-строк последней позиции.
-                        Product lastChild = source.Items.Where(p => p.ProductType == Domain.Enum.ProductType.Child)
+                        Product lastChild = source.Items.Where(p => p.ProductType == Domain.Enum.ProductType.InvoiceProduct)
                             .OrderByDescending(p => p.FSGoodyNum).First();
                         source.Items.Remove(lastChild);
                         ImportCSReceiptInfo importInfo = new ImportCSReceiptInfo
@@ -549,7 +549,7 @@ namespace DALRETRO.Tests.Reports.CS
                         };
                         List<ImportPurchaseInvoiceInfo> result = Context.MergeCSReceiptsWithDt(
                             new List<ImportCSReceiptInfo> { importInfo },
-                            new List<Domain.Enum.MergeParameterType> { Domain.Enum.MergeParameterType.UpdateBrand },
+                            new List<Domain.Enum.MergeParameterType> { Domain.Enum.MergeParameterType.ProductBrand },
                             false,
                             new TestProgress());
 
@@ -586,7 +586,7 @@ namespace DALRETRO.Tests.Reports.CS
         /// </summary>
         private static string MergeProductKey(Product product)
         {
-            string type = product.ProductType == Domain.Enum.ProductType.Parent ? "P" : "C";
+            string type = product.ProductType == Domain.Enum.ProductType.SimpleProduct ? "P" : "C";
             string identifier = (product.ArticleDT ?? string.Empty).Trim().ToUpperInvariant();
             return type + ":" + product.FSGoodyNum + ":" + identifier;
         }

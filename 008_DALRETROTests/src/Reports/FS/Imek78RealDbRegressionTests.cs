@@ -28,7 +28,7 @@ namespace DALRETRO.Tests.Reports.FS
             {
                 Code = sample.StoreCode,
                 Name = sample.StoreCode,
-                FreeStoreType = FreeStoreType.СвободныйСклад,
+                FreeStoreType = FreeStoreType.SS,
             };
             var provider = new DataProviderFS();
             var page1 = provider.GetImek78ReportPage1Items(dateFrom, dateTo, freeStore).ToList();

@@ -1,7 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using System.Linq;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using DALRETRO.AppServices.Reports.FS;
 using DALRETRO.Domain.Models.Catalogs;
 using Microsoft.VisualStudio.TestTools.UnitTesting;

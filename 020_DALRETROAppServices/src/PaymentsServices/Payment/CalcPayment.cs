@@ -45,42 +45,29 @@ namespace DALRETRO.AppServices.PaymentsServices.Payment
             Error = null;
             try
             {
-                decimal advalor = 0;
-                decimal specific = 0;
-                var calcType = rate.RateCalcType;
+                if (!TryCalcPart(rate.TaxAdvalor, rate.TaxSpecific, rate.TaxSign, rate.TaxBase, rate.TaxUnitID, rate.TaxUnit,
+                        rate.TaxCurrencyID, rate.TaxCurrency, out decimal sum))
+                    return false;
 
-                if (calcType == RateCalcType.Advalor || calcType == RateCalcType.Combine)
+                // Вторая часть ставки сочетается с первой по виду расчета TaxesCalc
+                var taxesCalc = (TaxesCalcType)(rate.Rate.TaxesCalc ?? 0);
+                if (taxesCalc != TaxesCalcType.None && ((rate.TaxAdvalor2 ?? 0) != 0 || (rate.TaxSpecific2 ?? 0) != 0))
                 {
-                    if (!TryGetCustomsCost(out decimal cost))
+                    if (!TryCalcPart(rate.TaxAdvalor2 ?? 0, rate.TaxSpecific2 ?? 0, rate.TaxSign2 ?? 0, rate.TaxBase2, rate.TaxUnitID2, rate.TaxUnit2,
+                            rate.TaxCurrencyID2, rate.TaxCurrency2, out decimal sum2))
                         return false;
-                    advalor = cost * rate.TaxAdvalor / 100m;
-                }
-
-                if (calcType == RateCalcType.Specific || calcType == RateCalcType.Combine)
-                {
-                    if (!TryCalcSpecific(rate.TaxSpecific, rate.TaxBase, rate.TaxUnitID, rate.TaxUnit, rate.TaxCurrencyID, rate.TaxCurrency, out specific))
-                        return false;
-                }
-
-                decimal sum;
-                if (calcType == RateCalcType.Combine)
-                {
-                    switch (rate.TaxSign)
+                    switch (taxesCalc)
                     {
-                        case (byte)TaxesKind.Total:
-                            sum = advalor + specific;
+                        case TaxesCalcType.Min:
+                            sum = Math.Min(sum, sum2);
                             break;
-                        case (byte)TaxesKind.Least:
-                            sum = Math.Min(advalor, specific);
+                        case TaxesCalcType.Max:
+                            sum = Math.Max(sum, sum2);
                             break;
-                        default:
-                            sum = Math.Max(advalor, specific);
+                        case TaxesCalcType.Sum:
+                            sum += sum2;
                             break;
                     }
-                }
-                else
-                {
-                    sum = advalor + specific;
                 }
 
                 Sum = Math.Round(sum, 2, MidpointRounding.AwayFromZero);
@@ -91,6 +78,46 @@ namespace DALRETRO.AppServices.PaymentsServices.Payment
                 Error = ex.Message;
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Часть ставки: адвалорная, специфическая или обе, сочетаемые по taxSign
+        /// </summary>
+        private bool TryCalcPart(decimal taxAdvalor, decimal taxSpecific, byte taxSign, decimal taxBase, Guid? unitId, Unit unit,
+            Guid? currencyId, Currency currency, out decimal sum)
+        {
+            sum = 0;
+            decimal advalor = 0;
+            decimal specific = 0;
+            if (taxAdvalor != 0)
+            {
+                if (!TryGetCustomsCost(out decimal cost))
+                    return false;
+                advalor = cost * taxAdvalor / 100m;
+            }
+            if (taxSpecific != 0 && !TryCalcSpecific(taxSpecific, taxBase, unitId, unit, currencyId, currency, out specific))
+                return false;
+
+            if (taxAdvalor != 0 && taxSpecific != 0)
+            {
+                switch (taxSign)
+                {
+                    case (byte)TaxesKind.Total:
+                        sum = advalor + specific;
+                        break;
+                    case (byte)TaxesKind.Least:
+                        sum = Math.Min(advalor, specific);
+                        break;
+                    default:
+                        sum = Math.Max(advalor, specific);
+                        break;
+                }
+            }
+            else
+            {
+                sum = advalor + specific;
+            }
+            return true;
         }
 
         private bool TryGetCustomsCost(out decimal cost)

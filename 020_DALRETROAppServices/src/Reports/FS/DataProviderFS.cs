@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
 using DALRETRO.Domain.Models.Catalogs;
+using Sector.Registry;
+using Sector.Registry.Models;
 
 namespace DALRETRO.AppServices.Reports.FS
 {
@@ -122,6 +124,158 @@ where r.MovementKind = 0
 
         #endregion
 
+        #region Receipts and their expenses
+
+        /// <summary>
+        /// The parties of the store with their receipt, what was left of them at the start of the
+        /// period and each of their expenses within the period with what was left after it. A
+        /// party without an expense in the period gives one line without expense values; a party
+        /// already gone before the period and untouched in it gives none.
+        /// </summary>
+        public List<ElectrovozReportItem> GetElectrovozReportItems(DateTime beginDate, DateTime endDate, FreeStore freeStore)
+        {
+            DateTime begin = beginDate.Date;
+            DateTime end = endDate.Date.AddDays(1);
+            var items = new List<ElectrovozReportItem>();
+
+            foreach (var party in GetParties(freeStore, end))
+            {
+                var receipts = party.Where(r => r.MovementKind == MovementKind.Receipt).ToList();
+                var receipt = receipts.FirstOrDefault();
+                if (receipt == null) continue;
+
+                var beforePeriod = party.Where(r => r.CreateDate < begin).ToList();
+                var expenses = party.Where(r => r.MovementKind == MovementKind.Expense).OrderBy(r => r.CreateDate).ToList();
+                var periodExpenses = expenses.Where(r => r.CreateDate >= begin).ToList();
+                decimal qtyOnDate = beforePeriod.Sum(r => Signed(r, r.Resources.Quantity));
+                bool receivedInPeriod = receipts.Any(r => r.CreateDate >= begin);
+                if (periodExpenses.Count == 0 && !receivedInPeriod && qtyOnDate == 0) continue;
+
+                Func<ElectrovozReportItem> line = () => new ElectrovozReportItem
+                {
+                    ReceiptNumDT = receipt.Dimensions.NumDT,
+                    ReceiptGoodyNum = receipt.Dimensions.GoodyNum,
+                    ReceiptProcedure = FormatReceiptProcedure(receipt.Attributes.Procedure),
+                    Identifier = receipt.Dimensions.Identifier,
+                    Name = string.IsNullOrWhiteSpace(receipt.Attributes.Name) ? receipt.Attributes.CommercialName : receipt.Attributes.Name,
+                    TnvedCode = receipt.Attributes.TnvedCode,
+                    UnitCode = receipt.Attributes.UnitCode,
+                    ReceiptQty = receipts.Sum(r => r.Resources.Quantity),
+                    ReceiptNetto = receipts.Sum(r => r.Resources.Netto),
+                    ReceiptCustomsCost = receipts.Sum(r => r.Resources.CustomCost),
+                    QtyOstatokOnDate = qtyOnDate,
+                    NettoOstatokOnDate = beforePeriod.Sum(r => Signed(r, r.Resources.Netto)),
+                    CostOstatokOnDate = beforePeriod.Sum(r => Signed(r, r.Resources.CustomCost))
+                };
+
+                if (periodExpenses.Count == 0)
+                {
+                    items.Add(line());
+                    continue;
+                }
+
+                foreach (var expense in periodExpenses)
+                {
+                    var item = line();
+                    item.ExpenseNumDT = expense.Attributes.ExpenseNumDT;
+                    item.ExpenseDate = expense.CreateDate;
+                    item.ExpenseProcedure = FormatExpenseProcedure(expense.Attributes.ExpenseProcedure);
+                    item.ExpenseQty = expense.Resources.Quantity;
+                    item.QtyOstatokAfterExpense = receipts.Where(r => r.CreateDate <= expense.CreateDate).Sum(r => r.Resources.Quantity)
+                        - expenses.TakeWhile(r => r != expense).Sum(r => r.Resources.Quantity) - expense.Resources.Quantity;
+                    items.Add(item);
+                }
+            }
+
+            return items;
+        }
+
+        /// <summary>
+        /// The parties of the store received up to the date: what was received and what is left
+        /// at the end of the date; a party received by a PT receipt is marked.
+        /// </summary>
+        public List<ReceiptReportItem> GetReceiptReportItems(DateTime date, FreeStore freeStore)
+        {
+            var ptRecorders = new HashSet<Guid>();
+            using (var connection = OpenConnection())
+            using (var command = new SqlCommand("select HeaderID from Documents.FSReceipt where IsPT = 1 and HeaderID is not null", connection))
+            using (var reader = command.ExecuteReader())
+            {
+                while (reader.Read()) ptRecorders.Add(reader.GetGuid(0));
+            }
+
+            return GetParties(freeStore, date.Date.AddDays(1))
+                .Select(party => new { party, receipts = party.Where(r => r.MovementKind == MovementKind.Receipt).ToList() })
+                .Where(p => p.receipts.Count > 0)
+                .Select(p =>
+                {
+                    var receipt = p.receipts.First();
+                    return new ReceiptReportItem
+                    {
+                        IsPT = p.receipts.Any(r => ptRecorders.Contains(r.RecorderId)),
+                        NumDT = receipt.Dimensions.NumDT,
+                        GoodyNum = receipt.Dimensions.GoodyNum,
+                        FSIdentifier = receipt.Dimensions.Identifier,
+                        TnvedCode = receipt.Attributes.TnvedCode,
+                        Unit = receipt.Attributes.UnitCode,
+                        QtyOnStart = p.receipts.Sum(r => r.Resources.Quantity),
+                        WeightOnStart = p.receipts.Sum(r => r.Resources.Netto),
+                        CostOnStart = p.receipts.Sum(r => r.Resources.CustomCost),
+                        QtyRemainder = p.party.Sum(r => Signed(r, r.Resources.Quantity)),
+                        WeightRemainder = p.party.Sum(r => Signed(r, r.Resources.Netto)),
+                        CostRemainder = p.party.Sum(r => Signed(r, r.Resources.CustomCost))
+                    };
+                })
+                .OrderBy(i => i.NumDT).ThenBy(i => i.GoodyNum).ThenBy(i => i.FSIdentifier)
+                .ToList();
+        }
+
+        /// <summary>
+        /// The registry records of the store before the end date, grouped by party, in date order.
+        /// </summary>
+        private static IEnumerable<IGrouping<string, FSPartRegistry>> GetParties(FreeStore freeStore, DateTime end)
+        {
+            string storeCode = (freeStore.Code ?? string.Empty).Trim();
+            return Configuration.RegistryManager().CreateFSPartRegistry()
+                .SelectRegistry(r => r.Dimensions.StoreCode.Trim() == storeCode && r.CreateDate < end)
+                .GroupBy(r => (r.Dimensions.NumDT ?? "").Trim() + "|" + r.Dimensions.GoodyNum + "|" + (r.Dimensions.Identifier ?? "").Trim().ToUpper())
+                .OrderBy(g => g.Min(r => r.CreateDate));
+        }
+
+        private static decimal Signed(FSPartRegistry record, decimal value)
+        {
+            return record.MovementKind == MovementKind.Receipt ? value : -value;
+        }
+
+        /// <summary>
+        /// The procedure of an FS receipt as the registry keeps it: 1 IM-77, 2 EK-77, 3 IM-78,
+        /// 4 EK-78.
+        /// </summary>
+        private static string FormatReceiptProcedure(int procedure)
+        {
+            switch (procedure)
+            {
+                case 1: return "ИМ-77";
+                case 2: return "ЭК-77";
+                case 3: return "ИМ-78";
+                case 4: return "ЭК-78";
+                default: return null;
+            }
+        }
+
+        /// <summary>
+        /// The expense procedure as the 7-digit code of graph 37: the procedure, the previous
+        /// procedure (the free warehouse, 78) and no feature ("ЭК-78" gives "7878000"). A value
+        /// that is not of the "ИМ-40" form is kept as it is.
+        /// </summary>
+        private static string FormatExpenseProcedure(string procedure)
+        {
+            var match = System.Text.RegularExpressions.Regex.Match(procedure ?? string.Empty, @"^\s*(ИМ|ЭК)-(\d{2})\s*$");
+            return match.Success ? match.Groups[2].Value + "78000" : procedure;
+        }
+
+        #endregion
+
         #region IM/EK-78 report
 
         /// <summary>
@@ -145,8 +299,13 @@ where r.MovementKind = 0
         private List<Imek78ReportItem> GetImek78ReportItems(DateTime beginDate, DateTime endDate, FreeStore freeStore, bool assembly)
         {
             const string sql = @"
-select e.Dimensions_NumDT, e.Dimensions_GoodyNum, e.Dimensions_Identifier, max(e.Attributes_TnvedCode),
-       sum(e.Resources_Quantity),
+select e.Dimensions_NumDT, e.Dimensions_GoodyNum, e.Dimensions_Identifier,
+       (select max(r.Attributes_TnvedCode) from Registries.FSParts r
+        where r.MovementKind = 0 and r.Dimensions_StoreCode = e.Dimensions_StoreCode and r.Dimensions_NumDT = e.Dimensions_NumDT
+          and r.Dimensions_GoodyNum = e.Dimensions_GoodyNum and r.Dimensions_Identifier = e.Dimensions_Identifier),
+       (select coalesce(sum(r.Resources_Quantity), 0) from Registries.FSParts r
+        where r.MovementKind = 0 and r.Dimensions_StoreCode = e.Dimensions_StoreCode and r.Dimensions_NumDT = e.Dimensions_NumDT
+          and r.Dimensions_GoodyNum = e.Dimensions_GoodyNum and r.Dimensions_Identifier = e.Dimensions_Identifier),
        (select coalesce(sum(case when r.MovementKind = 0 then r.Resources_Quantity else -r.Resources_Quantity end), 0)
         from Registries.FSParts r
         where r.Dimensions_StoreCode = e.Dimensions_StoreCode and r.Dimensions_NumDT = e.Dimensions_NumDT

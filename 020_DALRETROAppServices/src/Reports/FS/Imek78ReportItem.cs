@@ -19,7 +19,7 @@ namespace DALRETRO.AppServices.Reports.FS
         public decimal CountOnStart { get; set; }
 
         /// <summary>
-        /// Quantity written off within the period.
+        /// Quantity of the party received into the store.
         /// </summary>
         public decimal Count { get; set; }
     }

@@ -145,7 +145,7 @@ namespace DevExpress.Xpf.Editors
     public class LookUpEditBase : PopupBaseEdit
     {
         public static readonly DependencyProperty ItemsSourceProperty =
-            DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(LookUpEditBase));
+            DependencyProperty.Register(nameof(ItemsSource), typeof(IEnumerable), typeof(LookUpEditBase));
         public static readonly DependencyProperty DisplayMemberProperty =
             DependencyProperty.Register(nameof(DisplayMember), typeof(string), typeof(LookUpEditBase));
         public static readonly DependencyProperty ValueMemberProperty =
@@ -175,7 +175,7 @@ namespace DevExpress.Xpf.Editors
         public static readonly DependencyProperty EditValueConverterProperty =
             DependencyProperty.Register(nameof(EditValueConverter), typeof(IValueConverter), typeof(LookUpEditBase));
 
-        public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+        public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public string DisplayMember { get => (string)GetValue(DisplayMemberProperty); set => SetValue(DisplayMemberProperty, value); }
         public string ValueMember { get => (string)GetValue(ValueMemberProperty); set => SetValue(ValueMemberProperty, value); }
         public int SelectedIndex { get => (int)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }

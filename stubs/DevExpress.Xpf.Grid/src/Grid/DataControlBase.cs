@@ -255,6 +255,9 @@ namespace DevExpress.Xpf.Grid
         public event CustomGroupDisplayTextEventHandler CustomGroupDisplayText;
         public event GridColumnDataEventHandler CustomUnboundColumnData;
         public event CustomSummaryEventHandler CustomSummary;
+        public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
+        public event RoutedEventHandler StartSorting;
+        public event RoutedEventHandler EndSorting;
 
         public object GetFocusedRow() => View?.FocusedRow;
 

@@ -169,7 +169,7 @@ namespace DevExpress.Xpf.Grid
         {
         }
 
-        public void ClearSelection() => SelectedHandles.Clear();
+        public virtual void ClearSelection() => SelectedHandles.Clear();
 
         public void SelectRow(int rowHandle)
         {
@@ -296,7 +296,7 @@ namespace DevExpress.Xpf.Grid
 
         public IList<GridCell> GetSelectedCells() => selectedCells.ToList();
 
-        public new void ClearSelection()
+        public override void ClearSelection()
         {
             base.ClearSelection();
             selectedCells.Clear();

@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using ClosedXML.Excel;
+using DALRETRO.Domain;
+using DALRETRO.Domain.Enum;
+using DALRETRO.Domain.Models.Documents;
+using DALRETRO.Domain.Models.Reports;
+
+namespace DALRETRO.AppServices.Reports
+{
+    /// <summary>
+    /// Builds the Excel report of a document's products from a report template: one column per
+    /// template parameter in the template's order, one row per product, sorted by the template's
+    /// sort parameters.
+    /// </summary>
+    public abstract class ReportBuilder
+    {
+        /// <summary>
+        /// The products the report lists.
+        /// </summary>
+        protected abstract IEnumerable<Product> GetProducts();
+
+        /// <summary>
+        /// Every parameter a report of this document can show: the named product parameters and
+        /// the user fields.
+        /// </summary>
+        public virtual List<ReportParameter> GetAllReportParameters()
+        {
+            var parameters = System.Enum.GetValues(typeof(ParameterType)).Cast<ParameterType>()
+                .Where(p => p != ParameterType.None && p != ParameterType.UserField && HasDescription(p))
+                .Select(p => new ReportParameter { ParameterType = p, Name = Enumerations.GetEnumDescription(p) })
+                .ToList();
+
+            var userFields = Context.SessionManager?.UserFieldConfigurationManager?.Settings;
+            if (userFields != null)
+            {
+                parameters.AddRange(userFields.Select(f => new ReportParameter
+                {
+                    ParameterType = ParameterType.UserField,
+                    UserField = f.FieldName,
+                    Name = f.Caption
+                }));
+            }
+            return parameters;
+        }
+
+        /// <summary>
+        /// The parameters not yet in the template.
+        /// </summary>
+        public List<ReportParameter> GetAvailableParameters(ReportTemplate template)
+        {
+            return GetAllReportParameters()
+                .Where(p => !template.Parameters.Any(t => t.Parameter == p.Parameter && t.UserField == p.UserField))
+                .ToList();
+        }
+
+        public void Build(ReportTemplate template, string fileName)
+        {
+            var columns = template.Parameters.ToList();
+            IEnumerable<Product> products = GetProducts().Where(p => !p.IsVirtual);
+
+            IOrderedEnumerable<Product> sorted = null;
+            foreach (var sort in columns.Where(c => c.SortIndex.HasValue && c.SortOrderInt.HasValue).OrderBy(c => c.SortIndex))
+            {
+                Func<Product, object> key = p => p.GetValue(sort.ParameterType, sort.UserField);
+                bool descending = sort.SortOrder == SortOrder.Descending;
+                sorted = sorted == null
+                    ? (descending ? products.OrderByDescending(key) : products.OrderBy(key))
+                    : (descending ? sorted.ThenByDescending(key) : sorted.ThenBy(key));
+            }
+            var rows = (sorted ?? products.OrderBy(p => p.OrderView)).ToList();
+
+            using (var workbook = new XLWorkbook())
+            {
+                var sheet = workbook.Worksheets.Add("Отчет");
+                for (int c = 0; c < columns.Count; c++)
+                {
+                    sheet.Cell(1, c + 1).Value = string.IsNullOrEmpty(columns[c].Name) ? ParameterName(columns[c]) : columns[c].Name;
+                    sheet.Cell(1, c + 1).Style.Font.Bold = true;
+                }
+
+                for (int r = 0; r < rows.Count; r++)
+                {
+                    for (int c = 0; c < columns.Count; c++)
+                    {
+                        SetCell(sheet.Cell(r + 2, c + 1), rows[r].GetValue(columns[c].ParameterType, columns[c].UserField));
+                    }
+                }
+
+                sheet.Columns().AdjustToContents();
+                workbook.SaveAs(fileName);
+            }
+        }
+
+        private static string ParameterName(ReportParameter parameter)
+        {
+            return parameter.ParameterType == ParameterType.UserField ? parameter.UserField : Enumerations.GetEnumDescription(parameter.ParameterType);
+        }
+
+        private static bool HasDescription(ParameterType parameter)
+        {
+            var field = typeof(ParameterType).GetField(parameter.ToString());
+            return field != null && field.IsDefined(typeof(DescriptionAttribute), false);
+        }
+
+        private static void SetCell(IXLCell cell, object value)
+        {
+            switch (value)
+            {
+                case null:
+                    break;
+                case decimal number:
+                    cell.Value = number;
+                    break;
+                case int number:
+                    cell.Value = number;
+                    break;
+                case double number:
+                    cell.Value = number;
+                    break;
+                case DateTime date:
+                    cell.Value = date;
+                    break;
+                case bool flag:
+                    cell.Value = flag ? "Да" : "Нет";
+                    break;
+                default:
+                    cell.Value = value.ToString();
+                    break;
+            }
+        }
+    }
+}
