@@ -1,5 +1,5 @@
 using DevExpress.Xpf.Core;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Helpers;
 using System;

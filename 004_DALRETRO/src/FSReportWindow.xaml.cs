@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DevExpress.Xpf.Core;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using DALRETRO.AppServices.Reports.FS;
 using DALRETRO.Core;
 using DALRETRO.Domain.Models.Catalogs;

@@ -1,7 +1,7 @@
 using DevExpress.Data;
 using DevExpress.Xpf.Grid;
 using DALRETRO.AppServices;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using DALRETRO.AppServices.Exceptions;
 using DALRETRO.AppServices.FSRegistry;
 using DALRETRO.AppServices.Registry;

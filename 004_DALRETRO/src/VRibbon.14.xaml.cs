@@ -1,6 +1,6 @@
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;

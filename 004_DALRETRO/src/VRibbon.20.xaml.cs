@@ -136,7 +136,7 @@ namespace DALRETRO
         /// CreateCheck, CreateStatic or CreateSubItem call, and mainMenu before any
         /// CreateBackstageButton or CreateBackstageTab call, because those helpers add to their
         /// item collections. The order of the mainMenu adds is also the order of the backstage
-        /// menu, so moving a tab changes the index that mainMenu_SelectedTabChanged tests. tabs is
+        /// menu. tabs is
         /// added to dockPanel last, after the ribbon (top) and both status bars (bottom). DockPanel
         /// lets only its last child fill the leftover space, so the tabs must remain the final
         /// child. Some buttons share a handler: bExecExpressDT uses bExecDT's and bFind uses

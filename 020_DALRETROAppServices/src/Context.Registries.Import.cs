@@ -87,6 +87,32 @@ namespace DALRETRO.AppServices
             }
         }
 
+        /// <summary>
+        /// Reads the registration number of the DT in the file that is attached to a reserved
+        /// customs-warehouse expense. When the file cannot be read or gives no number, the reason
+        /// is put into errorMessage and the parts are empty.
+        /// </summary>
+        public static (string regNum1, DateTime? eventDate, string regNum3) AttachDtToCSExpense(string fileName, FormatDt document, ref string errorMessage)
+        {
+            try
+            {
+                var reader = new DALRETRO.Domain.XD3.XD3Reader();
+                reader.Load(fileName);
+                var regNum = reader.GetRegNum();
+                if (string.IsNullOrWhiteSpace(regNum.TO) || string.IsNullOrWhiteSpace(regNum.Num) || regNum.Date == default(DateTime))
+                {
+                    errorMessage = "В файле ДТ не заполнен регистрационный номер.";
+                    return (null, null, null);
+                }
+                return (regNum.TO.Trim(), regNum.Date.Date, regNum.Num.Trim());
+            }
+            catch (Exception ex)
+            {
+                errorMessage = ex.Message;
+                return (null, null, null);
+            }
+        }
+
         #endregion
 
         #region Batch import

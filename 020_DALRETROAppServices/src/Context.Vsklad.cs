@@ -26,6 +26,16 @@ namespace DALRETRO.AppServices
             return new PDContext(SessionManager);
         }
 
+        public static MNRServices.MNRContext GetMNRContext()
+        {
+            return new MNRServices.MNRContext(SessionManager);
+        }
+
+        public static TnvedInstructions.TnvedInstructionsContext GetTnvedInstructionsContext()
+        {
+            return new TnvedInstructions.TnvedInstructionsContext(SessionManager);
+        }
+
         private static bool IsCloudSyncEnabled
         {
             get { return SessionManager?.UserSettingsManager?.VskladSettings?.SyncCloudEnabled == true; }

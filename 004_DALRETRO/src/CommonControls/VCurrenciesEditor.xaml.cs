@@ -10,7 +10,7 @@ using System.Windows.Threading;
 using DevExpress.Xpf.Grid;
 using DALRETRO.AppServices;
 using DALRETRO.AppServices.Annotations;
-using DALRETRO.AppServices.Context;
+using static DALRETRO.AppServices.Context;
 using DALRETRO.AppServices.Utils;
 using DALRETRO.Domain.Models.CurrencyRates;
 using DALRETRO.Helpers;

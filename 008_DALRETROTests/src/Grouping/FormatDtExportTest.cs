@@ -29,7 +29,7 @@ namespace DALRETRO.Tests.Grouping
             dt.DocHeader.Products.Add(TestDomainHelper.CreateProduct(5, "2208201400", country, 10.00m, currency));
             // Grouping by ProductCodeKind turns the five rows into two goods, three with code
             // 2710197100 and two with code 2208201400. The export writes these groups.
-            GroupManager.GetGroupManager(dt).Execute(FormatDTGroupType.ProductCodeKind);
+            GroupManager.GetGroupManager(dt).Execute(FormatDTGroupType.Tnved);
 
             // This test only checks that the file is written. The next test checks its content.
             var filename = TestHelper.GetTempFilename(".se1");
@@ -52,7 +52,7 @@ namespace DALRETRO.Tests.Grouping
             dt.DocHeader.Products.Add(TestDomainHelper.CreateProduct(3, "2710197100", country, 10.00m, currency));
             dt.DocHeader.Products.Add(TestDomainHelper.CreateProduct(4, "2208201400", country, 10.00m, currency));
             dt.DocHeader.Products.Add(TestDomainHelper.CreateProduct(5, "2208201400", country, 10.00m, currency));
-            GroupManager.GetGroupManager(dt).Execute(FormatDTGroupType.ProductCodeKind);
+            GroupManager.GetGroupManager(dt).Execute(FormatDTGroupType.Tnved);
 
             var filename = TestHelper.GetTempFilename(".se1");
             // выгрузка XML файла

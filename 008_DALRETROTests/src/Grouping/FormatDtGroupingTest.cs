@@ -32,7 +32,7 @@ namespace DALRETRO.Tests.Grouping
       docFormat.DocHeader.Products.Add(TestDomainHelper.CreateProduct(3, "2208201400"));
       FormatDTGroupManager groupManager = new FormatDTGroupManager(docFormat);
 
-      groupManager.Execute(FormatDTGroupType.Tnved4);
+      groupManager.Execute(FormatDTGroupType.Tnved);
       Assert.IsNotNull(groupManager.GroupProductTreeItems);
       Assert.AreEqual(1, groupManager.GroupProductTreeItems.Count);
       Assert.AreEqual(3, groupManager.GroupProductTreeItems[0].ProductItems.Count);
@@ -49,7 +49,7 @@ namespace DALRETRO.Tests.Grouping
       docFormat.DocHeader.Products.Add(TestDomainHelper.CreateProduct(4, "0101101000"));
 
       FormatDTGroupManager groupManager = new FormatDTGroupManager(docFormat);
-      groupManager.Execute(FormatDTGroupType.Tnved4);
+      groupManager.Execute(FormatDTGroupType.Tnved);
       Assert.IsNotNull(groupManager.GroupProductTreeItems);
       Assert.AreEqual(2, groupManager.GroupProductTreeItems.Count);
 
@@ -69,7 +69,7 @@ namespace DALRETRO.Tests.Grouping
 
       FormatDTGroupManager groupManager = new FormatDTGroupManager(docFormat);
 
-      groupManager.Execute(FormatDTGroupType.Tnved4);
+      groupManager.Execute(FormatDTGroupType.Tnved);
       // Single throws unless exactly one virtual item exists, which already checks the count.
       Product product = docFormat.GroupItems.Single(e => e.IsVirtual);
 
@@ -96,7 +96,7 @@ namespace DALRETRO.Tests.Grouping
 
       FormatDTGroupManager groupManager = new FormatDTGroupManager(docFormat);
 
-      groupManager.Execute(FormatDTGroupType.Tnved4);
+      groupManager.Execute(FormatDTGroupType.Tnved);
       Assert.AreEqual(3, docFormat.Items.Count);
       // GroupItems holds the real goods together with the virtual ones. Three goods sharing one
       // code give 3 + 1 = 4, while Items keeps only the 3 real goods.
@@ -119,7 +119,7 @@ namespace DALRETRO.Tests.Grouping
 
       FormatDTGroupManager groupManager = new FormatDTGroupManager(docFormat);
 
-      groupManager.Execute(FormatDTGroupType.Tnved4);
+      groupManager.Execute(FormatDTGroupType.Tnved);
       Assert.AreEqual(5, docFormat.Items.Count);
       // Two codes give two virtual items, one for the three goods and one for the pair, so 5 real
       // + 2 virtual = 7.
@@ -145,7 +145,7 @@ namespace DALRETRO.Tests.Grouping
 
       // Goes through the GetGroupManager factory rather than constructing FormatDTGroupManager
       // directly as the earlier tests do.
-      GroupManager.GetGroupManager(docFormat).Execute(FormatDTGroupType.Tnved10);
+      GroupManager.GetGroupManager(docFormat).Execute(FormatDTGroupType.UseGroupAttribute);
 
       // Tnved10 with group marks expects only goods 1 and 2 (same code, mark GR1) to form a group.
       // Good 3 has another mark, and the two goods numbered 4 differ by mark. Matching code alone
@@ -176,7 +176,7 @@ namespace DALRETRO.Tests.Grouping
       var groupManager = GroupManager.GetGroupManager(docFormat);
       // These goods are built without country or cost, so the check is expected to report
       // conflicts for goods that would be grouped together.
-      var isError = groupManager.CheckIsFlkExisitErorrs(FormatDTGroupType.Tnved10);
+      var isError = groupManager.CheckIsFlkExisitErorrs(FormatDTGroupType.UseGroupAttribute);
       var errorList = groupManager.ErrorList;
 
       Assert.IsTrue(isError);
@@ -203,7 +203,7 @@ namespace DALRETRO.Tests.Grouping
       docFormat.DocHeader.Products.Add(TestDomainHelper.CreateProduct(4, "0101101000", countryRus, 10.00m, currency));
 
       var groupManager = GroupManager.GetGroupManager(docFormat);
-      var isError = groupManager.CheckIsFlkExisitErorrs(FormatDTGroupType.Tnved10);
+      var isError = groupManager.CheckIsFlkExisitErorrs(FormatDTGroupType.UseGroupAttribute);
       var errorList = groupManager.ErrorList;
 
       Assert.IsFalse(isError);
@@ -222,7 +222,7 @@ namespace DALRETRO.Tests.Grouping
       docFormat.DocHeader.Products.Add(TestDomainHelper.CreateProduct(3, "2208201400", countryRus, 10.00m, currency));
 
       var groupManager = GroupManager.GetGroupManager(docFormat);
-      groupManager.Execute(FormatDTGroupType.Tnved4);
+      groupManager.Execute(FormatDTGroupType.Tnved);
 
       Product product = docFormat.GroupItems.Single(e => e.IsVirtual);
       // The virtual item sums the invoice cost of its members, 3 × 10.00 = 30.00. Its name is
@@ -263,7 +263,7 @@ namespace DALRETRO.Tests.Grouping
       }
 
       var groupManager = GroupManager.GetGroupManager(docFormat);
-      groupManager.Execute(FormatDTGroupType.Group2);
+      groupManager.Execute(FormatDTGroupType.TnvedAndAnnex1);
 
       Assert.IsFalse(docFormat.GroupItems.Any(e => e.IsVirtual));
     }
@@ -279,13 +279,13 @@ namespace DALRETRO.Tests.Grouping
       docFormat.DocHeader.Products.Add(TestDomainHelper.CreateProduct(3, "2208201400", countryRus, 10.00m, currency));
 
       var groupManager = GroupManager.GetGroupManager(docFormat);
-      groupManager.Execute(FormatDTGroupType.Tnved4);
+      groupManager.Execute(FormatDTGroupType.Tnved);
 
       int count = docFormat.GroupItems.Count(e => e.IsVirtual);
       Assert.AreEqual(1, count, "Не найден виртуальный товар");
 
       // Running Group after Tnved4 undoes the grouping and removes every virtual item.
-      groupManager.Execute(FormatDTGroupType.Group);
+      groupManager.Execute(FormatDTGroupType.UnGroup);
       count = docFormat.GroupItems.Count(e => e.IsVirtual);
       Assert.AreEqual(0, count, "Должны были удалится виртуальные товары");
 
@@ -307,14 +307,14 @@ namespace DALRETRO.Tests.Grouping
           10.00m, currency));
       }
       var groupManager = GroupManager.GetGroupManager(docFormat);
-      groupManager.Execute(FormatDTGroupType.Tnved4);
+      groupManager.Execute(FormatDTGroupType.Tnved);
       int cnt = docFormat.GroupItems.Count(e => e.IsVirtual);
       Assert.AreEqual(1, cnt, "Не найден виртуальный товар");
 
       // The time taken to ungroup 1000 goods is only measured. No assertion depends on it.
       PerfCounter perf = new PerfCounter();
       perf.Start();
-      groupManager.Execute(FormatDTGroupType.Group);
+      groupManager.Execute(FormatDTGroupType.UnGroup);
       perf.Finish();
       cnt = docFormat.GroupItems.Count(e => e.IsVirtual);
 
@@ -336,13 +336,13 @@ namespace DALRETRO.Tests.Grouping
       docFormat.DocHeader.Products.Add(TestDomainHelper.CreateProduct(5, "2208201400", countryRus, 10.00m, currency));
 
       var groupManager = GroupManager.GetGroupManager(docFormat);
-      groupManager.Execute(FormatDTGroupType.Tnved4);
+      groupManager.Execute(FormatDTGroupType.Tnved);
       var count = docFormat.GroupItems.Count(e => e.IsVirtual);
       Assert.AreEqual(2, count, "Не найдены виртуальные товары");
 
       // Regrouping on an already grouped document replaces the earlier virtual items instead of
       // adding to them. Here the two from Tnved4 are expected to become one.
-      groupManager.Execute(FormatDTGroupType.Group2);
+      groupManager.Execute(FormatDTGroupType.TnvedAndAnnex1);
       count = docFormat.GroupItems.Count(e => e.IsVirtual);
       Assert.AreEqual(1, count, "Не найден виртуальный товар");
     }
@@ -357,7 +357,7 @@ namespace DALRETRO.Tests.Grouping
       docFormat.DocHeader.Products.Add(TestDomainHelper.CreateProduct(2, "2208201400", countryRus, 10.00m, currency));
       docFormat.DocHeader.Products.Add(TestDomainHelper.CreateProduct(3, "2208201400", countryRus, 10.00m, currency));
 
-      GroupManager.GetGroupManager(docFormat).Execute(FormatDTGroupType.Tnved4);
+      GroupManager.GetGroupManager(docFormat).Execute(FormatDTGroupType.Tnved);
 
       Context.SaveFormatDt(docFormat);
 
@@ -376,10 +376,10 @@ namespace DALRETRO.Tests.Grouping
       docFormat.DocHeader.Products.Add(TestDomainHelper.CreateProduct(3, "2208201400", countryRus, 10.00m, currency));
 
       var groupManager = GroupManager.GetGroupManager(docFormat);
-      groupManager.Execute(FormatDTGroupType.Tnved4);
+      groupManager.Execute(FormatDTGroupType.Tnved);
       // The grouping type is set on the document by hand so that it is stored with the items when
       // saved.
-      docFormat.GroupingType = FormatDTGroupType.Tnved4;
+      docFormat.GroupingType = FormatDTGroupType.Tnved;
 
       int count = docFormat.GroupItems.Count(e => e.IsVirtual);
       Assert.AreEqual(1, count, "Не найден виртуальный товар");
@@ -392,8 +392,8 @@ namespace DALRETRO.Tests.Grouping
       var groupManagerLoad = GroupManager.GetGroupManager(docLoadFormat);
       // The reloaded document is grouped again before ungrouping, so the saved keys and the new
       // grouping meet on the same items.
-      groupManagerLoad.Execute(FormatDTGroupType.Tnved4);
-      groupManagerLoad.Execute(FormatDTGroupType.Group);
+      groupManagerLoad.Execute(FormatDTGroupType.Tnved);
+      groupManagerLoad.Execute(FormatDTGroupType.UnGroup);
       count = docLoadFormat.GroupItems.Count(e => e.IsVirtual);
       Assert.AreEqual(0, count, "Должны были удалится виртуальные товары");
       Context.SaveFormatDt(docLoadFormat);
@@ -413,10 +413,10 @@ namespace DALRETRO.Tests.Grouping
       var groupManager = GroupManager.GetGroupManager(docFormat);
       // Grouping, ungrouping and grouping again checks that leftovers of earlier passes do not add
       // virtual items. Only goods 1 and 2 share a code, so exactly one is expected.
-      groupManager.Execute(FormatDTGroupType.Group2);
-      groupManager.Execute(FormatDTGroupType.Group);
-      groupManager.Execute(FormatDTGroupType.Tnved4);
-      docFormat.GroupingType = FormatDTGroupType.Tnved4;
+      groupManager.Execute(FormatDTGroupType.TnvedAndAnnex1);
+      groupManager.Execute(FormatDTGroupType.UnGroup);
+      groupManager.Execute(FormatDTGroupType.Tnved);
+      docFormat.GroupingType = FormatDTGroupType.Tnved;
 
       int count = docFormat.GroupItems.Count(e => e.IsVirtual);
       Assert.AreEqual(1, count, "Ко-во вирт. товаров не соответствует!");

@@ -47,8 +47,8 @@ namespace DALRETRO.Tests.XD3
             // Защита от расхождений: добавьте поле в MergeParameterType и не
             // добавьте его ветку в Context.MergeSelectedCSReceiptProductFields -
             // тест упадет, и поле не пропадет из переноса молча.
-            var unhandled = Enum.GetValues(typeof(Domain.Enum.MergeParameterType))
-                .Cast<Domain.Enum.MergeParameterType>()
+            var unhandled = Enum.GetValues(typeof(DALRETRO.Domain.Enum.MergeParameterType))
+                .Cast<DALRETRO.Domain.Enum.MergeParameterType>()
                 .Where(parameter => !DocumentLevelParameters.Contains(parameter))
                 .Where(parameter => !MergeSelectedFields(CreateProduct(), CreateFilledProduct(), parameter))
                 .ToList();
@@ -88,11 +88,11 @@ namespace DALRETRO.Tests.XD3
             return document.Items.Add();
         }
 
-        private static bool MergeSelectedFields(Product target, Product source, Domain.Enum.MergeParameterType parameter)
+        private static bool MergeSelectedFields(Product target, Product source, DALRETRO.Domain.Enum.MergeParameterType parameter)
         {
             MethodInfo method = typeof(Context).GetMethod("MergeSelectedCSReceiptProductFields", BindingFlags.NonPublic | BindingFlags.Static);
             Assert.IsNotNull(method, "Не найден перенос выбранных полей");
-            var parameters = new List<Domain.Enum.MergeParameterType> { parameter };
+            var parameters = new List<DALRETRO.Domain.Enum.MergeParameterType> { parameter };
             // The merge is expected to return true when it handled the option; the final false
             // argument is passed through unchanged.
             return (bool)method.Invoke(null, new object[] { target, source, parameters, false });

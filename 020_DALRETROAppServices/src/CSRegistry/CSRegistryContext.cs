@@ -197,7 +197,7 @@ namespace DALRETRO.AppServices.CSRegistry
         /// rows above them take, and with what is left after this row. With checkProductExists the
         /// rows also say whether the DT and the party were found.
         /// </summary>
-        public static void RecalcCSExpense(FormatDt document, List<Product> products, bool checkProductExists)
+        public static void RecalcCSExpense(FormatDt document, List<Product> products, bool checkProductExists = false)
         {
             bool usePackCount = Context.SessionManager.UserSettingsManager.SpecialProcedures.UsePackCountInsteadOfQtyTranspInCustomsStore;
             string storeCode = document.FreeStore?.Code;
@@ -248,6 +248,101 @@ namespace DALRETRO.AppServices.CSRegistry
                 taken.Brutto += product.Brutto ?? 0;
                 taken.InvoiceCost += product.InvoiceCost ?? 0;
             }
+        }
+
+        /// <summary>
+        /// Picks the receipt parties for the rows of an expense by their article, oldest receipt
+        /// first: a row takes the DT number and goods number of the first party with something
+        /// left; a row larger than what is left of it is split, the new row taking the rest (with
+        /// the weights and cost in proportion) on to the next party. What no party covers stays
+        /// on the last row.
+        /// </summary>
+        public static void PickUpDt(FormatDt document)
+        {
+            bool usePackCount = Context.SessionManager.UserSettingsManager.SpecialProcedures.UsePackCountInsteadOfQtyTranspInCustomsStore;
+            string storeCode = document.FreeStore?.Code;
+            DateTime end = document.DocHeader.EventDate.Date.AddDays(1);
+            Guid recorderId = document.DocHeader.ID;
+            var articles = document.Items.Select(p => p.ArticleDT).Where(a => !string.IsNullOrWhiteSpace(a)).Select(a => a.Trim()).Distinct().ToList();
+
+            var records = Configuration.RegistryManager().CreateCSPartRegistry().SelectRegistry(r =>
+                r.Dimensions.StoreCode == storeCode && r.CreateDate < end && r.RecorderId != recorderId && articles.Contains(r.Dimensions.Identifier));
+            var parties = records
+                .GroupBy(r => PartyKey(r.Dimensions.NumDT, r.Dimensions.GoodyNum, r.Dimensions.Identifier))
+                .Where(g => g.Any(r => r.MovementKind == MovementKind.Receipt))
+                .Select(g =>
+                {
+                    var receipt = g.Where(r => r.MovementKind == MovementKind.Receipt).OrderBy(r => r.CreateDate).First();
+                    return new
+                    {
+                        receipt.Dimensions.NumDT,
+                        receipt.Dimensions.GoodyNum,
+                        Article = (receipt.Dimensions.Identifier ?? "").Trim().ToUpper(),
+                        receipt.CreateDate,
+                        Left = new decimal[] { g.Sum(r => Signed(r, r.Resources.Quantity)) }
+                    };
+                })
+                .Where(p => p.Left[0] > 0)
+                .OrderBy(p => p.CreateDate).ThenBy(p => p.NumDT).ThenBy(p => p.GoodyNum)
+                .ToList();
+
+            foreach (var product in document.Items.OrderBy(p => p.OrderView).ToList())
+            {
+                string article = (product.ArticleDT ?? "").Trim().ToUpper();
+                if (article.Length == 0) continue;
+
+                var row = product;
+                foreach (var party in parties.Where(p => p.Article == article && p.Left[0] > 0))
+                {
+                    decimal qty = usePackCount ? (row.PackCount ?? 0) : (row.QtyTransp ?? 0);
+                    row.G40NumDT = party.NumDT;
+                    row.G40NumProduct = party.GoodyNum;
+                    if (qty <= party.Left[0])
+                    {
+                        party.Left[0] -= qty;
+                        row = null;
+                        break;
+                    }
+
+                    // The row takes what is left of this party; a new row after it carries the rest.
+                    var rest = new Product();
+                    rest.Assign(row);
+                    document.Items.Insert(row, rest);
+                    SplitQuantity(row, rest, party.Left[0], qty, usePackCount);
+                    party.Left[0] = 0;
+                    row = rest;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Leaves taken of qty on the row and gives the rest to the new row; the weights and the
+        /// invoice cost follow in proportion, the new row taking what the rounding leaves.
+        /// </summary>
+        private static void SplitQuantity(Product row, Product rest, decimal taken, decimal qty, bool usePackCount)
+        {
+            decimal share = taken / qty;
+            if (usePackCount)
+            {
+                row.PackCount = (int)taken;
+                rest.PackCount = (int)(qty - taken);
+                decimal qtyTransp = row.QtyTransp ?? 0;
+                row.QtyTransp = Math.Round(qtyTransp * share, 6);
+                rest.QtyTransp = qtyTransp - row.QtyTransp;
+            }
+            else
+            {
+                row.QtyTransp = taken;
+                rest.QtyTransp = qty - taken;
+            }
+
+            decimal netto = row.Netto ?? 0, brutto = row.Brutto ?? 0, invoiceCost = row.InvoiceCost ?? 0;
+            row.Netto = Math.Round(netto * share, 6);
+            rest.Netto = netto - row.Netto;
+            row.Brutto = Math.Round(brutto * share, 6);
+            rest.Brutto = brutto - row.Brutto;
+            row.InvoiceCost = Math.Round(invoiceCost * share, 2);
+            rest.InvoiceCost = invoiceCost - row.InvoiceCost;
         }
 
         /// <summary>
@@ -304,6 +399,23 @@ namespace DALRETRO.AppServices.CSRegistry
             Configuration.RegistryManager().CreateCSPartRegistry()
                 .UnpostAndRecalcScoped(date, document.DocHeader.ID, ExpenseTableName, document.ID, GetRegistryPeriod(date));
             document.IsHeld = false;
+        }
+
+        /// <summary>
+        /// Reserves the remains for an expense that has no registered DT yet: its rows are posted
+        /// like a write-off.
+        /// </summary>
+        public static void ReserveCSExpense(FormatDt document)
+        {
+            PoolStackCSExpense(document);
+        }
+
+        /// <summary>
+        /// Releases the reserved remains of an expense.
+        /// </summary>
+        public static void UnreserveCSExpense(FormatDt document)
+        {
+            UnPoolStackCSExpense(document);
         }
 
         /// <summary>

@@ -198,6 +198,26 @@ namespace DALRETRO.AppServices.FSRegistry
         }
 
         /// <summary>
+        /// Reserves the remains for the given rows of an expense that has no registered DT yet:
+        /// they are posted like a write-off; a reserve of only part of the rows is marked on the
+        /// document.
+        /// </summary>
+        public static void ReserveFSExpense(FSExpense document, List<Product> products, bool isPartReserve)
+        {
+            PoolStackFSExpense(document, products, isPartReserve);
+            document.IsPartReserve = isPartReserve;
+        }
+
+        /// <summary>
+        /// Releases the reserved remains of an expense.
+        /// </summary>
+        public static void UnreserveFSExpense(FSExpense document)
+        {
+            UnPoolStackFSExpense(document);
+            document.IsPartReserve = false;
+        }
+
+        /// <summary>
         /// Fills every row of an expense with what is left of its party on the expense date
         /// (without the expense's own records, and after the rows above it that write off the
         /// same party) and with the weights and cost its quantity takes from it.

@@ -60,9 +60,6 @@ namespace DALRETRO.AppServices.Grouping
                 new XAttribute(XNamespace.Xmlns + "catESAD_cu", NsCatESAD.NamespaceName),
                 new XElement(NsCatRu + "DocumentID", formatDT.ID.ToString().ToUpperInvariant()),
                 Element(NsMain + "CustomsProcedure", formatDT.GtdRegime?.DirectCode),
-                Element(NsMain + "CustomsModeCode", formatDT.GtdRegime?.Code.ToString("00", CultureInfo.InvariantCulture)),
-                Element(NsMain + "ElectronicDocumentSign", "ЭД"),
-                Element(NsMain + "RegistrationNumber", fsExpense?.FormatDt?.RegNumStringValue),
                 shipment);
             return new XDocument(new XDeclaration("1.0", "utf-8", null), root);
         }

@@ -77,19 +77,25 @@ namespace DALRETRO.AppServices.Grouping
         protected bool IsAnnexGroupType => currentGroupType == FormatDTGroupType.UseGroupAttributeAndAnnex1 || currentGroupType == FormatDTGroupType.TnvedAndAnnex1;
 
         /// <summary>
-        /// Сгруппировать товары заданным способом; способ без группировки (None, UnGroup) - разгруппировать
+        /// Сгруппировать товары заданным способом; None, UnGroup - разгруппировать; способ, для которого
+        /// не заданы поля группировки, - ArgumentOutOfRangeException
         /// </summary>
         public void Execute(FormatDTGroupType groupType)
         {
-            currentGroupType = groupType;
-            if (IsGroupingType(groupType))
+            switch (groupType)
             {
-                GroupProducts(groupType);
-            }
-            else
-            {
-                UngroupProducts();
-                GroupProductTreeItems = new List<ProductTreeItem>();
+                case FormatDTGroupType.None:
+                case FormatDTGroupType.UnGroup:
+                    currentGroupType = groupType;
+                    UngroupProducts();
+                    GroupProductTreeItems = new List<ProductTreeItem>();
+                    break;
+                default:
+                    if (!IsGroupingType(groupType))
+                        throw new ArgumentOutOfRangeException(nameof(groupType));
+                    currentGroupType = groupType;
+                    GroupProducts(groupType);
+                    break;
             }
         }
 

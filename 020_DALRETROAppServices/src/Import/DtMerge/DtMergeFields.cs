@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using DALRETRO.Domain.Enum;
 
 namespace DALRETRO.AppServices.Import.DtMerge
@@ -33,30 +34,30 @@ namespace DALRETRO.AppServices.Import.DtMerge
         /// <summary>
         /// Goods row of the declaration (graphs 31-47).
         /// </summary>
-        public static readonly IReadOnlyList<ProductMergeField> FSReceiptDtRow = new List<ProductMergeField>
+        public static readonly ReadOnlyCollection<ProductMergeField> FSReceiptDtRow = new ReadOnlyCollection<ProductMergeField>(new[]
         {
             Identifier, Name, TnvedCode, OriginCountry, Manufacturer, Quantity, PackCount, Netto, Brutto,
             InvoiceCost, CustomsCost, Sbor, Duty, Antidemping, NDS, Contract, Invoice
-        };
+        });
 
         /// <summary>
         /// Row of graph 31.1 under a goods row.
         /// </summary>
-        public static readonly IReadOnlyList<ProductMergeField> FSReceiptInvoiceRow = new List<ProductMergeField>
+        public static readonly ReadOnlyCollection<ProductMergeField> FSReceiptInvoiceRow = new ReadOnlyCollection<ProductMergeField>(new[]
         {
             Identifier, Name, TnvedCode, OriginCountry, Manufacturer, Quantity, PackCount, Netto, Brutto,
             InvoiceCost, CustomsCost, Sbor, Duty, Antidemping, NDS, Contract, Invoice
-        };
+        });
 
         /// <summary>
         /// Row of a balance receipt: it is found by declaration number, goods number and
         /// identifier, and keeps its own quantity and weights.
         /// </summary>
-        public static readonly IReadOnlyList<ProductMergeField> FSBalanceReceiptRow = new List<ProductMergeField>
+        public static readonly ReadOnlyCollection<ProductMergeField> FSBalanceReceiptRow = new ReadOnlyCollection<ProductMergeField>(new[]
         {
             Contractor, Procedure, Name, TnvedCode, OriginCountry, Manufacturer,
             InvoiceCost, CustomsCost, Sbor, Duty, Antidemping, NDS, Contract, Invoice
-        };
+        });
 
         /// <summary>
         /// Columns of the FS receipt (IM-77) grid, in display order.
