@@ -36,7 +36,26 @@ namespace DALRETRO
 
         private async void Application_Startup(object sender, StartupEventArgs e)
         {
-            InstanceRegistry = e.Args.FirstOrDefault();
+            try
+            {
+                await Start(e.Args);
+            }
+            catch (Exception ex)
+            {
+                // No window is left to close, so the program ends after the error is shown.
+                new ExceptionWindow(ex).ShowDialog();
+                Context.Disconnect();
+                Shutdown();
+            }
+        }
+
+        /// <summary>
+        /// Licence, database, catalogs from the database, then the main window (hidden) and the
+        /// login window.
+        /// </summary>
+        private async Task Start(string[] args)
+        {
+            InstanceRegistry = args.FirstOrDefault();
 
             // Urls must know the build type before LicContext.Init hands them to the licence client.
             Urls.SetBuildType((int)Context.GetBuildType());
@@ -65,13 +84,11 @@ namespace DALRETRO
             if (!Context.IsCatSyncEnabled())
             {
                 // Without catalog sync no image is downloaded: the image already at hand is used.
+                // In catalog-sync mode the login screen does these steps after its sync.
                 Cat.Desktop.SDK.Helpers.SqliteTypesInitializer.Initialize();
                 CatSyncService.Ref().SetImage();
-                if (!string.IsNullOrEmpty(Context.SessionManager.CatalogsImageFullPath))
-                {
-                    CatalogsContainer.CreateServices(false);
-                    await CatalogsContainer.LoadStaticCatalogsDeferred();
-                }
+                CatalogsContainer.CreateServices(false);
+                await CatalogsContainer.LoadStaticCatalogsDeferred();
             }
 
             RibbonWindow = new MainWindow();

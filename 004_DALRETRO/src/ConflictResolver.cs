@@ -1,5 +1,4 @@
 using DALRETRO.AppServices.Cloud;
-using DALRETRO.Domain.Models.Info;
 using DALRETRO.Domain.Models.Documents;
 using System;
 using System.Windows;

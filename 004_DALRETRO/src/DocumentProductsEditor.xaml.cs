@@ -12,24 +12,10 @@ using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.Domain.Models.Boxs;
 using DALRETRO.Domain.Enum;
-using DALRETRO.Domain.Interfaces;
 using DALRETRO.Helpers;
-using DALRETRO.DataHandlers;
 using DALRETRO.Domain.Expressions;
-using DALRETRO.Domain.Models.Catalogs.FormatDT;
-using DALRETRO.Domain.Models.Catalogs.GridView;
-using DALRETRO.Domain.Models.CrossReference;
-using DALRETRO.Domain.Models.CrossReference.Users;
-using DALRETRO.Domain.Models.User;
-using DALRETRO.Editors.ProductsDelete;
 using DALRETRO.ExpressionEditors;
-using DALRETRO.WinProgam.Menus;
-using DALRETRO.ProgramResources;
-using DALRETRO.ProgramResources.Serilizer;
-using DALRETRO.WinProgam;
-using DALRETRO.WinProgam.EditorsSupport;
 
 namespace DALRETRO
 {

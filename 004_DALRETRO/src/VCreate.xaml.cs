@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using DALRETRO.AppServices;
 using DALRETRO.Domain.Enum;
-using DALRETRO.UserControls;
 using DALRETRO.Info;
 using DALRETRO.Domain.Models;
 using System.Windows.Threading;

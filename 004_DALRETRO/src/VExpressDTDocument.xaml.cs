@@ -8,7 +8,6 @@ using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Editors;
 using DALRETRO.AppServices;
 using DALRETRO.AppServices.ErrorsNavigator;
-using DALRETRO.Commands;
 using DALRETRO.Controls;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Helpers;

@@ -17,8 +17,6 @@ using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Helpers;
 using DALRETRO.Info;
 using System.Windows.Controls.Primitives;
-using DALRETRO.Domain.Models.References;
-using DALRETRO.Domain.Extensions.Documents.ExpressDT;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;

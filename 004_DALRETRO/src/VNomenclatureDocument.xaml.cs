@@ -9,11 +9,8 @@ using DALRETRO.AppServices;
 using DALRETRO.AppServices.ErrorsNavigator;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Helpers;
-using DALRETRO.Droplists;
 using DALRETRO.Domain.Enum;
-using DALRETRO.CommonControls.Panels;
 using DALRETRO.Domain.Models;
-using DALRETRO.Hierarchy;
 using DALRETRO.Controls;
 using DALRETRO.Info;
 

@@ -1,13 +1,7 @@
 using DevExpress.Xpf.Grid;
 using DALRETRO.Components.FormatDTComponents;
 using DALRETRO.Controls.DataGrid;
-using DALRETRO.Domain.Entity;
-using DALRETRO.Domain.Entity.FormatDT;
-using DALRETRO.Domain.Entity.FormatDT.FSExpense.Articles;
-using DALRETRO.Domain.Entity.FormatDT.Proxy;
-using DALRETRO.Domain.Entity.FormatDT.Proxy.NDS;
 using DALRETRO.Domain.Enum;
-using DALRETRO.Domain.Utility;
 using DALRETRO.Utility;
 using System.Linq;
 using System.Windows;

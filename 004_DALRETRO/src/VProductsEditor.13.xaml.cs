@@ -4,7 +4,6 @@ using DevExpress.Xpf.Grid;
 using DALRETRO.AppServices;
 using DALRETRO.AppServices.Import.DtMerge;
 using DALRETRO.Domain.Enum;
-using static DALRETRO.VProductImport;
 
 namespace DALRETRO
 {

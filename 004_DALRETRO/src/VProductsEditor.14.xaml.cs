@@ -9,14 +9,8 @@ namespace DALRETRO
 
     using GongSolutions.Wpf.DragDrop;
 
-    using DALRETRO.DataAccess.Model;
     using DALRETRO.Domain;
     using DALRETRO.Domain.Enum;
-    using DALRETRO.Domain.Extensions;
-    using DALRETRO.Extensions;
-    using DALRETRO.ExtraditionDialodWindow;
-    using Cat.Shared;
-    using DALRETRO.Modules.Others;
 
     public partial class VProductsEditor : UserControl
     {

@@ -17,8 +17,6 @@ using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Grid.LookUp;
 using NCalc;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.Domain.Models.Kinds;
-using DALRETRO.Domain.Models.Classifiers;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Infrastructure;
 using System.Windows.Threading;

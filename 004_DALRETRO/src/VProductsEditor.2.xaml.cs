@@ -1,12 +1,8 @@
 using DevExpress.Xpf.Grid;
 using DALRETRO.AppServices;
-using DALRETRO.Constants;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Settings;
 using DALRETRO.Helpers;
-using DALRETRO.Infrastructure.Factory;
-using DALRETRO.Interface;
-using DALRETRO.ViewModels;
 using System.Windows.Controls;
 
 namespace DALRETRO

@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Grid;
-using DALRETRO.Bindings;
 using DALRETRO.Domain.Models.Settings;
 using DALRETRO.Helpers;
 using System;

@@ -1,10 +1,8 @@
 using AutoMapper;
-using Cat.Core.ComponentModel;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Grid.LookUp;
 using DM = DALRETRO.Domain;
 using DALRETRO.Infrastructure;
-using DALRETRO.UndoRedoEngine;
 using Sector.Registry;
 using System.Linq;
 using System.Windows;

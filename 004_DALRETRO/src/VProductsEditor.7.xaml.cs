@@ -1,4 +1,3 @@
-using DataObjects;
 using DevExpress.Data;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Core.Native;

@@ -11,16 +11,13 @@ using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Grid;
 using DALRETRO.AppServices;
-using DALRETRO.AppServices.Services.Infrastructure;
 using DALRETRO.CommonControls;
 using DALRETRO.Domain;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.Docs;
 using DALRETRO.Infrastructure;
-using SectorAccount;
 using ComboBoxEdit = DevExpress.Xpf.Editors.ComboBoxEdit;
 
 namespace DALRETRO

@@ -1,15 +1,10 @@
 using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Grid;
 using DALRETRO.AppServices;
-using DALRETRO.Domain.Entities;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Expressions;
-using DALRETRO.Domain.Infrastructure;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Settings;
-using DALRETRO.Domain.Queries;
-using DALRETRO.Domain.Services.Settings;
-using DALRETRO.Domain.ValueTypes;
 using DALRETRO.Infrastructure;
 using System;
 using System.Collections.Generic;

@@ -15,7 +15,6 @@ using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Documents;
 using System.ComponentModel;
 using DevExpress.Xpf.Grid;
-using DALRETRO.WindowCommon.Views03.Dialogs;
 using DALRETRO.Helpers;
 
 namespace DALRETRO

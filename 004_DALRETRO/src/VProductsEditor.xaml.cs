@@ -8,7 +8,6 @@ using DALRETRO.AppServices.ErrorsNavigator;
 using DALRETRO.Components.FormatDTComponents;
 using DALRETRO.Domain.Expressions;
 using DALRETRO.Helpers;
-using DALRETRO.Models;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows;

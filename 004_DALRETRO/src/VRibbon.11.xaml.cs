@@ -3,21 +3,15 @@ using DALRETRO.AppServices;
 using DALRETRO.AppServices.CalculateParametersServices;
 using DALRETRO.AppServices.CSRegistry;
 using DALRETRO.AppServices.FLK;
-using DALRETRO.AppServices.Gnk;
 using DALRETRO.AppServices.TnvedInstructions;
-using DALRETRO.Domain.Common;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Infrastructure.Logger;
 using DALRETRO.Domain.Expressions;
-using DALRETRO.Domain.Helper;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Domain.UserField;
 using DALRETRO.Helpers;
 using DALRETRO.TnvedInstructions;
-using DALRETRO.Updater;
-using DALRETRO.Domain.Models.Invoices;
-using DALRETRO.Infrastructure.Archive;
 using Sector.Cloud;
 using System;
 using System.Collections.Generic;
@@ -31,7 +25,6 @@ using DALRETRO.Components.FreeStoreComponents;
 using Microsoft.Win32;
 using System.IO;
 using DALRETRO.Components.FormatDTComponents;
-using System.ServiceProcess;
 
 #pragma warning disable CS0618// Тип или член устарел
 

@@ -18,10 +18,6 @@ using DALRETRO.Controls;
 using DALRETRO.Components.FreeStoreComponents;
 using DevExpress.Xpf.Ribbon;
 using Sector.Registry.Models;
-using DALRETRO.Domain.Identifier;
-using DALRETRO.Components.PurchaseInvoiceComponents;
-using DALRETRO.Components.PurchaseInvoiceComponents.PurchaseInvoicePTComponents;
-using DALRETRO.Components.ExpenseInvoiceComponents;
 using Microsoft.Win32;
 
 namespace DALRETRO

@@ -3,18 +3,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Timers;
 using DALRETRO.Core;
-using DALRETRO.ViewModels;
 using AutoMapper;
 using DALRETRO.Domain;
-using DALRETRO.Domain.Enums;
-using DALRETRO.DataLayer;
-using DALRETRO.Settings;
-using DALRETRO.Infrastructure.Windows;
 using Microsoft.Win32;
 using DevExpress.Xpf.Ribbon;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
-using DALRETRO.Cloud.Models;
 using DALRETRO.Infrastructure;
 
 namespace DALRETRO

@@ -8,7 +8,6 @@ using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.CrossInterfaces;
 using System.Windows.Threading;
 using DALRETRO.Helpers;
 

@@ -11,7 +11,6 @@ using System.Windows.Input;
 using Microsoft.Xaml.Behaviors;
 using static DALRETRO.Helpers.WindowHelper;
 using DALRETRO.Helpers;
-using DALRETRO.Assemblers;
 using DALRETRO.AppServices;
 using DALRETRO.Components.FormatDTComponents;
 using DALRETRO.Components.FreeStoreComponents;

@@ -1,16 +1,14 @@
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
+using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Ribbon;
 using DevExpress.Xpf.Ribbon.Customization;
 using DevExpress.Xpf.Utils;
 
-using DALRETRO.AppServices.SessionManager.Sessions;
-using DALRETRO.AppServices.SessionManager;
 using DALRETRO.AppServices.Cloud;
 using DALRETRO.AppServices;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Domain.Models;
-using DALRETRO.Domain.Services.Missing;
 
 using DALRETRO.Helpers;
 using DALRETRO.Import;
@@ -24,11 +22,9 @@ using System.Windows.Threading;
 using System.Windows;
 using DALRETRO.AppServices.Vsklad;
 using DALRETRO.AppServices.ErrorsNavigator;
-using DALRETRO.PrintDocuments.Client;
 using Microsoft.Win32;
 
 using System.Windows.Controls;
-using DALRETRO.DataContext;
 using DALRETRO.Components;
 using DALRETRO.AppServices.Utils;
 using System.Net.Mime;

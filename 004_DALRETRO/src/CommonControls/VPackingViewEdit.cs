@@ -1,4 +1,3 @@
-using Core.Utils.Comparer;
 using DevExpress.Data.Filtering;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Validation;

@@ -11,8 +11,6 @@ using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Ribbon;
 using DALRETRO.AppServices;
 using DALRETRO.Domain.Enum;
-using DALRETRO.Import.EditCalcColumnWindow;
-using DALRETRO.Infrastructure.Managers;
 using Microsoft.Win32;
 
 #endregion

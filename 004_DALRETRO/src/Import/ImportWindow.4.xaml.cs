@@ -1,4 +1,3 @@
-using CatDesktopSDK;
 using System;
 using System.Linq;
 using System.Windows;
@@ -8,9 +7,7 @@ using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Ribbon;
-using DALRETRO.Domain.Entity;
 using DALRETRO.Domain.Enum;
-using DALRETRO.Domain.Transport;
 using DALRETRO.AppServices;
 using DALRETRO.Infrastructure.Import;
 using DALRETRO.Infrastructure;

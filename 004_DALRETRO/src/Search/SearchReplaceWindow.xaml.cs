@@ -4,7 +4,6 @@ namespace DALRETRO.Search
     using DevExpress.Xpf.Editors;
     using DevExpress.Xpf.Grid;
     using DALRETRO.AppServices;
-    using DALRETRO.Catalogs;
     using DALRETRO.CommonControls;
     using DALRETRO.Converters;
     using DALRETRO.Domain.Models;

@@ -4,7 +4,6 @@ using DALRETRO.AppServices.Utils;
 using DALRETRO.AppServices.Vsklad.CloudModels;
 using DALRETRO.AppServices.Vsklad.DocumentsManager;
 using DALRETRO.Helpers;
-using DALRETRO.Utils;
 using System;
 using System.Linq;
 using System.Windows;

@@ -1,9 +1,7 @@
 using DevExpress.Xpf.Core;
 using DALRETRO.AppServices.Vsklad;
 using DALRETRO.AppServices.Vsklad.DocumentsManager;
-using DALRETRO.Common.Infrastructure.Help;
 using DALRETRO.Helpers;
-using DALRETRO.Models;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -100,7 +100,7 @@ namespace DALRETRO.Tests.Import
         {
             Assert.AreEqual("Код типа контейнера", Enumerations.GetEnumDescription(ParameterType.ContainerTypeCode));
             Assert.AreEqual("Коды размеров контейнера", Enumerations.GetEnumDescription(ParameterType.ContainerSizeCodes));
-            Assert.AreEqual("Признак полноты контейнера", Enumerations.GetEnumDescription(ParameterType.ContainerFullIndicator));
+            Assert.AreEqual("Признак полноты контейнера", Enumerations.GetEnumDescription(ParameterType.ContainerFullIndicatorCode));
             Assert.AreEqual("Номера контейнеров", Enumerations.GetEnumDescription(ParameterType.ContainerNumber));
 
             // старые имена оставлены как есть
@@ -205,7 +205,7 @@ namespace DALRETRO.Tests.Import
             Assert.IsTrue(ParameterInfo.IsImportable(ParameterType.ContainerSizeCodes));
             Assert.IsTrue(ParameterInfo.IsImportable(ParameterType.ContainerNumber));
             Assert.IsTrue(ParameterInfo.IsImportable(ParameterType.ContainerTypeCode));
-            Assert.IsTrue(ParameterInfo.IsImportable(ParameterType.ContainerFullIndicator));
+            Assert.IsTrue(ParameterInfo.IsImportable(ParameterType.ContainerFullIndicatorCode));
 
             Assert.IsTrue(ParameterInfo.IsRetired(ParameterType.ContainerLength));
             Assert.IsTrue(ParameterInfo.IsRetired(ParameterType.ContainerHeightWidth));
@@ -219,7 +219,7 @@ namespace DALRETRO.Tests.Import
             Assert.AreEqual(308, (int)ParameterType.ContainerHeightWidth);
             Assert.AreEqual(309, (int)ParameterType.ContainerSizeCodes);
             Assert.AreEqual(310, (int)ParameterType.ContainerTypeCode);
-            Assert.AreEqual(311, (int)ParameterType.ContainerFullIndicator);
+            Assert.AreEqual(311, (int)ParameterType.ContainerFullIndicatorCode);
         }
 
         [TestMethod]
@@ -239,7 +239,7 @@ namespace DALRETRO.Tests.Import
             Assert.IsTrue(ParameterInfo.IsImportable(ParameterType.ContainerFullIndicator));
             Assert.IsFalse(ParameterInfo.IsRetired(ParameterType.ContainerFullIndicator));
             Assert.IsTrue(ParameterInfo.IsLegacy(ParameterType.ContainerFullIndicator));
-            Assert.IsFalse(ParameterInfo.IsLegacy(ParameterType.ContainerFullIndicator));
+            Assert.IsFalse(ParameterInfo.IsLegacy(ParameterType.ContainerFullIndicatorCode));
 
             // старые поля контейнера принадлежат слоту, который задаёт код типа контейнера
             Assert.IsTrue(ParameterInfo.HasSlots(ParameterType.ContainerFullIndicator));
@@ -279,7 +279,7 @@ namespace DALRETRO.Tests.Import
         {
             foreach (var value in new[] { "1", "весь", "Весь контейнер", "" })
             {
-                var cell = Validate(ParameterType.ContainerFullIndicator, value);
+                var cell = Validate(ParameterType.ContainerFullIndicatorCode, value);
                 Assert.AreEqual(ErrortType.Success, cell.ErrortType, value);
                 // The value is "is part of container". Codes "1"/"весь" and an empty cell mean the
                 // whole container, so they yield false, not true.
@@ -288,7 +288,7 @@ namespace DALRETRO.Tests.Import
 
             foreach (var value in new[] { "2", "часть", "ЧАСТЬ КОНТЕЙНЕРА" })
             {
-                var cell = Validate(ParameterType.ContainerFullIndicator, value);
+                var cell = Validate(ParameterType.ContainerFullIndicatorCode, value);
                 Assert.AreEqual(ErrortType.Success, cell.ErrortType, value);
                 Assert.AreEqual(true, cell.ValidValue, value);
             }
@@ -297,7 +297,7 @@ namespace DALRETRO.Tests.Import
         [TestMethod]
         public void FullIndicator_WrongValue_IsError()
         {
-            var cell = Validate(ParameterType.ContainerFullIndicator, "3");
+            var cell = Validate(ParameterType.ContainerFullIndicatorCode, "3");
 
             Assert.AreEqual(ErrortType.Error, cell.ErrortType);
             Assert.IsNull(cell.ValidValue);
@@ -376,7 +376,7 @@ namespace DALRETRO.Tests.Import
             {
                 TypeCell("G1", index: 1),
                 ValidateSizeCodes("K6", index: 1),
-                Validate(ParameterType.ContainerFullIndicator, "часть", index: 1),
+                Validate(ParameterType.ContainerFullIndicatorCode, "часть", index: 1),
                 Validate(ParameterType.ContainerNumber, "CSQU3054383", index: 1),
                 Validate(ParameterType.ContainerNumber, "TGHU1234567", index: 2)
             });
@@ -409,7 +409,7 @@ namespace DALRETRO.Tests.Import
                 Validate(ParameterType.ContainerNumber, "CSQU3054383, TGHU1234567", index: 1),
                 TypeCell("G1", index: 1),
                 ValidateSizeCodes("K6", index: 1),
-                Validate(ParameterType.ContainerFullIndicator, "2", index: 1),
+                Validate(ParameterType.ContainerFullIndicatorCode, "2", index: 1),
                 Validate(ParameterType.ContainerNumber, "MSKU7654321", index: 2),
                 TypeCell("L5", index: 2)
             });
@@ -438,7 +438,7 @@ namespace DALRETRO.Tests.Import
                     "TPHU25683358, TPHU25683558, TPHU25684358,TPHU15683358, TPHU25683359, TPHU25683365 ",
                     index: 1),
                 TypeCell("SB", index: 1),
-                Validate(ParameterType.ContainerFullIndicator, "1", index: 1)
+                Validate(ParameterType.ContainerFullIndicatorCode, "1", index: 1)
             });
 
             CollectionAssert.AreEqual(
@@ -490,7 +490,7 @@ namespace DALRETRO.Tests.Import
             {
                 Validate(ParameterType.ContainerNumber, "CSQU3054383, TGHU1234567"),
                 TypeCell("G1"),
-                Validate(ParameterType.ContainerFullIndicator, "2")
+                Validate(ParameterType.ContainerFullIndicatorCode, "2")
             });
 
             Assert.AreEqual(2, containers.Count);
@@ -522,7 +522,7 @@ namespace DALRETRO.Tests.Import
             var containers = ContainerImportBuilder.Build(new[]
             {
                 Validate(ParameterType.ContainerNumber, "CSQU3054383", index: 1),
-                Validate(ParameterType.ContainerFullIndicator, "да", index: 1)
+                Validate(ParameterType.ContainerFullIndicatorCode, "да", index: 1)
             });
 
             // "да" is not a valid full-indicator value, so the cell holds no value and the
@@ -644,7 +644,7 @@ namespace DALRETRO.Tests.Import
             Assert.AreEqual("MSKU7654321", product.ContainerNumbers);
             // IsPart = true in the JSON maps to full-indicator code "2". Absent TypeCode and
             // SizeCodes are simply left null.
-            Assert.AreEqual("2", product.GetValue(ParameterType.ContainerFullIndicator, "", false));
+            Assert.AreEqual("2", product.GetValue(ParameterType.ContainerFullIndicatorCode, "", false));
         }
 
         [TestMethod]
@@ -695,7 +695,7 @@ namespace DALRETRO.Tests.Import
             // Full indicators are joined per container in order: the first container is part
             // ("2"), the second whole ("1"). Type and size codes collapse to one value because
             // both containers share G1 and only one has K6.
-            Assert.AreEqual("2, 1", product.GetValue(ParameterType.ContainerFullIndicator, "", false));
+            Assert.AreEqual("2, 1", product.GetValue(ParameterType.ContainerFullIndicatorCode, "", false));
             Assert.AreEqual("2, 1", product.GetValue(ParameterType.ContainerFullIndicator, "", false), "в старых выражениях признак остаётся читаемым");
         }
 

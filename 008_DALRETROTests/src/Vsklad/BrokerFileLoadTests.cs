@@ -178,5 +178,33 @@ namespace DALRETRO.Tests.Vsklad
             Action load = () => SbuhLoader.LoadDTElCopy(elCopy, false, false, false, false, false, " ", 12m);
             load.Should().Throw<FormatException>();
         }
+
+        /// <summary>
+        /// Коды маркировки товара ДТ раздаются позициям спецификации по одному, в порядке номеров
+        /// товаров спецификации, а не в порядке SpecificationData.
+        /// </summary>
+        [TestMethod]
+        public void LoadDTElCopy_DealsMarkingCodesOnePerSpecificationProductInNumberOrder()
+        {
+            XNamespace main = "urn:customs.ru:Information:CustomsDocuments:ESADout_CU:5.0.7";
+            XNamespace esad = "urn:customs.ru:CUESADCommonAggregateTypesCust:5.0.7";
+            var elCopy = new XDocument(new XElement(main + "ESADout_CU",
+                new XElement(main + "ESADout_CUGoodsShipment",
+                    new XElement(main + "ESADout_CUGoods",
+                        new XElement(esad + "GoodsNumeric", "1"),
+                        new XElement(esad + "GoodsGroupDescription",
+                            new XElement(esad + "GoodsDescription", "ОБУВЬ"),
+                            new XElement(esad + "GoodsGroupInformation",
+                                new XProcessingInstruction("SpecificationData",
+                                    "<Data><Product><ProductNumber>2</ProductNumber></Product><Product><ProductNumber>1</ProductNumber></Product></Data>"),
+                                new XElement(esad + "MarkingCode", "MARK-001"),
+                                new XElement(esad + "MarkingCode", "MARK-002")))))));
+
+            Document document = SbuhLoader.LoadDTElCopy(elCopy, false, false, false, false, false, " ", 12m);
+
+            var positions = document.Products.Where(p => p.ProductType == VskladProductType.SpecificationProduct).ToList();
+            positions.Single(p => p.SpecificationProductNumber == 1).MarkingCode.Should().Be("MARK-001");
+            positions.Single(p => p.SpecificationProductNumber == 2).MarkingCode.Should().Be("MARK-002");
+        }
     }
 }

@@ -65,10 +65,48 @@ namespace DALRETRO.Infrastructure.Import
                 case ParameterType.ContainerSizeCodes:
                 case ParameterType.ContainerTypeCode:
                 case ParameterType.ContainerFullIndicatorCode:
+                case ParameterType.ContainerFullIndicator:
                     return true;
                 default:
                     return false;
             }
+        }
+
+        /// <summary>
+        /// Whether a column may be assigned the parameter: a known parameter that is neither retired
+        /// nor computed from other values (the container quantity comes from the container list).
+        /// </summary>
+        public static bool IsImportable(ParameterType parameterType)
+        {
+            if (!System.Enum.IsDefined(typeof(ParameterType), parameterType))
+                return false;
+            return !IsRetired(parameterType) && parameterType != ParameterType.ContainerQuantity;
+        }
+
+        /// <summary>
+        /// The old container fields that products no longer store; they keep their numbers so that
+        /// old import schemas still read.
+        /// </summary>
+        public static bool IsRetired(ParameterType parameterType)
+        {
+            switch (parameterType)
+            {
+                case ParameterType.ContainerType:
+                case ParameterType.ContainerLength:
+                case ParameterType.ContainerHeightWidth:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// The old field that is still imported as it was: "Часть контейнера" (yes/no), beside the
+        /// full-indicator code that replaced it.
+        /// </summary>
+        public static bool IsLegacy(ParameterType parameterType)
+        {
+            return parameterType == ParameterType.ContainerFullIndicator;
         }
 
         /// <summary>The same parameter, slot and user field.</summary>

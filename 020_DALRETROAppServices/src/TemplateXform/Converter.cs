@@ -363,7 +363,7 @@ namespace TemplateXform
                     Out(NsCatESAD, "SerialNumber", Value(group, "ProductInstanceId")),
                     Out(NsCatESAD, "GoodsStandard", Value(group, "StandardName")),
                     Out(NsCatESAD, "GoodsSort", Value(group, "ProductSortName")),
-                    Out(NsCatESAD, "DateManufacture", Value(group, "ManufactureDate")));
+                    Out(NsCatESAD, "DateIssue", Value(group, "ManufactureDate")));
 
                 if (groupIndex < itemDetails.Count)
                 {

@@ -228,6 +228,16 @@ namespace DALRETRO.AppServices.Vsklad
 
                 product.Name = BuildName(goods, groups, automobile);
 
+                // Preferences of graph 36: fee, duty, excise and VAT.
+                XElement preferences = goods.Element(NsCatESAD + "Preferencii");
+                if (preferences != null)
+                {
+                    product.PrefSbor = (string)preferences.Element(NsCatESAD + "CustomsTax") ?? string.Empty;
+                    product.PrefDuty = (string)preferences.Element(NsCatESAD + "CustomsDuty") ?? string.Empty;
+                    product.PrefExcise = (string)preferences.Element(NsCatESAD + "Excise") ?? string.Empty;
+                    product.PrefNDS = (string)preferences.Element(NsCatESAD + "Rate") ?? string.Empty;
+                }
+
                 XElement supplementary = goods.Element(NsCatESAD + "SupplementaryGoodsQuantity");
                 if (supplementary != null)
                 {
@@ -397,6 +407,10 @@ namespace DALRETRO.AppServices.Vsklad
                 product.SerialNumbers = (string)information.Element(NsCatESAD + "SerialNumber") ?? product.SerialNumbers;
                 product.Ntin = (string)information.Element(NsCatESAD + "Ntin") ?? product.Ntin;
                 product.Gtin = (string)information.Element(NsCatESAD + "Gtin") ?? product.Gtin;
+                product.WoodSortiment = (string)information.Element(NsCatESAD + "WoodSortiment") ?? product.WoodSortiment;
+                product.WoodKind = (string)information.Element(NsCatESAD + "WoodKind") ?? product.WoodKind;
+                product.Dimensions = (string)information.Element(NsCatESAD + "Dimensions") ?? product.Dimensions;
+                product.DateIssue = ReadDate(information, NsCatESAD + "DateIssue") ?? product.DateIssue;
                 product.EngineVolumeQuanity = ReadDecimal(information, NsCatESAD + "EngineVolumeQuanity") ?? product.EngineVolumeQuanity;
             }
 

@@ -121,15 +121,18 @@ namespace DALRETRO.AppServices.Vsklad
             goods.Add(Out(NsCatESAD, "InvoicedCost", Number((string)element.Element("g42")?.Element("Count"))));
             goods.Add(Out(NsCatESAD, "CustomsCost", Number((string)element.Element("g45"))));
             goods.Add(Out(NsCatESAD, "StatisticalCost", Number((string)element.Element("g46"))));
-            goods.Add(Out(NsCatESAD, "OriginCountryCode", (string)element.Element("g34")?.Element("Code")));
+            XD3G34 g34 = goody.GetG34();
+            goods.Add(Out(NsCatESAD, "OriginCountryCode", g34?.GetCode()));
+            goods.Add(Out(NsCatESAD, "OriginCountryName", g34?.GetName()));
 
-            XElement g41Element = element.Element("g41");
-            if (g41Element != null)
+            XD3G41 g41 = goody.GetG41();
+            if (g41 != null && g41.GetG41Count() != null)
             {
+                XElement g41Name = element.Element("g41").Element("Name");
                 goods.Add(new XElement(NsCatESAD + "SupplementaryGoodsQuantity",
-                    Out(NsCatRu, "GoodsQuantity", Number((string)g41Element.Element("QuantityGoods") ?? (string)g41Element.Element("Count"))),
-                    Out(NsCatRu, "MeasureUnitQualifierName", (string)g41Element.Element("Unit")?.Element("ShortName")),
-                    Out(NsCatRu, "MeasureUnitQualifierCode", (string)g41Element.Element("Unit")?.Element("Code"))));
+                    new XElement(NsCatRu + "GoodsQuantity", g41.GetG41Count().Value.ToString(CultureInfo.InvariantCulture)),
+                    Out(NsCatRu, "MeasureUnitQualifierName", (string)g41Name?.Element("ShortName")),
+                    Out(NsCatRu, "MeasureUnitQualifierCode", g41.GetUnitCode())));
             }
 
             bool isAuto = g31 != null && g31.IsAuto();
@@ -203,7 +206,11 @@ namespace DALRETRO.AppServices.Vsklad
                 Out(NsCatESAD, "GoodsMarking", (string)item.Element("GoodsMarking")),
                 Out(NsCatESAD, "SerialNumber", (string)item.Element("SerialNumber")),
                 Out(NsCatESAD, "GoodsStandard", (string)item.Element("GoodsStandard")),
-                Out(NsCatESAD, "GoodsSort", (string)item.Element("GoodsSort")));
+                Out(NsCatESAD, "GoodsSort", (string)item.Element("GoodsSort")),
+                Out(NsCatESAD, "WoodSortiment", (string)item.Element("WoodSortiment")),
+                Out(NsCatESAD, "WoodKind", (string)item.Element("WoodKind")),
+                Out(NsCatESAD, "Dimensions", (string)item.Element("Dimensions")),
+                Out(NsCatESAD, "DateIssue", Date((string)item.Element("DateVyp"))));
 
             if (!isAuto)
             {

@@ -16,19 +16,12 @@
   using DALRETRO.AppServices;
   using DALRETRO.Domain.Enum;
   using DALRETRO.Domain.Models;
-  using DALRETRO.Domain.Helpers;
   using DALRETRO.Domain.Models.Catalogs;
   using DALRETRO.Domain.Models.Documents;
-  using DALRETRO.Domain.Models.Documents.Temp;
   
-  using DALRETRO.Infrastructure.UI.Progress;
-  using DALRETRO.Infrastructure.ViewModels.Progress;
   
-  using DALRETRO.Components.FormatDTComponents.Exporters;
   
   using DALRETRO.Helpers;
-  using DALRETRO.AppServices.Import.Core;
-  using DALRETRO.Domain.Helpers.Documents.Products;
   using System.Windows.Media.Imaging;
   using System.Windows.Media.Effects;
   using DALRETRO.AppServices.ErrorsNavigator;

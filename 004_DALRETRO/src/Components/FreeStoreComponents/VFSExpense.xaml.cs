@@ -6,7 +6,6 @@ using DALRETRO.AppServices.ErrorsNavigator;
 using DALRETRO.AppServices.FSRegistry;
 using DALRETRO.CommonControls;
 using DALRETRO.Components.FormatDTComponents;
-using DALRETRO.Components.MenuComponents;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Domain.Settings;

@@ -7,8 +7,6 @@ using System.Windows.Media.Effects;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Core.Native;
 using DevExpress.Xpf.Editors;
-using DALRETRO.Domain.Models.Registry;
-using DALRETRO.Components.RegistryComponents;
 using DALRETRO.Info;
 using DALRETRO.Helpers;
 using DALRETRO.AppServices;

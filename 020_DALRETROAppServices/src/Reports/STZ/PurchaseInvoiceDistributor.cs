@@ -7,9 +7,9 @@ using DALRETRO.Domain.Models.Documents;
 namespace DALRETRO.AppServices.Reports.STZ
 {
     /// <summary>
-    /// Распределение итоговой суммы значения по строкам товаров пропорционально другому значению:
-    /// итог (сумма значения по строкам) сохраняется, остаток от округления получает последняя строка
-    /// с ненулевой долей
+    /// Распределение значения каждой родительской строки (товар ДТ, итоговый товар) по её дочерним строкам
+    /// пропорционально другому значению: сумма по дочерним строкам совпадает со значением родителя,
+    /// остаток от округления получает первая дочерняя строка
     /// </summary>
     public class PurchaseInvoiceDistributor
     {
@@ -46,27 +46,41 @@ namespace DALRETRO.AppServices.Reports.STZ
         }
 
         /// <summary>
-        /// Распределить сумму значения target по строкам пропорционально значению basis с точностью precision
+        /// Распределить значение target каждой родительской строки по её дочерним строкам пропорционально
+        /// значению basis с точностью precision; родитель обрабатывается раньше своих потомков
         /// </summary>
         public void Allocate(ParameterType target, ParameterType basis, int precision)
         {
-            var total = products.Sum(p => ToDecimal(p.GetValue(target, "", true)));
-            var weights = products.Select(p => ToDecimal(p.GetValue(basis, "", true))).ToList();
-            var weightsSum = weights.Sum();
-            if (weightsSum == 0)
+            var keys = new HashSet<Guid>(products.Where(p => p.KeyId.HasValue).Select(p => p.KeyId.Value));
+            foreach (var root in products.Where(p => !p.ParentKeyId.HasValue || !keys.Contains(p.ParentKeyId.Value)).ToList())
+                AllocateToChildren(root, target, basis, precision);
+        }
+
+        private void AllocateToChildren(Product parent, ParameterType target, ParameterType basis, int precision)
+        {
+            if (!parent.KeyId.HasValue)
+                return;
+            var children = products.Where(p => p.ParentKeyId == parent.KeyId).ToList();
+            if (children.Count == 0)
                 return;
 
-            int last = weights.FindLastIndex(w => w != 0);
+            var total = ToDecimal(parent.GetValue(target, "", true));
+            var weights = children.Select(p => ToDecimal(p.GetValue(basis, "", true))).ToList();
+            var weightsSum = weights.Sum();
+
+            var values = new decimal[children.Count];
             decimal allocated = 0;
-            for (int i = 0; i < products.Count; i++)
+            for (int i = 0; i < children.Count; i++)
             {
-                decimal value;
-                if (i == last)
-                    value = total - allocated;
-                else
-                    value = Math.Round(total * weights[i] / weightsSum, precision, MidpointRounding.AwayFromZero);
-                allocated += value;
-                products[i].SetValue(target, "", (decimal?)value);
+                values[i] = weightsSum == 0 ? 0 : Math.Round(total * weights[i] / weightsSum, precision, MidpointRounding.AwayFromZero);
+                allocated += values[i];
+            }
+            values[0] += total - allocated;
+
+            for (int i = 0; i < children.Count; i++)
+            {
+                children[i].SetValue(target, "", (decimal?)values[i]);
+                AllocateToChildren(children[i], target, basis, precision);
             }
         }
 

@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using AwesomeAssertions;
+using DALRETRO.AppServices.Vsklad;
+using DALRETRO.Domain.Enum;
+using DALRETRO.Domain.Models.Vsklad;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+
+namespace DALRETRO.Tests.Vsklad
+{
+    /// <summary>
+    /// Документ виртуального склада: распределение платежей товара ДТ по позициям и файл
+    /// документа (*.xc3).
+    /// </summary>
+    [TestClass]
+    public class VskladDocumentTests
+    {
+        private static Document BuildDocument()
+        {
+            var document = new Document
+            {
+                ID = Guid.NewGuid(),
+                GtdRegistryNumber1 = "50526",
+                GtdRegistryNumber2 = new DateTime(2026, 5, 8),
+                GtdRegistryNumber3 = "0001234",
+                Consignee = "ТОО \"ПОЛУЧАТЕЛЬ\"",
+                CustomsProcedure = "ИМ",
+            };
+            var goods = new Product
+            {
+                Key = 1, ProductType = VskladProductType.DTProduct, DTProductNumber = 1, Document = document,
+                PaymentSbor = 100m, PaymentNDS = 10m, CustomsCost = 1000m,
+                PaymentNDSAllocationAlgorithm = AllocationAlgorithm.Evenly,
+            };
+            document.Products.Add(goods);
+            foreach (int key in new[] { 2, 3, 4 })
+            {
+                document.Products.Add(new Product
+                {
+                    Key = key, ParentKey = 1, ProductType = VskladProductType.SpecificationProduct, DTProductNumber = 1,
+                    SpecificationProductNumber = key - 1, Document = document, InvoiceCost = 1m, Name = "ПОЗИЦИЯ " + (key - 1),
+                });
+            }
+            return document;
+        }
+
+        [TestMethod]
+        public void AllocatePayments_SpreadsGoodsPaymentsOverPositionsWithoutLosingACent()
+        {
+            Document document = BuildDocument();
+
+            VskladContext.AllocatePayments(document, AllocateDiffMode.ByLargerAmount);
+
+            var positions = document.Products.Where(p => p.ParentKey == 1).OrderBy(p => p.Key).ToList();
+            positions.Select(p => p.PaymentSbor).Should().Equal(33.34m, 33.33m, 33.33m);
+            positions.Sum(p => p.PaymentNDS).Should().Be(10m);
+            positions.Sum(p => p.CustomsCost).Should().Be(1000m);
+        }
+
+        [TestMethod]
+        public void AllocatePayments_Evenly_TakesTheRoundingDifferenceFromTheFirstPositions()
+        {
+            Document document = BuildDocument();
+            document.Products.Single(p => p.Key == 1).PaymentSbor = 0.10m;
+            document.Products.Single(p => p.Key == 4).InvoiceCost = 2m;
+
+            // 0.025, 0.025 and 0.05 round to 0.03, 0.03 and 0.05: one cent too many.
+            VskladContext.AllocatePayments(document, AllocateDiffMode.Evenly);
+
+            document.Products.Where(p => p.ParentKey == 1).OrderBy(p => p.Key).Select(p => p.PaymentSbor)
+                .Should().Equal(0.02m, 0.03m, 0.05m);
+        }
+
+        [TestMethod]
+        public void SaveToFile_OpensAgainWithItsNumberAndProducts()
+        {
+            Document document = BuildDocument();
+            string path = Path.Combine(Path.GetTempPath(), "dalretro_" + Guid.NewGuid().ToString("N") + ".xc3");
+            try
+            {
+                VskladContext.SaveToFile(document, path);
+
+                VskladContext.GetBrokerFileExtension(path).Should().Be(BrokerFileExtension.Xc3);
+                XDocument xdoc = VskladContext.LoadXDocumentFromFile(path);
+                DTInfo info = VskladContext.GetDTInfo(xdoc);
+                Document loaded = VskladContext.LoadFromXDocument(xdoc);
+
+                info.GtdRegistryNumber1.Should().Be("50526");
+                info.GtdRegistryNumber2.Should().Be(new DateTime(2026, 5, 8));
+                info.GtdRegistryNumber3.Should().Be("0001234");
+                info.DocumentType.Should().Be(1);
+                info.Consignee.Should().Be("ТОО \"ПОЛУЧАТЕЛЬ\"");
+                loaded.ID.Should().Be(document.ID);
+                loaded.Products.Select(p => p.Name).Should().Equal(document.Products.Select(p => p.Name));
+                loaded.Products.Single(p => p.Key == 1).PaymentSbor.Should().Be(100m);
+                loaded.Products.Should().OnlyContain(p => p.Document == loaded);
+            }
+            finally
+            {
+                if (File.Exists(path)) File.Delete(path);
+            }
+        }
+    }
+}
