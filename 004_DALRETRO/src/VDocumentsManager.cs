@@ -9,9 +9,6 @@ using DevExpress.Xpf.Docking.Base;
 using DevExpress.Xpf.Grid;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.Infrastructure.Commands;
-using DALRETRO.Infrastructure.Thread;
-using DALRETRO.ViewModels.Documents;
 
 namespace DALRETRO
 {

@@ -6,28 +6,9 @@ using Sector.Account;
 using DALRETRO.AppServices;
 using DALRETRO.Domain.Enum;
 using static DALRETRO.AppServices.Context;
-using DALRETRO.AppServices.ViewModel;
-using DALRETRO.AppServices.ViewModel.P1.FormatDTDocuments;
-using DALRETRO.AppServices.ViewModel.P1.AllDocuments;
-using DALRETRO.AppServices.ViewModel.P1.SpecificDocuments;
-using DALRETRO.AppServices.ViewModel.P1.NomenclatureDocuments;
-using DALRETRO.AppServices.ViewModel.P1.GoodsTSDocuments;
-using DALRETRO.AppServices.ViewModel.P1.ExpressDTDocuments;
-using DALRETRO.AppServices.ViewModel.P1.FSReceiptDocuments;
-using DALRETRO.AppServices.ViewModel.P1.FSExpenseDocuments;
-using DALRETRO.AppServices.ViewModel.P1.CSReceiptDocuments;
-using DALRETRO.AppServices.ViewModel.P1.CSExpenseDocuments;
-using DALRETRO.AppServices.ViewModel.P1.PurchaseInvoiceDocuments;
-using DALRETRO.AppServices.ViewModel.P1.PurchaseInvoicePTDocuments;
-using DALRETRO.AppServices.ViewModel.P1.ExpenseInvoiceDocuments;
-using DALRETRO.AppServices.ViewModel.P1.VskladGTDDocuments;
 using System.Windows.Markup;
 using System.Windows;
 using DevExpress.Xpf.Grid;
-using DALRETRO.AppServices.ViewModel.P1.TransferNomenclatureDocuments;
-using DALRETRO.Domain.Extension;
-using DALRETRO.AppServices.ViewModel.P1.FSReceipt77Documents;
-using DALRETRO.AppServices.ViewModel.P1.OutputGTDDocuments;
 
 namespace DALRETRO
 {

@@ -10,9 +10,7 @@ using DALRETRO.AppServices;
 using DALRETRO.AppServices.ErrorsNavigator;
 using DALRETRO.Components.FormatDTComponents;
 using DALRETRO.CommonControls;
-using DALRETRO.Constants;
 using DALRETRO.Core;
-using DALRETRO.Domain.Extensions;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;
@@ -21,8 +19,6 @@ using DALRETRO.Domain.Enums;
 using DALRETRO.Helpers;
 using DevExpress.XtraExport.Helpers;
 using DevExpress.Xpf.Core;
-using DALRETRO.Components.CopyPaste;
-using DALRETRO.Domain.Validation;
 
 namespace DALRETRO
 {

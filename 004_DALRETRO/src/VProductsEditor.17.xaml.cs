@@ -2,7 +2,6 @@ using DevExpress.Data;
 using DevExpress.Xpf.Grid;
 using DALRETRO.AppServices;
 using static DALRETRO.AppServices.Context;
-using DALRETRO.AppServices.Exceptions;
 using DALRETRO.AppServices.FSRegistry;
 using DALRETRO.AppServices.Registry;
 using DALRETRO.Domain.Models.Catalogs;

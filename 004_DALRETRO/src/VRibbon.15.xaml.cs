@@ -19,8 +19,6 @@ using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Settings;
 
 using DALRETRO.Info;
-using DALRETRO.Info.Lang;
-using DALRETRO.Info.Vsklad;
 
 using DALRETRO.Infrastructure.Logger;
 

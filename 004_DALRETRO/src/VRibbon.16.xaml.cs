@@ -19,18 +19,14 @@ using System.Data.OleDb;
 
 
 using DALRETRO.Domain;
-using DALRETRO.Domain.Context;
 using DALRETRO.Domain.Models.Vsklad;
 using DALRETRO.AppServices;
-using DALRETRO.AppServices.Info;
 using DALRETRO.AppServices.Vsklad;
 using DALRETRO.AppServices.Vsklad.DocumentsManager;
 using DALRETROReports = DALRETRO.AppServices.Vsklad.Reports;
 using DALRETRO.Helpers;
-using DALRETRO.Domain.Models.Info;
 using DALRETRO.Vsklad;
 using DALRETRO.Vsklad.Reports;
-using DALRETRO.Infrastructure.Tasks;
 using DALRETRO.Infrastructure.Logger;
 
 namespace DALRETRO

@@ -27,6 +27,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
+using Product = DALRETRO.Domain.Models.Documents.Product;
 
 namespace DALRETRO
 {

@@ -13,6 +13,7 @@ using System.Windows.Input;
 
 namespace DALRETRO.CommonControls
 {
+	using ProductCatalog = DALRETRO.Domain.Models.Catalogs.ProductCatalog;
 	/// <summary>
 	/// Text box for the four-digit additional code of a product's commodity code. It follows the
 	/// bound product and keeps its tooltip set to the name of the chosen additional code.

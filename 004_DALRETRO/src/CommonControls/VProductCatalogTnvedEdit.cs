@@ -13,6 +13,7 @@ using DALRETRO.AppServices;
 
 namespace DALRETRO.CommonControls
 {
+	using ProductCatalog = DALRETRO.Domain.Models.Catalogs.ProductCatalog;
 	/// <summary>
 	/// Text box for the ten-digit commodity code. It resolves typed codes against the catalogue
 	/// tree and opens the picker when a code is not found.

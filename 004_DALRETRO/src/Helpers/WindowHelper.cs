@@ -23,7 +23,7 @@ namespace DALRETRO.Helpers
         /// <summary>
         /// Окно, в котором лежит элемент (null, если элемент не в окне)
         /// </summary>
-        public static Window GetWindow(DependencyObject element)
+        public static Window GetWindow(this DependencyObject element)
         {
             return element == null ? null : Window.GetWindow(element);
         }
@@ -31,7 +31,7 @@ namespace DALRETRO.Helpers
         /// <summary>
         /// Значок окна — значок главного окна программы
         /// </summary>
-        public static void SetSmallIcon(Window window)
+        public static void SetSmallIcon(this Window window)
         {
             var mainWindow = Application.Current?.MainWindow;
             if (window != null && window.Icon == null && mainWindow != null && mainWindow != window)
@@ -41,7 +41,7 @@ namespace DALRETRO.Helpers
         /// <summary>
         /// Убрать кнопку свёртывания окна
         /// </summary>
-        public static void HideMinimizeButton(Window window)
+        public static void HideMinimizeButton(this Window window)
         {
             if (window == null)
                 return;

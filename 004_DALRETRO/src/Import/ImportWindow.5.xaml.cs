@@ -1,17 +1,10 @@
-using Cat.Client;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Ribbon;
 using DALRETRO.AppServices;
-using DALRETRO.AppServices.ActClearanceImpl;
-using DALRETRO.AppServices.ActFreeWarehouseImpl;
 using DALRETRO.Domain;
-using DALRETRO.Domain.CatSync;
 using DALRETRO.Domain.Enum;
-using DALRETRO.Domain.Enum.ContractsEnums;
-using DALRETRO.Domain.Enum.Signatures;
-using DALRETRO.Domain.Helper;
 using DALRETRO.Infrastructure;
 using DALRETRO.Infrastructure.Helper;
 using DALRETRO.Infrastructure.Import;

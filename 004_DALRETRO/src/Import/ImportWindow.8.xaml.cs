@@ -22,12 +22,11 @@ namespace DALRETRO.Import
     using DALRETRO.Infrastructure.Import;
 
     using DALRETRO.AppServices;
-    using DALRETRO.AppServices.Errors;
     using DALRETRO.AppServices.ErrorsNavigator;
     using DALRETRO.AppServices.Import;
     using DALRETRO.AppServices.Services;
     using System.Windows.Controls;
-    using VRibbon;
+    using static VRibbon;
     using DALRETRO.Domain.Models.Documents;
     using DALRETRO.Domain.Models.Settings;
 

@@ -18,6 +18,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
+using Expression = NCalc.Expression;
 
 namespace DALRETRO.Import
 {

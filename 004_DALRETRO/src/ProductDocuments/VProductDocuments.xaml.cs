@@ -31,6 +31,7 @@ using DALRETRO.Helpers;
 using DALRETRO.Import;
 
 namespace DALRETRO.ProductDocuments {
+	using ProductCatalog = DALRETRO.Domain.Models.Catalogs.ProductCatalog;
 	public partial class VProductDocuments : UserControl {
 		#region Constructors
 

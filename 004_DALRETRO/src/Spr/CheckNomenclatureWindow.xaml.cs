@@ -14,6 +14,7 @@ using System.Windows.Threading;
 
 namespace DALRETRO.Spr
 {
+    using ProductCatalog = DALRETRO.Domain.Models.Catalogs.ProductCatalog;
     public partial class CheckNomenclatureWindow : DXWindow
     {
         private readonly ProductCatalogContext productCatalogContext;

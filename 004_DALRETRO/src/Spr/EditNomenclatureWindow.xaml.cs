@@ -13,6 +13,7 @@ using DALRETRO.Helpers;
 
 namespace DALRETRO.Spr
 {
+  using ProductCatalog = DALRETRO.Domain.Models.Catalogs.ProductCatalog;
   /// <summary>
   /// Interaction logic for editNomenclatureWindow.xaml
   /// </summary>

@@ -21,6 +21,7 @@ using DALRETRO.Helpers;
 using DALRETRO.Report;
 namespace DALRETRO.Spr
 {
+    using ProductCatalog = DALRETRO.Domain.Models.Catalogs.ProductCatalog;
     public partial class NomenclatureWindow : DXWindow
     {
         private readonly ProductCatalogContext productCatalogContext;

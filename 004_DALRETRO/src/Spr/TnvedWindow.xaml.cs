@@ -29,6 +29,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
+using Key = System.Windows.Input.Key;
 
 namespace DALRETRO.Spr
 {

@@ -102,5 +102,46 @@ namespace DALRETRO.Tests.Vsklad
                 if (File.Exists(path)) File.Delete(path);
             }
         }
+
+        [TestMethod]
+        public void DoDetails_SplitsAPositionIntoItsDetailsByQuantity()
+        {
+            Document document = BuildDocument();
+            Product position = document.Products.Single(p => p.Key == 2);
+            position.GoodsQuantity = 3m;
+            position.Netto = 10m;
+            position.InvoiceCost = 9m;
+            var table = new System.Data.DataTable();
+            table.Columns.Add("A", typeof(string));
+            table.Columns.Add("B", typeof(string));
+            table.Rows.Add("1", "MARK-A");
+            table.Rows.Add("2", "MARK-B");
+            var details = new DetailsProduct(document, position);
+
+            details.Import(new[] { AppServices.Renneria.DetailColumn.Quantity, AppServices.Renneria.DetailColumn.MarketingCode }, table);
+            details.Validate().Should().BeNull();
+            details.DoDetails();
+
+            document.Products.Should().NotContain(position);
+            var parts = document.Products.Where(p => p.Name == "ПОЗИЦИЯ 1").OrderBy(p => p.Key).ToList();
+            parts.Select(p => p.GoodsQuantity).Should().Equal(1m, 2m);
+            parts.Select(p => p.MarkingCode).Should().Equal("MARK-A", "MARK-B");
+            parts.Select(p => p.Netto).Should().Equal(3.33m, 6.67m);
+            parts.Select(p => p.InvoiceCost).Should().Equal(3m, 6m);
+            parts.Should().OnlyContain(p => p.ParentKey == 1);
+        }
+
+        [TestMethod]
+        public void DetailsValidate_QuantitiesThatDoNotMakeThePositionAreRejected()
+        {
+            Document document = BuildDocument();
+            Product position = document.Products.Single(p => p.Key == 2);
+            position.GoodsQuantity = 3m;
+            var details = new DetailsProduct(document, position);
+            details.Details.Add(new ProductDetail { Quantity = 1m });
+            details.Details.Add(new ProductDetail { Quantity = 1m });
+
+            details.Validate().Should().Contain("не равна количеству товара");
+        }
     }
 }

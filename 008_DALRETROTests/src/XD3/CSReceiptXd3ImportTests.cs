@@ -8,7 +8,7 @@ using DALRETRO.AppServices;
 using static DALRETRO.AppServices.Context;
 using DALRETRO.AppServices.CSRegistry;
 using DALRETRO.AppServices.FLK;
-using DALRETRO.Domain;
+using DALRETRO.AppServices.Reports.STZ;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Documents;
 using Microsoft.VisualStudio.TestTools.UnitTesting;

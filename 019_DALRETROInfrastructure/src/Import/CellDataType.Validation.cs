@@ -16,6 +16,15 @@ namespace DALRETRO.Infrastructure.Import
                 case ParameterType.MarkingCodes:
                     MarkingCodesValidator.Validate(this);
                     break;
+                case ParameterType.ContainerNumber:
+                    ContainerNumbersValidator.Validate(this);
+                    break;
+                case ParameterType.ContainerFullIndicatorCode:
+                    ContainerFullIndicatorValidator.Validate(this);
+                    break;
+                case ParameterType.ContainerFullIndicator:
+                    ContainerFullIndicatorValidator.ValidateLegacy(this);
+                    break;
             }
         }
     }

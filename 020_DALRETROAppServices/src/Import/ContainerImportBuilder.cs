@@ -39,7 +39,7 @@ namespace DALRETRO.AppServices.Import
                 string sizeCodes = slot.Where(c => c.Column.ParameterInfo.ParameterType == ParameterType.ContainerSizeCodes)
                     .Select(c => (c.ValidValue as ContainerSize)?.Codes)
                     .FirstOrDefault(v => !string.IsNullOrEmpty(v));
-                bool isPart = slot.Where(c => c.Column.ParameterInfo.ParameterType == ParameterType.ContainerFullIndicator)
+                bool isPart = slot.Where(c => c.Column.ParameterInfo.ParameterType == ParameterType.ContainerFullIndicator || c.Column.ParameterInfo.ParameterType == ParameterType.ContainerFullIndicatorCode)
                     .Select(c => c.ValidValue as bool?)
                     .FirstOrDefault(v => v.HasValue) ?? false;
 

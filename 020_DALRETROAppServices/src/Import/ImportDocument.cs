@@ -170,7 +170,8 @@ namespace DALRETRO.AppServices.Import
             return parameterType == ParameterType.ContainerNumber
                 || parameterType == ParameterType.ContainerTypeCode
                 || parameterType == ParameterType.ContainerSizeCodes
-                || parameterType == ParameterType.ContainerFullIndicator;
+                || parameterType == ParameterType.ContainerFullIndicator
+                || parameterType == ParameterType.ContainerFullIndicatorCode;
         }
 
         public void Dispose()

@@ -240,12 +240,11 @@ namespace TemplateXform
                 // The party is the declarant when the declaration says so, or when both carry the
                 // same taxpayer id.
                 string equal = Value(source, "DeclarantEqualIndicator");
+                string taxpayer = Value(source, "TaxpayerId");
                 bool isDeclarant = equal == "1" || string.Equals(equal, "true", StringComparison.OrdinalIgnoreCase);
                 if (!isDeclarant && declarant != null)
                 {
-                    string taxpayer = (string)source.Elements().FirstOrDefault(e => e.Name.LocalName == "TaxpayerId");
-                    string declarantTaxpayer = (string)declarant.Elements().FirstOrDefault(e => e.Name.LocalName == "TaxpayerId");
-                    isDeclarant = !string.IsNullOrEmpty(taxpayer) && taxpayer == declarantTaxpayer;
+                    isDeclarant = !string.IsNullOrEmpty(taxpayer) && taxpayer == Value(declarant, "TaxpayerId");
                 }
                 if (isDeclarant)
                 {

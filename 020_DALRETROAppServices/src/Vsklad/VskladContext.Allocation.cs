@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Vsklad;
 
@@ -134,6 +135,34 @@ namespace DALRETRO.AppServices.Vsklad
                 }
             }
             return shares;
+        }
+
+        /// <summary>
+        /// Spreads the sum of additional expenses over the products in proportion to their invoice
+        /// cost, gross weight or quantity, into the expenses column the parameter names. The
+        /// rounding difference goes to the largest share.
+        /// </summary>
+        public static void AllocateAdditionalExpenses(List<Product> products, decimal summa,
+            VskladAllocateAdditionalExpensesMode mode, VskladParameterType parameter)
+        {
+            if (products == null || products.Count == 0)
+            {
+                return;
+            }
+            PropertyInfo property = typeof(Product).GetProperty(parameter.ToString(), BindingFlags.Public | BindingFlags.Instance);
+            if (property == null || property.PropertyType != typeof(decimal?) || !property.Name.StartsWith("AdditionalExpenses", StringComparison.Ordinal))
+            {
+                throw new ArgumentException("Параметр не является дополнительными расходами: " + parameter, nameof(parameter));
+            }
+            decimal[] bases = products.Select(p =>
+                mode == VskladAllocateAdditionalExpensesMode.AllocateByWeight ? p.Brutto ?? 0m
+                : mode == VskladAllocateAdditionalExpensesMode.AllocateByPieces ? p.GoodsQuantity ?? 0m
+                : p.InvoiceCost ?? 0m).ToArray();
+            decimal[] shares = Allocate(summa, bases, AllocateDiffMode.ByLargerAmount);
+            for (int i = 0; i < products.Count; i++)
+            {
+                property.SetValue(products[i], (decimal?)shares[i]);
+            }
         }
     }
 }

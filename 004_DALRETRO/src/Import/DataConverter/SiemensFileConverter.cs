@@ -11,6 +11,7 @@ using DALRETRO.Infrastructure.Db;
 using DALRETRO.Infrastructure.Import;
 using DALRETRO.Infrastructure.Import.DataConverter;
 using DALRETRO.Infrastructure.Import.Validators;
+using DecimalExtensions = DALRETRO.Core.DecimalExtensions;
 
 namespace DALRETRO.Import.DataConverter
 {
