@@ -21,7 +21,7 @@ namespace DALRETRO.Tests.Domain
         /// Builds the standard sample product and then overrides origin country, invoice cost and
         /// currency.
         /// </summary>
-        public static Product CreateProduct(int index, string tnvedCode, DALRETRO.Domain.Models.Catalogs.Country originCountry, decimal invCost, DALRETRO.Domain.Models.Catalogs.Currency invCurr)
+        public static Product CreateProduct(int index, string tnvedCode, DALRETRO.Domain.Models.Catalogs.Country originCountry, decimal invCost, Currency invCurr)
         {
             var prod = CreateProduct(index, tnvedCode);
             prod.Country = originCountry;

@@ -17,7 +17,7 @@ using CurrencyLibrary.Model;
 using Microsoft.Data.Sqlite;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
-namespace DALRETRO.Tests.Currency
+namespace DALRETRO.Tests.CurrencyPlugin
 {
     /// <summary>
     /// Курсы валют плагина CurrencyLibrary: загрузка с сайта нацбанка (сервер поднимается тестом на
