@@ -6,6 +6,7 @@ using DALRETRO.AppServices;
 using DALRETRO.AppServices.ErrorsNavigator;
 using DALRETRO.Domain;
 using DALRETRO.Domain.Enum;
+using DALRETRO.Domain.Enums;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Helpers;
 

@@ -2,6 +2,7 @@ using Cat.Desktop.SDK.Services;
 using Cat.Sync.SDK;
 using Cat.Sync.SQLite.SDK;
 using DALRETRO.AppServices;
+using DALRETRO.Common;
 using DALRETRO.Info;
 using DALRETRO.Infrastructure.Logger;
 using DALRETRO.Notifications;
@@ -347,16 +348,16 @@ namespace DALRETRO
             else
                 switch (type)
                 {
-                    case UpdateFailureType.NoConnection:
+                    case UpdateFailureType.NoInternetAccessNonCritical:
                         title = "Отсутствует интернет";
                         break;
-                    case UpdateFailureType.NoDiskSpace:
+                    case UpdateFailureType.LowDiskSpaceCritical:
                         title = "Недостаточно места";
                         break;
-                    case UpdateFailureType.Snafu:
+                    case UpdateFailureType.UnexpectedErrorCritical:
                         title = "Ошибка синхронизации";
                         break;
-                    case UpdateFailureType.UnsupportedClientVersion:
+                    case UpdateFailureType.StructVersionMismatch:
                         title = "Синхронизация невозможна";
                         break;
                 }
@@ -370,16 +371,16 @@ namespace DALRETRO
             else
                 switch (type)
                 {
-                    case UpdateFailureType.NoConnection:
+                    case UpdateFailureType.NoInternetAccessNonCritical:
                         text = "Проверьте ваше интернет-соединение, чтобы обновить справочники";
                         break;
-                    case UpdateFailureType.NoDiskSpace:
+                    case UpdateFailureType.LowDiskSpaceCritical:
                         text = "Загрузка актуальных справочников невозможна, освободите место на диске";
                         break;
-                    case UpdateFailureType.Snafu:
+                    case UpdateFailureType.UnexpectedErrorCritical:
                         text = "При синхронизации справочников произошла непредвиденная ошибка";
                         break;
-                    case UpdateFailureType.UnsupportedClientVersion:
+                    case UpdateFailureType.StructVersionMismatch:
                         text = "Актуальные справочники недоступны, обновите версию программы";
                         break;
                 }
@@ -461,13 +462,13 @@ namespace DALRETRO
                        msg => FileLogger.GetLogger().LogText(msg)))
             {
                 SetMaintainStep(0, "Поиск локальных данных...", structVersion);
-                // Looks for catalogs shipped next to the running executable. Only NoNetwork stops
+                // Looks for catalogs shipped next to the running executable. Only LowDiskSpace stops
                 // the pipeline here; other result states continue.
                 var handleResult = await service.HandleCatalogsFromInstance(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName));
                 UpdateFailureType? handleUpdateFailure = null;
-                if (handleResult.State == HandleCatalogsFromInstanceResult.ResultState.NoNetwork)
+                if (handleResult.State == HandleCatalogsFromInstanceResult.ResultState.LowDiskSpace)
                 {
-                    handleUpdateFailure = UpdateFailureType.NoConnection;
+                    handleUpdateFailure = UpdateFailureType.LowDiskSpaceCritical;
                 }
                 if (handleUpdateFailure != null)
                 {
@@ -490,7 +491,7 @@ namespace DALRETRO
                     SetMaintainStep(60, "Загрузка актуальных данных...", structVersion);
                     var imageResult = await service.DownloadImage();
 
-                    if (imageResult.State == CatalogsDownloadImageResult.ResultState.Success)
+                    if (imageResult.State == CatalogsDownloadImageResult.ResultState.Ok)
                     {
                         image = imageResult.Image;
                     }
@@ -499,17 +500,17 @@ namespace DALRETRO
                         UpdateFailureType? updateFailure = null;
                         switch (imageResult.State)
                         {
-                            case CatalogsDownloadImageResult.ResultState.NoNetwork:
-                                updateFailure = UpdateFailureType.NoConnection;
+                            case CatalogsDownloadImageResult.ResultState.NoInternetAccess:
+                                updateFailure = UpdateFailureType.NoInternetAccessNonCritical;
                                 break;
-                            case CatalogsDownloadImageResult.ResultState.NoDiskSpace:
-                                updateFailure = UpdateFailureType.NoDiskSpace;
+                            case CatalogsDownloadImageResult.ResultState.LowDiskSpace:
+                                updateFailure = UpdateFailureType.LowDiskSpaceCritical;
                                 break;
-                            case CatalogsDownloadImageResult.ResultState.UncheckedValidationError:
-                                updateFailure = UpdateFailureType.Snafu;
+                            case CatalogsDownloadImageResult.ResultState.UnexpectedError:
+                                updateFailure = UpdateFailureType.UnexpectedErrorCritical;
                                 break;
                         }
-                        // Only NoNetwork, NoDiskSpace and UncheckedValidationError are mapped
+                        // Only NoInternetAccess, LowDiskSpace and UnexpectedError are mapped
                         // here.
                         return await SetMaintainFailed(structVersion, updateFailure.Value);
                     }
@@ -524,7 +525,7 @@ namespace DALRETRO
                 SetMaintainStep(80, "Синхронизация справочников...", structVersion);
                 var synchronizationResult = await service.SynchronizeImage(image);
 
-                if (synchronizationResult.State == CatalogsSynchronizationImageResult.ResultState.Success)
+                if (synchronizationResult.State == CatalogsSynchronizationImageResult.ResultState.Ok)
                 {
                     Context.SessionManager.CatalogsImageStructVersion = synchronizationResult.Image.StructVersion;
                     Context.SessionManager.CatalogsImageFullPath = synchronizationResult.Image.FullName;
@@ -535,27 +536,27 @@ namespace DALRETRO
                 // returns success.
                 UpdateFailureType? finalError;
 
-                if (synchronizationResult.State == CatalogsSynchronizationImageResult.ResultState.DatabaseError)
+                if (synchronizationResult.State == CatalogsSynchronizationImageResult.ResultState.UnexpectedError)
                 {
-                    finalError = await SetMaintainFailed(structVersion, UpdateFailureType.Snafu);
+                    finalError = await SetMaintainFailed(structVersion, UpdateFailureType.UnexpectedErrorCritical);
                     return finalError;
                 }
 
-                if (synchronizationResult.State == CatalogsSynchronizationImageResult.ResultState.NoDiskSpace)
+                if (synchronizationResult.State == CatalogsSynchronizationImageResult.ResultState.LowDiskSpace)
                 {
-                    finalError = await SetMaintainFailed(structVersion, UpdateFailureType.NoDiskSpace);
+                    finalError = await SetMaintainFailed(structVersion, UpdateFailureType.LowDiskSpaceCritical);
                     return finalError;
                 }
 
-                if (synchronizationResult.State == CatalogsSynchronizationImageResult.ResultState.NoNetwork)
+                if (synchronizationResult.State == CatalogsSynchronizationImageResult.ResultState.NoInternetAccess)
                 {
-                    finalError = await SetMaintainFailed(structVersion, UpdateFailureType.NoConnection);
+                    finalError = await SetMaintainFailed(structVersion, UpdateFailureType.NoInternetAccessNonCritical);
                     return finalError;
                 }
 
-                if (synchronizationResult.State == CatalogsSynchronizationImageResult.ResultState.UnsupportedClientVersion)
+                if (synchronizationResult.State == CatalogsSynchronizationImageResult.ResultState.SchemaMismatch)
                 {
-                    finalError = await SetMaintainFailed(structVersion, UpdateFailureType.UnsupportedClientVersion);
+                    finalError = await SetMaintainFailed(structVersion, UpdateFailureType.StructVersionMismatch);
                     return finalError;
                 }
                 
@@ -607,13 +608,13 @@ namespace DALRETRO
         }
 
         /// <summary>
-        /// NoConnection and success are not critical, so the app can continue on local catalogs.
+        /// No internet access and success are not critical, so the app can continue on local catalogs.
         /// Only disk, unexpected and client-version failures count.
         /// </summary>
         public bool IsCriticalAfterMaintain(UpdateFailureType? catSyncResult)
         {
-            return catSyncResult == UpdateFailureType.NoDiskSpace ||
-                   catSyncResult == UpdateFailureType.Snafu || catSyncResult == UpdateFailureType.UnsupportedClientVersion;
+            return catSyncResult == UpdateFailureType.LowDiskSpaceCritical ||
+                   catSyncResult == UpdateFailureType.UnexpectedErrorCritical || catSyncResult == UpdateFailureType.StructVersionMismatch;
         }
     }
 }

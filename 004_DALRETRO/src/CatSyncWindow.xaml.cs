@@ -55,7 +55,7 @@ namespace DALRETRO
             {
                 switch (type.Value)
                 {
-                    case UpdateFailureType.VersionMismatch:
+                    case UpdateFailureType.StructVersionMismatch:
                         gridVersionMismatch.Visibility = Visibility.Visible;
                         gridUnexpectedError.Visibility = Visibility.Collapsed;
                         gridSyncSuccess.Visibility = Visibility.Collapsed;
@@ -67,68 +67,68 @@ namespace DALRETRO
                         eSuccess.Visibility = Visibility.Collapsed;
                         break;
 
-                    // Both low-disk values share one panel. The "WhileStart" variant shows the
+                    // Both low-disk values share one panel. The "Critical" variant shows the
                     // error icon, appears in the taskbar and shuts the application down on close.
                     // The running variant only shows the warning icon and leaves the program open.
                     // The next two cases follow the same pattern.
-                    case UpdateFailureType.LowDiskSpaceWhileStart:
-                    case UpdateFailureType.LowDiskSpaceWhileRuning:
+                    case UpdateFailureType.LowDiskSpaceCritical:
+                    case UpdateFailureType.LowDiskSpaceNonCritical:
                         gridVersionMismatch.Visibility = Visibility.Collapsed;
                         gridUnexpectedError.Visibility = Visibility.Collapsed;
                         gridSyncSuccess.Visibility = Visibility.Collapsed;
                         gridLowDiskSpace.Visibility = Visibility.Visible;
 
                         gridNoInternetAccess.Visibility = Visibility.Collapsed;
-                        eError.Visibility = type.Value == UpdateFailureType.LowDiskSpaceWhileStart ? Visibility.Visible : Visibility.Collapsed;
-                        eWarning.Visibility = type.Value == UpdateFailureType.LowDiskSpaceWhileRuning ? Visibility.Visible : Visibility.Collapsed;
+                        eError.Visibility = type.Value == UpdateFailureType.LowDiskSpaceCritical ? Visibility.Visible : Visibility.Collapsed;
+                        eWarning.Visibility = type.Value == UpdateFailureType.LowDiskSpaceNonCritical ? Visibility.Visible : Visibility.Collapsed;
                         eSuccess.Visibility = Visibility.Collapsed;
 
                         // This matches the start-failure text below: when the program could not
                         // start, closing this window also closes the application.
-                        shutdownOnClose = type.Value == UpdateFailureType.LowDiskSpaceWhileStart;
-                        ShowInTaskbar = type.Value == UpdateFailureType.LowDiskSpaceWhileStart;
+                        shutdownOnClose = type.Value == UpdateFailureType.LowDiskSpaceCritical;
+                        ShowInTaskbar = type.Value == UpdateFailureType.LowDiskSpaceCritical;
 
-                        gridLowDiskSpaceText.Text = type.Value == UpdateFailureType.LowDiskSpaceWhileStart ?
+                        gridLowDiskSpaceText.Text = type.Value == UpdateFailureType.LowDiskSpaceCritical ?
                             "Запуск программы невозможен. Обновление справочников не загружается, так как на вашем компьютере слишком мало свободного места. Освободите хотя бы 1 ГБ, удалив ненужные файлы, и повторите попытку." :
                             "Обновление справочников не загружается, так как на вашем компьютере слишком мало свободного места. Освободите хотя бы 1 ГБ, удалив ненужные файлы, и повторите попытку, перезапустив программу.";
                         break;
 
-                    case UpdateFailureType.NoAccessToInternetWhileStart:
-                    case UpdateFailureType.NoAccessToInternetWhileRuning:
+                    case UpdateFailureType.NoInternetAccessCritical:
+                    case UpdateFailureType.NoInternetAccessNonCritical:
                         gridVersionMismatch.Visibility = Visibility.Collapsed;
                         gridUnexpectedError.Visibility = Visibility.Collapsed;
                         gridSyncSuccess.Visibility = Visibility.Collapsed;
                         gridLowDiskSpace.Visibility = Visibility.Collapsed;
 
                         gridNoInternetAccess.Visibility = Visibility.Visible;
-                        eError.Visibility = type.Value == UpdateFailureType.NoAccessToInternetWhileStart ? Visibility.Visible : Visibility.Collapsed;
-                        eWarning.Visibility = type.Value == UpdateFailureType.NoAccessToInternetWhileRuning ? Visibility.Visible : Visibility.Collapsed;
+                        eError.Visibility = type.Value == UpdateFailureType.NoInternetAccessCritical ? Visibility.Visible : Visibility.Collapsed;
+                        eWarning.Visibility = type.Value == UpdateFailureType.NoInternetAccessNonCritical ? Visibility.Visible : Visibility.Collapsed;
                         eSuccess.Visibility = Visibility.Collapsed;
 
-                        shutdownOnClose = type.Value == UpdateFailureType.NoAccessToInternetWhileStart;
-                        ShowInTaskbar = type.Value == UpdateFailureType.NoAccessToInternetWhileStart;
+                        shutdownOnClose = type.Value == UpdateFailureType.NoInternetAccessCritical;
+                        ShowInTaskbar = type.Value == UpdateFailureType.NoInternetAccessCritical;
 
-                        gridNoInternetAccessText.Text = type.Value == UpdateFailureType.NoAccessToInternetWhileStart ?
+                        gridNoInternetAccessText.Text = type.Value == UpdateFailureType.NoInternetAccessCritical ?
                             "Запуск программы невозможен. Обновить справочники невозможно, потому что у вашего компьютера нет доступа к интернету. Пожалуйста, проверьте, подключен ли он к сети, и попробуйте снова." :
                             "Обновить справочники невозможно, потому что у вашего компьютера нет доступа к интернету. Пожалуйста, проверьте, подключен ли он к сети, и попробуйте снова, перезапустив программу.";
                         break;
 
-                    case UpdateFailureType.UnexpectedErrorWhileStart:
-                    case UpdateFailureType.UnexpectedErrorWhileRuning:
+                    case UpdateFailureType.UnexpectedErrorCritical:
+                    case UpdateFailureType.UnexpectedErrorNonCritical:
                         gridVersionMismatch.Visibility = Visibility.Collapsed;
                         gridUnexpectedError.Visibility = Visibility.Visible;
                         gridSyncSuccess.Visibility = Visibility.Collapsed;
                         gridLowDiskSpace.Visibility = Visibility.Collapsed;
 
                         gridNoInternetAccess.Visibility = Visibility.Collapsed;
-                        eError.Visibility = type.Value == UpdateFailureType.UnexpectedErrorWhileStart ? Visibility.Visible : Visibility.Collapsed;
-                        eWarning.Visibility = type.Value == UpdateFailureType.UnexpectedErrorWhileRuning ? Visibility.Visible : Visibility.Collapsed;
+                        eError.Visibility = type.Value == UpdateFailureType.UnexpectedErrorCritical ? Visibility.Visible : Visibility.Collapsed;
+                        eWarning.Visibility = type.Value == UpdateFailureType.UnexpectedErrorNonCritical ? Visibility.Visible : Visibility.Collapsed;
                         eSuccess.Visibility = Visibility.Collapsed;
 
-                        shutdownOnClose = type.Value == UpdateFailureType.UnexpectedErrorWhileStart;
-                        ShowInTaskbar = type.Value == UpdateFailureType.UnexpectedErrorWhileStart;
+                        shutdownOnClose = type.Value == UpdateFailureType.UnexpectedErrorCritical;
+                        ShowInTaskbar = type.Value == UpdateFailureType.UnexpectedErrorCritical;
 
-                        gridUnexpectedErrorText.Text = type.Value == UpdateFailureType.UnexpectedErrorWhileStart ?
+                        gridUnexpectedErrorText.Text = type.Value == UpdateFailureType.UnexpectedErrorCritical ?
                             "Запуск программы невозможен. Произошла непредвиденная ошибка при синхронизации справочных данных. Для получения помощи обратитесь к технической поддержке по номеру +7 (700) 000-00-00" :
                             "Произошла непредвиденная ошибка при синхронизации справочных данных. Повторные попытки синхронизации будут выполнены в ходе работы программы. Для получения помощи обратитесь к технической поддержке по номеру +7 (700) 000-00-00";
                         break;

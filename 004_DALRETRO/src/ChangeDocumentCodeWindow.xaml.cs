@@ -3,6 +3,8 @@ using DevExpress.Xpf.Editors;
 using DALRETRO.AppServices;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Catalogs;
+using DALRETRO.Domain.Models.Document;
+using PDServices = DALRETRO.AppServices.PDServices;
 using DALRETRO.Helpers;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -11,6 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
+using Document = DALRETRO.Domain.Models.Document.Document;
 
 namespace DALRETRO
 {
@@ -19,7 +22,7 @@ namespace DALRETRO
     /// </summary>
     public partial class ChangeDocumentCodeWindow : DXWindow
     {
-        private PDServices.PDContext context;
+        private AppServices.PDServices.PDContext context;
         private Document tempDocument;
         private List<Document> documents;
         private bool isBusy;

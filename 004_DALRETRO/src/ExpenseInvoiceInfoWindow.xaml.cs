@@ -136,7 +136,7 @@ namespace DALRETRO
             else
             {
                 // isHeld is read only when exists is true.
-                exists = Context.ExpenseInvoiceExists(RegNumber1, RegNumber2, RegNumber3, NameFinishedProduct, out isHeld);
+                exists = ExpenseInvoiceExists(RegNumber1, RegNumber2, RegNumber3, NameFinishedProduct, out isHeld);
             }
 
             if (exists)

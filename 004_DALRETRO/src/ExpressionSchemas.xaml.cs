@@ -19,7 +19,7 @@ namespace DALRETRO
             InitializeComponent();
             this.document = document;
             // The list is loaded once here and reloaded after each delete.
-            lstSchemas.ItemsSource = AppServices.Context.Context.GetExpressionSchemas();
+            lstSchemas.ItemsSource = AppServices.Context.GetExpressionSchemas();
         }
         public bool IsValid { get; set; }
         public string Msg { get; set; }
@@ -37,7 +37,7 @@ namespace DALRETRO
 
             // The selected item is cast with "as", so having no selection leaves this null.
             document.ExpressionsMap = (lstSchemas.SelectedItem as AppServices.CalculateParametersServices.ExpressionSchema).Expressions;
-            var calc = AppServices.Context.Context.GetProductCalculator(document);
+            var calc = AppServices.Context.GetProductCalculator(document);
             calc.SetExpressions(document.ExpressionList);
             // The schema is applied and evaluated before validation, so the document already holds
             // its results even when validation fails. IsValid and Msg only report the outcome.
@@ -45,7 +45,7 @@ namespace DALRETRO
             document.OnExpressionListChanged();
 
             string msg;
-            if (AppServices.Context.Context.ValidateSchema(lstSchemas.SelectedItem as AppServices.CalculateParametersServices.ExpressionSchema, out msg))
+            if (AppServices.Context.ValidateSchema(lstSchemas.SelectedItem as AppServices.CalculateParametersServices.ExpressionSchema, out msg))
             {
                 IsValid = true;
                 Msg = "";
@@ -67,9 +67,9 @@ namespace DALRETRO
                 return;
             }
 
-            AppServices.Context.Context.DeleteExpressionSchema(lstSchemas.SelectedItem as AppServices.CalculateParametersServices.ExpressionSchema);
+            AppServices.Context.DeleteExpressionSchema(lstSchemas.SelectedItem as AppServices.CalculateParametersServices.ExpressionSchema);
 
-            lstSchemas.ItemsSource = AppServices.Context.Context.GetExpressionSchemas();
+            lstSchemas.ItemsSource = AppServices.Context.GetExpressionSchemas();
         }
     }
 }

@@ -5,6 +5,7 @@ using DevExpress.Xpf.Core;
 using static DALRETRO.AppServices.Context;
 using DALRETRO.AppServices.Reports.FS;
 using DALRETRO.Core;
+using static DALRETRO.Domain.Enumerations;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Helpers;
 

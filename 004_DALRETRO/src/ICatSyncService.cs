@@ -23,7 +23,7 @@ namespace DALRETRO {
         Dictionary<string, List<string>> GetSyncHistory();
         Dictionary<string, List<string>> GetSyncHistorySample();
         void ClearSyncHistory();
-        Task<(bool, bool)> IsExternalSyncRunning();
+        Task<(bool InProcess, bool InProcessDifferentStructVersion)> IsExternalSyncRunning();
         void SetImage();
         bool IsCriticalAfterMaintain(UpdateFailureType? catSyncResult);
     }

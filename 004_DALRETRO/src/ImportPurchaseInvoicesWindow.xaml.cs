@@ -25,24 +25,9 @@ namespace DALRETRO
         private readonly ObservableCollection<MergeParameterType> availableParameters;
         private readonly ObservableCollection<MergeParameterType> selectedParametes;
         /// <summary>
-        /// The order here sets the order in which fields appear in the available list.
+        /// The order of the enum sets the order in which fields appear in the available list.
         /// </summary>
-        private readonly List<MergeParameterType> parameters = new List<MergeParameterType> { MergeParameterType.TypeOfBargin,
-                                                                                            MergeParameterType.CurrencyCode,
-                                                                                            MergeParameterType.RegisterDate,
-                                                                                            MergeParameterType.Duty,
-                                                                                            MergeParameterType.VAT,
-                                                                                            MergeParameterType.Excise,
-                                                                                            MergeParameterType.Interest,
-                                                                                            MergeParameterType.OtherPayment,
-                                                                                            MergeParameterType.CustomsPayment,
-                                                                                            MergeParameterType.NetWeight,
-                                                                                            MergeParameterType.CustomsValue,
-                                                                                            MergeParameterType.AddedValue,
-                                                                                            MergeParameterType.InvoicePrice,
-                                                                                            MergeParameterType.GrsWeight,
-                                                                                            MergeParameterType.PlacesCount
-                                                                                           };
+        private readonly List<MergeParameterType> parameters = Enum.GetValues(typeof(MergeParameterType)).Cast<MergeParameterType>().ToList();
         private readonly DocType? mergeDocType;
         private readonly bool isImportMode;
         private bool skipNonEmptyValues;

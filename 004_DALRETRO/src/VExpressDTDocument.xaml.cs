@@ -158,11 +158,11 @@ namespace DALRETRO
                 // before the goods lists are attached.
                 this.DataContext = document;
                 this.vProductsEditor.DocHeader = document.Header1;
-                this.vProductsEditor.SetProductsEditorView(ProductsEditorView.ExpressDT);
+                this.vProductsEditor.SetProductsEditorView(ProductsEditorView.ExpressDT, false);
                 this.vProductsEditor.Products = document.Items1;
               
                 this.vProductsEditor2.DocHeader = document.Header2;
-                this.vProductsEditor2.SetProductsEditorView(ProductsEditorView.ExpressDT2);
+                this.vProductsEditor2.SetProductsEditorView(ProductsEditorView.ExpressDT2, false);
                 this.vProductsEditor2.Products = document.Items2;
                
             }

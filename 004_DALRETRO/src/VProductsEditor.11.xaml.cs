@@ -2,7 +2,6 @@ using DevExpress.Xpf.Grid;
 using DALRETRO.Components.FormatDTComponents;
 using DALRETRO.Controls.DataGrid;
 using DALRETRO.Domain.Enum;
-using DALRETRO.Utility;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

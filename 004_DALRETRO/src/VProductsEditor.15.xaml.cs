@@ -11,6 +11,7 @@ using DALRETRO.AppServices.ErrorsNavigator;
 using DALRETRO.Components.FormatDTComponents;
 using DALRETRO.CommonControls;
 using DALRETRO.Core;
+using DALRETRO.Domain;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;

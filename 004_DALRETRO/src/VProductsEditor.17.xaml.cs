@@ -6,6 +6,7 @@ using DALRETRO.AppServices.FSRegistry;
 using DALRETRO.AppServices.Registry;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;
+using DALRETRO.Domain.ViewModels.Registry;
 using DALRETRO.Helpers;
 using DALRETRO.Spr;
 using Sector.Registry.Models;

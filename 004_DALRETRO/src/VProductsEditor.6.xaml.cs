@@ -1,7 +1,7 @@
 using AutoMapper;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Grid.LookUp;
-using DM = DALRETRO.Domain;
+using DM = DALRETRO.Domain.Models.Documents;
 using DALRETRO.Infrastructure;
 using Sector.Registry;
 using System.Linq;

@@ -53,7 +53,7 @@ namespace DALRETRO
 
         public void SaveTreeLayouts()
         {
-            DALRETRO.Helpers.GridHelper.SaveLayout(DALRETRO.Helpers.GridLayoutView.VskladGTD, this.tree);            
+            DALRETRO.Helpers.GridHelper.SaveLayout(DALRETRO.GridLayoutView.VskladGTD, this.tree);            
         }
 
 
@@ -112,7 +112,7 @@ namespace DALRETRO
                 // dtProducts and specProducts are snapshots taken at load time. The custom
                 // summaries and expense allocation use these lists, so products added to or
                 // removed from the collection later are not counted until SetData runs again.
-                products = document.Products;
+                products = (ObservableCollection<Product>)document.Products;
 
                 dtProducts = products
                     .Where(e => (e.ProductType == VskladProductType.DTProduct || e.ProductType == VskladProductType.DTTotalProduct))
@@ -1178,7 +1178,7 @@ namespace DALRETRO
                 tree.RefreshData();
 
                 if (this.VskladGTDDocument != null)
-                    this.VskladGTDDocument.AllocatePayments(recalc: true);
+                    this.VskladGTDDocument.AllocatePayments();
             }
         }
 
@@ -1272,7 +1272,7 @@ namespace DALRETRO
             detailsWindow.Owner = WindowHelper.GetWindow(this);
             bool? result = detailsWindow.ShowDialog();
             if (result == true && this.VskladGTDDocument != null)
-                this.VskladGTDDocument.AllocatePayments(recalc: true);
+                this.VskladGTDDocument.AllocatePayments();
         }
 
         private void ContextMenu_Opened(object sender, RoutedEventArgs e)

@@ -365,7 +365,7 @@ namespace DALRETRO
         /// <param name="showOnlyErrorExists">если нет ошибок то отображать сообщение и не показывать окно ФЛК</param>
         /// <param name="allowButtons">отображать кнопки "да","выход" или просто "ок"</param>
         /// <returns>True - продолжить начатую операцию (сохранение/создание) False - отмена операции</returns>
-        private bool OpenFLK(object document, int countWarnings, bool showOnlyErrorExists, bool allowButtons, FLKConfig flkConfig = null)
+        private bool OpenFLK(object document, int countWarnings, bool showOnlyErrorExists = true, bool allowButtons = true, FLKConfig flkConfig = null)
         {
             // Picks the ФЛК check by the runtime type of document; any other type throws.
             var sw = TimeLogger.Start();

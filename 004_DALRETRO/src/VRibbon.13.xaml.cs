@@ -412,12 +412,12 @@ namespace DALRETRO
                 var sb = new StringBuilder();
                 sb.Append(selectedProduct.Name);
                 // For complex or two-part products the names of matching items are appended after
-                // the selected name, separated by spaces, in RowVersion order.
+                // the selected name, separated by spaces, in display order.
                 if (selectedProduct.ProductType == ProductType.Complex || selectedProduct.ProductType == ProductType.Two)
                 {
-                    // Only items whose Id equals the selected product's ParentProductId are added,
+                    // Only items whose Id equals the selected product's ParentKeyId are added,
                     // so at most the parent's name is appended when Ids are unique.
-                    foreach (var prod in model.Items.Where(p => selectedProduct.ParentProductId == p.Id).OrderBy(p => p.RowVersion).ToList())
+                    foreach (var prod in model.Items.Where(p => selectedProduct.ParentKeyId == p.ID).OrderBy(p => p.OrderView).ToList())
                     {
                         sb.Append(" " + prod.Name);
                     }

@@ -121,7 +121,7 @@ namespace DALRETRO
                         // recalculation see the merged list.
                         if (SessionManager.UserSettingsManager.SpecialProcedures.MergeSameDimensionProductsInCSExpense)
                         {                            
-                            SessionManager.MergeProductsCSExpense(formatDT);
+                            AppServices.Context.MergeProductsCSExpense(formatDT);
                         }
 
                         CSRegistryContext.PickUpDt(formatDT);                        
@@ -201,7 +201,7 @@ namespace DALRETRO
                             // The split works on a snapshot of the items. When it returns more
                             // than one document, each one opens in a new tab and the source
                             // document stays as it is.
-                            var newFormatDTs = SessionManager.SplitCSExpenseByConsignorAndCurrency(formatDT.Items.ToList());
+                            var newFormatDTs = AppServices.Context.SplitCSExpenseByConsignorAndCurrency(formatDT.Items.ToList());
 
                             if (newFormatDTs.Count > 1)
                             {
@@ -391,7 +391,7 @@ namespace DALRETRO
                 BeginWaitCursor();
                 try
                 {
-                    expenseInvoice = SessionManager.LoadExpenseInvoiceFromXD3(path);
+                    expenseInvoice = AppServices.Context.LoadExpenseInvoiceFromXD3(path);
                 }
                 finally
                 {
@@ -412,7 +412,7 @@ namespace DALRETRO
                     BeginWaitCursor();
                     try
                     {
-                        SessionManager.SaveExpenseInvoice(expenseInvoice, infoWindow.IsRewrite);
+                        AppServices.Context.SaveExpenseInvoice(expenseInvoice, infoWindow.IsRewrite);
                     }
                     finally
                     {
@@ -492,7 +492,7 @@ namespace DALRETRO
                             return;
                         }
                     }
-                    var document = SessionManager.LoadPurchaseInvoice(searchResult.DocID);
+                    var document = AppServices.Context.LoadPurchaseInvoice(searchResult.DocID);
                     OpenPurchaseInvoice(document, searchResult.ProducID);
                     mainMenu.IsOpen = false;
                     break;
@@ -508,7 +508,7 @@ namespace DALRETRO
                             return;
                         }
                     }
-                    var purchaseInvoicePT = SessionManager.LoadPurchaseInvoicePT(searchResult.DocID);
+                    var purchaseInvoicePT = AppServices.Context.LoadPurchaseInvoicePT(searchResult.DocID);
                     OpenPurchaseInvoicePT(purchaseInvoicePT, searchResult.ProducID);
                     mainMenu.IsOpen = false;
                     break;
@@ -524,7 +524,7 @@ namespace DALRETRO
                             return;
                         }
                     }
-                    var invoice = SessionManager.LoadExpenseInvoice(searchResult.DocID);
+                    var invoice = AppServices.Context.LoadExpenseInvoice(searchResult.DocID);
                     OpenExpenseInvoice(invoice, searchResult.ProducID);
                     mainMenu.IsOpen = false;
                     break;
@@ -547,7 +547,7 @@ namespace DALRETRO
                 BeginWaitCursor();
                 try
                 {
-                    SessionManager.FillIdentifiers(categSourceProducts, products);
+                    AppServices.Context.FillIdentifiers(categSourceProducts, products);
                 }
                 finally
                 {
@@ -560,7 +560,7 @@ namespace DALRETRO
                 BeginWaitCursor();
                 try
                 {
-                    SessionManager.FillIdentifiers(products, products);
+                    AppServices.Context.FillIdentifiers(products, products);
                 }
                 finally
                 {
@@ -573,7 +573,7 @@ namespace DALRETRO
                 BeginWaitCursor();
                 try
                 {
-                    SessionManager.FillIdentifiers(products, products);
+                    AppServices.Context.FillIdentifiers(products, products);
                 }
                 finally
                 {
@@ -591,11 +591,11 @@ namespace DALRETRO
                     // Receipt type 1 takes the same categorized-only source as purchase invoices.
                     if (document.ReceiptType == 1)
                     {
-                        SessionManager.FillIdentifiers(categSourceProducts, products, true);
+                        AppServices.Context.FillIdentifiers(categSourceProducts, products, true);
                     }
                     else
                     {
-                        SessionManager.FillIdentifiers(products, products, true);
+                        AppServices.Context.FillIdentifiers(products, products, true);
                     }
                 }
                 finally
@@ -624,7 +624,7 @@ namespace DALRETRO
             BeginWaitCursor();
             try
             {
-                var document = SessionManager.CreateFSReceipt("Новый", receiptType);
+                var document = AppServices.Context.CreateFSReceipt("Новый", receiptType);
                 if (isPT)
                 {
                     document.IsPT = true;
@@ -669,7 +669,7 @@ namespace DALRETRO
             {
                 // The document is marked for deletion before its tab closes. The close acts on
                 // whichever tab is selected, which is still this one.
-                SessionManager.MarkDocumentDelete(tab.FSReceipt);
+                AppServices.Context.MarkDocumentDelete(tab.FSReceipt);
                 CloseFSReceiptPTTabItem();
             }
         }
@@ -707,7 +707,7 @@ namespace DALRETRO
 
             try
             {
-                SessionManager.SaveFSReceipt(tab.FSReceipt, false);
+                AppServices.Context.SaveFSReceipt(tab.FSReceipt, false);
             }
             finally
             {

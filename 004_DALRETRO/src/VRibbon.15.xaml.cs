@@ -24,6 +24,7 @@ using DALRETRO.Infrastructure.Logger;
 
 using DALRETRO.AppServices;
 using DALRETRO.AppServices.Vsklad;
+using DocumentsManager = DALRETRO.AppServices.Vsklad.DocumentsManager;
 
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Vsklad;
@@ -566,7 +567,7 @@ namespace DALRETRO
             }
             // When the conflict was resolved by saving a copy, the registry number box is
             // refreshed to show the copy's new number.
-            if (result.IsCopy)
+            if (result.ConflictResultType == AppServices.Cloud.ConflictResultType.CopySaveVariant)
             {
                 item.VskladGTDDocument.tbGtdRegistryNumber.Text = item.VskladGTD.GtdRegistryNumberStringValue;
                 MessageBox.Show(WindowHelper.GetWindow(this), string.Format("Документ успешно сохранен как копия под номером {0}", item.VskladGTD.GtdRegistryNumberStringValue),

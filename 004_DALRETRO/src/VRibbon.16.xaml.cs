@@ -27,6 +27,7 @@ using DALRETROReports = DALRETRO.AppServices.Vsklad.Reports;
 using DALRETRO.Helpers;
 using DALRETRO.Vsklad;
 using DALRETRO.Vsklad.Reports;
+using DALRETRO.Renneria.Reports;
 using DALRETRO.Infrastructure.Logger;
 
 namespace DALRETRO
@@ -617,7 +618,7 @@ namespace DALRETRO
             DTInfo dtInfo = new DTInfo();
             dtInfo.DocumentType = docInfo.DocumentType;
             dtInfo.GtdRegistryNumber1 = docInfo.GtdRegistryNumber1;
-            dtInfo.GtdRegistryNumber2 = docInfo.GtdRegistryNumber2;
+            dtInfo.GtdRegistryNumber2 = docInfo.GtdRegistryNumber2.GetValueOrDefault();
             dtInfo.GtdRegistryNumber3 = docInfo.GtdRegistryNumber3;
             dtInfo.CorrectionNumber = docInfo.CorrectionNumber;
             // The procedure is stored as "procedure-mode", for example "40-00".
@@ -643,7 +644,7 @@ namespace DALRETRO
 
             // Only a document whose status is LoadedToCloud is pulled from the cloud first; in any
             // other state the local copy is used as it is.
-            if (Context.SessionManager.UserSettingsManager.VskladSettings.SyncCloudEnabled && docInfo.SyncDocStatus == Domain.Enum.SyncStatus.Cloud)
+            if (Context.SessionManager.UserSettingsManager.VskladSettings.SyncCloudEnabled && docInfo.SyncDocStatus == (int)Domain.Enum.SyncStatus.Cloud)
             {
                 AppServices.Vsklad.DocumentsManager.CloudErrorInfo cloudErrorInfo = new AppServices.Vsklad.DocumentsManager.CloudErrorInfo();
 
@@ -746,7 +747,7 @@ namespace DALRETRO
             // With cloud sync turned off, the local copy is always opened without any cloud check.
             if (Context.SessionManager.UserSettingsManager.VskladSettings.SyncCloudEnabled)
             {
-                if (docInfo.SyncDocStatus == Domain.Enum.SyncStatus.Cloud)
+                if (docInfo.SyncDocStatus == (int)Domain.Enum.SyncStatus.Cloud)
                 {
                     BeginWaitCursor();
                     try
@@ -775,7 +776,7 @@ namespace DALRETRO
                     }
                 }
 
-                if (docInfo.SyncDocStatus == Domain.Enum.SyncStatus.NotSync)
+                if (docInfo.SyncDocStatus == (int)Domain.Enum.SyncStatus.NotSync)
                 {
                     AppServices.Vsklad.CloudModels.RevisionDescription revisionDescription;
 

@@ -47,7 +47,7 @@ namespace DALRETRO
             {
                 throw new Exception("Активная вкладка не является спецификацией \"VskladGTDTabItem\".");
             }
-            RevisionsWindow revisionsWindow = new RevisionsWindow(vskladGTDTabItem.VskladGTD.ID);
+            Vsklad.RevisionsWindow revisionsWindow = new Vsklad.RevisionsWindow(vskladGTDTabItem.VskladGTD.ID);
             revisionsWindow.Owner = WindowHelper.GetWindow(this);
             if (revisionsWindow.ShowDialog() == true)
             {
@@ -564,7 +564,7 @@ namespace DALRETRO
                     // Turns on the expense-specific FLK rules for this document before the check
                     // runs.
                     formatDT.UseFLKCSExpense = true;
-                    if (!OpenFLK(formatDT, vFormatDTTabItem.ErrorsNavigator.WarningsCount, autoClose: true, continueExecuteByAdmin: false, config2))
+                    if (!OpenFLK(formatDT, vFormatDTTabItem.ErrorsNavigator.WarningsCount, true, true, config2))
                     {
                         return;
                     }

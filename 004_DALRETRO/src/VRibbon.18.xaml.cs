@@ -1,6 +1,6 @@
 using DevExpress.Xpf.Bars;
 using DALRETRO.AppServices;
-using DALRETRO.AppServices.Common;
+using DALRETRO.AppServices.FSRegistry;
 using DALRETRO.AppServices.CSRegistry;
 using DALRETRO.Components;
 using DALRETRO.Components.FormatDTComponents;

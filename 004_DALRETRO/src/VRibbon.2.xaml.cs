@@ -407,7 +407,7 @@ namespace DALRETRO
 
             var csReceiptDocuments = new ObservableCollection<DocumentInfoView>();
             Context
-                .AllCSExpense(doc => doc.DocHeader.IsDeleted == false)
+                .AllCSReceipt(doc => doc.DocHeader.IsDeleted == false)
                 .ToList()
                 .ForEach(i => csReceiptDocuments.Add(new DocumentInfoView(i)));
 

@@ -629,7 +629,7 @@ namespace DALRETRO
                     // The document is marked as updated so the restored content is treated as
                     // unsaved changes. It is then reopened in a fresh tab so the editors show the
                     // restored data.
-                    item.GoodsTS.State = Domain.Models.PersistentState.Updated;
+                    item.GoodsTS.State = Domain.Models.PersistentState.Modified;
                     this.CloseGoodsTS();
                     this.OpenGoodsTS(item.GoodsTS);
                 }

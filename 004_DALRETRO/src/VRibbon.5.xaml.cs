@@ -257,7 +257,7 @@ namespace DALRETRO
                         if (tabs.SelectedItem is VExpressDTTabItem)
             {
                 var tab = (VExpressDTTabItem)tabs.SelectedItem;
-                exDTTab = ((VExpressDTTabItem)tabs.SelectedItem).VExpressDTDocument.tabGeneral.IsSelected ? ExpressDTTab.General : ExpressDTTab.DTSelection;
+                exDTTab = ((VExpressDTTabItem)tabs.SelectedItem).VExpressDTDocument.tabGeneral.IsSelected ? ExpressDTTab.Tab1 : ExpressDTTab.Tab2;
                 document = tab.ExpressDT;
                 catalogsManager = tab.VExpressDTDocument.formatDTCatalogsManager;
                 errorsNavigator = tab.ErrorsNavigator;

@@ -9,6 +9,7 @@ using DALRETRO.AppServices.Utils;
 using DALRETRO.Components;
 using DALRETRO.Components.FormatDTComponents;
 using DALRETRO.Components.FreeStoreComponents;
+using DALRETRO.Core;
 using DALRETRO.Helpers;
 using DALRETRO.Infrastructure.Logger;
 using DALRETRO.Properties;
@@ -446,7 +447,7 @@ namespace DALRETRO
                 // The limit comes from user settings. The declension helper picks the Russian noun
                 // form that matches that number for the message.
                 var itemsMaxCount = Context.SessionManager.UserSettingsManager.FileDTSettings.MaxCountProductsDT;
-                var itemsCount = SpellingHelper.GetDeclension(itemsMaxCount, "товар", "товара", "товаров");
+                var itemsCount = StringHelper.GetDeclension(itemsMaxCount, "товар", "товара", "товаров");
 
                 var timerId = TimeLogger.Start();
                 // The products come from the active grid in its current sort order, so file
@@ -473,7 +474,7 @@ namespace DALRETRO
             else if(expressDT != null)
             {
                 int itemsMaxCount = Context.SessionManager.UserSettingsManager.FileDTSettings.MaxCountProductsExpressDT;
-                var itemsMaxCountStr = SpellingHelper.GetDeclension(itemsMaxCount, "товар", "товара", "товаров");
+                var itemsMaxCountStr = StringHelper.GetDeclension(itemsMaxCount, "товар", "товара", "товаров");
                 // For ExpressDT the limit check uses Header2.ProductCount, but the split below
                 // counts Items2.
                 if(expressDT.Header2.ProductCount > itemsMaxCount && DXMessageBox.Show(WindowHelper.GetWindow(this), $"Для ДТЭГ более {itemsMaxCount} {itemsMaxCountStr}, будет создано несколько файлов для ДТЭГ.", "Внимание!", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
@@ -494,7 +495,7 @@ namespace DALRETRO
         private void SaveExpressDTFile(Domain.Models.Documents.ExpressDT expressDT, ErrorsNavigator errorsNavigator, int maxProducts = 500)
         {
             // If OpenFLK returns false, the export stops before any file dialog is shown.
-            if(!OpenFLK(expressDT, errorsNavigator.WarningsCount, isExpress: true))
+            if(!OpenFLK(expressDT, errorsNavigator.WarningsCount))
                 return;
 
             var sfd = new SaveFileDialog

@@ -4,7 +4,7 @@ namespace DALRETRO.Domain
 	using System.ComponentModel;
 	public static class Enumerations
 	{
-		public static string GetEnumDescription(System.Enum value)
+		public static string GetEnumDescription(this System.Enum value)
 		{
 			// Reads the DescriptionAttribute on the enum member; a value with no named member
 			// (such as combined flags) finds no field and throws.

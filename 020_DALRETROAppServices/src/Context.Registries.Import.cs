@@ -45,6 +45,7 @@ namespace DALRETRO.AppServices
                         FileName = files[i],
                         RegNum = regNum,
                         Receipt = receipt,
+                        IsRegNumExistsLocally = FindCSReceipt(receipt) != null,
                         IsSelected = result.All(r => r.RegNum != regNum)
                     });
                 }

@@ -18,6 +18,15 @@ namespace DALRETRO.AppServices
         [Browsable(false)]
         public CSReceipt Receipt { get; set; }
 
+        /// <summary>The file gave a receipt with a registration number, so it can be merged.</summary>
+        public bool IsOK
+        {
+            get { return Receipt != null && !string.IsNullOrWhiteSpace(RegNum); }
+        }
+
+        /// <summary>A receipt with the file's registration number is in the database.</summary>
+        public bool IsRegNumExistsLocally { get; set; }
+
         public bool IsSelected
         {
             get { return isSelected; }

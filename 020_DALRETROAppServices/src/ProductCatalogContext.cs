@@ -18,7 +18,7 @@ namespace DALRETRO.AppServices
     /// документа в каталоге, связь товаров каталога с разрешительными документами. Выборки
     /// отдаются запросами над собственным контекстом справочников, живущим вместе с объектом.
     /// </summary>
-    public class ProductCatalogContext
+    public partial class ProductCatalogContext
     {
         private readonly SessionManager session;
         private readonly UnitOfWork queryUnitOfWork;

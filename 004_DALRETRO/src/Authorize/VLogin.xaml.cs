@@ -102,7 +102,7 @@ namespace DALRETRO.Authorize
                     var cloudDbDataSource = new SqlConnectionStringBuilder(SessionManager.ConnectionString).DataSource;
                     // A quick 3-second probe comes first. EnsureCloudDbNetworkAccessible is tried
                     // only when the probe fails, and the message appears only if both fail.
-                    if (!SessionManager.IsRemoteSqlServerAccessible(cloudDbDataSource, timeoutMilliseconds: 3000) && !LicContext.EnsureCloudDbNetworkAccessible())
+                    if (!SessionManager.IsRemoteSqlServerAccessible(cloudDbDataSource, timeoutMs: 3000) && !LicContext.EnsureCloudDbNetworkAccessible())
                     {
                         MessageBox.Show(WindowHelper.GetWindow(this), $"Не удалось подключиться к облачной базе данных. Пожалуйста, попробуйте позже или напишите в WhatsApp технической поддержки:\r\n+7 (700) 555-01-01", "Внимание!", MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;

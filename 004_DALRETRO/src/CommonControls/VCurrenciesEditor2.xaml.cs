@@ -133,7 +133,7 @@ namespace DALRETRO.CommonControls
 
         public event EventHandler UpdateAsyncComplete;
 
-        [NotifyPropertyChangedInvocator]
+        [Domain.Annotations.NotifyPropertyChangedInvocator]
         protected virtual void OnUpdateAsyncComplete()
         {
             EventHandler handler = UpdateAsyncComplete;

@@ -81,5 +81,14 @@ namespace DALRETRO.Helpers
 
             return parentObject as T;
         }
+
+        /// <summary>
+        /// The element of the given name among the element and its logical descendants (also when
+        /// the element was made from a template and is not shown), or null.
+        /// </summary>
+        public static DependencyObject GetElementByName(this FrameworkElement element, string name)
+        {
+            return LogicalTreeHelper.FindLogicalNode(element, name);
+        }
     }
 }

@@ -5,6 +5,7 @@ namespace DALRETRO.Import {
     public enum ImportMode {
         Products,
         PresentedDocuments,
-        EnsTruIdentifiers
+        EnsTruIdentifiers,
+        FromIdentifiersForUpdate
     }
 }

@@ -409,7 +409,7 @@ namespace DALRETRO.Import
 			{
 				// The header menu depends on import mode and, for parameters, on document type; an
 				// ExpressDT document must be on one of two known tabs or an exception is thrown.
-				if (importMode == ImportMode.Parameters)
+				if (importMode == ImportMode.Products)
 				{
 					if (document is DALRETRO.Domain.Models.Documents.GoodsTS)
 					{
@@ -662,7 +662,7 @@ namespace DALRETRO.Import
 				// editor keeps its normal text clipboard behaviour.
 				if (((DataViewBase)view).ActiveEditor == null)
 				{
-					PasteParameters(checkHeader: false);
+					PasteParameters();
 					e.Handled = true;
 				}
 			}

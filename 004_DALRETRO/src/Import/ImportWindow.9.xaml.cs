@@ -16,14 +16,15 @@ namespace DALRETRO.Import
     using AppServices.Import.Converters;
     using AppServices.Import.Marking;
     using AppServices.Services;
-    using Clients;
     using Converters;
     using DevExpress.Xpf.Bars;
     using DevExpress.Xpf.Core;
     using DevExpress.Xpf.Editors;
     using DevExpress.Xpf.Grid;
     using DevExpress.Xpf.Ribbon;
+    using Domain.Enum;
     using Domain.Models.Catalogs;
+    using Domain.Models.Document;
     using Domain.Models.Documents;
     using ExceptionHandling;
     using Expressions;
@@ -38,7 +39,6 @@ namespace DALRETRO.Import
     using DALRETRO.Helpers;
     using DALRETRO.Import.Expressions;
     using Infrastructure.Import;
-    using Marking;
 
     public partial class ImportWindow : DXRibbonWindow
     {

@@ -26,6 +26,7 @@ using DALRETRO.Converters;
 using DALRETRO.Domain;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Catalogs;
+using DALRETRO.Domain.Models.Document;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Helpers;
 using DALRETRO.Infrastructure.Import;
@@ -354,7 +355,7 @@ namespace DALRETRO.Import
         {
             if (presentedDocumentCodeList == null)
             {
-                presentedDocumentCodeList = SessionManager.Catalogs.DocumentCodeCatalog.GetAllOrdered().ToList();
+                presentedDocumentCodeList = Context.SessionManager.Catalogs.DocumentCodeCatalog.GetAllOrdered().ToList();
             }
 
             return presentedDocumentCodeList;

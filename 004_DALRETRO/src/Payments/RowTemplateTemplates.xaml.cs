@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using DALRETRO.AppServices.PaymentsServices;
+using Payment = DALRETRO.AppServices.PaymentsServices.Payment;
 
 namespace DALRETRO.Payments
 {

@@ -9,6 +9,7 @@ using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Helpers;
+using Document = DALRETRO.Domain.Models.Document.Document;
 
 namespace DALRETRO.ProductDocuments
 {

@@ -1,4 +1,5 @@
 using DALRETRO.Core;
+using DALRETRO.Domain;
 using DALRETRO.Domain.Enum;
 using System;
 using System.Windows.Media.Imaging;

@@ -1,4 +1,5 @@
 using DALRETRO.Domain.Models.Catalogs;
+using Document = DALRETRO.Domain.Models.Document.Document;
 
 namespace DALRETRO.ProductDocuments
 {

@@ -29,6 +29,7 @@ using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Domain.Models.Settings;
 using DALRETRO.Helpers;
 using DALRETRO.Import;
+using Document = DALRETRO.Domain.Models.Document.Document;
 
 namespace DALRETRO.ProductDocuments {
 	using ProductCatalog = DALRETRO.Domain.Models.Catalogs.ProductCatalog;
@@ -254,7 +255,7 @@ namespace DALRETRO.ProductDocuments {
 			// Dragged document rows are wrapped as DragAndDropDocument, the item type the
 			// attached-documents list box holds. The foreach cast throws if a dragged row is not a
 			// Document.
-			List<object> listForDrag = new List<object>(e.Manager.DraggingRows);
+			List<object> listForDrag = new List<object>(e.Manager.DraggingRows.Cast<object>());
 			e.Manager.DraggingRows.Clear();
 			foreach(Document item in listForDrag) {
 				e.Manager.DraggingRows.Add(new DragAndDropDocument() { Document = item });

@@ -43,7 +43,7 @@ namespace DALRETRO.Report
         {
             // The available list is rebuilt from the builder after every move, so it always
             // excludes what the template already holds.
-            this.availableParameters = this.reportBuilder.GetAvailableParameters(reportTemplate);
+            this.availableParameters = new ObservableCollection<ReportParameter>(this.reportBuilder.GetAvailableParameters(reportTemplate));
             this.gridAvailableParameters.ItemsSource = this.availableParameters;
         }
 

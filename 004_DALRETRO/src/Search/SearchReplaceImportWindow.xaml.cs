@@ -59,7 +59,7 @@ namespace DALRETRO.Search
             cell.StrValue = strValue;
 
             // Only cells of parameter type refresh their row, so other edits are not redrawn here.
-            if (cell.ParameterInfo != null && cell.ParameterInfo.ParameterType == ParameterType.PARAMETER)
+            if (cell.Column.ParameterInfo != null && cell.Column.ParameterInfo.ParameterType == ParameterType.PARAMETER)
             {
                 var handle = grid.GetRowHandleByVisibleIndex(rowIndex);
                 view.Grid.RefreshRow(handle);

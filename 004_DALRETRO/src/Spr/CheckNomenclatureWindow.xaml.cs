@@ -53,7 +53,7 @@ namespace DALRETRO.Spr
 
             if (dialog.ShowDialog() == true)
             {
-                product.State = DALRETRO.Domain.Models.PersistentState.Replaced;
+                product.State = DALRETRO.Domain.Models.PersistentState.Modified;
                 this.productCatalogContext.SaveProductCatalogByID(product);
 
                 // Resetting ItemsSource to null and back forces the grid to re-read the edited

@@ -126,19 +126,19 @@ namespace DALRETRO.Spr
 		    {
 		        new FreeStoreTypeItem
 		        {
-		            Type = Domain.Models.Catalogs.FreeStoreType.FreeStore,
+		            Type = Domain.Models.Catalogs.FreeStoreType.SS,
 		            Display = "СС",
 		            ToolTip = "Свободный склад"
 		        },
 		        new FreeStoreTypeItem
 		        {
-		            Type = Domain.Models.Catalogs.FreeStoreType.FreeCustomsZone,
+		            Type = Domain.Models.Catalogs.FreeStoreType.STZ,
 		            Display = "СТЗ",
 		            ToolTip = "Свободная таможенная зона"
 		        },
 		        new FreeStoreTypeItem
 		        {
-		            Type = Domain.Models.Catalogs.FreeStoreType.CustomsStore,
+		            Type = Domain.Models.Catalogs.FreeStoreType.TS,
 		            Display = "ТС",
 		            ToolTip = "Таможенный склад"
 		        }

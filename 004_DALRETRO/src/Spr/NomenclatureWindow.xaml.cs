@@ -274,7 +274,7 @@ namespace DALRETRO.Spr
             {
                 // Marking the entity as updated tells the save call to write an existing row
                 // rather than insert one; the add path leaves the state of a new entity unchanged.
-                product.State = Domain.Models.PersistentState.Update;
+                product.State = Domain.Models.PersistentState.Modified;
                 this.productCatalogContext.SaveProductCatalogByID(product);
                 this.entityInstantFeedbackDataSource.Refresh();
                 this.FocusRow(product.ID);

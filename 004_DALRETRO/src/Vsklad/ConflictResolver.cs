@@ -30,7 +30,7 @@ namespace DALRETRO.Vsklad
 
             DTInfo dtInfo = new DTInfo();
             dtInfo.GtdRegistryNumber1 = document.GtdRegistryNumber1;
-            dtInfo.GtdRegistryNumber2 = document.GtdRegistryNumber2;
+            dtInfo.GtdRegistryNumber2 = document.GtdRegistryNumber2.GetValueOrDefault();
             dtInfo.GtdRegistryNumber3 = document.GtdRegistryNumber3;
             
             // Import joins the procedure and the mode code with a hyphen. Export uses the full

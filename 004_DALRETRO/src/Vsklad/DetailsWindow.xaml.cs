@@ -2,6 +2,7 @@ using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
 using DALRETRO.AppServices.Vsklad;
 using DALRETRO.Domain.Models.Vsklad;
+using DALRETRO.Renneria;
 using DALRETRO.Helpers;
 using System.Windows;
 

@@ -13,6 +13,7 @@ using DALRETRO.Domain.Models.Vsklad;
 using DevExpress.Xpf.Grid;
 using NCalc;
 using DALRETRO.Domain.Enum;
+using DALRETRO.Infrastructure.Expressions;
 using DevExpress.Xpf.Core;
 using System.Collections.ObjectModel;
 namespace DALRETRO.Vsklad

@@ -268,6 +268,165 @@ namespace DALRETRO.Domain.Enum
   		[Description("Код маркировки")]
 		MarkingCode = 95,
 		[Description("МНР D0122")]
-		NtmD0122 = 96
+		NtmD0122 = 96,
+		/// <summary>
+		/// Columns of the merge-invoice import (Vsklad/MergeInvoice/ImportWindow) from 97 on.
+		/// </summary>
+		[Description("Код товара (ID)")]
+		ProductID = 97,
+		[Description("Наименование товара (импорт)")]
+		ProductName = 98,
+		[Description("Штрихкод")]
+		BarCode = 99,
+		[Description("Описание товара")]
+		ProductDescription = 100,
+		[Description("Код товара")]
+		ProductCode = 101,
+		[Description("Товарная группа")]
+		CustomsGroup = 102,
+		[Description("Страна происхождения (импорт)")]
+		ProductCountry = 103,
+		[Description("Номер ДТ товара")]
+		ProductGTD = 104,
+		[Description("Серия ДТ товара")]
+		ProductGTDSeries = 105,
+		[Description("Номер ДТ товара (без серии)")]
+		ProductGTDNumber = 106,
+		[Description("Номер строки ДТ товара")]
+		ProductGTDLine = 107,
+		[Description("Код КТД")]
+		ProductKTDCode = 108,
+		[Description("Наименование КТД")]
+		ProductKTDTitle = 109,
+		[Description("Алкокод")]
+		AlcoCode = 110,
+		[Description("Маркировка товара")]
+		MarkingOfTheGood = 111,
+		[Description("Учетный код товара")]
+		ProductAccountingCode = 112,
+		[Description("Модификация товара")]
+		ProductModification = 113,
+		[Description("Серийный номер")]
+		SerNum = 114,
+		[Description("Крепость")]
+		AlcVol = 115,
+		[Description("Объем")]
+		Volume = 116,
+		[Description("Вид маркированной продукции")]
+		MarkProductType = 117,
+		[Description("Количество")]
+		Amount = 118,
+		[Description("Количество мест")]
+		AmountPlace = 119,
+		[Description("Количество в упаковке")]
+		AmountPack = 120,
+		[Description("Вес")]
+		Weight = 121,
+		[Description("Цена")]
+		Price = 122,
+		[Description("Цена со скидкой")]
+		ProductBenefitsPrice = 123,
+		[Description("Скидка с цены")]
+		ProductBenefitsPriceDiscount = 124,
+		[Description("Скидка с цены, %")]
+		ProductBenefitsPriceDiscountPart = 125,
+		[Description("Сумма со скидкой")]
+		ProductBenefitsSumCost = 126,
+		[Description("Цвет")]
+		ProductCharColor = 127,
+		[Description("Размер")]
+		ProductCharSize = 128,
+		[Description("Материал")]
+		ProductCharMaterial = 129,
+		[Description("Перо")]
+		SpecFeather = 130,
+		[Description("Шлям")]
+		SpecShlyam = 131,
+		[Description("Пух")]
+		SpecPuh = 132,
+		[Description("Информация о товаре")]
+		ProductInfo = 133,
+		[Description("Коэффициент продажи")]
+		PropertySaleCoef = 134,
+		[Description("Комментарий к товару")]
+		PropertyItemComment = 135,
+		[Description("Номер склада")]
+		PropertyStockNum = 136,
+		[Description("Место хранения")]
+		PropertyStockPlace = 137,
+		[Description("Штрихкод тары")]
+		PropertyBarCodeTare = 138,
+		[Description("Штрихкод торговый")]
+		PropertyBarCodeTrade = 139,
+		[Description("Ставка акциза (импорт)")]
+		PropertyExciseRate = 140,
+		[Description("Начисление")]
+		AddedCostAccrual = 141,
+		[Description("Суммарный вес начисления")]
+		AddedCostWeightSummary = 142,
+		[Description("Сумма начисления")]
+		AddedCostSum = 143,
+		[Description("Способ начисления")]
+		AddedCostChargeMethod = 144,
+		[Description("Ставка начисления")]
+		AddedCostAccrualRate = 145,
+		[Description("Значение ставки начисления")]
+		AddedCostAccrualRateValue = 146,
+		[Description("Таможенная стоимость в USD")]
+		CustomsCostUSD = 147,
+		[Description("Сумма таможенной стоимости")]
+		CustomsCostAmount = 148,
+		[Description("Ставка таможенной стоимости")]
+		CustomsCostRate = 149,
+		[Description("Значение ставки таможенной стоимости")]
+		CustomsCostRateValue = 150,
+		[Description("Налог с оборота")]
+		CustomsCostTurnoverTax = 151,
+		[Description("Налог с оборота в USD")]
+		CustomsCostTurnoverTaxUSD = 152,
+		[Description("Сумма налога с оборота")]
+		CustomsCostTurnoverTaxAmount = 153,
+		[Description("Ставка налога с оборота")]
+		CustomsCostTurnoverTaxRate = 154,
+		[Description("Значение ставки налога с оборота")]
+		CustomsCostTurnoverTaxRateValue = 155,
+		[Description("Юридические расходы")]
+		CustomsCostLegalCost = 156,
+		[Description("Юридические расходы в USD")]
+		CustomsCostLegalCostUSD = 157,
+		[Description("Сумма юридических расходов")]
+		CustomsCostLegalCostAmount = 158,
+		[Description("Ставка юридических расходов")]
+		CustomsCostLegalCostRate = 159,
+		[Description("Курс плательщика")]
+		PayerCource = 160,
+		[Description("Курс платежа")]
+		PaymentCource = 161,
+		[Description("Обменный курс плательщика")]
+		PayerExchangeRate = 162,
+		[Description("Обменный курс платежа")]
+		PaymentExchangeRate = 163,
+		[Description("Дата курса")]
+		CourceDate = 164,
+		[Description("Дополнительные расходы (импорт)")]
+		Costs = 165,
+		[Description("Дополнительные расходы 1 (импорт)")]
+		Costs1 = 166,
+		[Description("Дополнительные расходы 2 (импорт)")]
+		Costs2 = 167,
+		[Description("Дополнительные расходы 3 (импорт)")]
+		Costs3 = 168,
+		[Description("Дополнительные расходы 4 (импорт)")]
+		Costs4 = 169,
+		[Description("Дополнительные расходы 5 (импорт)")]
+		Costs5 = 170,
+		[Description("Дополнительные расходы 6 (импорт)")]
+		Costs6 = 171,
+		[Description("Дополнительные расходы 7 (импорт)")]
+		Costs7 = 172,
+		[Description("Дополнительные расходы 8 (импорт)")]
+		Costs8 = 173,
+		[Description("Дополнительные расходы 9 (импорт)")]
+		Costs9 = 174
 	}
 }

@@ -10,5 +10,9 @@ namespace DALRETRO.Domain.Enum
 		DTTotalProduct = 2,
 		DTSubProduct  = 3,
 		SpecificationProduct = 4,
+		/// <summary>
+		/// The list of goods (ведомость) under a declaration line: the sub-product row.
+		/// </summary>
+		LIST_GOODS = DTSubProduct,
 	}
 }

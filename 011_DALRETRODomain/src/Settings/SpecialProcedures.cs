@@ -584,6 +584,23 @@ namespace DALRETRO.Domain.Settings
             }
         }
 
+        private bool enableMonthlyNotificationOnExpiringProductsReport;
+        /// <summary>
+        /// Whether the user is reminded each month (on the day of MonthlyRecurrenceOption) of the
+        /// report on products whose storage term expires.
+        /// </summary>
+        public bool EnableMonthlyNotificationOnExpiringProductsReport
+        {
+            get { return enableMonthlyNotificationOnExpiringProductsReport; }
+            set
+            {
+                if (enableMonthlyNotificationOnExpiringProductsReport == value)
+                    return;
+                enableMonthlyNotificationOnExpiringProductsReport = value;
+                OnPropertyChanged("EnableMonthlyNotificationOnExpiringProductsReport");
+            }
+        }
+
         private Guid? docCodePTGoodiesInG44ID;
         public Guid? DocCodePTGoodiesInG44ID
         {

@@ -146,6 +146,15 @@ namespace DALRETRO.Domain.UserField
         }
 
         /// <summary>
+        /// Снять отметки об ошибках расчета с объектов перед новым расчетом. Ошибки формул
+        /// собирает ProductCalculator.Errors, сами объекты пользовательских полей отметок не
+        /// хранят, поэтому снимать на них нечего.
+        /// </summary>
+        public static void ClearAllErrors(List<object> objects)
+        {
+        }
+
+        /// <summary>
         /// True when both objects hold the same value in the column.
         /// </summary>
         public static bool IsEqualUserField(object first, object second, string propertyName)

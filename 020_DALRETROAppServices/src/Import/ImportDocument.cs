@@ -3,8 +3,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
+using System.Data.SqlClient;
 using DALRETRO.AppServices.Grouping;
+using DALRETRO.AppServices.PDServices;
 using DALRETRO.Domain.Enum;
+using DALRETRO.Domain.Models.Catalogs;
+using DALRETRO.Domain.Models.Document;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Infrastructure.Import;
 
@@ -131,7 +135,7 @@ namespace DALRETRO.AppServices.Import
 
                 for (int i = 0; i < rows.Count && !isInterrupt; i++)
                 {
-                    FillProduct(items.Add(), rows[i], columns);
+                    FillProduct(items.Add(), rows[i], columns, table);
                     ProgressChanged?.Invoke(this, new ProgressChangedEventArgs((i + 1) * 100 / rows.Count, null));
                 }
             }
@@ -141,7 +145,7 @@ namespace DALRETRO.AppServices.Import
             }
         }
 
-        private static void FillProduct(Product product, DataRow row, List<ExDataColumn> columns)
+        private static void FillProduct(Product product, DataRow row, List<ExDataColumn> columns, ExDataTable table)
         {
             var containerCells = new List<CellDataType>();
             foreach (var column in columns)
@@ -155,7 +159,12 @@ namespace DALRETRO.AppServices.Import
                     continue;
                 }
 
-                object value = cell.ValidValue;
+                // The columns of a group give one value, their values joined, set by the group's
+                // first column.
+                var group = table.GetGroup(info.ParameterType);
+                if (group != null && group.Columns.Contains(column) && group.Columns[0] != column) continue;
+
+                object value = group != null && group.Columns.Contains(column) ? group.GetValue(row) : cell.ValidValue;
                 if (value == null || value is string text && string.IsNullOrWhiteSpace(text)) continue;
 
                 product.SetValue(info.ParameterType, info.ParameterType == ParameterType.UserField ? info.UserFieldName : string.Empty, value);
@@ -172,6 +181,82 @@ namespace DALRETRO.AppServices.Import
                 || parameterType == ParameterType.ContainerSizeCodes
                 || parameterType == ParameterType.ContainerFullIndicator
                 || parameterType == ParameterType.ContainerFullIndicatorCode;
+        }
+
+        /// <summary>
+        /// Adds a presented document for every row (from the start row on) that has a document
+        /// code, a name and a number; the other mapped columns give its dates, comment and issue
+        /// country. The documents are stored and added to the list; returns their number.
+        /// </summary>
+        public int AddPresentedDocuments(ICollection<Document> documents, SqlConnection connection)
+        {
+            var columns = table.Columns.OfType<ExDataColumn>()
+                .Where(c => c.ParameterInfo != null && c.ParameterInfo.ParameterType != ParameterType.None)
+                .ToList();
+            var rows = table.Rows.Cast<DataRow>().Skip(Math.Max(table.StartRowImport, 1) - 1).Where(r => r.RowState != DataRowState.Deleted).ToList();
+            var catalogs = Context.SessionManager.Catalogs;
+            var pdContext = new PDContext(Context.SessionManager);
+
+            int count = 0;
+            for (int i = 0; i < rows.Count && !isInterrupt; i++)
+            {
+                var document = new Document();
+                foreach (var column in columns)
+                {
+                    if (!(rows[i][column] is CellDataType cell) || cell.ErrortType == ErrortType.Error || cell.ValidValue == null) continue;
+
+                    object value = cell.ValidValue;
+                    string text = Convert.ToString(value).Trim();
+                    switch (column.ParameterInfo.ParameterType)
+                    {
+                        case ParameterType.PresentedDocumentCode:
+                            var code = value as DocumentCode ?? catalogs.DocumentCodeCatalog.GetAllOrdered().FirstOrDefault(c => c.Code == text);
+                            document.DocumentCodeID = code?.ID;
+                            break;
+                        case ParameterType.PresentedDocumentName:
+                            document.Name = text;
+                            break;
+                        case ParameterType.PresentedDocumentNumber:
+                            document.Number = text;
+                            break;
+                        case ParameterType.PresentedDocumentDate:
+                            document.Date = ToDate(value);
+                            break;
+                        case ParameterType.PresentedDocumentStartDate:
+                            document.StartDate = ToDate(value);
+                            break;
+                        case ParameterType.PresentedDocumentStopDate:
+                            document.StopDate = ToDate(value);
+                            break;
+                        case ParameterType.PresentedDocumentComment:
+                            document.Comment = text;
+                            break;
+                        case ParameterType.PresentedDocumentIssueCountry:
+                            var country = value as Country ?? catalogs.Country.GetByCode(text);
+                            document.IssueCountryID = country?.ID;
+                            break;
+                    }
+                }
+
+                ProgressChanged?.Invoke(this, new ProgressChangedEventArgs((i + 1) * 100 / rows.Count, null));
+                if (document.DocumentCodeID == null || string.IsNullOrWhiteSpace(document.Name) || string.IsNullOrWhiteSpace(document.Number))
+                    continue;
+
+                pdContext.SaveDocument(document);
+                documents.Add(document);
+                count++;
+            }
+            return count;
+        }
+
+        private static DateTime? ToDate(object value)
+        {
+            if (value is DateTime date) return date;
+            DateTime parsed;
+            if (DateTime.TryParse(Convert.ToString(value), out parsed)) return parsed;
+            double oaDate;
+            if (double.TryParse(Convert.ToString(value), out oaDate)) return DateTime.FromOADate(oaDate);
+            return null;
         }
 
         public void Dispose()

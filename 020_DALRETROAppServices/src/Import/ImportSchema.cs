@@ -46,8 +46,9 @@ namespace DALRETRO.AppServices.Import
                         FieldName = column.ColumnName,
                         FieldType = info == null ? ParameterType.None : info.ParameterType,
                         UserFieldName = info?.UserFieldName,
-                        IsKey = info != null && info.IsKey,
+                        IsKey = column.IsKey,
                         Index = info == null ? 0 : info.Index,
+                        Width = column.Width,
                         Expression = column.ExpressionStr,
                         ColumnType = column.HasExpression ? ColumnTypeEnum.CalcColumn : ColumnTypeEnum.DataColumn
                     });
@@ -99,8 +100,11 @@ namespace DALRETRO.AppServices.Import
                 info.UserFieldName = field.UserFieldName;
                 info.IsKey = field.IsKey;
                 columns[i].ParameterInfo = info;
+                columns[i].IsKey = field.IsKey;
                 if (field.ColumnType == ColumnTypeEnum.CalcColumn)
                     columns[i].ExpressionStr = field.Expression;
+                if (field.Width > 0)
+                    columns[i].Width = field.Width;
 
                 ProgressChanged?.Invoke(this, new ProgressChangedEventArgs((i + 1) * 100 / columns.Count, null));
             }

@@ -93,7 +93,7 @@ namespace DALRETRO.AppServices.PDServices
         /// The documents of the list linked to the products: to any of them, or with
         /// <paramref name="commonOnly"/> to every one of them.
         /// </summary>
-        public List<Document> GetDocumentsByProducts(List<Guid> productIds, List<Document> documents, bool commonOnly)
+        public List<Document> GetDocumentsByProducts(List<Guid> productIds, IEnumerable<Document> documents, bool commonOnly)
         {
             List<ProductDocuments> links = GetLinks(productIds);
             IEnumerable<Guid> documentIds;

@@ -36,6 +36,8 @@ namespace DALRETRO.AppServices.Vsklad
 
         public string Currency { get; set; }
 
+        public decimal? TotalInvoiceAmount { get; set; }
+
         public string Comment { get; set; }
 
         public string Consignor { get; set; }

@@ -6,7 +6,7 @@ namespace DALRETRO.AppServices.Vsklad
 {
     /// <summary>
     /// Keeps the invoice cost in national currency of every product equal to its invoice cost
-    /// at the declaration's currency rate, rounded to two decimals. A change of the rate
+    /// at the declaration's contract currency rate, rounded to two decimals. A change of the rate
     /// recalculates all products between BeginCalc and EndCalc.
     /// </summary>
     public class InvoiceCostNatCalculator
@@ -37,14 +37,19 @@ namespace DALRETRO.AppServices.Vsklad
 
         private void Calc(Product product)
         {
-            product.InvoiceCostNat = product.InvoiceCost.HasValue && document.CurrencyRate.HasValue
-                ? Math.Round(product.InvoiceCost.Value * document.CurrencyRate.Value, 2, MidpointRounding.AwayFromZero)
+            // Without a rate the value read from the declaration stays as it is.
+            if (!document.ContractCurrencyRate.HasValue)
+            {
+                return;
+            }
+            product.InvoiceCostNat = product.InvoiceCost.HasValue
+                ? Math.Round(product.InvoiceCost.Value * document.ContractCurrencyRate.Value, 2, MidpointRounding.AwayFromZero)
                 : (decimal?)null;
         }
 
         private void Document_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName != "CurrencyRate")
+            if (e.PropertyName != "ContractCurrencyRate")
             {
                 return;
             }

@@ -178,8 +178,13 @@ namespace DALRETRO.AppServices.Vsklad
                     document.Consignor = info.Consignor ?? string.Empty;
                     document.Consignee = info.Consignee ?? string.Empty;
                     document.DocumentType = info.DocumentType;
+                    document.CorrectionNumber = info.CorrectionNumber;
+                    document.TotalCustCost = info.TotalCustomsCost;
+                    document.ContractCurrencyCode = info.Currency;
                 }
                 document.CustomsProcedure = (string)root.Element(NsMain + "CustomsProcedure") ?? string.Empty;
+                document.CustomsModeCode = (string)root.Element(NsMain + "CustomsModeCode") ?? string.Empty;
+                document.ExecutionDate = ParseDate((string)root.Element(NsMain + "ExecutionDate"));
 
                 XProcessingInstruction specificationId = root.Nodes().OfType<XProcessingInstruction>()
                     .FirstOrDefault(pi => pi.Target == "SpecificationID");
@@ -192,6 +197,8 @@ namespace DALRETRO.AppServices.Vsklad
                 XElement shipment = root.Element(NsMain + "ESADout_CUGoodsShipment");
                 if (shipment != null)
                 {
+                    XElement terms = shipment.Elements().FirstOrDefault(e => e.Name.LocalName.EndsWith("MainContractTerms"));
+                    document.ContractCurrencyRate = terms == null ? null : ParseDecimal((string)terms.Element(NsCatESAD + "ContractCurrencyRate"));
                     foreach (XElement goods in shipment.Elements(NsMain + "ESADout_CUGoods"))
                     {
                         LoadGoods(document, goods);

@@ -66,6 +66,7 @@ namespace DALRETRO.AppServices.Vsklad
                     }
                 }
             }
+            document.IsCalculatedPayments = true;
             document.IsChanged = true;
         }
 

@@ -4,6 +4,7 @@ using System.Data.Entity;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Reflection;
+using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Internal;
 using DALRETRO.Domain.Models.Vsklad;
 
@@ -43,13 +44,12 @@ namespace DALRETRO.AppServices.Vsklad
                 product.DocumentID = document.ID;
             }
 
-            using (var unitOfWork = new UnitOfWork(Context.SessionManager))
+            using (var dbContext = new VskladDbContext())
             {
-                DbContext context = unitOfWork.GetDbContext();
-                context.Set<Document>().Add(document);
+                dbContext.Set<Document>().Add(document);
                 try
                 {
-                    context.SaveChanges();
+                    dbContext.SaveChanges();
                 }
                 catch (Exception exception)
                 {
@@ -71,9 +71,9 @@ namespace DALRETRO.AppServices.Vsklad
 
         public static Document LoadDocument(Guid id)
         {
-            using (var unitOfWork = new UnitOfWork(Context.SessionManager))
+            using (var dbContext = new VskladDbContext())
             {
-                Document document = unitOfWork.GetDbContext().Set<Document>()
+                Document document = dbContext.Set<Document>()
                     .Include(d => d.Products)
                     .FirstOrDefault(d => d.ID == id);
                 if (document != null)
@@ -117,6 +117,26 @@ namespace DALRETRO.AppServices.Vsklad
             string gtdRegistryNumber3, string correctionNumber)
         {
             return GetIdsByGtdRegistryNumber(bin, gtdRegistryNumber1, gtdRegistryNumber2, gtdRegistryNumber3, correctionNumber).Any();
+        }
+
+        /// <summary>
+        /// Cloud calculation switched on: processed documents become processed for the cloud.
+        /// </summary>
+        public static void UpdateDocumentStatusToProcessedCloud()
+        {
+            Execute("UPDATE Invoice.Documents SET DocumentStatus = @to WHERE DocumentStatus = @from",
+                new SqlParameter("@to", (int)CostCalcDocumentStatus.ProcessedCloud),
+                new SqlParameter("@from", (int)CostCalcDocumentStatus.Processed));
+        }
+
+        /// <summary>
+        /// Cloud calculation switched off: documents processed for the cloud become processed.
+        /// </summary>
+        public static void UpdateDocumentStatusToProcessed()
+        {
+            Execute("UPDATE Invoice.Documents SET DocumentStatus = @to WHERE DocumentStatus = @from",
+                new SqlParameter("@to", (int)CostCalcDocumentStatus.Processed),
+                new SqlParameter("@from", (int)CostCalcDocumentStatus.ProcessedCloud));
         }
 
         internal static void SetCorrectionNumber(Guid id, string correctionNumber)

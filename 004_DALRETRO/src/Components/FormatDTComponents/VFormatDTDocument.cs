@@ -79,7 +79,7 @@ namespace DALRETRO.Components.FormatDTComponents
         }
 
         private readonly WayDTGroupList wayDTGroupList = new WayDTGroupList();
-        public VFormatDTDocument(VRibbon ribbon, ErrorsNavigator.ErrorsNavigator errorsNavigator, bool isCSExpense = false, bool isWithoutLoadingIndicator = false)
+        public VFormatDTDocument(VRibbon ribbon, AppServices.ErrorsNavigator.ErrorsNavigator errorsNavigator, bool isCSExpense = false, bool isWithoutLoadingIndicator = false)
         {
             InitializeComponent();
             // Called once after InitializeComponent, so that the payment-code controls start
@@ -347,7 +347,7 @@ namespace DALRETRO.Components.FormatDTComponents
             }
         }
 
-        private readonly ErrorsNavigator.ErrorsNavigator errorsNavigator;
+        private readonly AppServices.ErrorsNavigator.ErrorsNavigator errorsNavigator;
 
         public readonly FormatDTCatalogsManager formatDTCatalogsManager;
 

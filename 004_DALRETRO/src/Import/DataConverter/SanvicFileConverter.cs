@@ -8,7 +8,6 @@ using DALRETRO.Infrastructure.Import;
 using DALRETRO.Infrastructure.Import.DataConverter;
 using DALRETRO.Infrastructure.Import.Validators;
 using DALRETRO.Domain.Models.Settings;
-using DALRETRO.Infrastructure.Db;
 using DALRETRO.AppServices;
 
 namespace DALRETRO.Import.DataConverter
@@ -57,7 +56,7 @@ namespace DALRETRO.Import.DataConverter
 
             // A field counts only when both name and type match; a same-named field of another
             // type is listed as missing and a second one would be created.
-            foreach (var userField in Session.UserFieldConfigurationManager.Settings)
+            foreach (var userField in Context.SessionManager.UserFieldConfigurationManager.Settings)
             {
                 if (userField.FieldName == InvoiceNumberString && userField.FieldType == UserColumnType.String)
                 {

@@ -7,7 +7,6 @@ using DALRETRO.AppServices;
 using DALRETRO.Core;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Settings;
-using DALRETRO.Infrastructure.Db;
 using DALRETRO.Infrastructure.Import;
 using DALRETRO.Infrastructure.Import.DataConverter;
 using DALRETRO.Infrastructure.Import.Validators;
@@ -56,7 +55,7 @@ namespace DALRETRO.Import.DataConverter
             bool exists2 = false;
             bool exists3 = false;
 
-            foreach (var userField in Session.UserFieldConfigurationManager.Settings)
+            foreach (var userField in Context.SessionManager.UserFieldConfigurationManager.Settings)
             {
                 if (userField.FieldName == PositionField && userField.FieldType == UserColumnType.Int)
                 {

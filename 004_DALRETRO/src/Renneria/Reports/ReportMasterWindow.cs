@@ -1,7 +1,8 @@
 namespace DALRETRO.Renneria.Reports;
 
-using DALRETRO.AppServices.Renneria.Reports;
-using DALRETRO.Domain.Models.Renneria;
+using DALRETRO.AppServices.Vsklad.Reports;
+using DALRETRO.Vsklad.Reports;
+using DALRETRO.Domain.Models.Vsklad;
 using System.Windows;
 
 /// <summary>

@@ -1,8 +1,8 @@
 namespace DALRETRO.Renneria.Reports;
 
 using DevExpress.Xpf.Editors;
-using DALRETRO.AppServices.Renneria.Reports;
-using DALRETRO.Domain.Models.Renneria;
+using DALRETRO.AppServices.Vsklad.Reports;
+using DALRETRO.Domain.Models.Vsklad;
 using DALRETRO.Helpers;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using DevExpress.Xpf.Grid;
 using DALRETRO.AppServices;
-using DALRETRO.AppServices.Renneria.Reports;
-using DALRETRO.Domain.Models.Renneria;
+using DALRETRO.AppServices.Vsklad.Reports;
+using DALRETRO.Domain.Models.Vsklad;
 using DALRETRO.Helpers;
 using System;
 using System.Collections.ObjectModel;

@@ -14,6 +14,7 @@ using DALRETRO.AppServices;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Helpers;
 using DALRETRO.Infrastructure.Vsklad;
+using ErrortType = DALRETRO.Infrastructure.Import.ErrortType;
 using System.Collections.Generic;
 using System.Linq;
 using DALRETRO.Domain.Models.Vsklad;
@@ -813,7 +814,7 @@ namespace DALRETRO.Vsklad.MergeInvoice
 
         private string GetHeaderNameByParameter(VskladParameterType parameter)
         {
-            return EnumHelper.GetEnumDescription(parameter);
+            return Domain.Enumerations.GetEnumDescription(parameter);
         }
 
         private string GetHeaderTitle(string columnName, string title)

@@ -6,6 +6,8 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Documents;
 using DALRETRO.Infrastructure.Import;
+using DALRETRO.Infrastructure.Helper;
+using static DALRETRO.Infrastructure.Common;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using DALRETRO.Tests.Import.Excel;
 

@@ -10,7 +10,7 @@ namespace DALRETRO.Domain.Models.Documents
     /// <summary>
     /// Customs-warehouse receipt document built on one DocHeader: the store, registration numbers, the previous procedure, the consignor, container and storage limit date.
     /// </summary>
-    public class CSReceipt : EntityBase
+    public partial class CSReceipt : EntityBase
     {
         #region Fields
 
@@ -259,6 +259,7 @@ namespace DALRETRO.Domain.Models.Documents
             this.ConteinerNumber = entity.ConteinerNumber;
             this.LimitDate = entity.LimitDate;
             this.Currency = entity.Currency;
+            this.OrderNumber = entity.OrderNumber;
         }
 
         public CSReceipt Clone()

@@ -13,7 +13,7 @@ namespace DALRETRO.Domain.Models.Documents
     /// <summary>
     /// Goods of the customs union document built on one DocHeader, with the invoice currency, its rate, the customs procedure, the cost calculation status and formulas of user fields.
     /// </summary>
-    public class GoodsTS : EntityBase, IExpressionDocument
+    public partial class GoodsTS : EntityBase, IExpressionDocument
     {
         #region Fields
 
@@ -221,6 +221,11 @@ namespace DALRETRO.Domain.Models.Documents
             this.CurrencyRate = entity.CurrencyRate;
             this.CustomsProcedure = entity.CustomsProcedure;
             this.DocumentStatus = entity.DocumentStatus;
+            this.DeleveryNumber = entity.DeleveryNumber;
+            this.DeleveryDate = entity.DeleveryDate;
+            this.InvoiceNumber = entity.InvoiceNumber;
+            this.InvoiceDate = entity.InvoiceDate;
+            this.CorrectionNumber = entity.CorrectionNumber;
         }
 
         public GoodsTS Clone()

@@ -133,6 +133,31 @@ namespace DALRETRO.Domain.Models.Vsklad
             }
         }
 
+        /// <summary>
+        /// An edit of a stored value marks the declaration the line belongs to as changed.
+        /// </summary>
+        protected override void OnPropertyChanged(string propertyName)
+        {
+            base.OnPropertyChanged(propertyName);
+            if (document != null)
+            {
+                document.IsChanged = true;
+            }
+        }
+
+        private int? sequentialNumber;
+
+        /// <summary>
+        /// Порядковый номер строки в дереве товаров (нумеруется при показе, не хранится).
+        /// </summary>
+        [XmlIgnore]
+        [NotMapped]
+        public int? SequentialNumber
+        {
+            get { return sequentialNumber; }
+            set { if (sequentialNumber == value) return; sequentialNumber = value; OnPropertyChangedWithoutState("SequentialNumber"); }
+        }
+
         [XmlIgnore]
         [NotMapped]
         public VskladProductType ProductType
@@ -910,6 +935,7 @@ namespace DALRETRO.Domain.Models.Vsklad
                 if (paymentSborAllocationAlgorithmInt == value) return;
                 paymentSborAllocationAlgorithmInt = value;
                 OnPropertyChanged("PaymentSborAllocationAlgorithmInt");
+                OnPropertyChanged("PaymentSborAllocationAlgorithm");
             }
         }
 
@@ -921,6 +947,7 @@ namespace DALRETRO.Domain.Models.Vsklad
                 if (paymentDutyAllocationAlgorithmInt == value) return;
                 paymentDutyAllocationAlgorithmInt = value;
                 OnPropertyChanged("PaymentDutyAllocationAlgorithmInt");
+                OnPropertyChanged("PaymentDutyAllocationAlgorithm");
             }
         }
 
@@ -932,6 +959,7 @@ namespace DALRETRO.Domain.Models.Vsklad
                 if (paymentExciseAllocationAlgorithmInt == value) return;
                 paymentExciseAllocationAlgorithmInt = value;
                 OnPropertyChanged("PaymentExciseAllocationAlgorithmInt");
+                OnPropertyChanged("PaymentExciseAllocationAlgorithm");
             }
         }
 
@@ -943,6 +971,7 @@ namespace DALRETRO.Domain.Models.Vsklad
                 if (paymentNDSAllocationAlgorithmInt == value) return;
                 paymentNDSAllocationAlgorithmInt = value;
                 OnPropertyChanged("PaymentNDSAllocationAlgorithmInt");
+                OnPropertyChanged("PaymentNDSAllocationAlgorithm");
             }
         }
 
@@ -954,6 +983,7 @@ namespace DALRETRO.Domain.Models.Vsklad
                 if (paymentSafeDutyAllocationAlgorithmInt == value) return;
                 paymentSafeDutyAllocationAlgorithmInt = value;
                 OnPropertyChanged("PaymentSafeDutyAllocationAlgorithmInt");
+                OnPropertyChanged("PaymentSafeDutyAllocationAlgorithm");
             }
         }
 
@@ -965,6 +995,7 @@ namespace DALRETRO.Domain.Models.Vsklad
                 if (paymentAntidempingAllocationAlgoritmInt == value) return;
                 paymentAntidempingAllocationAlgoritmInt = value;
                 OnPropertyChanged("PaymentAntidempingAllocationAlgoritmInt");
+                OnPropertyChanged("PaymentAntidempingAllocationAlgoritm");
             }
         }
 
@@ -976,6 +1007,7 @@ namespace DALRETRO.Domain.Models.Vsklad
                 if (paymentSpecialAllocationAlgorithmInt == value) return;
                 paymentSpecialAllocationAlgorithmInt = value;
                 OnPropertyChanged("PaymentSpecialAllocationAlgorithmInt");
+                OnPropertyChanged("PaymentSpecialAllocationAlgorithm");
             }
         }
 
@@ -987,6 +1019,7 @@ namespace DALRETRO.Domain.Models.Vsklad
                 if (customsCostAllocationAlgorithmInt == value) return;
                 customsCostAllocationAlgorithmInt = value;
                 OnPropertyChanged("CustomsCostAllocationAlgorithmInt");
+                OnPropertyChanged("CustomsCostAllocationAlgorithm");
             }
         }
 
@@ -1250,6 +1283,22 @@ namespace DALRETRO.Domain.Models.Vsklad
         {
             get { return (AllocationAlgorithm)CustomsCostAllocationAlgorithmInt; }
             set { CustomsCostAllocationAlgorithmInt = (int)value; }
+        }
+
+        /// <summary>
+        /// Title of the line in the allocation editor: the goods number of the declaration, with
+        /// the specification number after a dot for a specification line.
+        /// </summary>
+        [XmlIgnore]
+        [NotMapped]
+        public string ProductTitle
+        {
+            get
+            {
+                return SpecificationProductNumber.HasValue && ProductType == VskladProductType.SpecificationProduct
+                    ? string.Format("Товар № {0}.{1}", DTProductNumber, SpecificationProductNumber)
+                    : string.Format("Товар № {0}", DTProductNumber);
+            }
         }
 
         [XmlIgnore]

@@ -16,6 +16,14 @@ namespace DALRETRO.AppServices.Vsklad.Reports
 
         public static void SaveReport(Document document, ReportTemplate template, string fileName)
         {
+            SaveReport(document, template, fileName, false);
+        }
+
+        /// <summary>
+        /// With errorsExists the report carries a warning that the goods table has errors.
+        /// </summary>
+        public static void SaveReport(Document document, ReportTemplate template, string fileName, bool errorsExists)
+        {
             using (var workbook = new XLWorkbook())
             {
                 IXLWorksheet sheet = workbook.Worksheets.Add("Отчет");
@@ -24,6 +32,10 @@ namespace DALRETRO.AppServices.Vsklad.Reports
                 sheet.Cell(3, 1).SetValue("Отправитель: " + document.Consignor);
                 sheet.Cell(4, 1).SetValue("Получатель: " + document.Consignee);
                 sheet.Cell(5, 1).SetValue("Дата отчета: " + DateTime.Now.ToString("dd.MM.yyyy"));
+                if (errorsExists)
+                {
+                    sheet.Cell(6, 1).SetValue("Внимание! Табличная часть документа содержит ошибки.");
+                }
 
                 int column = 1;
                 foreach (ParameterInfo parameter in template.Parameters)

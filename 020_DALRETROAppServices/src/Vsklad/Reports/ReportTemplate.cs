@@ -54,6 +54,35 @@ namespace DALRETRO.AppServices.Vsklad.Reports
         }
 
         /// <summary>
+        /// A stored template of the warehouse reports; its columns in their view order.
+        /// </summary>
+        public static ReportTemplate DalretroFormatToNativeFormat(Domain.Models.Reports.ReportTemplate template)
+        {
+            var result = new ReportTemplate
+            {
+                ID = template.ID,
+                Name = template.Name,
+                ReportType = ReportType.Excel,
+                IsBaseReport = template.IsStandard,
+                IsNew = false,
+                CreateDate = template.CreateDate,
+                ModifyDate = template.ModifyDate,
+            };
+            foreach (ReportParameter parameter in template.Parameters.OrderBy(p => p.ViewOrder))
+            {
+                result.Parameters.Add(new ParameterInfo
+                {
+                    Parameter = (Domain.Enum.VskladParameterType)parameter.Parameter,
+                    UserField = parameter.UserField,
+                    Name = parameter.Name,
+                    SortIndex = parameter.SortIndex,
+                    SortOrder = (Domain.Enum.SortOrder)(parameter.SortOrderInt ?? 0),
+                });
+            }
+            return result;
+        }
+
+        /// <summary>
         /// The template as the program stores it: parameters in their column order.
         /// </summary>
         public Domain.Models.Reports.ReportTemplate NativeFormatToDalretroFormat()
@@ -62,7 +91,7 @@ namespace DALRETRO.AppServices.Vsklad.Reports
             {
                 ID = ID,
                 Name = Name,
-                ReportTypeInt = (int)ReportType,
+                ReportTypeInt = (int)Domain.Enum.ReportType.VskladGTD,
                 CreateDate = CreateDate,
                 ModifyDate = ModifyDate,
                 IsStandard = IsBaseReport,

@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Data.Entity;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using DALRETRO.Domain.Enum;
+using DALRETRO.Domain.Internal;
 using DALRETRO.Domain.Models.Vsklad;
 
 namespace DALRETRO.AppServices.Vsklad.Reports
@@ -23,7 +25,7 @@ namespace DALRETRO.AppServices.Vsklad.Reports
         {
             IEnumerable<ParameterInfo> parameters = Enum.GetValues(typeof(VskladParameterType))
                 .Cast<VskladParameterType>()
-                .Where(p => p != VskladParameterType.None && p != VskladParameterType.UserField)
+                .Where(p => p != VskladParameterType.None && p != VskladParameterType.UserField && p < VskladParameterType.ProductID)
                 .Select(p => new ParameterInfo { Parameter = p, Name = GetDescription(p) });
             return sortByCode ? parameters.OrderBy(p => (int)p.Parameter).ToList() : parameters.OrderBy(p => p.Name).ToList();
         }
@@ -35,6 +37,53 @@ namespace DALRETRO.AppServices.Vsklad.Reports
         {
             var chosen = new HashSet<VskladParameterType>(reportTemplate.Parameters.Select(p => p.Parameter));
             return new ObservableCollection<ParameterInfo>(GetAllReportParameters(document, true).Where(p => !chosen.Contains(p.Parameter)));
+        }
+
+        /// <summary>
+        /// The standard XML export followed by the stored templates of the warehouse reports.
+        /// </summary>
+        public static ObservableCollection<ReportTemplate> GetAllReportTemplates(Document document)
+        {
+            var result = new ObservableCollection<ReportTemplate>
+            {
+                new ReportTemplate
+                {
+                    ID = Guid.Empty,
+                    Name = "Выгрузка документа в XML",
+                    ReportType = ReportType.Xml,
+                    DocumentType = document.DocumentType,
+                    IsBaseReport = true,
+                    IsNew = false,
+                },
+            };
+            using (var unitOfWork = new UnitOfWork(Context.SessionManager))
+            {
+                int vskladType = (int)Domain.Enum.ReportType.VskladGTD;
+                foreach (Domain.Models.Reports.ReportTemplate template in unitOfWork.GetDbContext()
+                    .Set<Domain.Models.Reports.ReportTemplate>().Include(t => t.Parameters)
+                    .Where(t => t.ReportTypeInt == vskladType).OrderBy(t => t.Name).ToList())
+                {
+                    ReportTemplate native = ReportTemplate.DalretroFormatToNativeFormat(template);
+                    native.DocumentType = document.DocumentType;
+                    result.Add(native);
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Writes the report of the template for the document to the file.
+        /// </summary>
+        public static void CreateReport(Document document, ReportTemplate template, string fileName, bool errorsExists)
+        {
+            if (template.ReportType == ReportType.Xml)
+            {
+                XmlReport.SaveReport(document, fileName);
+            }
+            else
+            {
+                ExcelReport.SaveReport(document, template, fileName, errorsExists);
+            }
         }
 
         public static List<SortOrderItem> GetSortOrderList()

@@ -109,6 +109,11 @@ namespace DevExpress.Xpf.Bars
             DependencyProperty.Register(nameof(BarItemName), typeof(string), typeof(BarItemLink));
 
         public string BarItemName { get => (string)GetValue(BarItemNameProperty); set => SetValue(BarItemNameProperty, value); }
+
+        public static readonly DependencyProperty RibbonStyleProperty =
+            DependencyProperty.Register(nameof(RibbonStyle), typeof(RibbonItemStyles), typeof(BarItemLink));
+
+        public RibbonItemStyles RibbonStyle { get => (RibbonItemStyles)GetValue(RibbonStyleProperty); set => SetValue(RibbonStyleProperty, value); }
         public BarItem Item { get; set; }
     }
 

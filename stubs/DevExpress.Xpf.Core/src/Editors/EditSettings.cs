@@ -30,11 +30,11 @@ namespace DevExpress.Xpf.Editors.Settings
     public class TextEditSettings : BaseEditSettings
     {
         public static readonly DependencyProperty MaxLengthProperty =
-            DependencyProperty.Register(nameof(MaxLength), typeof(int?), typeof(TextEditSettings));
+            DependencyProperty.Register(nameof(MaxLength), typeof(int), typeof(TextEditSettings));
         public static readonly DependencyProperty TextWrappingProperty =
             DependencyProperty.Register(nameof(TextWrapping), typeof(TextWrapping), typeof(TextEditSettings));
 
-        public int? MaxLength { get => (int?)GetValue(MaxLengthProperty); set => SetValue(MaxLengthProperty, value); }
+        public int MaxLength { get => (int)GetValue(MaxLengthProperty); set => SetValue(MaxLengthProperty, value); }
         public TextWrapping TextWrapping { get => (TextWrapping)GetValue(TextWrappingProperty); set => SetValue(TextWrappingProperty, value); }
     }
 

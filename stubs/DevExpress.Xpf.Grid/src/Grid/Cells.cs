@@ -141,5 +141,11 @@ namespace DevExpress.Xpf.Grid
 
     public class GridSummaryItemCollection : ObservableCollection<GridSummaryItem>
     {
+        public GridSummaryItem Add(SummaryItemType summaryType, string fieldName)
+        {
+            var item = new GridSummaryItem { SummaryType = summaryType, FieldName = fieldName };
+            Add(item);
+            return item;
+        }
     }
 }

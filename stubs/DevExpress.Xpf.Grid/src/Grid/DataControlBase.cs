@@ -183,7 +183,7 @@ namespace DevExpress.Xpf.Grid
         public object GetRowByListIndex(int listSourceRowIndex) => GetRow(listSourceRowIndex);
 
         /// <summary>The rows of the view's selected handles.</summary>
-        public IList GetSelectedRows()
+        public System.Collections.Generic.List<object> GetSelectedRows()
         {
             var rows = new System.Collections.Generic.List<object>();
             int[] handles = (this as GridControl)?.View?.GetSelectedRowHandles() ?? (this as TreeListControl)?.View?.GetSelectedRowHandles() ?? new int[0];

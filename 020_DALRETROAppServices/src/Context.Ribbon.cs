@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Threading;
+using System.Xml.Linq;
+using DALRETRO.AppServices.Grouping;
+using DALRETRO.Domain.Enum;
+using DALRETRO.Domain.Models.Documents;
+
+namespace DALRETRO.AppServices
+{
+    /// <summary>
+    /// Ribbon commands: declaration files handed to the declaration and cost modules, the type of
+    /// a saved document file, and the GoodsTS list helpers.
+    /// </summary>
+    public static partial class Context
+    {
+        /// <summary>
+        /// Name of the cost-calculation status of a GoodsTS document; no status reads as not
+        /// processed.
+        /// </summary>
+        public static string GetGoodsTSStatusName(int? documentStatus)
+        {
+            switch ((CostCalcDocumentStatus)(documentStatus ?? (int)CostCalcDocumentStatus.NotProcessed))
+            {
+                case CostCalcDocumentStatus.NotProcessed:
+                    return "Не проведен";
+                case CostCalcDocumentStatus.Processed:
+                    return "Проведен";
+                case CostCalcDocumentStatus.Debited:
+                    return "Проведен с ошибками";
+                case CostCalcDocumentStatus.Deleted:
+                    return "Удален";
+                case CostCalcDocumentStatus.ProcessedCloud:
+                    return "Помещен в облако для расчетов";
+                default:
+                    return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// A GoodsTS document, not deleted, is already stored under this delivery number and date,
+        /// invoice number and correction number.
+        /// </summary>
+        public static bool IsGoodsTSExists(string deliveryNumber, DateTime deliveryDate, string invoiceNumber, string correctionNumber)
+        {
+            var date = deliveryDate.Date;
+            var nextDate = date.AddDays(1);
+            return AllGoodsTS(d => d.DocHeader.IsDeleted == false &&
+                                   d.DeleveryNumber == deliveryNumber &&
+                                   d.DeleveryDate >= date && d.DeleveryDate < nextDate &&
+                                   d.InvoiceNumber == invoiceNumber &&
+                                   (d.CorrectionNumber ?? "") == (correctionNumber ?? ""))
+                .Any();
+        }
+
+        /// <summary>
+        /// Default name of the electronic copy file of a declaration: "ДТ", the document number and
+        /// its name, with characters a file name cannot hold removed.
+        /// </summary>
+        public static string GetDTFileName(FormatDt formatDT)
+        {
+            return BuildDocumentFileName("ДТ", formatDT?.DocHeader);
+        }
+
+        public static string GetExpressDTFileName(ExpressDT expressDT)
+        {
+            return BuildDocumentFileName("ДТЭГ", expressDT?.Header1);
+        }
+
+        private static string BuildDocumentFileName(string prefix, DocHeader header)
+        {
+            var parts = new List<string> { prefix };
+            if (header != null)
+            {
+                if (header.Number != 0)
+                    parts.Add(header.Number.ToString(CultureInfo.InvariantCulture));
+                if (!string.IsNullOrWhiteSpace(header.Name))
+                    parts.Add(header.Name.Trim());
+            }
+            var name = string.Join("_", parts);
+            foreach (var c in Path.GetInvalidFileNameChars())
+                name = name.Replace(c.ToString(), "");
+            return name + ".xml";
+        }
+
+        /// <summary>
+        /// New free-store receipt of the given receipt type (null or 0 an ordinary receipt, 1 a
+        /// receipt under law 77).
+        /// </summary>
+        public static FSReceipt CreateFSReceipt(string name, int? receiptType)
+        {
+            var document = CreateFSReceipt(name);
+            document.ReceiptType = receiptType;
+            return document;
+        }
+
+        /// <summary>
+        /// Writes the electronic copy of the declaration and opens it in the declaration module.
+        /// </summary>
+        public static void ExecDT(FormatDt formatDT, IVoidedDocumentsResolution voidedResolution, List<Product> products, FSExpense fsExpense)
+        {
+            var fileName = GetDSectorTSExchangeFileName(GetDTFileName(formatDT));
+            ElCopyBuilder.Build(formatDT, fileName, voidedResolution, products, fsExpense);
+            StartDSectorTS(fileName);
+        }
+
+        /// <summary>
+        /// The statement variant of ExecDT: the resolution carries IsStatementDT, so the copy is
+        /// built as a statement.
+        /// </summary>
+        public static void ExecStatementDT(FormatDt formatDT, IVoidedDocumentsResolution voidedResolution, List<Product> products, FSExpense fsExpense)
+        {
+            ExecDT(formatDT, voidedResolution, products, fsExpense);
+        }
+
+        public static void ExecDT(ExpressDT expressDT)
+        {
+            var fileName = GetDSectorTSExchangeFileName(GetExpressDTFileName(expressDT));
+            ExpressDTElCopyBuilder.Build(expressDT, fileName, expressDT.Items2.ToList());
+            StartDSectorTS(fileName);
+        }
+
+        /// <summary>
+        /// Starts the cost-calculation module for the saved GoodsTS document with the invoice
+        /// currency rate (empty when there is none).
+        /// </summary>
+        public static void ExecCostCalc(GoodsTS goodsTS, decimal? currencyRate)
+        {
+            var rate = currencyRate.HasValue ? currencyRate.Value.ToString(CultureInfo.InvariantCulture) : "";
+            Process.Start(new ProcessStartInfo(GetCostCalcFileName(), $"\"{goodsTS.ID}\" \"{rate}\"")
+            {
+                WorkingDirectory = Path.GetDirectoryName(GetCostCalcFileName()),
+                UseShellExecute = false
+            });
+        }
+
+        private static string GetDSectorTSExchangeFileName(string fileName)
+        {
+            var dir = Path.Combine(GetAppDataPath(), "DSectorTS");
+            Directory.CreateDirectory(dir);
+            return Path.Combine(dir, fileName);
+        }
+
+        private static void StartDSectorTS(string fileName)
+        {
+            Process.Start(new ProcessStartInfo(GetDSectorTSFileName(), $"\"{fileName}\"")
+            {
+                WorkingDirectory = Path.GetDirectoryName(GetDSectorTSFileName()),
+                UseShellExecute = false
+            });
+        }
+
+        /// <summary>
+        /// Splits a customs-store expense by number of goods: the document keeps its first count
+        /// goods (in display order); every further count goods move into a new copy of the
+        /// document, which is returned unsaved. The goods are moved on the dispatcher's thread,
+        /// since the documents are bound to the screen.
+        /// </summary>
+        public static async Task<List<FormatDt>> SplitCSExpenseByProductCount(FormatDt document, int count, IProgress<int> progress, Dispatcher dispatcher)
+        {
+            var chunks = document.Items.OrderBy(p => p.OrderView)
+                .Skip(count)
+                .Select((product, index) => new { product, index })
+                .GroupBy(x => x.index / count, x => x.product)
+                .Select(g => g.ToList())
+                .ToList();
+
+            var result = new List<FormatDt>();
+            int done = 0;
+            foreach (var chunk in chunks)
+            {
+                await dispatcher.InvokeAsync(() =>
+                {
+                    var part = CreateDocumentCopy(document);
+                    part.Items.Clear();
+                    foreach (var product in chunk)
+                    {
+                        var moved = new Product();
+                        moved.Assign(product);
+                        part.Items.Add(moved);
+                        document.Items.Remove(product);
+                    }
+                    result.Add(part);
+                });
+                progress?.Report(++done * 100 / chunks.Count);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Type of a document saved to a file: the root element names the document class; a
+        /// declaration whose header is of type CSExpense is a customs-warehouse expense. Any other
+        /// file gives None.
+        /// </summary>
+        public static DocType GetDocTypeByXml(XDocument doc)
+        {
+            var root = doc?.Root;
+            if (root == null)
+                return DocType.None;
+
+            switch (root.Name.LocalName)
+            {
+                case nameof(Specification):
+                    return DocType.SpecificDocument;
+                case nameof(FormatDt):
+                    return int.TryParse((string)root.Element(nameof(FormatDt.DocHeader))?.Element(nameof(DocHeader.DocTypeInt)), out var headerType) && headerType == (int)DocType.CSExpense
+                        ? DocType.CSExpense
+                        : DocType.FormatDTDocument;
+                case nameof(GoodsTS):
+                    return DocType.GoodsTS;
+                case nameof(Nomenclature):
+                    return DocType.Nomenclature;
+                case nameof(ExpressDT):
+                    return DocType.ExpressDT;
+                case nameof(PurchaseInvoice):
+                    return DocType.PurchaseInvoice;
+                case nameof(PurchaseInvoicePT):
+                    return DocType.PurchaseInvoicePT;
+                case nameof(ExpenseInvoice):
+                    return DocType.ExpenseInvoice;
+                case nameof(FSReceipt):
+                    return DocType.FSReceipt;
+                case nameof(FSExpense):
+                    return DocType.FSExpense;
+                case nameof(CSReceipt):
+                    return DocType.CSReceipt;
+                default:
+                    return DocType.None;
+            }
+        }
+    }
+}
