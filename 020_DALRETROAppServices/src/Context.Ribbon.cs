@@ -193,6 +193,22 @@ namespace DALRETRO.AppServices
         }
 
         /// <summary>
+        /// Reads a purchase invoice (SEZ receipt) out of a declaration file; it is not saved.
+        /// </summary>
+        public static PurchaseInvoice LoadPurchaseInvoiceFromXD3(string fileName)
+        {
+            return WithUnitOfWork(u => u.PurchaseInvoiceRepository().LoadXD3File(fileName));
+        }
+
+        /// <summary>
+        /// Reads an expense invoice (SEZ expense) out of a declaration file; it is not saved.
+        /// </summary>
+        public static ExpenseInvoice LoadExpenseInvoiceFromXD3(string fileName)
+        {
+            return WithUnitOfWork(u => u.ExpenseInvoiceRepository().LoadXD3File(fileName));
+        }
+
+        /// <summary>
         /// Type of a document saved to a file: the root element names the document class; a
         /// declaration whose header is of type CSExpense is a customs-warehouse expense. Any other
         /// file gives None.

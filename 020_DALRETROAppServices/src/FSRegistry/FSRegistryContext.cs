@@ -14,7 +14,7 @@ namespace DALRETRO.AppServices.FSRegistry
     /// Free-store receipts and expenses and the registry of their parties (Sector.Registry
     /// FSParts): a party is a store, a DT number, a goods number and an identifier.
     /// </summary>
-    public static class FSRegistryContext
+    public static partial class FSRegistryContext
     {
         private const string ReceiptTableName = "Documents.FSReceipt";
         private const string ExpenseTableName = "Documents.FSExpense";

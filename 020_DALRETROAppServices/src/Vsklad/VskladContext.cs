@@ -244,6 +244,7 @@ namespace DALRETRO.AppServices.Vsklad
             document.GtdRegistryNumber1 = gtdRegistryNumber1;
             document.GtdRegistryNumber2 = gtdRegistryNumber2;
             document.GtdRegistryNumber3 = gtdRegistryNumber3;
+            document.CorrectionNumber = correctionNumber;
 
             bin = bin ?? LicContext.LicenseData?.BIN;
             VskladDataContext.DeleteDocumentsByRegNum(bin, gtdRegistryNumber1, gtdRegistryNumber2, gtdRegistryNumber3, correctionNumber);
@@ -258,10 +259,6 @@ namespace DALRETRO.AppServices.Vsklad
                     VskladDataContext.AppendTruncationErrors(document, importResult);
                 }
                 throw;
-            }
-            if (!string.IsNullOrEmpty(correctionNumber))
-            {
-                VskladDataContext.SetCorrectionNumber(document.ID, correctionNumber);
             }
             return document;
         }

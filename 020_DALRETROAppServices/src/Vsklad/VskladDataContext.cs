@@ -44,6 +44,11 @@ namespace DALRETRO.AppServices.Vsklad
                 product.DocumentID = document.ID;
             }
 
+            if (bin != null)
+            {
+                document.BIN = bin;
+            }
+
             using (var dbContext = new VskladDbContext())
             {
                 dbContext.Set<Document>().Add(document);
@@ -61,11 +66,6 @@ namespace DALRETRO.AppServices.Vsklad
                 }
             }
 
-            if (bin != null)
-            {
-                Execute("UPDATE Invoice.Documents SET BIN = @bin WHERE ID = @id",
-                    new SqlParameter("@bin", bin), new SqlParameter("@id", document.ID));
-            }
             document.IsChanged = false;
         }
 
@@ -137,12 +137,6 @@ namespace DALRETRO.AppServices.Vsklad
             Execute("UPDATE Invoice.Documents SET DocumentStatus = @to WHERE DocumentStatus = @from",
                 new SqlParameter("@to", (int)CostCalcDocumentStatus.Processed),
                 new SqlParameter("@from", (int)CostCalcDocumentStatus.ProcessedCloud));
-        }
-
-        internal static void SetCorrectionNumber(Guid id, string correctionNumber)
-        {
-            Execute("UPDATE Invoice.Documents SET CorrectionNumber = @correction WHERE ID = @id",
-                new SqlParameter("@correction", correctionNumber), new SqlParameter("@id", id));
         }
 
         private static List<Guid> GetIdsByGtdRegistryNumber(string bin, string gtdRegistryNumber1, DateTime? gtdRegistryNumber2,

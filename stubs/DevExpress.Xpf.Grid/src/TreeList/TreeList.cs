@@ -119,6 +119,14 @@ namespace DevExpress.Xpf.Grid
 
         public TreeListNode GetNodeByContent(object content) => AllNodes(Nodes).FirstOrDefault(n => Equals(n.Content, content));
 
+        /// <summary>The value of a column of the node's row, read from its content like GetCellValue.</summary>
+        public object GetNodeValue(TreeListNode node, string fieldName)
+        {
+            object row = node?.Content;
+            PropertyDescriptor property = row == null || fieldName == null ? null : TypeDescriptor.GetProperties(row)[fieldName];
+            return property?.GetValue(row);
+        }
+
         private TreeListNode GetNodeByRowHandle(int rowHandle) => AllNodes(Nodes).FirstOrDefault(n => n.RowHandle == rowHandle);
 
         public void SelectNode(int rowHandle) => SelectRow(rowHandle);
