@@ -209,6 +209,88 @@ namespace DALRETRO.AppServices
         }
 
         /// <summary>
+        /// Splits the goods of a customs-store expense by sender and invoice currency: one new,
+        /// unsaved expense per pair, a copy of the goods' document (or a new expense when the
+        /// document is not known), holding copies of its goods, with the sender and the currency
+        /// set. The goods' own document is left as it is.
+        /// </summary>
+        public static List<FormatDt> SplitCSExpenseByConsignorAndCurrency(List<Product> items)
+        {
+            var template = items.Select(p => p.DocHeader?.FormatDTs?.FirstOrDefault()).FirstOrDefault(d => d != null);
+            var result = new List<FormatDt>();
+            foreach (var group in items.GroupBy(p => new { p.Consignor, p.InvCostCurrencyId }))
+            {
+                FormatDt part;
+                if (template != null)
+                {
+                    part = CreateDocumentCopy(template);
+                    part.Items.Clear();
+                }
+                else
+                {
+                    part = new FormatDt { DocHeader = CreateHeader("Новый", DocType.CSExpense) };
+                }
+                foreach (var product in group.OrderBy(p => p.OrderView))
+                {
+                    var copy = new Product();
+                    copy.Assign(product);
+                    part.Items.Add(copy);
+                }
+                part.Consignor = group.Key.Consignor;
+                part.InvCostCurrencyBind = group.First().InvCurrency;
+                result.Add(part);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Merges the goods of a customs-store expense that fall on the same registry party (the
+        /// same article and, when set, the same DT number and goods number): the first of them, in
+        /// display order, takes the sums of the packages, quantity, weights and invoice cost, and
+        /// the others are removed.
+        /// </summary>
+        public static void MergeProductsCSExpense(FormatDt document)
+        {
+            var groups = document.Items
+                .Where(p => !string.IsNullOrWhiteSpace(p.ArticleDT))
+                .GroupBy(p => new { Article = p.ArticleDT.Trim().ToUpper(), NumDT = (p.G40NumDT ?? "").Trim().ToUpper(), p.G40NumProduct })
+                .Where(g => g.Count() > 1)
+                .Select(g => g.OrderBy(p => p.OrderView).ToList())
+                .ToList();
+
+            foreach (var rows in groups)
+            {
+                var first = rows[0];
+                first.PackCount = rows.Any(p => p.PackCount.HasValue) ? rows.Sum(p => p.PackCount ?? 0) : (int?)null;
+                first.QtyTransp = SumOrNull(rows, p => p.QtyTransp);
+                first.Netto = SumOrNull(rows, p => p.Netto);
+                first.Brutto = SumOrNull(rows, p => p.Brutto);
+                first.InvoiceCost = SumOrNull(rows, p => p.InvoiceCost);
+                foreach (var row in rows.Skip(1))
+                    document.Items.Remove(row);
+            }
+        }
+
+        private static decimal? SumOrNull(List<Product> rows, Func<Product, decimal?> value)
+        {
+            return rows.Any(p => value(p).HasValue) ? rows.Sum(p => value(p) ?? 0) : (decimal?)null;
+        }
+
+        /// <summary>
+        /// Replaces the quantity of every row of a free-store receipt that has a net weight by
+        /// that weight, in kilograms (unit code 166).
+        /// </summary>
+        public static void ApplyQuantityKG(FSReceipt document)
+        {
+            var unitKg = SessionManager.Catalogs.Unit.GetByCode("166");
+            foreach (var product in document.Items.Where(p => p.Netto.HasValue))
+            {
+                product.QtyTransp = product.Netto;
+                product.Unit = unitKg;
+            }
+        }
+
+        /// <summary>
         /// Type of a document saved to a file: the root element names the document class; a
         /// declaration whose header is of type CSExpense is a customs-warehouse expense. Any other
         /// file gives None.
