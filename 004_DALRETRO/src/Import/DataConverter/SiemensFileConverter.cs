@@ -10,7 +10,6 @@ using DALRETRO.Domain.Models.Settings;
 using DALRETRO.Infrastructure.Import;
 using DALRETRO.Infrastructure.Import.DataConverter;
 using DALRETRO.Infrastructure.Import.Validators;
-using DecimalExtensions = DALRETRO.Core.DecimalExtensions;
 
 namespace DALRETRO.Import.DataConverter
 {
