@@ -93,6 +93,15 @@ namespace DALRETRO
         }
 
         /// <summary>
+        /// Re-reads the GoodsTS list from the database, so the cost-calculation statuses written by
+        /// the cost module since the list was loaded are shown.
+        /// </summary>
+        private void SyncGoodsTS()
+        {
+            RefreshGoodsTS();
+        }
+
+        /// <summary>
         /// Reloads the ready declarations of the chosen registration date range on a worker
         /// thread and puts them into the grid on the UI thread. A failed load is logged and the
         /// grid keeps its rows.

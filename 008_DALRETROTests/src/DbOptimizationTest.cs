@@ -39,21 +39,21 @@ namespace DALRETRO.Tests
 				Console.WriteLine(prefix + $"{Enum.GetName(typeof(StageState), Stage.State)}");
 			}
 
-			if (Stages.All(x => x.State == StageState.Completed))
+			if (Stages.All(x => x.State == StageState.Success))
 			{
-				return DALRETRO.UserConfiguration.VDbOptimization.OptimizationCompletedResult.RESULT_COMPLETED;
+				return DALRETRO.UserConfiguration.VDbOptimization.OptimizationCompletedResult.AllSuccess;
 			}
-			else if (Stages.All(x => x.State == StageState.Cancelled))
+			else if (Stages.All(x => x.State == StageState.Canceled))
 			{
-				return DALRETRO.UserConfiguration.VDbOptimization.OptimizationCompletedResult.RESULT_CANCELLED;
+				return DALRETRO.UserConfiguration.VDbOptimization.OptimizationCompletedResult.AllCanceled;
 			}
-			else if (Stages.All(x => x.State == StageState.Faulted))
+			else if (Stages.All(x => x.State == StageState.Failure))
 			{
-				return DALRETRO.UserConfiguration.VDbOptimization.OptimizationCompletedResult.RESULT_FAULTED;
+				return DALRETRO.UserConfiguration.VDbOptimization.OptimizationCompletedResult.AllFailed;
 			}
 			else
 			{
-				return DALRETRO.UserConfiguration.VDbOptimization.OptimizationCompletedResult.RESULT_UNKNOWN;
+				return DALRETRO.UserConfiguration.VDbOptimization.OptimizationCompletedResult.Other;
 			}
 		}
 
@@ -120,11 +120,11 @@ namespace DALRETRO.Tests
 						{
 							// Completion is recorded only when no cancel is pending. The stage is
 							// then disabled so a later pass skips it.
-							Stage.State = StageState.Completed;
+							Stage.State = StageState.Success;
 
 							Console.WriteLine($"[{DateTime.Now.ToLocalTime().ToString("HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo)}]\t: end executing stage: {Stage.Description} : '{Enum.GetName(typeof(StageState), Stage.State)}'");
 
-							if (Stage.State == StageState.Completed)
+							if (Stage.State == StageState.Success)
 							{
 								Stage.IsStateEnabled = false;   // force enabling state to false to avoid double execution of already completed stages
 							}
@@ -171,7 +171,7 @@ namespace DALRETRO.Tests
 				{
 					Console.WriteLine($"[{DateTime.Now.ToLocalTime().ToString("HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo)}]\t: start cancelling stage: {Stage.Description} : '{Enum.GetName(typeof(StageState), Stage.State)}'");
 
-					if (Stage.State == StageState.Started) {
+					if (Stage.State == StageState.InProgress) {
 						if (Stage.AllowAborting == true) {
 							Stage.Cancel();
 
@@ -184,19 +184,19 @@ namespace DALRETRO.Tests
 
 							// The loop task may still be running this stage, so polling every 250
 							// ms waits for it to leave Started before the stage is disabled.
-							while (Stage.State == StageState.Started) {
+							while (Stage.State == StageState.InProgress) {
 								await Task.Delay(250).ConfigureAwait(false);
 							}
 
 							Stage.IsStateEnabled = false; // force enabling state to false to avoid double execution of already stopped stages
 
-							Assert.AreEqual(Stage.State, StageState.Cancelled);
+							Assert.AreEqual(Stage.State, StageState.Canceled);
 						}
 					}
-					else if (Stage.State == StageState.Enabled) {
+					else if (Stage.State == StageState.Unprocessed) {
 						Stage.IsStateEnabled = false; // force enabling state to false to avoid double execution of already stopped stages
 
-						Assert.AreEqual(Stage.State, StageState.Cancelled);
+						Assert.AreEqual(Stage.State, StageState.Canceled);
 					}
 				}
 				

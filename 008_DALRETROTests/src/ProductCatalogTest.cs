@@ -12,6 +12,8 @@ using System.Linq;
 
 namespace DALRETRO.Tests
 {
+    using ProductCatalog = DALRETRO.Domain.Models.Catalogs.ProductCatalog;
+
     /// <summary>
     /// Uses the shared session from BaseDbTest; each test prepares and removes its own manufacturer
     /// rows by fixed IDs so reruns start from the same state.

@@ -160,7 +160,7 @@ namespace DALRETRO.Domain
         /// <param name="fileUdl">UDL-Файл для подключения по конфигурационному файлу</param>
         /// <param name="cryptoService">Сервис шифрования</param>
         /// <returns></returns>
-        public bool Connect(string fileUdl, ICryptoService cryptoService)
+        public bool Connect(string fileUdl, ICryptoService cryptoService = null)
         {
             CryptoService = cryptoService;
             // CreateConnection may return null for an empty UDL line, and then Connection.Open

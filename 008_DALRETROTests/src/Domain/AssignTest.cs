@@ -27,7 +27,7 @@ namespace DALRETRO.Tests.Domain
                 if (!property.CanWrite) continue;
 
                 // The map properties are skipped because FillData has no generator for them.
-                if (property.Name == nameof(Specification.UserFieldsMap) || property.Name == nameof(Specification.ExpressionsMap))
+                if (property.Name == nameof(Product.UserFieldsMap) || property.Name == nameof(FormatDt.ExpressionsMap))
                     continue;
 
                 IFormatProvider iFormat = System.Globalization.CultureInfo.InvariantCulture;
@@ -127,7 +127,7 @@ namespace DALRETRO.Tests.Domain
             {
                 // Identity and owner fields (ID, DocumentId) and the listed helper properties are
                 // not expected to be copied, so they are excluded.
-                if (property.Name == nameof(ProductBase.DocumentId) ||
+                if (property.Name == nameof(Product.DocumentId) ||
                     property.Name == nameof(EntityBase.ID) ||
                     property.Name == nameof(Product.UserFieldsObject) ||
                     property.Name == nameof(Product.IgnoreOnCalc) ||
@@ -165,7 +165,7 @@ namespace DALRETRO.Tests.Domain
 
             foreach (var property in properties)
             {
-                if (property.Name == nameof(DocumentBase.ID)
+                if (property.Name == nameof(EntityBase.ID)
                     || property.Name == nameof(Specification.HeaderId)
                     || property.Name == nameof(Specification.DocHeader))
                     continue;
@@ -210,7 +210,7 @@ namespace DALRETRO.Tests.Domain
 
             foreach (var property in properties)
             {
-                if (property.Name == nameof(DocumentBase.ID)
+                if (property.Name == nameof(EntityBase.ID)
                     || property.Name == nameof(FormatDt.HeaderId)
                     || property.Name == nameof(FormatDt.DocHeader))
                     continue;

@@ -96,7 +96,7 @@ namespace DALRETRO.Tests.Domain
             loaded.Items.AddVirtual().ParentKeyId = productKey;
             // Grouping by KeyId has to be set before saving for the key links to be stored with
             // the document.
-            loaded.GroupingType = DALRETRO.Domain.Enum.FormatDTGroupType.ByKeyId;
+            loaded.GroupingType = DALRETRO.Domain.Enum.FormatDTGroupType.UseGroupAttribute;
 
             Context.SaveFormatDt(loaded);
 
@@ -136,7 +136,7 @@ namespace DALRETRO.Tests.Domain
                 IsVirtual = true
             };
             loaded.Items.Add(virtualProduct);
-            loaded.GroupingType = DALRETRO.Domain.Enum.FormatDTGroupType.ByKeyId;
+            loaded.GroupingType = DALRETRO.Domain.Enum.FormatDTGroupType.UseGroupAttribute;
             Context.SaveFormatDt(loaded);
 
             //перезагрузка
@@ -181,7 +181,7 @@ namespace DALRETRO.Tests.Domain
                 IsVirtual = true
             };
             loaded.Items.Add(virtualProduct);
-            loaded.GroupingType = DALRETRO.Domain.Enum.FormatDTGroupType.ByKeyId;
+            loaded.GroupingType = DALRETRO.Domain.Enum.FormatDTGroupType.UseGroupAttribute;
             Context.SaveFormatDt(loaded);
 
             {

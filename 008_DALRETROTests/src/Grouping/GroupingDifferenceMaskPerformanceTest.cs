@@ -3,7 +3,6 @@ using DALRETRO.AppServices.Grouping;
 using DALRETRO.AppServices.Grouping.Comparison;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.Infrastructure.Utils.Utils;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System;
 using System.Collections.Generic;
@@ -136,10 +135,10 @@ namespace DALRETRO.Tests.Grouping
                     case FormatDTGroupType.None:
                         this.UngroupProducts();
                         break;
-                    case FormatDTGroupType.Goode:
-                    case FormatDTGroupType.DocTypeAndGoode:
-                    case FormatDTGroupType.TEC:
-                    case FormatDTGroupType.Credit:
+                    case FormatDTGroupType.UseGroupAttribute:
+                    case FormatDTGroupType.UseGroupAttributeAndAnnex1:
+                    case FormatDTGroupType.Tnved:
+                    case FormatDTGroupType.TnvedAndAnnex1:
                         this.GroupProducts(groupType);
                         break;
 
@@ -291,12 +290,12 @@ namespace DALRETRO.Tests.Grouping
                 Console.WriteLine($"Кол-во товаров в спецификации:  {doc.Items.Count}");
 
                 // Инициализация
-                manager.Execute(FormatDTGroupType.TEC);
+                manager.Execute(FormatDTGroupType.Tnved);
                 manager.Execute(FormatDTGroupType.None);
 
                 manager.IsDefault = true;
 
-                var type = FormatDTGroupType.TEC;
+                var type = FormatDTGroupType.Tnved;
 
                 var sp = Stopwatch.StartNew();
 

@@ -5,13 +5,10 @@ using System.Windows;
 
 using DALRETRO.AppServices;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.Domain.Models.Import;
 using DALRETRO.Domain.Models.Settings;
-using DALRETRO.Domain.Models.Subjects;
-using DALRETRO.Domain.Models.Directories;
-using DALRETRO.Domain.Models.Plans;
 using DALRETRO.Infrastructure.Import;
 using DALRETRO.Infrastructure.Import.DataConverter;
+using DALRETRO.Tests.OpenXML;
 using DALRETRO.Import.DataConverter;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AwesomeAssertions;

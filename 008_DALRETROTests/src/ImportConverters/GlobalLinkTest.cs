@@ -3,14 +3,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.IO;
 
-using DALRETRO.Domain.Models.Import;
 using DALRETRO.Domain.Models.Settings;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.AppServices;
 using DALRETRO.AppServices.Import.Converters;
 using DALRETRO.Tests.OpenXML;
 using DALRETRO.Infrastructure.Import;
-using DALRETRO.Domain.Models.Directories;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace DALRETRO.Tests.ImportConverters

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using DALRETRO.AppServices.PDServices;
-using DALRETRO.Domain.Models.Intermediate;
+using DALRETRO.Domain.Models.Document;
 using DALRETRO.AppServices;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Domain.Models.Catalogs;

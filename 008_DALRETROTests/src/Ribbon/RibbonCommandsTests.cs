@@ -80,6 +80,18 @@ namespace DALRETRO.Tests.Ribbon
             (first.CustomsCost + second.CustomsCost).Should().Be(100m);
         }
 
+        [TestMethod]
+        public void IsLocalDB_TellsServerOnThisComputerFromNetworkServer()
+        {
+            // A network server gets the manual-backup warning before a merge; a local one does not.
+            Sys3Service.IsLocalDB(@".\SQLEXPRESS").Should().BeTrue();
+            Sys3Service.IsLocalDB("tcp:localhost,1433").Should().BeTrue();
+            Sys3Service.IsLocalDB(@"(localdb)\MSSQLLocalDB").Should().BeTrue();
+            Sys3Service.IsLocalDB(Environment.MachineName + @"\SQL2019").Should().BeTrue();
+            Sys3Service.IsLocalDB(@"srv-db01\SQLEXPRESS").Should().BeFalse();
+            Sys3Service.IsLocalDB("10.0.0.5,1433").Should().BeFalse();
+        }
+
         private static void AddRow(FormatDt document, string article, decimal qty, decimal netto)
         {
             var product = document.Items.Add();

@@ -14,7 +14,7 @@ namespace DALRETRO.Tests.UserField
         {
             // The new field is not yet saved, so its generated name must not clash with any stored
             // field.
-            Domain.Models.Settings.UserFieldSettings userFieldSetting = Context.CreateUserField();
+            DALRETRO.Domain.Models.Settings.UserFieldSettings userFieldSetting = Context.CreateUserField();
             Assert.IsNotNull(userFieldSetting);
             Assert.IsNotNull(userFieldSetting.FieldName);
             Assert.IsFalse(Context.GetUserFields().Any(e => e.FieldName == userFieldSetting.FieldName));

@@ -13,7 +13,7 @@ namespace DALRETRO.Tests.UserField
         public void UserFields_SaveUserField()
         {
             // The field is saved before the type is initialised so that InitType can see it.
-            Domain.Models.Settings.UserFieldSettings userFieldSetting = Context.CreateUserField();
+            DALRETRO.Domain.Models.Settings.UserFieldSettings userFieldSetting = Context.CreateUserField();
             string fieldName = userFieldSetting.FieldName;
             userFieldSetting.FieldType = UserColumnType.String;
             Context.SaveUserField(userFieldSetting);
@@ -26,8 +26,8 @@ namespace DALRETRO.Tests.UserField
             // object recognises the new field.
             UserFieldsHelper.InitType(configurationManager);
 
-            Domain.Models.Documents.FormatDt formatDt = Context.CreateFormatDt("Test_save_UF");
-            Domain.Models.Documents.Product product = new Domain.Models.Documents.Product();
+            DALRETRO.Domain.Models.Documents.FormatDt formatDt = Context.CreateFormatDt("Test_save_UF");
+            DALRETRO.Domain.Models.Documents.Product product = new DALRETRO.Domain.Models.Documents.Product();
             UserFieldsHelper.SetData(product.UserFieldsObject, fieldName,
                 "И соответствий прочих нет,Тебе плевать на этот свет,Ведь от него так много бед.");
 
@@ -37,7 +37,7 @@ namespace DALRETRO.Tests.UserField
             Context.UnlockDocument(formatDt.DocHeader);
 
 
-            Domain.Models.Documents.FormatDt loadedFormatDt = Context.LoadFormatDt(formatDt.ID);
+            DALRETRO.Domain.Models.Documents.FormatDt loadedFormatDt = Context.LoadFormatDt(formatDt.ID);
             Assert.IsNotNull(loadedFormatDt);
 
             // Loading by ID alone is not enough; this second call fills in the items that the next

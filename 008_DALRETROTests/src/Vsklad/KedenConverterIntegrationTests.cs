@@ -324,7 +324,7 @@ namespace DALRETRO.Tests.Vsklad
             invoice.AddAfterSelf(invoice2, invoice3);
 
             var document = LoadDocument(xdoc);
-            var link = document.Products.Single(p => p.ProductType == VskladProductType.G44InvoiceLink);
+            var link = document.Products.Single(p => p.ProductType == VskladProductType.DTProduct);
             var products = document.Products.Where(
                 p => p.ProductType == VskladProductType.SpecificationProduct).ToList();
 
@@ -357,7 +357,7 @@ namespace DALRETRO.Tests.Vsklad
             invoice.AddAfterSelf(invoice2, invoice3);
 
             var document = LoadDocument(ConvertDocument(sourceXml));
-            var link = document.Products.Single(p => p.ProductType == VskladProductType.G44InvoiceLink);
+            var link = document.Products.Single(p => p.ProductType == VskladProductType.DTProduct);
             var products = document.Products.Where(
                 p => p.ProductType == VskladProductType.SpecificationProduct).ToList();
 
@@ -412,7 +412,7 @@ namespace DALRETRO.Tests.Vsklad
             var sourceWithOldNamespaceVersion = XDocument.Parse(
                 xdoc.ToString().Replace(":5.0.7", ":5.12.0"));
             var document = LoadDocument(sourceWithOldNamespaceVersion);
-            var link = document.Products.Single(p => p.ProductType == VskladProductType.G44InvoiceLink);
+            var link = document.Products.Single(p => p.ProductType == VskladProductType.DTProduct);
 
             Assert.AreEqual(2, G44InvoiceDocuments.GetInvoices(link).Count);
             Assert.IsTrue(link.InvoiceDocumentsText.Contains("INV-1"));
@@ -813,9 +813,9 @@ namespace DALRETRO.Tests.Vsklad
                     Fields = SnapshotScalarProperties(document,
                         nameof(Document.ID),
                         nameof(Document.IsChanged),
-                        nameof(Document.IsSync),
-                        nameof(Document.IsCloudDocument),
-                        nameof(Document.IsNeedCloudSave),
+                        "IsSync",
+                        "IsCloudDocument",
+                        "IsNeedCloudSave",
                         nameof(Document.Products)),
                     Products = document.Products.Select((product, index) =>
                         ProductSnapshot.From(product, includeProductOrdinal ? index : (int?)null)).ToList()

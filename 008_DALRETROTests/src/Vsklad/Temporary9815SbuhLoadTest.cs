@@ -20,7 +20,7 @@ namespace DALRETRO.Tests.Vsklad
             // already reduced to a single rate.
             SbuhLoader.TransformFSMultipleRatesToSingleRate(file);
 
-            Domain.Settings.VskladSettings settings = SessionManager.UserSettingsManager.VskladSettings;
+            DALRETRO.Domain.Settings.VskladSettings settings = SessionManager.UserSettingsManager.VskladSettings;
             Document document = SbuhLoader.LoadDTElCopy(
                 file,
                 settings.AddVinToName,

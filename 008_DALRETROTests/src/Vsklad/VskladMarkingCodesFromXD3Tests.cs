@@ -59,7 +59,7 @@ namespace DALRETRO.Tests.Vsklad
         /// Загружает фикстуру: преобразование в формат ElCopy и SbuhLoader.LoadDTElCopy без
         /// дополнительных настроек описания.
         /// </summary>
-        private static Domain.Models.Vsklad.Document LoadFixture(string name)
+        private static DALRETRO.Domain.Models.Vsklad.Document LoadFixture(string name)
         {
             // The converter and the zip reader take a path, not a stream, so the resource goes
             // through a temp file first.
@@ -124,20 +124,20 @@ namespace DALRETRO.Tests.Vsklad
         /// Only specification items are returned, so the DT item with the same DTProductNumber is
         /// left out.
         /// </summary>
-        private static List<Domain.Models.Vsklad.Product> SpecificationProductsOf(Domain.Models.Vsklad.Document document, int dtProductNumber)
+        private static List<DALRETRO.Domain.Models.Vsklad.Product> SpecificationProductsOf(DALRETRO.Domain.Models.Vsklad.Document document, int dtProductNumber)
         {
             return document.Products
-                .Where(p => p.ProductType == Domain.Enum.VskladProductType.SpecificationProduct
+                .Where(p => p.ProductType == DALRETRO.Domain.Enum.VskladProductType.SpecificationProduct
                             && p.DTProductNumber == dtProductNumber)
                 .ToList();
         }
 
-        private static string MarkingCodeOfSpecificationProduct(Domain.Models.Vsklad.Document document, int specificationProductNumber)
+        private static string MarkingCodeOfSpecificationProduct(DALRETRO.Domain.Models.Vsklad.Document document, int specificationProductNumber)
         {
             // Single throws if the number is missing or appears twice, so this also checks that
             // specification numbers are unique across the whole document.
             return document.Products
-                .Single(p => p.ProductType == Domain.Enum.VskladProductType.SpecificationProduct
+                .Single(p => p.ProductType == DALRETRO.Domain.Enum.VskladProductType.SpecificationProduct
                              && p.SpecificationProductNumber == specificationProductNumber)
                 .MarkingCode;
         }
@@ -145,7 +145,7 @@ namespace DALRETRO.Tests.Vsklad
         [Microsoft.VisualStudio.TestTools.UnitTesting.TestMethod]
         public void LoadFromXD3_GroupedRows_DealsEveryMarkingCodeToItsOwnSpecificationProduct()
         {
-            Domain.Models.Vsklad.Document document = LoadFixture(GroupedRowsFixture);
+            DALRETRO.Domain.Models.Vsklad.Document document = LoadFixture(GroupedRowsFixture);
             List<List<string>> markingCodesByGoods = ReadMarkingCodesFromXD3(GroupedRowsFixture);
             // The fixture must still hold exactly as many DT items as the expected-count table has
             // entries, otherwise indexes below go out of step.
@@ -161,7 +161,7 @@ namespace DALRETRO.Tests.Vsklad
 
                 Microsoft.VisualStudio.TestTools.UnitTesting.Assert.AreEqual(expectedCount, markingCodes.Count, "Кодов в графе 31.13 товара " + dtProductNumber);
 
-                List<Domain.Models.Vsklad.Product> specificationProducts = SpecificationProductsOf(document, dtProductNumber);
+                List<DALRETRO.Domain.Models.Vsklad.Product> specificationProducts = SpecificationProductsOf(document, dtProductNumber);
                 Microsoft.VisualStudio.TestTools.UnitTesting.Assert.AreEqual(expectedCount, specificationProducts.Count, "Товаров спецификации у товара ДТ " + dtProductNumber);
 
                 // Каждый код маркировки попадает ровно в один товар спецификации,
@@ -189,7 +189,7 @@ namespace DALRETRO.Tests.Vsklad
         [Microsoft.VisualStudio.TestTools.UnitTesting.TestMethod]
         public void LoadFromXD3_GroupedRows_MatchesMarkingCodesBySpecificationProductNumber()
         {
-            Domain.Models.Vsklad.Document document = LoadFixture(GroupedRowsFixture);
+            DALRETRO.Domain.Models.Vsklad.Document document = LoadFixture(GroupedRowsFixture);
 
             // Код маркировки привязывается к товару спецификации по его порядковому номеру.
             Microsoft.VisualStudio.TestTools.UnitTesting.Assert.AreEqual("0104066555911839213897451HCG5FW", MarkingCodeOfSpecificationProduct(document, 1));
@@ -209,10 +209,10 @@ namespace DALRETRO.Tests.Vsklad
         [Microsoft.VisualStudio.TestTools.UnitTesting.TestMethod]
         public void LoadFromXD3_GroupedRows_AllocatesChangedDtWeightOverSpecificationProducts()
         {
-            Domain.Models.Vsklad.Document document = LoadFixture(GroupedRowsFixture);
-            Domain.Models.Vsklad.Product dtProduct = document.Products.Single(p =>
-                p.ProductType == Domain.Enum.VskladProductType.DTProduct && p.DTProductNumber == GoodsWithChangedWeight);
-            List<Domain.Models.Vsklad.Product> specificationProducts = SpecificationProductsOf(document, GoodsWithChangedWeight);
+            DALRETRO.Domain.Models.Vsklad.Document document = LoadFixture(GroupedRowsFixture);
+            DALRETRO.Domain.Models.Vsklad.Product dtProduct = document.Products.Single(p =>
+                p.ProductType == DALRETRO.Domain.Enum.VskladProductType.DTProduct && p.DTProductNumber == GoodsWithChangedWeight);
+            List<DALRETRO.Domain.Models.Vsklad.Product> specificationProducts = SpecificationProductsOf(document, GoodsWithChangedWeight);
             Microsoft.VisualStudio.TestTools.UnitTesting.Assert.AreEqual(15, specificationProducts.Count);
 
             // Сумма весов товаров спецификации равна весу товара ДТ.
@@ -226,12 +226,12 @@ namespace DALRETRO.Tests.Vsklad
         [Microsoft.VisualStudio.TestTools.UnitTesting.TestMethod]
         public void LoadFromXD3_SingleRowWithManyCodes_KeepsWholeListOnTheOnlyProduct()
         {
-            Domain.Models.Vsklad.Document document = LoadFixture(SingleRowFixture);
+            DALRETRO.Domain.Models.Vsklad.Document document = LoadFixture(SingleRowFixture);
             List<string> markingCodes = ReadMarkingCodesFromXD3(SingleRowFixture).Single();
             Microsoft.VisualStudio.TestTools.UnitTesting.Assert.AreEqual(59, markingCodes.Count);
 
             // Единственный товар спецификации получает все 59 кодов графы 31.13 через ", ".
-            List<Domain.Models.Vsklad.Product> specificationProducts = SpecificationProductsOf(document, 1);
+            List<DALRETRO.Domain.Models.Vsklad.Product> specificationProducts = SpecificationProductsOf(document, 1);
             Microsoft.VisualStudio.TestTools.UnitTesting.Assert.AreEqual(1, specificationProducts.Count);
             // With only one specification item, the list is not split. The codes are joined in
             // document order, so order matters here, unlike the grouped case.
@@ -241,8 +241,8 @@ namespace DALRETRO.Tests.Vsklad
         [Microsoft.VisualStudio.TestTools.UnitTesting.TestMethod]
         public void LoadFromXD3_GroupedRows_KeepsNoMarkingCodesOnDTProducts()
         {
-            List<Domain.Models.Vsklad.Product> dtProducts = LoadFixture(GroupedRowsFixture).Products
-                .Where(p => p.ProductType != Domain.Enum.VskladProductType.SpecificationProduct).ToList();
+            List<DALRETRO.Domain.Models.Vsklad.Product> dtProducts = LoadFixture(GroupedRowsFixture).Products
+                .Where(p => p.ProductType != DALRETRO.Domain.Enum.VskladProductType.SpecificationProduct).ToList();
             // Ten matches the DT item count in the grouped fixture, which has no other product
             // types.
             Microsoft.VisualStudio.TestTools.UnitTesting.Assert.AreEqual(10, dtProducts.Count);

@@ -233,7 +233,7 @@ namespace DALRETRO.Tests.Vsklad
             // Uses ParentKey rather than DTProductNumber, because list goods share GoodsNumeric 1
             // and could not be told apart by DTProductNumber.
             return document.Products
-                .Where(p => p.ProductType == VskladProductType.ProductChildren && p.ParentKey == parent.Key)
+                .Where(p => p.ProductType == VskladProductType.SpecificationProduct && p.ParentKey == parent.Key)
                 .OrderBy(p => p.Key)
                 .Select(p => p.MarkingCode)
                 .ToList();
@@ -253,7 +253,7 @@ namespace DALRETRO.Tests.Vsklad
             // Positions are ordered by Key, not SpecificationProductNumber. Tests that need the
             // number select by SpecificationProductNumber explicitly.
             return document.Products
-                .Where(p => p.ProductType == VskladProductType.ProductChildren && p.DTProductNumber == dtProductNumber)
+                .Where(p => p.ProductType == VskladProductType.SpecificationProduct && p.DTProductNumber == dtProductNumber)
                 .OrderBy(p => p.Key)
                 .ToList();
         }
@@ -266,7 +266,7 @@ namespace DALRETRO.Tests.Vsklad
         private static Product GetDtProduct(Document document, int dtProductNumber)
         {
             return document.Products.Single(p =>
-                p.ProductType == VskladProductType.ProductGoods && p.DTProductNumber == dtProductNumber);
+                p.ProductType == VskladProductType.DTProduct && p.DTProductNumber == dtProductNumber);
         }
 
         /// <summary>
@@ -426,7 +426,7 @@ namespace DALRETRO.Tests.Vsklad
                 new[] { Row.Of(new[] { 3 }, "MARK-003") }));
 
             var lists = document.Products
-                .Where(p => p.ProductType == VskladProductType.ProductList)
+                .Where(p => p.ProductType == VskladProductType.LIST_GOODS)
                 .OrderBy(p => p.Key)
                 .ToList();
 
@@ -594,7 +594,7 @@ namespace DALRETRO.Tests.Vsklad
             var goods = new Product
             {
                 ID = Guid.NewGuid(), DocumentID = _testDocId,
-                ProductType = VskladProductType.ProductGoods, Key = 1, DTProductNumber = 1,
+                ProductType = VskladProductType.DTProduct, Key = 1, DTProductNumber = 1,
                 MarkingCode = "MARK-001, MARK-002"
             };
             // The ProductGoods line also holds a joined list. The report is expected to print only
@@ -603,13 +603,13 @@ namespace DALRETRO.Tests.Vsklad
             document.Products.Add(new Product
             {
                 ID = Guid.NewGuid(), DocumentID = _testDocId,
-                ProductType = VskladProductType.ProductChildren, Key = 2,
+                ProductType = VskladProductType.SpecificationProduct, Key = 2,
                 ParentKey = 1, DTProductNumber = 1, MarkingCode = "MARK-001"
             });
             document.Products.Add(new Product
             {
                 ID = Guid.NewGuid(), DocumentID = _testDocId,
-                ProductType = VskladProductType.ProductChildren, Key = 3,
+                ProductType = VskladProductType.SpecificationProduct, Key = 3,
                 ParentKey = 1, DTProductNumber = 1, MarkingCode = "MARK-002"
             });
             var path = Path.Combine(Path.GetTempPath(), "dalretro_xmlreport_" + _testDocId.ToString("N") + ".xml");
@@ -640,7 +640,7 @@ namespace DALRETRO.Tests.Vsklad
             document.Products.Add(new Product
             {
                 ID = Guid.NewGuid(), DocumentID = _testDocId,
-                ProductType = VskladProductType.ProductGoods, Key = 1, DTProductNumber = 1,
+                ProductType = VskladProductType.DTProduct, Key = 1, DTProductNumber = 1,
                 MarkingCode = "MARK-001, MARK-002"
             });
             // The child with Key 2 has SpecificationProductNumber 2, so the split must follow the
@@ -648,13 +648,13 @@ namespace DALRETRO.Tests.Vsklad
             document.Products.Add(new Product
             {
                 ID = Guid.NewGuid(), DocumentID = _testDocId,
-                ProductType = VskladProductType.ProductChildren, Key = 2,
+                ProductType = VskladProductType.SpecificationProduct, Key = 2,
                 ParentKey = 1, DTProductNumber = 1, SpecificationProductNumber = 2
             });
             document.Products.Add(new Product
             {
                 ID = Guid.NewGuid(), DocumentID = _testDocId,
-                ProductType = VskladProductType.ProductChildren, Key = 3,
+                ProductType = VskladProductType.SpecificationProduct, Key = 3,
                 ParentKey = 1, DTProductNumber = 1, SpecificationProductNumber = 1
             });
 
@@ -662,7 +662,7 @@ namespace DALRETRO.Tests.Vsklad
             // The report must split the legacy list without writing the result back into the
             // Document passed in.
             Assert.AreEqual("MARK-001, MARK-002",
-                document.Products.Single(a => a.ProductType == VskladProductType.ProductGoods).MarkingCode,
+                document.Products.Single(a => a.ProductType == VskladProductType.DTProduct).MarkingCode,
                 "Формирование отчета не должно изменять открытый документ");
         }
 
@@ -674,27 +674,27 @@ namespace DALRETRO.Tests.Vsklad
             document.Products.Add(new Product
             {
                 ID = Guid.NewGuid(), DocumentID = _testDocId,
-                ProductType = VskladProductType.ProductGoods, Key = 1, DTProductNumber = 1
+                ProductType = VskladProductType.DTProduct, Key = 1, DTProductNumber = 1
             });
             // Both children hold the same joined list. The report must recognise the repeat and
             // give each its own code by SpecificationProductNumber.
             document.Products.Add(new Product
             {
                 ID = Guid.NewGuid(), DocumentID = _testDocId,
-                ProductType = VskladProductType.ProductChildren, Key = 2,
+                ProductType = VskladProductType.SpecificationProduct, Key = 2,
                 ParentKey = 1, DTProductNumber = 1, SpecificationProductNumber = 1,
                 MarkingCode = "MARK-001, MARK-002"
             });
             document.Products.Add(new Product
             {
                 ID = Guid.NewGuid(), DocumentID = _testDocId,
-                ProductType = VskladProductType.ProductChildren, Key = 3,
+                ProductType = VskladProductType.SpecificationProduct, Key = 3,
                 ParentKey = 1, DTProductNumber = 1, SpecificationProductNumber = 2,
                 MarkingCode = "MARK-001, MARK-002"
             });
 
             CollectionAssert.AreEqual(new[] { "MARK-001", "MARK-002" }, SaveXmlReportAndReadMarkingCodes(document));
-            Assert.IsTrue(document.Products.Where(a => a.ProductType == VskladProductType.ProductChildren)
+            Assert.IsTrue(document.Products.Where(a => a.ProductType == VskladProductType.SpecificationProduct)
                 .All(a => a.MarkingCode == "MARK-001, MARK-002"),
                 "Формирование отчета не должно изменять открытый документ");
         }
@@ -753,11 +753,11 @@ namespace DALRETRO.Tests.Vsklad
         private static (Product dt, Product spec) GetDtAndSpecProductsByDtNumber(Document document, int dtProductNumber)
         {
             var dt = document.Products.Single(p =>
-                p.ProductType == VskladProductType.ProductGoods && p.DTProductNumber == dtProductNumber);
+                p.ProductType == VskladProductType.DTProduct && p.DTProductNumber == dtProductNumber);
             // Single() requires exactly one child per goods. That holds because each goods here
             // has one group with no SpecificationData.
             var spec = document.Products.Single(p =>
-                p.ProductType == VskladProductType.ProductChildren && p.ParentKey == dt.Key);
+                p.ProductType == VskladProductType.SpecificationProduct && p.ParentKey == dt.Key);
             return (dt, spec);
         }
 
@@ -800,7 +800,7 @@ namespace DALRETRO.Tests.Vsklad
                 {
                     new Product
                     {
-                        ID = Guid.NewGuid(), DocumentID = _testDocId, ProductType = VskladProductType.ProductChildren, Key = 1,
+                        ID = Guid.NewGuid(), DocumentID = _testDocId, ProductType = VskladProductType.SpecificationProduct, Key = 1,
                         Ntin = "NTIN-SAVE-001", Gtin = "GTIN-SAVE-001", MarkingCode = "MARK-SAVE-001"
                     }
                 }
@@ -833,7 +833,7 @@ namespace DALRETRO.Tests.Vsklad
                     new Product
                     {
                         ID = Guid.NewGuid(), DocumentID = _testDocId,
-                        ProductType = VskladProductType.ProductChildren, Key = 1, MarkingCode = codes
+                        ProductType = VskladProductType.SpecificationProduct, Key = 1, MarkingCode = codes
                     }
                 }
             };
@@ -857,7 +857,7 @@ namespace DALRETRO.Tests.Vsklad
                     {
                         // Explicit nulls check that the round trip does not turn missing values
                         // into empty strings.
-                        ID = Guid.NewGuid(), DocumentID = _testDocId, ProductType = VskladProductType.ProductChildren,
+                        ID = Guid.NewGuid(), DocumentID = _testDocId, ProductType = VskladProductType.SpecificationProduct,
                         Key = 1, Ntin = null, Gtin = null, MarkingCode = null
                     }
                 }

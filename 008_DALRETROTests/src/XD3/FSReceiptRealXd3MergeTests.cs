@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using DALRETRO.AppServices;
+using DALRETRO.AppServices.Reports.STZ;
 using DALRETRO.Core;
 using DALRETRO.Domain;
 using DALRETRO.Domain.Enum;

@@ -48,7 +48,7 @@ namespace DALRETRO.AppServices.Import
             return document;
         }
 
-        public FormatDt CreateFormatDt(bool needGrouping, string schemaTag)
+        public FormatDt CreateFormatDt(bool needGrouping, string schemaTag = null)
         {
             var document = Context.CreateFormatDt(ImportName);
             SendToFormatDt(document, false, needGrouping, schemaTag);

@@ -8,7 +8,7 @@ namespace DALRETRO.AppServices.Registry
     /// <summary>
     /// The SEZ registry of purchase and expense invoices.
     /// </summary>
-    public static class RegistryContext
+    public static partial class RegistryContext
     {
         /// <summary>
         /// The products of the purchase, PT and expense invoices (not deleted) whose identifier

@@ -94,12 +94,12 @@ namespace DALRETRO.Tests.Import.Excel
                 string context = "товар " + (i + 1);
 
                 Assert.AreEqual((i + 1).ToString(), item.SerialNum, context);
-                Assert.AreEqual(ExcelLoaderCustomerFilesTests.CaltavelQty[i], item.QtyTransp, context);
+                Assert.AreEqual(ExcelLoaderCustomerFilesTests.AndrewQty[i], item.QtyTransp, context);
 
-                Assert.IsNotNull(item.Unit, context + ": единица '" + ExcelLoaderCustomerFilesTests.CaltavelUnits[i] + "' не найдена");
-                Assert.AreEqual(ExcelLoaderCustomerFilesTests.CaltavelUnits[i], item.Unit.Code, context);
+                Assert.IsNotNull(item.Unit, context + ": единица '" + ExcelLoaderCustomerFilesTests.AndrewUnits[i] + "' не найдена");
+                Assert.AreEqual(ExcelLoaderCustomerFilesTests.AndrewUnits[i], item.Unit.Code, context);
 
-                Assert.AreEqual(ExcelLoaderCustomerFilesTests.CaltavelTnved[i], item.TnvedCode, context);
+                Assert.AreEqual(ExcelLoaderCustomerFilesTests.AndrewTnved[i], item.TnvedCode, context);
                 // The twenty-third item's TN VED code is not expected in the registry.
                 if (i < 22)
                     Assert.IsNotNull(item.TnvedTree, context + ": код " + item.TnvedCode + " не найден в справочнике ТН ВЭД");

@@ -94,8 +94,8 @@ namespace DALRETRO.Tests.Reports.CS
                     List<Product> sourceProducts = source.Items.GroupBy(p => p.ID)
                         .Select(g => g.First()).ToList();
                     Assert.AreEqual(2, sourceProducts.Count, "После миграции контрольный документ должен содержать parent и child");
-                    Product parent = sourceProducts.Single(p => p.ProductType == Domain.Enum.ProductType.SimpleProduct);
-                    Product child = sourceProducts.Single(p => p.ProductType == Domain.Enum.ProductType.InvoiceProduct);
+                    Product parent = sourceProducts.Single(p => p.ProductType == DALRETRO.Domain.Enum.ProductType.SimpleProduct);
+                    Product child = sourceProducts.Single(p => p.ProductType == DALRETRO.Domain.Enum.ProductType.InvoiceProduct);
                     Assert.IsTrue(parent.KeyId.HasValue, "У parent должен быть KeyId");
                     Assert.AreEqual(parent.KeyId, child.ParentKeyId,
                         "Child должен ссылаться на KeyId мигрированного parent");
@@ -178,8 +178,8 @@ namespace DALRETRO.Tests.Reports.CS
                     Assert.AreEqual(2, products.Count, "Контрольный документ должен быть мигрирован в parent+child");
                     Assert.IsTrue(products.All(p => p.KeyId.HasValue),
                         "Post-migration suite запрещено запускать на строках без KeyId");
-                    Product parent = products.Single(p => p.ProductType == Domain.Enum.ProductType.SimpleProduct);
-                    Product child = products.Single(p => p.ProductType == Domain.Enum.ProductType.InvoiceProduct);
+                    Product parent = products.Single(p => p.ProductType == DALRETRO.Domain.Enum.ProductType.SimpleProduct);
+                    Product child = products.Single(p => p.ProductType == DALRETRO.Domain.Enum.ProductType.InvoiceProduct);
                     Assert.AreEqual(parent.KeyId, child.ParentKeyId,
                         "Миграция должна сформировать корректную связь parent/child");
 
@@ -275,7 +275,7 @@ namespace DALRETRO.Tests.Reports.CS
                         TestProgress progress = new TestProgress();
                         List<ImportPurchaseInvoiceInfo> result = Context.MergeCSReceiptsWithDt(
                             new List<ImportCSReceiptInfo> { importInfo },
-                            new List<Domain.Enum.MergeParameterType> { Domain.Enum.MergeParameterType.ProductBrand },
+                            new List<DALRETRO.Domain.Enum.MergeParameterType> { DALRETRO.Domain.Enum.MergeParameterType.ProductBrand },
                             false,
                             progress);
 
@@ -361,9 +361,9 @@ namespace DALRETRO.Tests.Reports.CS
                         };
                         List<ImportPurchaseInvoiceInfo> result = Context.MergeCSReceiptsWithDt(
                             new List<ImportCSReceiptInfo> { importInfo },
-                            new List<Domain.Enum.MergeParameterType>
+                            new List<DALRETRO.Domain.Enum.MergeParameterType>
                             {
-                                Domain.Enum.MergeParameterType.ProductBrand
+                                DALRETRO.Domain.Enum.MergeParameterType.ProductBrand
                             },
                             false,
                             new TestProgress());
@@ -436,12 +436,12 @@ namespace DALRETRO.Tests.Reports.CS
                             Receipt = source,
                             IsSelected = true
                         };
-                        List<Domain.Enum.MergeParameterType> fieldParameters = new List<Domain.Enum.MergeParameterType>
+                        List<DALRETRO.Domain.Enum.MergeParameterType> fieldParameters = new List<DALRETRO.Domain.Enum.MergeParameterType>
                         {
-                            Domain.Enum.MergeParameterType.G44ContractName,
-                            Domain.Enum.MergeParameterType.G44ContractDate,
-                            Domain.Enum.MergeParameterType.G44InvoiceName,
-                            Domain.Enum.MergeParameterType.G44InvoiceDate
+                            DALRETRO.Domain.Enum.MergeParameterType.G44ContractName,
+                            DALRETRO.Domain.Enum.MergeParameterType.G44ContractDate,
+                            DALRETRO.Domain.Enum.MergeParameterType.G44InvoiceName,
+                            DALRETRO.Domain.Enum.MergeParameterType.G44InvoiceDate
                         };
 
                         // With skip set to true, only the empty target fields take values from the
@@ -497,14 +497,14 @@ namespace DALRETRO.Tests.Reports.CS
             // The builder is created with null, and only its parameter list is read. This test
             // needs no database.
             CSReceiptReportBuilder builder = new CSReceiptReportBuilder(null);
-            List<Domain.Enum.ParameterType> parameterTypes = builder.GetAllReportParameters()
+            List<DALRETRO.Domain.Enum.ParameterType> parameterTypes = builder.GetAllReportParameters()
                 .Select(p => p.ParameterType).ToList();
-            CollectionAssert.IsSubsetOf(new List<Domain.Enum.ParameterType>
+            CollectionAssert.IsSubsetOf(new List<DALRETRO.Domain.Enum.ParameterType>
             {
-                Domain.Enum.ParameterType.G44ContractName,
-                Domain.Enum.ParameterType.G44ContractDate,
-                Domain.Enum.ParameterType.G44InvoiceName,
-                Domain.Enum.ParameterType.G44InvoiceDate
+                DALRETRO.Domain.Enum.ParameterType.G44ContractName,
+                DALRETRO.Domain.Enum.ParameterType.G44ContractDate,
+                DALRETRO.Domain.Enum.ParameterType.G44InvoiceName,
+                DALRETRO.Domain.Enum.ParameterType.G44InvoiceDate
             }, parameterTypes);
         }
 
@@ -537,7 +537,7 @@ namespace DALRETRO.Tests.Reports.CS
                         Assert.AreEqual(2, ReadReceiptRows(receipt.DocHeader.ID).Count, "Предусловие: проведены две child-партии");
 
                         // ДТ с другим набором child-строк последней позиции.
-                        Product lastChild = source.Items.Where(p => p.ProductType == Domain.Enum.ProductType.InvoiceProduct)
+                        Product lastChild = source.Items.Where(p => p.ProductType == DALRETRO.Domain.Enum.ProductType.InvoiceProduct)
                             .OrderByDescending(p => p.FSGoodyNum).First();
                         source.Items.Remove(lastChild);
                         ImportCSReceiptInfo importInfo = new ImportCSReceiptInfo
@@ -549,7 +549,7 @@ namespace DALRETRO.Tests.Reports.CS
                         };
                         List<ImportPurchaseInvoiceInfo> result = Context.MergeCSReceiptsWithDt(
                             new List<ImportCSReceiptInfo> { importInfo },
-                            new List<Domain.Enum.MergeParameterType> { Domain.Enum.MergeParameterType.ProductBrand },
+                            new List<DALRETRO.Domain.Enum.MergeParameterType> { DALRETRO.Domain.Enum.MergeParameterType.ProductBrand },
                             false,
                             new TestProgress());
 
@@ -586,7 +586,7 @@ namespace DALRETRO.Tests.Reports.CS
         /// </summary>
         private static string MergeProductKey(Product product)
         {
-            string type = product.ProductType == Domain.Enum.ProductType.SimpleProduct ? "P" : "C";
+            string type = product.ProductType == DALRETRO.Domain.Enum.ProductType.SimpleProduct ? "P" : "C";
             string identifier = (product.ArticleDT ?? string.Empty).Trim().ToUpperInvariant();
             return type + ":" + product.FSGoodyNum + ":" + identifier;
         }
@@ -633,7 +633,7 @@ namespace DALRETRO.Tests.Reports.CS
             // state, so saving inserts a separate document instead of updating the source.
             CSReceipt clone = source.Clone();
             clone.ID = Guid.NewGuid();
-            clone.State = Domain.Models.PersistentState.New;
+            clone.State = DALRETRO.Domain.Models.PersistentState.Added;
             // Новый клон должен пройти штатный путь проведения.
             clone.IsHeld = false;
             clone.PrevProcedureCode = source.PrevProcedureCode;
@@ -641,7 +641,7 @@ namespace DALRETRO.Tests.Reports.CS
 
             clone.DocHeader.ID = Guid.NewGuid();
             clone.HeaderId = clone.DocHeader.ID;
-            clone.DocHeader.State = Domain.Models.PersistentState.New;
+            clone.DocHeader.State = DALRETRO.Domain.Models.PersistentState.Added;
             clone.DocHeader.EventDate = source.DocHeader.EventDate;
             // Комментарий помечает создаваемый тестовый клон.
             clone.DocHeader.Comment = "TEST-9631-POST-MIGRATION:" + clone.DocHeader.ID.ToString("D");
@@ -675,7 +675,7 @@ namespace DALRETRO.Tests.Reports.CS
                 item.ParentKeyId = original.ParentKeyId.HasValue
                     ? (Guid?)newKeys[original.ParentKeyId.Value] : null;
                 item.DocumentId = clone.DocHeader.ID;
-                item.State = Domain.Models.PersistentState.New;
+                item.State = DALRETRO.Domain.Models.PersistentState.Added;
                 clone.Items.Add(item);
             }
 

@@ -57,7 +57,7 @@ ORDER  BY Dimensions_StoreCode";
         /// therefore work from Code and the type shown here.
         /// </summary>
         private static FreeStore MakeStore(string code) =>
-            new FreeStore { Code = code, Name = code, FreeStoreType = FreeStoreType.FreeStoreMilitary };
+            new FreeStore { Code = code, Name = code, FreeStoreType = FreeStoreType.SS };
 
         /// <summary>
         /// Number and identifier are trimmed, but the goods number is not. Null parts become empty

@@ -35,7 +35,7 @@ namespace DALRETRO.Tests.Reports.FS
         {
             Code         = TestStoreCode,
             Name         = "Тестовый склад ElectrovozReport",
-            FreeStoreType = FreeStoreType.Storekeeper
+            FreeStoreType = FreeStoreType.SS
         };
 
         /// <summary>

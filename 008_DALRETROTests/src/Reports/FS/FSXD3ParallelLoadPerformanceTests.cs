@@ -126,7 +126,7 @@ namespace DALRETRO.Tests.Reports.FS
                 if (!Context.Connect(Guid.Parse("{970D4E40-1571-436B-9FBF-6785BCBCA6F9}"), out Exception ex))
                     throw new Exception("Can't connect to DB!!", ex);
 
-                Domain.Mapping.AutoMapperConfig.Initialize(Guid.Parse("{970D4E40-1571-436B-9FBF-6785BCBCA6F9}"));
+                DALRETRO.Domain.Mapping.AutoMapperConfig.Initialize(Guid.Parse("{970D4E40-1571-436B-9FBF-6785BCBCA6F9}"));
                 BaseDbTest.SqliteLoader.ExtractNativeLibrary();
                 Cat.Desktop.SDK.Helpers.SqliteTypesInitializer.Initialize();
                 CatSyncService.Ref().SetImage();

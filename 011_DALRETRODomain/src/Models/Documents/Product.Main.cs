@@ -348,7 +348,7 @@ namespace DALRETRO.Domain.Models.Documents
         private decimal? receiptTotalBrutto;
         private decimal? receiptTotalCustomsCost;
         private decimal? receiptTotalNetto;
-        private int? receiptType;
+        private string receiptType;
         private string regNoOIS = string.Empty;
         private decimal? remainDetailQty;
         private decimal? remainTotalQty;
@@ -2809,7 +2809,7 @@ namespace DALRETRO.Domain.Models.Documents
         }
 
         [NotMapped]
-        public int? ReceiptType
+        public string ReceiptType
         {
             get { return receiptType; }
             set
