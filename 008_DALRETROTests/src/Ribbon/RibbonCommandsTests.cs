@@ -89,7 +89,7 @@ namespace DALRETRO.Tests.Ribbon
             Sys3Service.IsLocalDB(@"(localdb)\MSSQLLocalDB").Should().BeTrue();
             Sys3Service.IsLocalDB(Environment.MachineName + @"\SQL2019").Should().BeTrue();
             Sys3Service.IsLocalDB(@"srv-db01\SQLEXPRESS").Should().BeFalse();
-            Sys3Service.IsLocalDB("10.0.0.5,1433").Should().BeFalse();
+            Sys3Service.IsLocalDB("db.example,1433").Should().BeFalse();
         }
 
         private static void AddRow(FormatDt document, string article, decimal qty, decimal netto)
