@@ -5,6 +5,7 @@ namespace DALRETRO.Domain.UserField
     using DALRETRO.Core;
     using DALRETRO.Domain.Enum;
     using DALRETRO.Domain.Models.Settings;
+    using DALRETRO.Domain.Models.Vsklad;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -242,11 +243,11 @@ namespace DALRETRO.Domain.UserField
             // write it.
             FieldBuilder propChangedField = tb.DefineField("PropertyChanged", typeof(PropertyChangedEventHandler), FieldAttributes.Private);
             EventBuilder eventBuilder = tb.DefineEvent("PropertyChanged", EventAttributes.None, typeof(PropertyChangedEventHandler));
-            eventBuilder.SetAddOnMethod(CreateAddRemoveMethod(tb, propChangedField, true));
-            eventBuilder.SetRemoveOnMethod(CreateAddRemoveMethod(tb, propChangedField, false));
+            eventBuilder.SetAddOnMethod(VskladUserFieldsHelper.CreateAddRemoveMethod(tb, propChangedField, true));
+            eventBuilder.SetRemoveOnMethod(VskladUserFieldsHelper.CreateAddRemoveMethod(tb, propChangedField, false));
 
             // Has to be defined before the properties, because every setter emits a call to it.
-            MethodBuilder raisePropMethod = CreateRaisePropertyChanged(tb, propChangedField);
+            MethodBuilder raisePropMethod = VskladUserFieldsHelper.CreateRaisePropertyChanged(tb, propChangedField);
 
             foreach (UserFieldSettings fieldSettings in userFieldsSettings)
             {
@@ -275,122 +276,10 @@ namespace DALRETRO.Domain.UserField
                         throw new Exception("Невозможно определить тип");
                 }
 
-                WrapProperty(tb, fieldSettings.FieldName, fieldType, raisePropMethod);
+                VskladUserFieldsHelper.WrapProperty(tb, fieldSettings.FieldName, fieldType, raisePropMethod);
             }
 
             return tb.CreateType();
-        }
-
-        private static void WrapProperty(TypeBuilder typeBuilder, string propertyName, Type propertyType, MethodBuilder raisePropertyChanged)
-        {
-            string fieldName = "_" + propertyName;
-            // Public so reflection on fields (copy, XML) can reach the value without going through
-            // the setter.
-            FieldBuilder field = typeBuilder.DefineField(fieldName, propertyType, FieldAttributes.Public);
-            // The type is finished by the caller, so every property must be wired up before
-            // CreateType runs.
-            PropertyBuilder property = typeBuilder.DefineProperty(propertyName, PropertyAttributes.None, propertyType, new[] { propertyType });
-
-            MethodAttributes getSetAttr = MethodAttributes.Public | MethodAttributes.HideBySig;
-
-            //getter
-            MethodBuilder currGetPropMthdBldr = typeBuilder.DefineMethod(propertyName + "_get_value", getSetAttr, propertyType, Type.EmptyTypes);
-            ILGenerator currGetIl = currGetPropMthdBldr.GetILGenerator();
-            currGetIl.Emit(OpCodes.Ldarg_0);
-            currGetIl.Emit(OpCodes.Ldfld, field);
-            currGetIl.Emit(OpCodes.Ret);
-
-            //setter
-            MethodBuilder currSetPropMthdBldr = typeBuilder.DefineMethod(propertyName + "_set_value", getSetAttr, null, new[] { propertyType });
-            ILGenerator currSetIl = currSetPropMthdBldr.GetILGenerator();
-
-            currSetIl.Emit(OpCodes.Ldarg_0);
-            currSetIl.Emit(OpCodes.Ldarg_1);
-            currSetIl.Emit(OpCodes.Stfld, field);
-
-            currSetIl.Emit(OpCodes.Ldarg_0);
-            currSetIl.Emit(OpCodes.Ldstr, property.Name);
-            // Raises the event on every set, even when the value did not change.
-            currSetIl.EmitCall(OpCodes.Call, raisePropertyChanged, null);
-            currSetIl.Emit(OpCodes.Ret);
-
-            property.SetGetMethod(currGetPropMthdBldr);
-            property.SetSetMethod(currSetPropMthdBldr);
-        }
-
-        private static MethodBuilder CreateAddRemoveMethod(TypeBuilder typeBuilder, FieldBuilder eventField, bool isAdd)
-        {
-            string addremovemethodname = "remove_";
-            string delegateMethodName = "Remove";
-            if (isAdd)
-            {
-                addremovemethodname = "add_";
-                delegateMethodName = "Combine";
-            }
-
-            // Define the "add_PropertyChanged" method.
-            MethodBuilder addMethod = typeBuilder.DefineMethod(addremovemethodname + "PropertyChanged",
-                                                               MethodAttributes.Public | MethodAttributes.SpecialName |
-                                                               MethodAttributes.HideBySig |
-                                                               MethodAttributes.Virtual |
-                                                               MethodAttributes.Final
-                                                               | MethodAttributes.VtableLayoutMask,
-                                                               null,
-                                                               new[] { typeof(PropertyChangedEventHandler) });
-            // Synchronized locks on the instance, so adding and removing handlers from several
-            // threads cannot lose one.
-            MethodImplAttributes implFlags = MethodImplAttributes.Synchronized;
-            addMethod.SetImplementationFlags(implFlags);
-
-            ILGenerator ilGen = addMethod.GetILGenerator();
-            ilGen.Emit(OpCodes.Ldarg_0);
-            ilGen.Emit(OpCodes.Ldarg_0);
-            ilGen.Emit(OpCodes.Ldfld, eventField);
-            ilGen.Emit(OpCodes.Ldarg_1);
-
-            // Combine or Remove returns a Delegate, hence the cast before storing; Remove with the
-            // last handler leaves null.
-            ilGen.EmitCall(OpCodes.Call, typeof(Delegate).GetMethod(delegateMethodName, new[] { typeof(Delegate), typeof(Delegate) }), null);
-            ilGen.Emit(OpCodes.Castclass, typeof(PropertyChangedEventHandler));
-            ilGen.Emit(OpCodes.Stfld, eventField);
-            ilGen.Emit(OpCodes.Ret);
-
-            MethodInfo info = typeof(INotifyPropertyChanged).GetMethod(addremovemethodname + "PropertyChanged");
-            // Maps this method to the interface accessor so INotifyPropertyChanged sees the event.
-            typeBuilder.DefineMethodOverride(addMethod, info);
-
-            return addMethod;
-        }
-
-        private static MethodBuilder CreateRaisePropertyChanged(TypeBuilder typeBuilder, FieldBuilder eventField)
-        {
-            MethodBuilder raisePropertyChanged = typeBuilder.DefineMethod("RaisePropertyChanged", MethodAttributes.Family | MethodAttributes.Virtual, null, new[] { typeof(string) });
-
-            ILGenerator ilGenRaise = raisePropertyChanged.GetILGenerator();
-            Label eventNullLabel = ilGenRaise.DefineLabel();
-
-            ilGenRaise.Emit(OpCodes.Ldarg_0);
-            ilGenRaise.Emit(OpCodes.Ldfld, eventField);
-            ilGenRaise.Emit(OpCodes.Ldnull);
-            ilGenRaise.Emit(OpCodes.Ceq);
-            // With no handlers the field is null, and the branch skips Invoke to avoid a null
-            // call.
-            ilGenRaise.Emit(OpCodes.Brtrue, eventNullLabel);
-
-            // Load "this"
-            ilGenRaise.Emit(OpCodes.Ldarg_0);
-            ilGenRaise.Emit(OpCodes.Ldfld, eventField);
-            // Load the first argument ("this")
-            ilGenRaise.Emit(OpCodes.Ldarg_0);
-            // Load the property name
-            ilGenRaise.Emit(OpCodes.Ldarg_1);
-            ilGenRaise.Emit(OpCodes.Newobj, typeof(PropertyChangedEventArgs).GetConstructor(new[] { typeof(string) }));
-            ilGenRaise.EmitCall(OpCodes.Callvirt, typeof(PropertyChangedEventHandler).GetMethod("Invoke"), null);
-
-            ilGenRaise.MarkLabel(eventNullLabel);
-            ilGenRaise.Emit(OpCodes.Ret);
-
-            return raisePropertyChanged;
         }
 
         #endregion

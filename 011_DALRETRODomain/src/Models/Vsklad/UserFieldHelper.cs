@@ -384,7 +384,7 @@ namespace DALRETRO.Domain.Models.Vsklad
             return tb.CreateType();
         }
 
-        private void WrapProperty(TypeBuilder typeBuilder, string propertyName, Type propertyType, MethodBuilder raisePropertyChanged)
+        internal static void WrapProperty(TypeBuilder typeBuilder, string propertyName, Type propertyType, MethodBuilder raisePropertyChanged)
         {
             string fieldName = "_" + propertyName;
             // Public so reflection on fields (copy, XML) can reach the value without going through
@@ -421,7 +421,7 @@ namespace DALRETRO.Domain.Models.Vsklad
             property.SetSetMethod(currSetPropMthdBldr);
         }
 
-        private MethodBuilder CreateAddRemoveMethod(TypeBuilder typeBuilder, FieldBuilder eventField, bool isAdd)
+        internal static MethodBuilder CreateAddRemoveMethod(TypeBuilder typeBuilder, FieldBuilder eventField, bool isAdd)
         {
             string addremovemethodname = "remove_";
             string delegateMethodName = "Remove";
@@ -465,7 +465,7 @@ namespace DALRETRO.Domain.Models.Vsklad
             return addMethod;
         }
 
-        private MethodBuilder CreateRaisePropertyChanged(TypeBuilder typeBuilder, FieldBuilder eventField)
+        internal static MethodBuilder CreateRaisePropertyChanged(TypeBuilder typeBuilder, FieldBuilder eventField)
         {
             MethodBuilder raisePropertyChanged = typeBuilder.DefineMethod("RaisePropertyChanged", MethodAttributes.Family | MethodAttributes.Virtual, null, new[] { typeof(string) });
 
