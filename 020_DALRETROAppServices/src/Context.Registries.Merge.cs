@@ -87,45 +87,22 @@ namespace DALRETRO.AppServices
         /// </summary>
         public static List<ImportPurchaseInvoiceInfo> MergeFSReceiptsWithDt(string[] files, bool skipNonEmptyValues, IProgressImportPurchaseInvoice progress)
         {
-            var result = new List<ImportPurchaseInvoiceInfo>();
             var options = CreateFSReceiptXD3LoadOptions();
-
-            for (int i = 0; i < files.Length; i++)
+            return MergeDtFiles(files, progress, "Приход", (file, item) =>
             {
-                if (progress != null)
+                var source = LoadFSReceiptFromXD3(file, options);
+                item.RegNum = source.RegNumStringValue;
+
+                int merged = 0;
+                foreach (var target in FindFSReceiptsForMerge(source))
                 {
-                    if (progress.IsCancel) break;
-                    progress.RefreshStep("Объединение " + Path.GetFileName(files[i]) + "...");
-                    progress.Refresh(i * 100 / files.Length);
+                    merged++;
+                    if (MergeFSReceiptWithDt(target, source, skipNonEmptyValues))
+                        SaveFSReceipt(target);
+                    item.DocumentID = target.ID;
                 }
-
-                var item = new ImportPurchaseInvoiceInfo { FileName = files[i] };
-                result.Add(item);
-                try
-                {
-                    var source = LoadFSReceiptFromXD3(files[i], options);
-                    item.RegNum = source.RegNumStringValue;
-
-                    int merged = 0;
-                    foreach (var target in FindFSReceiptsForMerge(source))
-                    {
-                        merged++;
-                        if (MergeFSReceiptWithDt(target, source, skipNonEmptyValues))
-                            SaveFSReceipt(target);
-                        item.DocumentID = target.ID;
-                    }
-
-                    item.IsOK = merged > 0;
-                    item.Message = merged > 0 ? "Объединено документов: " + merged : "Приход с номером " + item.RegNum + " не найден";
-                }
-                catch (Exception ex)
-                {
-                    item.Message = ex.Message;
-                }
-            }
-
-            progress?.Refresh(100);
-            return result;
+                return merged;
+            });
         }
 
         /// <summary>
@@ -135,8 +112,38 @@ namespace DALRETRO.AppServices
         /// </summary>
         public static List<ImportPurchaseInvoiceInfo> MergeFSExpensesWithDt(string[] files, bool skipNonEmptyValues, IProgressImportPurchaseInvoice progress)
         {
-            var result = new List<ImportPurchaseInvoiceInfo>();
             var options = CreateFSExpenseXD3LoadOptions();
+            return MergeDtFiles(files, progress, "Расход", (file, item) =>
+            {
+                var source = LoadFSExpenseFromXD3(file, options);
+                item.RegNum = source.RegNumStringValue;
+
+                int merged = 0;
+                foreach (var target in FindFSExpensesForMerge(source))
+                {
+                    merged++;
+                    if (MergeFSExpenseWithDt(target, source, skipNonEmptyValues))
+                        SaveFSExpense(target, false, false);
+                    item.DocumentID = target.ID;
+                }
+
+                foreach (var receipt in FindBalanceReceiptsWrittenOff(source))
+                {
+                    merged++;
+                    if (MergeFSReceiptExpenseWithDt(receipt, source, skipNonEmptyValues))
+                        SaveFSReceipt(receipt);
+                }
+                return merged;
+            });
+        }
+
+        /// <summary>
+        /// Merges each declaration file in turn, with progress and cancel; the merge returns how
+        /// many documents took the declaration, and a file that none took is reported as not found.
+        /// </summary>
+        private static List<ImportPurchaseInvoiceInfo> MergeDtFiles(string[] files, IProgressImportPurchaseInvoice progress, string documentKind, Func<string, ImportPurchaseInvoiceInfo, int> merge)
+        {
+            var result = new List<ImportPurchaseInvoiceInfo>();
 
             for (int i = 0; i < files.Length; i++)
             {
@@ -151,27 +158,9 @@ namespace DALRETRO.AppServices
                 result.Add(item);
                 try
                 {
-                    var source = LoadFSExpenseFromXD3(files[i], options);
-                    item.RegNum = source.RegNumStringValue;
-
-                    int merged = 0;
-                    foreach (var target in FindFSExpensesForMerge(source))
-                    {
-                        merged++;
-                        if (MergeFSExpenseWithDt(target, source, skipNonEmptyValues))
-                            SaveFSExpense(target, false, false);
-                        item.DocumentID = target.ID;
-                    }
-
-                    foreach (var receipt in FindBalanceReceiptsWrittenOff(source))
-                    {
-                        merged++;
-                        if (MergeFSReceiptExpenseWithDt(receipt, source, skipNonEmptyValues))
-                            SaveFSReceipt(receipt);
-                    }
-
+                    int merged = merge(files[i], item);
                     item.IsOK = merged > 0;
-                    item.Message = merged > 0 ? "Объединено документов: " + merged : "Расход с номером " + item.RegNum + " не найден";
+                    item.Message = merged > 0 ? "Объединено документов: " + merged : documentKind + " с номером " + item.RegNum + " не найден";
                 }
                 catch (Exception ex)
                 {
