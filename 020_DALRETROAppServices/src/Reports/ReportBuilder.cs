@@ -94,6 +94,31 @@ namespace DALRETRO.AppServices.Reports
             }
         }
 
+        /// <summary>
+        /// Adds a sheet with a bold header row and one row per value array; null values leave the
+        /// cell empty.
+        /// </summary>
+        internal static void AddSheet(XLWorkbook workbook, string name, string[] headers, IEnumerable<object[]> rows)
+        {
+            var sheet = workbook.Worksheets.Add(name);
+            for (int c = 0; c < headers.Length; c++)
+            {
+                sheet.Cell(1, c + 1).Value = headers[c];
+                sheet.Cell(1, c + 1).Style.Font.Bold = true;
+            }
+
+            int row = 2;
+            foreach (var values in rows)
+            {
+                for (int c = 0; c < values.Length; c++)
+                {
+                    if (values[c] != null) sheet.Cell(row, c + 1).Value = values[c];
+                }
+                row++;
+            }
+            sheet.Columns().AdjustToContents();
+        }
+
         private static string ParameterName(ReportParameter parameter)
         {
             return parameter.ParameterType == ParameterType.UserField ? parameter.UserField : Enumerations.GetEnumDescription(parameter.ParameterType);

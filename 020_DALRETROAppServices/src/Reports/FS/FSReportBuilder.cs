@@ -92,7 +92,7 @@ namespace DALRETRO.AppServices.Reports.FS
                     switch (report)
                     {
                         case FSReportEnum.ReceiptReport:
-                            AddSheet(workbook, "Приходы",
+                            ReportBuilder.AddSheet(workbook, "Приходы",
                                 new[] { "№ ДТ", "№ товара", "Идентификатор", "Код ТН ВЭД", "Ед. изм.", "Количество", "Остаток количества", "Вес нетто", "Остаток веса нетто", "Таможенная стоимость", "Остаток таможенной стоимости", "ПТ" },
                                 provider.GetReceiptReportItems(endDate, freeStore).Select(i => new object[]
                                 {
@@ -101,7 +101,7 @@ namespace DALRETRO.AppServices.Reports.FS
                                 }));
                             break;
                         case FSReportEnum.ReceiptExpenseReport:
-                            AddSheet(workbook, "Приход и расход",
+                            ReportBuilder.AddSheet(workbook, "Приход и расход",
                                 new[] { "№ ДТ прихода", "№ товара", "Процедура прихода", "Идентификатор", "Наименование", "Код ТН ВЭД", "Ед. изм.", "Количество", "Вес нетто", "Таможенная стоимость", "Остаток на начало периода", "Вес нетто на начало периода", "Стоимость на начало периода", "№ ДТ расхода", "Дата расхода", "Процедура расхода", "Количество расхода", "Остаток после расхода" },
                                 provider.GetElectrovozReportItems(beginDate, endDate, freeStore).Select(i => new object[]
                                 {
@@ -112,15 +112,15 @@ namespace DALRETRO.AppServices.Reports.FS
                             break;
                         case FSReportEnum.Imek78Report:
                             var imekHeaders = new[] { "№ ДТ", "№ товара", "Идентификатор", "Код ТН ВЭД", "Количество", "Остаток на начало периода" };
-                            AddSheet(workbook, "ИМ-ЭК-78 раздел 1", imekHeaders,
+                            ReportBuilder.AddSheet(workbook, "ИМ-ЭК-78 раздел 1", imekHeaders,
                                 provider.GetImek78ReportPage1Items(beginDate, endDate, freeStore).Select(ImekRow));
-                            AddSheet(workbook, "ИМ-ЭК-78 раздел 2", imekHeaders,
+                            ReportBuilder.AddSheet(workbook, "ИМ-ЭК-78 раздел 2", imekHeaders,
                                 provider.GetImek78ReportPage2Items(beginDate, endDate, freeStore).Select(ImekRow));
                             break;
                         case FSReportEnum.RegisterOfGoodsJournal:
-                            AddSheet(workbook, "Журнал расхода", new[] { "Дата", "№ ДТ", "Наименование" },
+                            ReportBuilder.AddSheet(workbook, "Журнал расхода", new[] { "Дата", "№ ДТ", "Наименование" },
                                 provider.GetRegisterOfGoodsExpenseReportItems(beginDate, endDate, freeStore).Select(i => new object[] { i.Date, i.DT, i.Name }));
-                            AddSheet(workbook, "Журнал прихода", new[] { "Дата", "№ ДТ", "Процедура", "№ товара", "Идентификатор", "Наименование", "Количество" },
+                            ReportBuilder.AddSheet(workbook, "Журнал прихода", new[] { "Дата", "№ ДТ", "Процедура", "№ товара", "Идентификатор", "Наименование", "Количество" },
                                 provider.GetRegisterOfGoodsReceiptReportItems(beginDate, endDate, freeStore).Select(i => new object[] { i.Date, i.DT, i.Procedure, i.GoodyNum, i.Identifier, i.Name, i.Quantity }));
                             break;
                     }
@@ -132,27 +132,6 @@ namespace DALRETRO.AppServices.Reports.FS
         private static object[] ImekRow(Imek78ReportItem item)
         {
             return new object[] { item.DT, item.GoodyNum, item.Identifier, item.Tnved, item.Count, item.CountOnStart };
-        }
-
-        private static void AddSheet(XLWorkbook workbook, string name, string[] headers, IEnumerable<object[]> rows)
-        {
-            var sheet = workbook.Worksheets.Add(name);
-            for (int c = 0; c < headers.Length; c++)
-            {
-                sheet.Cell(1, c + 1).Value = headers[c];
-                sheet.Cell(1, c + 1).Style.Font.Bold = true;
-            }
-
-            int row = 2;
-            foreach (var values in rows)
-            {
-                for (int c = 0; c < values.Length; c++)
-                {
-                    if (values[c] != null) sheet.Cell(row, c + 1).Value = values[c];
-                }
-                row++;
-            }
-            sheet.Columns().AdjustToContents();
         }
     }
 }

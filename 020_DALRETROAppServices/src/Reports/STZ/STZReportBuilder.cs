@@ -57,7 +57,7 @@ namespace DALRETRO.AppServices.Reports.STZ
                     switch (report)
                     {
                         case STZReportEnum.RemainsReport:
-                            AddSheet(workbook, "Остатки",
+                            ReportBuilder.AddSheet(workbook, "Остатки",
                                 new[] { "ДТ прихода", "№ товара", "Позиция", "Идентификатор", "Наименование", "Код ТН ВЭД", "Ед. изм.", "Количество", "Вес брутто", "Вес нетто", "Таможенная стоимость", "Фактурная стоимость" },
                                 GetRemains(records).Select(p => new object[]
                                 {
@@ -66,7 +66,7 @@ namespace DALRETRO.AppServices.Reports.STZ
                                 }));
                             break;
                         case STZReportEnum.MovementReport:
-                            AddSheet(workbook, "Движение",
+                            ReportBuilder.AddSheet(workbook, "Движение",
                                 new[] { "Дата", "Движение", "ДТ прихода", "№ товара", "Позиция", "Идентификатор", "Наименование", "Код ТН ВЭД", "Количество", "Вес брутто", "Вес нетто", "Таможенная стоимость", "Фактурная стоимость" },
                                 records.Where(r => r.CreateDate >= begin).Select(r => new object[]
                                 {
@@ -117,27 +117,6 @@ namespace DALRETRO.AppServices.Reports.STZ
         private static decimal Signed(DetailPartRegistry record, decimal value)
         {
             return record.MovementKind == MovementKind.Receipt ? value : -value;
-        }
-
-        private static void AddSheet(XLWorkbook workbook, string name, string[] headers, IEnumerable<object[]> rows)
-        {
-            var sheet = workbook.Worksheets.Add(name);
-            for (int c = 0; c < headers.Length; c++)
-            {
-                sheet.Cell(1, c + 1).Value = headers[c];
-                sheet.Cell(1, c + 1).Style.Font.Bold = true;
-            }
-
-            int row = 2;
-            foreach (var values in rows)
-            {
-                for (int c = 0; c < values.Length; c++)
-                {
-                    if (values[c] != null) sheet.Cell(row, c + 1).Value = values[c];
-                }
-                row++;
-            }
-            sheet.Columns().AdjustToContents();
         }
     }
 }
