@@ -1,6 +1,10 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Shapes;
 using System.Timers;
 using DALRETRO.Core;
 using AutoMapper;
@@ -143,176 +147,178 @@ namespace DALRETRO
             barManager = new BarManager();
             bLicense = CreateStatic();
 
-            bDeleteSpecification = CreateButton(bDeleteSpecification_ItemClick_1);
-            bDeleteFormatDT = CreateButton(bDeleteFormatDT_ItemClick_1);
-            bDeleteGoodsTS = CreateButton(bDeleteGoodsTS_ItemClick_1);
-            bDeleteNomenclature = CreateButton(bDeleteNomenclature_ItemClick);
-            bDeleteExpressDT = CreateButton(bDeleteExpressDT_ItemClick);
-            bDeletePurchaseInvoice = CreateButton(bDeletePurchaseInvoice_ItemClick);
-            bDeletePurchaseInvoicePT = CreateButton(bDeletePurchaseInvoicePT_ItemClick);
-            bDeleteExpenseInvoice = CreateButton(bDeleteExpenseInvoice_ItemClick);
-            bDeleteFSReceipt = CreateButton(bDeleteFSReceipt_ItemClick);
-            bDeleteFSExpense = CreateButton(bDeleteFSExpense_ItemClick);
-            bDeleteCSReceipt = CreateButton(bDeleteCSReceipt_ItemClick);
+            bDeleteSpecification = CreateButton(bDeleteSpecification_ItemClick_1, "Удалить документ");
+            bDeleteFormatDT = CreateButton(bDeleteFormatDT_ItemClick_1, "Удалить документ");
+            bDeleteGoodsTS = CreateButton(bDeleteGoodsTS_ItemClick_1, "Удалить документ");
+            bDeleteNomenclature = CreateButton(bDeleteNomenclature_ItemClick, "Удалить документ");
+            bDeleteExpressDT = CreateButton(bDeleteExpressDT_ItemClick, "Удалить документ");
+            bDeletePurchaseInvoice = CreateButton(bDeletePurchaseInvoice_ItemClick, "Удалить документ");
+            bDeletePurchaseInvoicePT = CreateButton(bDeletePurchaseInvoicePT_ItemClick, "Удалить документ");
+            bDeleteExpenseInvoice = CreateButton(bDeleteExpenseInvoice_ItemClick, "Удалить документ");
+            bDeleteFSReceipt = CreateButton(bDeleteFSReceipt_ItemClick, "Удалить документ");
+            bDeleteFSExpense = CreateButton(bDeleteFSExpense_ItemClick, "Удалить документ");
+            bDeleteCSReceipt = CreateButton(bDeleteCSReceipt_ItemClick, "Удалить документ");
 
-            bSaveSpecification = CreateButton(bSaveSpecification_ItemClick_1);
-            bSaveSpecificationFile = CreateButton(bSaveFile_ItemClick_1);
-            bFormatDT = CreateButton(bFormatDT_ItemClick_1);
-            bSaveFormatDT = CreateButton(bSaveFormatDT_ItemClick_1);
-            bSaveFormatDTFile = CreateButton(bSaveFormatDTFile_ItemClick_1);
-            bSaveGoodsTS = CreateButton(bSaveGoodsTS_ItemClick_1);
-            bSaveGoodsTSFile = CreateButton(bSaveGoodsTSFile_ItemClick_1);
-            bSaveNomenclature = CreateButton(bSaveNomenclature_ItemClick);
-            bSaveNomenclatureFile = CreateButton(bSaveNomenclatureFile_ItemClick);
-            bSaveExpressDT = CreateButton(bSaveExpressDT_ItemClick);
-            bSaveExpressDTFile = CreateButton(bSaveExpressDTFile_ItemClick);
-            bSavePurchaseInvoice = CreateButton(bSavePurchaseInvoice_ItemClick);
-            bSavePurchaseInvoiceFile = CreateButton(bSavePurchaseInvoiceFile_ItemClick);
-            bSavePurchaseInvoicePT = CreateButton(bSavePurchaseInvoicePT_ItemClick);
-            bSavePurchaseInvoicePTFile = CreateButton(bSavePurchaseInvoicePTFile_ItemClick);
-            bSaveExpenseInvoice = CreateButton(bSaveExpenseInvoice_ItemClick);
-            bSaveExpenseInvoiceFile = CreateButton(bSaveExpenseInvoiceFile_ItemClick);
-            bSaveFSReceipt = CreateButton(bSaveFSReceipt_ItemClick);
-            bSavePFSReceipt = CreateButton(bSavePFSReceipt_ItemClick);
-            bSaveFSExpense = CreateButton(bSaveFSExpense_ItemClick);
-            bSaveFSExpenseFile = CreateButton(bSaveFSExpenseFile_ItemClick);
-            bSaveCSReceipt = CreateButton(bSaveCSReceipt_ItemClick);
-            bSaveCSReceiptFile = CreateButton(bSaveCSReceiptFile_ItemClick);
-            bSaveVskladGTD = CreateButton(bSaveVskladGTD_ItemClick);
-            bSaveVskladGTDFile = CreateButton(bSaveVskladGTDFile_ItemClick);
-            bAbout = CreateButton(null);
+            bSaveSpecification = CreateButton(bSaveSpecification_ItemClick_1, "Сохранить");
+            bSaveSpecificationFile = CreateButton(bSaveFile_ItemClick_1, "Сохранить в файл");
+            bFormatDT = CreateButton(bFormatDT_ItemClick_1, "Экспорт в ДТ");
+            bSaveFormatDT = CreateButton(bSaveFormatDT_ItemClick_1, "Сохранить");
+            bSaveFormatDTFile = CreateButton(bSaveFormatDTFile_ItemClick_1, "Сохранить в файл");
+            bSaveGoodsTS = CreateButton(bSaveGoodsTS_ItemClick_1, "Сохранить");
+            bSaveGoodsTSFile = CreateButton(bSaveGoodsTSFile_ItemClick_1, "Сохранить в файл");
+            bSaveNomenclature = CreateButton(bSaveNomenclature_ItemClick, "Сохранить");
+            bSaveNomenclatureFile = CreateButton(bSaveNomenclatureFile_ItemClick, "Сохранить в файл");
+            bSaveExpressDT = CreateButton(bSaveExpressDT_ItemClick, "Сохранить");
+            bSaveExpressDTFile = CreateButton(bSaveExpressDTFile_ItemClick, "Сохранить в файл");
+            bSavePurchaseInvoice = CreateButton(bSavePurchaseInvoice_ItemClick, "Сохранить");
+            bSavePurchaseInvoiceFile = CreateButton(bSavePurchaseInvoiceFile_ItemClick, "Сохранить в файл");
+            bSavePurchaseInvoicePT = CreateButton(bSavePurchaseInvoicePT_ItemClick, "Сохранить");
+            bSavePurchaseInvoicePTFile = CreateButton(bSavePurchaseInvoicePTFile_ItemClick, "Сохранить в файл");
+            bSaveExpenseInvoice = CreateButton(bSaveExpenseInvoice_ItemClick, "Сохранить");
+            bSaveExpenseInvoiceFile = CreateButton(bSaveExpenseInvoiceFile_ItemClick, "Сохранить в файл");
+            bSaveFSReceipt = CreateButton(bSaveFSReceipt_ItemClick, "Сохранить");
+            bSavePFSReceipt = CreateButton(bSavePFSReceipt_ItemClick, "Сохранить в файл");
+            bSaveFSExpense = CreateButton(bSaveFSExpense_ItemClick, "Сохранить");
+            bSaveFSExpenseFile = CreateButton(bSaveFSExpenseFile_ItemClick, "Сохранить в файл");
+            bSaveCSReceipt = CreateButton(bSaveCSReceipt_ItemClick, "Сохранить");
+            bSaveCSReceiptFile = CreateButton(bSaveCSReceiptFile_ItemClick, "Сохранить в файл");
+            bSaveVskladGTD = CreateButton(bSaveVskladGTD_ItemClick, "Сохранить");
+            bSaveVskladGTDFile = CreateButton(bSaveVskladGTDFile_ItemClick, "Сохранить в файл");
+            bAbout = CreateButton(null, "О программе");
 
-            bAddSpecificationProduct = CreateButton(bAddSpecificationProduct_ItemClick_1);
-            bDeleteSpecificationProduct = CreateButton(bDeleteSpecificationProduct_ItemClick_1);
-            bCopyProducts = CreateButton(bCopyProducts_ItemClick);
-            bCutProducts = CreateButton(bCutProducts_ItemClick);
-            bPasteProducts = CreateButton(bPasteProducts_ItemClick);
-            bFind = CreateButton(bFindAndReplace_ItemClick_1);
-            bFindAndReplace = CreateButton(bFindAndReplace_ItemClick_1);
-            bShowFilterRow = CreateCheck(bShowFilterRow_CheckedChanged);
-            bAddFormatDTProduct = CreateButton(bAddFormatDTProduct_ItemClick_1);
-            bDeleteFormatDTProduct = CreateButton(bDeleteFormatDTProduct_ItemClick_1);
-            bAddGoodsTSProduct = CreateButton(bAddGoodsTSProduct_ItemClick_1);
-            bDeleteGoodsTSProduct = CreateButton(bDeleteGoodsTSProduct_ItemClick_1);
-            bAddNomenclatureProduct = CreateButton(bAddNomenclatureProduct_ItemClick);
-            bDeleteNomenclatureProduct = CreateButton(bDeleteNomenclatureProduct_ItemClick);
-            bAddExpressDTProduct = CreateButton(bAddExpressDTProduct_ItemClick);
-            bDeleteExpressDTProduct = CreateButton(bDeleteExpressDTProduct_ItemClick);
-            bAddPurchaseInvoiceProduct = CreateButton(bAddPurchaseInvoiceProduct_ItemClick);
-            bDeletePurchaseInvoiceProduct = CreateButton(bDeletePurchaseInvoiceProduct_ItemClick);
-            bAddPurchaseInvoicePTProduct = CreateButton(bAddPurchaseInvoicePTProduct_ItemClick);
-            bDeletePurchaseInvoicePTProduct = CreateButton(bDeletePurchaseInvoicePTProduct_ItemClick);
-            bAddExpenseInvoiceProduct = CreateButton(bAddExpenseInvoiceProduct_ItemClick);
-            bDeleteExpenseInvoiceProduct = CreateButton(bDeleteExpenseInvoiceProduct_ItemClick);
-            bAddFSReceiptProduct = CreateButton(bAddFSReceiptProduct_ItemClick);
-            bDeleteFSReceiptProduct = CreateButton(bDeleteFSReceiptProduct_ItemClick);
-            bAddFSExpenseProduct = CreateButton(bAddFSExpenseProduct_ItemClick);
-            bDeleteFSExpenseProduct = CreateButton(bDeleteFSExpenseProduct_ItemClick);
+            bAddSpecificationProduct = CreateButton(bAddSpecificationProduct_ItemClick_1, "Добавить товар");
+            bDeleteSpecificationProduct = CreateButton(bDeleteSpecificationProduct_ItemClick_1, "Удалить товар");
+            bCopyProducts = CreateButton(bCopyProducts_ItemClick, "Копировать");
+            bCutProducts = CreateButton(bCutProducts_ItemClick, "Вырезать");
+            bPasteProducts = CreateButton(bPasteProducts_ItemClick, "Вставить");
+            bFind = CreateButton(bFindAndReplace_ItemClick_1, "Найти");
+            // SetSearchWindowRegime tells Find from Replace by this name.
+            bFind.Name = "bFind";
+            bFindAndReplace = CreateButton(bFindAndReplace_ItemClick_1, "Заменить");
+            bShowFilterRow = CreateCheck(bShowFilterRow_CheckedChanged, "Строка фильтра");
+            bAddFormatDTProduct = CreateButton(bAddFormatDTProduct_ItemClick_1, "Добавить товар");
+            bDeleteFormatDTProduct = CreateButton(bDeleteFormatDTProduct_ItemClick_1, "Удалить товар");
+            bAddGoodsTSProduct = CreateButton(bAddGoodsTSProduct_ItemClick_1, "Добавить товар");
+            bDeleteGoodsTSProduct = CreateButton(bDeleteGoodsTSProduct_ItemClick_1, "Удалить товар");
+            bAddNomenclatureProduct = CreateButton(bAddNomenclatureProduct_ItemClick, "Добавить товар");
+            bDeleteNomenclatureProduct = CreateButton(bDeleteNomenclatureProduct_ItemClick, "Удалить товар");
+            bAddExpressDTProduct = CreateButton(bAddExpressDTProduct_ItemClick, "Добавить товар");
+            bDeleteExpressDTProduct = CreateButton(bDeleteExpressDTProduct_ItemClick, "Удалить товар");
+            bAddPurchaseInvoiceProduct = CreateButton(bAddPurchaseInvoiceProduct_ItemClick, "Добавить товар");
+            bDeletePurchaseInvoiceProduct = CreateButton(bDeletePurchaseInvoiceProduct_ItemClick, "Удалить товар");
+            bAddPurchaseInvoicePTProduct = CreateButton(bAddPurchaseInvoicePTProduct_ItemClick, "Добавить товар");
+            bDeletePurchaseInvoicePTProduct = CreateButton(bDeletePurchaseInvoicePTProduct_ItemClick, "Удалить товар");
+            bAddExpenseInvoiceProduct = CreateButton(bAddExpenseInvoiceProduct_ItemClick, "Добавить товар");
+            bDeleteExpenseInvoiceProduct = CreateButton(bDeleteExpenseInvoiceProduct_ItemClick, "Удалить товар");
+            bAddFSReceiptProduct = CreateButton(bAddFSReceiptProduct_ItemClick, "Добавить товар");
+            bDeleteFSReceiptProduct = CreateButton(bDeleteFSReceiptProduct_ItemClick, "Удалить товар");
+            bAddFSExpenseProduct = CreateButton(bAddFSExpenseProduct_ItemClick, "Добавить товар");
+            bDeleteFSExpenseProduct = CreateButton(bDeleteFSExpenseProduct_ItemClick, "Удалить товар");
 
-            bCalculatedFields = CreateButton(bCalculatedFields_ItemClick);
-            bCalculatedSchemas = CreateButton(bCalculatedSchemas_ItemClick);
-            bCalculatedSaveSchema = CreateButton(bCalculatedSaveSchema_ItemClick);
-            bCalculatedSaveSchemaFile = CreateButton(bCalculatedSaveSchemaFile_ItemClick);
-            bCalculatedOpenSchemaFile = CreateButton(bCalculatedOpenSchemaFile_ItemClick);
-            bMergeColumns = CreateButton(bMergeColumns_ItemClick);
-            bNDSService = CreateButton(null);
-            bImport = CreateButton(bImport_ItemClick_1);
-            bExportExcel = CreateButton(bExportExcel_ItemClick);
-            bFLK = CreateButton(bFLK_ItemClick);
-            bExportSe1 = CreateButton(bExportSe1_ItemClick_1);
-            bExecDT = CreateButton(bExecDT_ItemClick);
-            bExecExpressDT = CreateButton(bExecDT_ItemClick);
-            bExecStatementDT = CreateButton(bExecStatementDT_ItemClick);
-            bKedenExcelReportTransit = CreateButton(bKedenExcelReportTransit_ItemClick);
-            bExportSbuh = CreateButton(bExportSbuh_ItemClick_1);
-            bExecCostCalc = CreateButton(bExecCostCalc_ItemClick);
-            bSyncProductCatalog = CreateButton(bSyncProductCatalog_ItemClick);
-            bSyncMarking = CreateButton(bSyncMarking_ItemClick);
-            bRefreshContainers = CreateButton(bRefreshContainers_ItemClick);
-            bProductInfo = CreateButton(bProductInfo_ItemClick);
-            bMNR = CreateButton(bMNR_ItemClick);
-            bPDR = CreateButton(bPDR_ItemClick);
-            bPayments = CreateButton(bPayments_ItemClick);
-            bDopTrebov = CreateButton(bDopTrebov_ItemClick);
-            bProductDocuments = CreateButton(bProductDocuments_ItemClick);
-            bReports = CreateButton(bReports_ItemClick);
-            bProductRatesReport = CreateButton(bProductRatesReport_ItemClick);
-            bIdentificationStatement = CreateButton(bIdentificationStatement_ItemClick);
-            bIdentificationStatementFS = CreateButton(bIdentificationStatementFS_ItemClick);
-            bIdentificationStatementNorlavanGroup = CreateButton(bIdentificationStatementNorlavanGroup_ItemClick);
-            bInvestmentContractReport = CreateButton(bInvestmentContractReport_ItemClick);
-            bNomenclature = CreateButton(bNomenclature_ItemClick);
-            bCalcTariffRateAttribute = CreateButton(bCalcTariffRateAttribute_ItemClick);
-            bAddAddExpenses = CreateButton(bAddAddExpenses_ItemClick);
-            bExpand = CreateButton(bExpand_ItemClick);
-            bCalc = CreateButton(bCalc_ItemClick);
-            bPoolStackPurchaseInvoice = CreateButton(bPoolStackPurchaseInvoice_ItemClick);
-            bUnPoolStackPurchaseInvoice = CreateButton(bUnPoolStackPurchaseInvoice_ItemClick);
-            bPoolStackPurchaseInvoicePT = CreateButton(bPoolStackPurchaseInvoicePT_ItemClick);
-            bUnPoolStackPurchaseInvoicePT = CreateButton(bUnPoolStackPurchaseInvoicePT_ItemClick);
-            bPoolStackExpenseInvoice = CreateButton(bPoolStackExpenseInvoice_ItemClick);
-            bUnPoolStackExpenseInvoice = CreateButton(bUnPoolStackExpenseInvoice_ItemClick);
-            bReportQUALANOR = CreateButton(BReportQUALANOR_ItemClick);
-            bFSExpand = CreateButton(bFSExpand_ItemClick);
-            bFSAllocate = CreateButton(bFSAllocate_ItemClick);
-            bCSAllocate = CreateButton(bCSAllocate_ItemClick);
-            bFillIdentifiersFSReceipt = CreateButton(bFillIdentifiersFSReceipt_ItemClick);
-            bFromPtEnableFSReceipt = CreateButton(bFromPtEnableFSReceipt_ItemClick);
-            bFromPtDisableFSReceipt = CreateButton(bFromPtDisableFSReceipt_ItemClick);
-            bPoolStackFSReceipt = CreateButton(bPoolStackFSReceipt_ItemClick);
-            bUnPoolStackFSReceipt = CreateButton(bUnPoolStackFSReceipt_ItemClick);
-            bLookupIdentifiersFSExpense = CreateButton(bLookupIdentifiersFSExpense_ItemClick);
-            bPoolStackFSExpense = CreateButton(bPoolStackFSExpense_ItemClick);
-            bUnPoolStackFSExpense = CreateButton(bUnPoolStackFSExpense_ItemClick);
-            bReserveExpense = CreateButton(bReserveExpense_ItemClick);
-            bUnreserveExpense = CreateButton(bUnreserveExpense_ItemClick);
-            bWriteOffFromStore = CreateButton(bWriteOffFromStore_ItemClick);
-            bPoolStackCSReceipt = CreateButton(bPoolStackCSReceipt_ItemClick);
-            bUnPoolStackCSReceipt = CreateButton(bUnPoolStackCSReceipt_ItemClick);
-            bPickUpDT = CreateButton(bPickUpDT_ItemClick);
-            bDetailProduct = CreateButton(bDetailProduct_ItemClick);
-            bCalcRemainQty = CreateButton(bCalcRemainQty_ItemClick);
-            bRecalc = CreateButton(bRecalc_ItemClick);
-            bFSReceiptRecalc = CreateButton(bFSReceiptRecalc_ItemClick);
-            bFSMinusProductsDetails = CreateButton(bFSMinusProductsDetails_ItemClick);
-            bFillIdentifiers = CreateButton(bFillIdentifiers_ItemClick);
-            bCopyName = CreateButton(bCopyName_ItemClick);
-            bCSExpenseLoadData = CreateButton(bCSExpenseLoadData_ItemClick);
-            bCSExpenseRecalc = CreateButton(bCSExpenseRecalc_ItemClick);
-            bCSExpensePoolStack = CreateButton(bCSExpensePoolStack_ItemClick);
-            bCSExpenseUnPoolStack = CreateButton(bCSExpenseUnPoolStack_ItemClick);
-            bCSExpenseAttachDt = CreateButton(bCSExpenseAttachDt_ItemClick);
-            bSplitDocument = CreateButton(bSplitDocument_ItemClick);
-            bSyncMnrProductComplianceCatalog = CreateButton(bSyncMnrProductComplianceCatalog_ItemClick);
-            bCopyRef1C82 = CreateButton(BCopyRef1C82_ItemClick);
-            bCopyRef1C83 = CreateButton(BCopyRef1C83_ItemClick);
-            b1CInstr = CreateButton(B1CInstr_ItemClick);
-            b1C = CreateSubItem();
-            bCalcInvoiceCostFromCustomsCost = CreateButton(bCalcInvoiceCostFromCustomsCost_ItemClick);
-            bVersions = CreateButton(bVersions_ItemClick);
+            bCalculatedFields = CreateButton(bCalculatedFields_ItemClick, "Вычисляемые поля");
+            bCalculatedSchemas = CreateButton(bCalculatedSchemas_ItemClick, "Схемы вычислений");
+            bCalculatedSaveSchema = CreateButton(bCalculatedSaveSchema_ItemClick, "Сохранить схему");
+            bCalculatedSaveSchemaFile = CreateButton(bCalculatedSaveSchemaFile_ItemClick, "Сохранить схему в файл");
+            bCalculatedOpenSchemaFile = CreateButton(bCalculatedOpenSchemaFile_ItemClick, "Открыть схему из файла");
+            bMergeColumns = CreateButton(bMergeColumns_ItemClick, "Объединить столбцы");
+            bNDSService = CreateButton(bNDSService_ItemClick, "Ставки НДС");
+            bImport = CreateButton(bImport_ItemClick_1, "Импорт");
+            bExportExcel = CreateButton(bExportExcel_ItemClick, "Выгрузить в Excel");
+            bFLK = CreateButton(bFLK_ItemClick, "Проверка (ФЛК)");
+            bExportSe1 = CreateButton(bExportSe1_ItemClick_1, "Файл для ДТ");
+            bExecDT = CreateButton(bExecDT_ItemClick, "Сформировать ДТ");
+            bExecExpressDT = CreateButton(bExecDT_ItemClick, "Сформировать ДТЭГ");
+            bExecStatementDT = CreateButton(bExecStatementDT_ItemClick, "Заявление ДТ");
+            bKedenExcelReportTransit = CreateButton(bKedenExcelReportTransit_ItemClick, "Отчет КЕДЕН (транзит)");
+            bExportSbuh = CreateButton(bExportSbuh_ItemClick_1, "Выгрузка в Sbuh");
+            bExecCostCalc = CreateButton(bExecCostCalc_ItemClick, "Расчет себестоимости");
+            bSyncProductCatalog = CreateButton(bSyncProductCatalog_ItemClick, "Каталог товаров");
+            bSyncMarking = CreateButton(bSyncMarking_ItemClick, "Пересобрать маркировку");
+            bRefreshContainers = CreateButton(bRefreshContainers_ItemClick, "Обновить контейнеры");
+            bProductInfo = CreateButton(bProductInfo_ItemClick, "Сведения ТН ВЭД");
+            bMNR = CreateButton(bMNR_ItemClick, "МНР");
+            bPDR = CreateButton(bPDR_ItemClick, "ПДР");
+            bPayments = CreateButton(bPayments_ItemClick, "Платежи");
+            bDopTrebov = CreateButton(bDopTrebov_ItemClick, "Доп. требования ТН ВЭД");
+            bProductDocuments = CreateButton(bProductDocuments_ItemClick, "Документы товаров");
+            bReports = CreateButton(bReports_ItemClick, "Отчеты");
+            bProductRatesReport = CreateButton(bProductRatesReport_ItemClick, "Ставки пошлин");
+            bIdentificationStatement = CreateButton(bIdentificationStatement_ItemClick, "Заявление об идентификации");
+            bIdentificationStatementFS = CreateButton(bIdentificationStatementFS_ItemClick, "Заявление об идентификации (СС)");
+            bIdentificationStatementNorlavanGroup = CreateButton(bIdentificationStatementNorlavanGroup_ItemClick, "Заявление об идентификации (Norlavan)");
+            bInvestmentContractReport = CreateButton(bInvestmentContractReport_ItemClick, "Целевое использование средств");
+            bNomenclature = CreateButton(bNomenclature_ItemClick, "Номенклатурный справочник");
+            bCalcTariffRateAttribute = CreateButton(bCalcTariffRateAttribute_ItemClick, "Акциз, утильсбор, НДС");
+            bAddAddExpenses = CreateButton(bAddAddExpenses_ItemClick, "Распределить доп. расходы");
+            bExpand = CreateButton(bExpand_ItemClick, "Развернуть дерево");
+            bCalc = CreateButton(bCalc_ItemClick, "Распределить");
+            bPoolStackPurchaseInvoice = CreateButton(bPoolStackPurchaseInvoice_ItemClick, "Провести");
+            bUnPoolStackPurchaseInvoice = CreateButton(bUnPoolStackPurchaseInvoice_ItemClick, "Отменить проведение");
+            bPoolStackPurchaseInvoicePT = CreateButton(bPoolStackPurchaseInvoicePT_ItemClick, "Провести");
+            bUnPoolStackPurchaseInvoicePT = CreateButton(bUnPoolStackPurchaseInvoicePT_ItemClick, "Отменить проведение");
+            bPoolStackExpenseInvoice = CreateButton(bPoolStackExpenseInvoice_ItemClick, "Провести");
+            bUnPoolStackExpenseInvoice = CreateButton(bUnPoolStackExpenseInvoice_ItemClick, "Отменить проведение");
+            bReportQUALANOR = CreateButton(BReportKTG_ItemClick, "Отчет для КТЖ");
+            bFSExpand = CreateButton(bFSExpand_ItemClick, "Развернуть дерево");
+            bFSAllocate = CreateButton(bFSAllocate_ItemClick, "Распределить вес и стоимость");
+            bCSAllocate = CreateButton(bCSAllocate_ItemClick, "Распределить вес и стоимость");
+            bFillIdentifiersFSReceipt = CreateButton(bFillIdentifiersFSReceipt_ItemClick, "Запросить идентификаторы");
+            bFromPtEnableFSReceipt = CreateButton(bFromPtEnableFSReceipt_ItemClick, "Приход по ПТ");
+            bFromPtDisableFSReceipt = CreateButton(bFromPtDisableFSReceipt_ItemClick, "Снять приход по ПТ");
+            bPoolStackFSReceipt = CreateButton(bPoolStackFSReceipt_ItemClick, "Провести");
+            bUnPoolStackFSReceipt = CreateButton(bUnPoolStackFSReceipt_ItemClick, "Отменить проведение");
+            bLookupIdentifiersFSExpense = CreateButton(bLookupIdentifiersFSExpense_ItemClick, "Подобрать идентификаторы");
+            bPoolStackFSExpense = CreateButton(bPoolStackFSExpense_ItemClick, "Провести");
+            bUnPoolStackFSExpense = CreateButton(bUnPoolStackFSExpense_ItemClick, "Отменить проведение");
+            bReserveExpense = CreateButton(bReserveExpense_ItemClick, "Зарезервировать");
+            bUnreserveExpense = CreateButton(bUnreserveExpense_ItemClick, "Снять резерв");
+            bWriteOffFromStore = CreateButton(bWriteOffFromStore_ItemClick, "Списать со склада");
+            bPoolStackCSReceipt = CreateButton(bPoolStackCSReceipt_ItemClick, "Провести");
+            bUnPoolStackCSReceipt = CreateButton(bUnPoolStackCSReceipt_ItemClick, "Отменить проведение");
+            bPickUpDT = CreateButton(bPickUpDT_ItemClick, "Подобрать по ДТ");
+            bDetailProduct = CreateButton(bDetailProduct_ItemClick, "Детализация по минусовым остаткам");
+            bCalcRemainQty = CreateButton(bCalcRemainQty_ItemClick, "Пересчитать остатки");
+            bRecalc = CreateButton(bRecalc_ItemClick, "Пересчитать");
+            bFSReceiptRecalc = CreateButton(bFSReceiptRecalc_ItemClick, "Распределить для списания");
+            bFSMinusProductsDetails = CreateButton(bFSMinusProductsDetails_ItemClick, "Детализация минусовых остатков");
+            bFillIdentifiers = CreateButton(bFillIdentifiers_ItemClick, "Заполнить идентификаторы");
+            bCopyName = CreateButton(bCopyName_ItemClick, "Копировать наименование");
+            bCSExpenseLoadData = CreateButton(bCSExpenseLoadData_ItemClick, "Загрузить данные");
+            bCSExpenseRecalc = CreateButton(bCSExpenseRecalc_ItemClick, "Пересчитать");
+            bCSExpensePoolStack = CreateButton(bCSExpensePoolStack_ItemClick, "Провести");
+            bCSExpenseUnPoolStack = CreateButton(bCSExpenseUnPoolStack_ItemClick, "Отменить проведение");
+            bCSExpenseAttachDt = CreateButton(bCSExpenseAttachDt_ItemClick, "Прикрепить ДТ");
+            bSplitDocument = CreateButton(bSplitDocument_ItemClick, "Разделить документ");
+            bSyncMnrProductComplianceCatalog = CreateButton(bSyncMnrProductComplianceCatalog_ItemClick, "Соответствие МНР");
+            bCopyRef1C82 = CreateButton(BCopyRef1C82_ItemClick, "Ссылка для 1С 8.2");
+            bCopyRef1C83 = CreateButton(BCopyRef1C83_ItemClick, "Ссылка для 1С 8.3");
+            b1CInstr = CreateButton(B1CInstr_ItemClick, "Инструкция для 1С");
+            b1C = CreateSubItem("1С", bCopyRef1C82, bCopyRef1C83, b1CInstr);
+            bCalcInvoiceCostFromCustomsCost = CreateButton(bCalcInvoiceCostFromCustomsCost_ItemClick, "Фактурная из таможенной");
+            bVersions = CreateButton(bVersions_ItemClick, "Версии");
 
-            bVskladVersions = CreateButton(bVskladVersions_ItemClick);
-            bVskladInvoiceCostDT = CreateButton(bVskladInvoiceCostDT_ItemClick);
-            bVskladInvoiceCostSpec = CreateButton(bVskladInvoiceCostSpec_ItemClick);
-            bVskladCalc = CreateButton(bVskladCalc_ItemClick);
-            bVskladStatusDocument = CreateButton(bVskladStatusDocument_ItemClick);
-            bVskladExpand = CreateButton(bVskladExpand_ItemClick);
-            bVskladFind = CreateButton(bVskladFind_ItemClick);
-            bVskladReplace = CreateButton(bVskladReplace_ItemClick);
-            bVskladReplaceLat = CreateButton(bVskladReplaceLat_ItemClick);
-            bVskladMerge = CreateButton(bVskladMerge_ItemClick);
-            bVskladFilter = CreateCheck(bVskladFilter_CheckedChanged);
-            bVskladMergeInvoice = CreateButton(bVskladMergeInvoice_ItemClick);
-            bApplyQuantityKG = CreateButton(bApplyQuantityKG_ItemClick);
-            bVskladUnitDT = CreateButton(bVskladUnitDT_ItemClick);
-            bVskladAddAdditionalExpenses = CreateButton(bVskladAddAdditionalExpenses_ItemClick);
-            bVskladKDT = CreateButton(bVskladKDT_ItemClick);
-            bCreateReport1 = CreateButton(bCreateReport1_ItemClick);
-            bStructureReport = CreateButton(bStructureReport_ItemClick);
-            bCustomsDeclarationReport = CreateButton(bCustomsDeclarationReport_ItemClick);
-            subItemReportForDocument = CreateSubItem();
-            subItemReportForDB = CreateSubItem();
-            bVskladReport = CreateSubItem();
+            bVskladVersions = CreateButton(bVskladVersions_ItemClick, "Версии");
+            bVskladInvoiceCostDT = CreateButton(bVskladInvoiceCostDT_ItemClick, "Фактурная стоимость по ДТ");
+            bVskladInvoiceCostSpec = CreateButton(bVskladInvoiceCostSpec_ItemClick, "Фактурная стоимость по спецификации");
+            bVskladCalc = CreateButton(bVskladCalc_ItemClick, "Пересчитать");
+            bVskladStatusDocument = CreateButton(bVskladStatusDocument_ItemClick, "Статус документа");
+            bVskladExpand = CreateButton(bVskladExpand_ItemClick, "Развернуть дерево");
+            bVskladFind = CreateButton(bVskladFind_ItemClick, "Найти");
+            bVskladReplace = CreateButton(bVskladReplace_ItemClick, "Заменить");
+            bVskladReplaceLat = CreateButton(bVskladReplaceLat_ItemClick, "Заменить латиницу");
+            bVskladMerge = CreateButton(bVskladMerge_ItemClick, "Объединить строки");
+            bVskladFilter = CreateCheck(bVskladFilter_CheckedChanged, "Фильтр по строкам");
+            bVskladMergeInvoice = CreateButton(bVskladMergeInvoice_ItemClick, "Загрузка Invoice");
+            bApplyQuantityKG = CreateButton(bApplyQuantityKG_ItemClick, "Применить кол-во в кг");
+            bVskladUnitDT = CreateButton(bVskladUnitDT_ItemClick, "Применить методические указания");
+            bVskladAddAdditionalExpenses = CreateButton(bVskladAddAdditionalExpenses_ItemClick, "Добавить доп. расходы");
+            bVskladKDT = CreateButton(bVskladKDT_ItemClick, "Объединить с КДТ");
+            bCreateReport1 = CreateButton(bCreateReport1_ItemClick, "Расчет");
+            bStructureReport = CreateButton(bStructureReport_ItemClick, "Выгрузить структуру");
+            bCustomsDeclarationReport = CreateButton(bCustomsDeclarationReport_ItemClick, "Выгрузить товары");
+            subItemReportForDocument = CreateSubItem("По документу", bCreateReport1, bStructureReport);
+            subItemReportForDB = CreateSubItem("По базе", bCustomsDeclarationReport);
+            bVskladReport = CreateSubItem("Отчеты", subItemReportForDocument, subItemReportForDB);
 
             statusKey = CreateStatic();
             statusUser = CreateStatic();
@@ -331,11 +337,57 @@ namespace DALRETRO
             vskladStatusProgress = CreateStatic();
             vskladStatusConnectionState = CreateStatic();
 
+            // VRibbon.21's IStyleConnector.Connect wires these from markup the ribbon does not
+            // have, so they are built here and their handlers subscribed in the same way.
+            var licenseText = new TextBlock { VerticalAlignment = VerticalAlignment.Center };
+            licenseText.Loaded += textLicenseInfo_Loaded;
+            var hasp = new Image { Width = 16, Height = 16, Source = new BitmapImage(new Uri("pack://application:,,,/DALRETRO;component/Images/key_16x16.png")) };
+            hasp.Loaded += imgHasp_Loaded;
+            var computer = new Image { Width = 16, Height = 16 };
+            computer.Loaded += imgComputer_Loaded;
+            var license = new ToggleButton { Content = new StackPanel { Orientation = Orientation.Horizontal, Children = { hasp, computer, licenseText } } };
+            license.Loaded += buttonLicense_Loaded;
+            var licenseInfo = new VLicenseInfo();
+            licenseInfo.Loaded += VLicenseInfo_Loaded;
+            var licensePopup = new Popup
+            {
+                Child = new Grid { Name = "gridLicenseInfo", Background = SystemColors.WindowBrush, Children = { licenseInfo } },
+                PlacementTarget = license,
+                StaysOpen = true
+            };
+            licensePopup.SetBinding(Popup.IsOpenProperty, new System.Windows.Data.Binding(nameof(ToggleButton.IsChecked)) { Source = license });
+            licensePopup.Loaded += Popup_Loaded;
+            licensePopup.Opened += Popup_Opened;
+            bLicense.Content = new StackPanel { Orientation = Orientation.Horizontal, Children = { license, licensePopup } };
+
+            // The placeholder's handler finds the alert dot by name to stop its blink; nothing
+            // starts that blink yet, so the dot stays collapsed. ShowCatSyncStatus shows the item.
+            var catSyncAlert = new Ellipse { Width = 8, Height = 8, Fill = Brushes.OrangeRed, Visibility = Visibility.Collapsed };
+            var catSyncPlaceholder = new TextBlock { Text = "Синхронизация каталога", Cursor = System.Windows.Input.Cursors.Hand };
+            catSyncPlaceholder.PreviewMouseLeftButtonDown += tbCatSyncStatusPlaceholder_PreviewMouseLeftButtonDown;
+            var catSyncPanel = new StackPanel { Orientation = Orientation.Horizontal, Children = { catSyncAlert, catSyncPlaceholder } };
+            NameScope.SetNameScope(catSyncPanel, new NameScope());
+            catSyncPanel.RegisterName("catSyncAlertEllipse", catSyncAlert);
+            statusCatSync.Content = catSyncPanel;
+            statusCatSync.IsVisible = false;
+
+            var warnings = CreateNavigator("Предупреждения: ", tbWarningsCount_Loaded, bMovePrevWarning_Click, bMoveNextWarning_Click);
+            var filterWarnings = new CheckBox { Content = "Фильтр", Margin = new Thickness(5, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center };
+            filterWarnings.Loaded += chkFilterWarnings_Loaded;
+            warnings.Children.Add(filterWarnings);
+            statusWarinings.Content = warnings;
+            vskladStatusCountErrors.Content = CreateNavigator("Ошибки: ", tbVskladErrors_Loaded, bVskladMovePrevError_Click, bVskladMoveNextError_Click);
+            vskladStatusCountWarnings.Content = CreateNavigator("Предупреждения: ", tbVskladWarnings_Loaded, bVskladMovePrevWarning_Click, bVskladMoveNextWarning_Click);
+            var vskladProgress = new DevExpress.Xpf.Editors.ProgressBarEdit { Width = 150, Height = 14, Visibility = Visibility.Hidden };
+            vskladProgress.Loaded += VksklaProgressBarEdit_Loaded;
+            vskladStatusProgress.Content = vskladProgress;
+
             dockPanel = new System.Windows.Controls.DockPanel();
             ribbon = new RibbonControl();
             ribbon.Loaded += ribbon_Loaded;
             System.Windows.Controls.DockPanel.SetDock(ribbon, System.Windows.Controls.Dock.Top);
             dockPanel.Children.Add(ribbon);
+            AddLinks(ribbon.PageHeaderItemLinks, bLicense, bAbout);
 
             bToolbarSaveSpecification = new BarItemLink();
             bToolbarSaveFormatDT = new BarItemLink();
@@ -354,41 +406,41 @@ namespace DALRETRO
             mainMenu.SelectedTabChanged += mainMenu_SelectedTabChanged;
             ribbon.ApplicationMenu = mainMenu;
 
-            biSaveSpec = CreateBackstageButton(bSaveSpec_Click);
-            biSaveFormatDT = CreateBackstageButton(biSaveFormatDT_Click);
-            biSaveGoodsTS = CreateBackstageButton(biSaveGoodsTS_Click);
-            biSaveNomenclature = CreateBackstageButton(biSaveNomenclature_Click);
-            biSaveExpressDT = CreateBackstageButton(biSaveExpressDT_Click);
-            biSavePurchaseInvoice = CreateBackstageButton(biSavePurchaseInvoice_Click);
-            biSavePurchaseInvoicePT = CreateBackstageButton(biSavePurchaseInvoicePT_Click);
-            biSaveExpenseInvoice = CreateBackstageButton(biSaveExpenseInvoice_Click);
-            biSaveFSReceipt = CreateBackstageButton(biSaveFSReceipt_Click);
-            biSaveFSExpense = CreateBackstageButton(biSaveFSExpense_Click);
-            biSaveCSReceipt = CreateBackstageButton(biSaveCSReceipt_Click);
-            biSaveVskladGTD = CreateBackstageButton(biSaveVskladGTD_Click);
-            biSaveFile = CreateBackstageButton(biSaveFile_Click);
-            biDeleteSpec = CreateBackstageButton(biDeleteSpec_Click);
-            biDeleteFormatDT = CreateBackstageButton(biDeleteFormatDT_Click);
-            biDeleteGoodsTS = CreateBackstageButton(biDeleteGoodsTS_Click);
-            biDeleteNomenclature = CreateBackstageButton(biDeleteNomenclature_Click);
-            biDeleteExpressDT = CreateBackstageButton(biDeleteExpressDT_Click);
-            biDeletePurchaseInvoice = CreateBackstageButton(biDeletePurchaseInvoice_Click);
-            biDeletePurchaseInvoicePT = CreateBackstageButton(biDeletePurchaseInvoicePT_Click);
-            biDeleteExpenseInvoice = CreateBackstageButton(biDeleteExpenseInvoice_Click);
-            biDeleteFSReceipt = CreateBackstageButton(biDeleteFSReceipt_Click);
-            biDeleteFSExpense = CreateBackstageButton(biDeleteFSExpense_Click);
-            biDeleteCSReceipt = CreateBackstageButton(biDeleteCSReceipt_Click);
-            biDeleteVskladGTD = CreateBackstageButton(biDeleteVskladGTD_Click);
-            biClose = CreateBackstageButton(biClose_Click);
+            biSaveSpec = CreateBackstageButton(bSaveSpec_Click, "Сохранить");
+            biSaveFormatDT = CreateBackstageButton(biSaveFormatDT_Click, "Сохранить");
+            biSaveGoodsTS = CreateBackstageButton(biSaveGoodsTS_Click, "Сохранить");
+            biSaveNomenclature = CreateBackstageButton(biSaveNomenclature_Click, "Сохранить");
+            biSaveExpressDT = CreateBackstageButton(biSaveExpressDT_Click, "Сохранить");
+            biSavePurchaseInvoice = CreateBackstageButton(biSavePurchaseInvoice_Click, "Сохранить");
+            biSavePurchaseInvoicePT = CreateBackstageButton(biSavePurchaseInvoicePT_Click, "Сохранить");
+            biSaveExpenseInvoice = CreateBackstageButton(biSaveExpenseInvoice_Click, "Сохранить");
+            biSaveFSReceipt = CreateBackstageButton(biSaveFSReceipt_Click, "Сохранить");
+            biSaveFSExpense = CreateBackstageButton(biSaveFSExpense_Click, "Сохранить");
+            biSaveCSReceipt = CreateBackstageButton(biSaveCSReceipt_Click, "Сохранить");
+            biSaveVskladGTD = CreateBackstageButton(biSaveVskladGTD_Click, "Сохранить");
+            biSaveFile = CreateBackstageButton(biSaveFile_Click, "Сохранить в файл");
+            biDeleteSpec = CreateBackstageButton(biDeleteSpec_Click, "Удалить");
+            biDeleteFormatDT = CreateBackstageButton(biDeleteFormatDT_Click, "Удалить");
+            biDeleteGoodsTS = CreateBackstageButton(biDeleteGoodsTS_Click, "Удалить");
+            biDeleteNomenclature = CreateBackstageButton(biDeleteNomenclature_Click, "Удалить");
+            biDeleteExpressDT = CreateBackstageButton(biDeleteExpressDT_Click, "Удалить");
+            biDeletePurchaseInvoice = CreateBackstageButton(biDeletePurchaseInvoice_Click, "Удалить");
+            biDeletePurchaseInvoicePT = CreateBackstageButton(biDeletePurchaseInvoicePT_Click, "Удалить");
+            biDeleteExpenseInvoice = CreateBackstageButton(biDeleteExpenseInvoice_Click, "Удалить");
+            biDeleteFSReceipt = CreateBackstageButton(biDeleteFSReceipt_Click, "Удалить");
+            biDeleteFSExpense = CreateBackstageButton(biDeleteFSExpense_Click, "Удалить");
+            biDeleteCSReceipt = CreateBackstageButton(biDeleteCSReceipt_Click, "Удалить");
+            biDeleteVskladGTD = CreateBackstageButton(biDeleteVskladGTD_Click, "Удалить");
+            biClose = CreateBackstageButton(biClose_Click, "Закрыть");
 
             vPropertyDocument = new VPropertyDocument();
-            menuTabItemProperty = CreateBackstageTab(vPropertyDocument);
+            menuTabItemProperty = CreateBackstageTab(vPropertyDocument, "Свойства");
 
             backstageSeparator = new BackstageSeparatorItem();
             mainMenu.Items.Add(backstageSeparator);
 
-            bDocumentsManager = CreateBackstageButton(bDocumentsManager_Click);
-            biOpenFile = CreateBackstageButton(biOpenFile_Click);
+            bDocumentsManager = CreateBackstageButton(bDocumentsManager_Click, "Менеджер документов");
+            biOpenFile = CreateBackstageButton(biOpenFile_Click, "Открыть файл");
 
             vCreate = new VCreate();
             vCreate.ButtonCreateDTClick += vCreate_ButtonCreateDTClick_1;
@@ -417,58 +469,156 @@ namespace DALRETRO
             vCreate.ButtonCSExpenseFromDTClick += vCreate_ButtonCSExpenseFromDTClick;
             vCreate.ButtonCSReportsClick += vCreate_ButtonCSReportsClick;
             vCreate.ButtonNomenclatureBookClick += vCreate_ButtonNomenclatureBookClick;
-            menuTabItemCreate = CreateBackstageTab(vCreate);
+            menuTabItemCreate = CreateBackstageTab(vCreate, "Создать");
             vDictionaries = new VDictionaries();
-            menuTabItemDictionaries = CreateBackstageTab(vDictionaries);
+            menuTabItemDictionaries = CreateBackstageTab(vDictionaries, "Справочники");
             vConfiguration = new VConfiguration();
-            menuTabItemConfiguration = CreateBackstageTab(vConfiguration);
+            menuTabItemConfiguration = CreateBackstageTab(vConfiguration, "Настройки");
             vUpdates = new VUpdates();
-            menuTabItemUpdates = CreateBackstageTab(vUpdates);
-            menuTabItemInstructions = CreateBackstageTab(null);
+            menuTabItemUpdates = CreateBackstageTab(vUpdates, "Обновления");
+            menuTabItemInstructions = CreateBackstageTab(null, "Инструкции");
 
             var category = new RibbonDefaultPageCategory();
             ribbon.Categories.Add(category);
 
-            pageSpecificationDocument = CreatePage(category);
-            pageFormatDTDocument = CreatePage(category);
-            pgFormatDTProducts = CreatePageGroup(pageFormatDTDocument);
-            pgFormatDTFind = CreatePageGroup(pageFormatDTDocument);
-            pgFormatDTCommon = CreatePageGroup(pageFormatDTDocument);
-            pgFormatDTReferences = CreatePageGroup(pageFormatDTDocument);
-            pageMarkingDocument = CreatePage(category);
-            pgFormatDTMarking = CreatePageGroup(pageMarkingDocument);
-            pageContainersDocument = CreatePage(category);
-            pgFormatDTContainers = CreatePageGroup(pageContainersDocument);
-            pageGoodsTSDocument = CreatePage(category);
-            pageNomenclatureDocument = CreatePage(category);
-            pageExpressDTDocument = CreatePage(category);
-            pagePurchaseInvoiceDocument = CreatePage(category);
-            pagePurchaseInvoicePTDocument = CreatePage(category);
-            pageExpenseInvoiceDocument = CreatePage(category);
-            pageFSReceiptDocument = CreatePage(category);
-            pageGroupProductsFSReceipt = CreatePageGroup(pageFSReceiptDocument);
-            pageFSExpenseDocument = CreatePage(category);
-            pageCSReceiptDocument = CreatePage(category);
-            pageNomenclatureService = CreatePage(category);
-            pageNomenclatureReports = CreatePage(category);
-            pageExpressDTReports = CreatePage(category);
-            pageGoodsTSService = CreatePage(category);
-            pageFormatDTService = CreatePage(category);
-            pageSpecificationService = CreatePage(category);
-            pageSpecificationReports = CreatePage(category);
-            pageFormatDTReports = CreatePage(category);
-            pageGoodsTSReports = CreatePage(category);
-            pagePurchaseInvoiceReports = CreatePage(category);
-            pagePurchaseInvoicePTReports = CreatePage(category);
-            pageExpenseInvoiceReports = CreatePage(category);
-            pageFSReceiptReports = CreatePage(category);
-            pageCSReceiptReports = CreatePage(category);
-            pageFSExpenseReports = CreatePage(category);
-            pageVskladMain = CreatePage(category);
-            pageVskladService = CreatePage(category);
-            pageVskladReports = CreatePage(category);
+            pageSpecificationDocument = CreatePage(category, "Документ");
+            CreatePageGroup(pageSpecificationDocument, "Товары", bAddSpecificationProduct, bDeleteSpecificationProduct,
+                bCopyProducts, bCutProducts, bPasteProducts);
+            CreatePageGroup(pageSpecificationDocument, "Документ", bSaveSpecification, bSaveSpecificationFile,
+                bDeleteSpecification, bImport, bFormatDT);
+            pageFormatDTDocument = CreatePage(category, "Документ");
+            pgFormatDTProducts = CreatePageGroup(pageFormatDTDocument, "Товары", bAddFormatDTProduct, bDeleteFormatDTProduct,
+                bCopyProducts, bCutProducts, bPasteProducts);
+            pgFormatDTFind = CreatePageGroup(pageFormatDTDocument, "Поиск", bFind, bFindAndReplace, bShowFilterRow);
+            pgFormatDTCommon = CreatePageGroup(pageFormatDTDocument, "Документ", bSaveFormatDT, bSaveFormatDTFile,
+                bDeleteFormatDT, bImport);
+            pgFormatDTReferences = CreatePageGroup(pageFormatDTDocument, "Справочники", bSyncProductCatalog, bProductInfo,
+                bNomenclature, bProductDocuments, bDopTrebov);
+            CreatePageGroup(pageFormatDTDocument, "Декларация", bFLK, bExecDT, bExportSe1, bExecStatementDT,
+                bAddAddExpenses, bPayments);
+            CreatePageGroup(pageFormatDTDocument, "Расход", bCSExpenseLoadData, bCSExpenseRecalc, bCSExpensePoolStack,
+                bCSExpenseUnPoolStack, bCSExpenseAttachDt, bReserveExpense, bUnreserveExpense, bPickUpDT,
+                bSplitDocument, bSyncMnrProductComplianceCatalog);
+            pageMarkingDocument = CreatePage(category, "Маркировка");
+            pgFormatDTMarking = CreatePageGroup(pageMarkingDocument, "Маркировка", bSyncMarking);
+            pageContainersDocument = CreatePage(category, "Контейнеры");
+            pgFormatDTContainers = CreatePageGroup(pageContainersDocument, "Контейнеры", bRefreshContainers);
+            pageGoodsTSDocument = CreatePage(category, "Документ");
+            CreatePageGroup(pageGoodsTSDocument, "Товары", bAddGoodsTSProduct, bDeleteGoodsTSProduct,
+                bCopyProducts, bCutProducts, bPasteProducts);
+            CreatePageGroup(pageGoodsTSDocument, "Поиск", bFind, bFindAndReplace, bShowFilterRow);
+            CreatePageGroup(pageGoodsTSDocument, "Документ", bSaveGoodsTS, bSaveGoodsTSFile, bDeleteGoodsTS, bImport, bVersions);
+            CreatePageGroup(pageGoodsTSDocument, "Расчет", bFLK, bExecCostCalc, bExportSbuh, b1C);
+            pageNomenclatureDocument = CreatePage(category, "Документ");
+            CreatePageGroup(pageNomenclatureDocument, "Товары", bAddNomenclatureProduct, bDeleteNomenclatureProduct,
+                bCopyProducts, bCutProducts, bPasteProducts);
+            CreatePageGroup(pageNomenclatureDocument, "Поиск", bFind, bFindAndReplace, bShowFilterRow);
+            CreatePageGroup(pageNomenclatureDocument, "Документ", bSaveNomenclature, bSaveNomenclatureFile,
+                bDeleteNomenclature, bImport, bFLK);
+            pageExpressDTDocument = CreatePage(category, "Документ");
+            CreatePageGroup(pageExpressDTDocument, "Товары", bAddExpressDTProduct, bDeleteExpressDTProduct,
+                bCopyProducts, bCutProducts, bPasteProducts);
+            CreatePageGroup(pageExpressDTDocument, "Поиск", bFind, bFindAndReplace, bShowFilterRow);
+            CreatePageGroup(pageExpressDTDocument, "Документ", bSaveExpressDT, bSaveExpressDTFile, bDeleteExpressDT, bImport);
+            CreatePageGroup(pageExpressDTDocument, "Декларация", bFLK, bExecExpressDT, bExportSe1, bSyncProductCatalog,
+                bProductDocuments, bCalcTariffRateAttribute, bPDR);
+            pagePurchaseInvoiceDocument = CreatePage(category, "Документ");
+            CreatePageGroup(pagePurchaseInvoiceDocument, "Товары", bAddPurchaseInvoiceProduct, bDeletePurchaseInvoiceProduct,
+                bCopyProducts, bCutProducts, bPasteProducts, bCopyName, bExpand);
+            CreatePageGroup(pagePurchaseInvoiceDocument, "Поиск", bFind, bFindAndReplace, bShowFilterRow);
+            CreatePageGroup(pagePurchaseInvoiceDocument, "Документ", bSavePurchaseInvoice, bSavePurchaseInvoiceFile,
+                bDeletePurchaseInvoice, bImport);
+            CreatePageGroup(pagePurchaseInvoiceDocument, "Приход", bCalc, bFillIdentifiers,
+                bPoolStackPurchaseInvoice, bUnPoolStackPurchaseInvoice);
+            pagePurchaseInvoicePTDocument = CreatePage(category, "Документ");
+            CreatePageGroup(pagePurchaseInvoicePTDocument, "Товары", bAddPurchaseInvoicePTProduct, bDeletePurchaseInvoicePTProduct,
+                bCopyProducts, bCutProducts, bPasteProducts);
+            CreatePageGroup(pagePurchaseInvoicePTDocument, "Поиск", bFind, bFindAndReplace, bShowFilterRow);
+            CreatePageGroup(pagePurchaseInvoicePTDocument, "Документ", bSavePurchaseInvoicePT, bSavePurchaseInvoicePTFile,
+                bDeletePurchaseInvoicePT, bImport);
+            CreatePageGroup(pagePurchaseInvoicePTDocument, "Приход", bFillIdentifiers,
+                bPoolStackPurchaseInvoicePT, bUnPoolStackPurchaseInvoicePT);
+            pageExpenseInvoiceDocument = CreatePage(category, "Документ");
+            CreatePageGroup(pageExpenseInvoiceDocument, "Товары", bAddExpenseInvoiceProduct, bDeleteExpenseInvoiceProduct,
+                bCopyProducts, bCutProducts, bPasteProducts);
+            CreatePageGroup(pageExpenseInvoiceDocument, "Поиск", bFind, bFindAndReplace, bShowFilterRow);
+            CreatePageGroup(pageExpenseInvoiceDocument, "Документ", bSaveExpenseInvoice, bSaveExpenseInvoiceFile,
+                bDeleteExpenseInvoice, bImport);
+            CreatePageGroup(pageExpenseInvoiceDocument, "Расход", bFLK, bPickUpDT, bDetailProduct, bCalcRemainQty,
+                bFillIdentifiers, bPoolStackExpenseInvoice, bUnPoolStackExpenseInvoice);
+            pageFSReceiptDocument = CreatePage(category, "Документ");
+            pageGroupProductsFSReceipt = CreatePageGroup(pageFSReceiptDocument, "Товары", bAddFSReceiptProduct,
+                bDeleteFSReceiptProduct, bCopyProducts, bCutProducts, bPasteProducts);
+            CreatePageGroup(pageFSReceiptDocument, "Поиск", bFind, bFindAndReplace, bShowFilterRow);
+            CreatePageGroup(pageFSReceiptDocument, "Документ", bSaveFSReceipt, bSavePFSReceipt, bDeleteFSReceipt, bImport);
+            CreatePageGroup(pageFSReceiptDocument, "Приход", bFLK, bFSExpand, bFSAllocate, bFSReceiptRecalc, bApplyQuantityKG,
+                bFillIdentifiers, bFillIdentifiersFSReceipt, bFromPtEnableFSReceipt, bFromPtDisableFSReceipt,
+                bPoolStackFSReceipt, bUnPoolStackFSReceipt);
+            pageFSExpenseDocument = CreatePage(category, "Документ");
+            CreatePageGroup(pageFSExpenseDocument, "Товары", bAddFSExpenseProduct, bDeleteFSExpenseProduct,
+                bCopyProducts, bCutProducts, bPasteProducts);
+            CreatePageGroup(pageFSExpenseDocument, "Поиск", bFind, bFindAndReplace, bShowFilterRow);
+            CreatePageGroup(pageFSExpenseDocument, "Документ", bSaveFSExpense, bSaveFSExpenseFile, bDeleteFSExpense, bImport);
+            CreatePageGroup(pageFSExpenseDocument, "Расход", bFLK, bRecalc, bLookupIdentifiersFSExpense, bFSMinusProductsDetails,
+                bReserveExpense, bUnreserveExpense, bWriteOffFromStore, bPoolStackFSExpense, bUnPoolStackFSExpense);
+            pageCSReceiptDocument = CreatePage(category, "Документ");
+            CreatePageGroup(pageCSReceiptDocument, "Товары", bCopyProducts, bCutProducts, bPasteProducts);
+            CreatePageGroup(pageCSReceiptDocument, "Поиск", bFind, bFindAndReplace, bShowFilterRow);
+            CreatePageGroup(pageCSReceiptDocument, "Документ", bSaveCSReceipt, bSaveCSReceiptFile, bDeleteCSReceipt, bImport);
+            CreatePageGroup(pageCSReceiptDocument, "Приход", bFLK, bCSAllocate, bPoolStackCSReceipt, bUnPoolStackCSReceipt);
+            pageNomenclatureService = CreatePage(category, "Сервис");
+            CreatePageGroup(pageNomenclatureService, "Вычисления", bCalculatedFields, bCalculatedSchemas, bCalculatedSaveSchema,
+                bCalculatedSaveSchemaFile, bCalculatedOpenSchemaFile);
+            CreatePageGroup(pageNomenclatureService, "Справочники", bSyncProductCatalog, bProductDocuments,
+                bCalcTariffRateAttribute, bNDSService, bPDR);
+            pageNomenclatureReports = CreatePage(category, "Отчеты");
+            CreatePageGroup(pageNomenclatureReports, "Отчеты", bReports, bExportExcel);
+            pageExpressDTReports = CreatePage(category, "Отчеты");
+            CreatePageGroup(pageExpressDTReports, "Отчеты", bReports, bExportExcel);
+            pageGoodsTSService = CreatePage(category, "Сервис");
+            CreatePageGroup(pageGoodsTSService, "Вычисления", bCalculatedFields, bCalculatedSchemas, bCalculatedSaveSchema,
+                bCalculatedSaveSchemaFile, bCalculatedOpenSchemaFile, bMergeColumns);
+            CreatePageGroup(pageGoodsTSService, "Справочники", bSyncProductCatalog, bNomenclature, bProductDocuments,
+                bCalcTariffRateAttribute, bNDSService, bPDR);
+            pageFormatDTService = CreatePage(category, "Сервис");
+            CreatePageGroup(pageFormatDTService, "Вычисления", bCalculatedFields, bCalculatedSchemas, bCalculatedSaveSchema,
+                bCalculatedSaveSchemaFile, bCalculatedOpenSchemaFile);
+            CreatePageGroup(pageFormatDTService, "Сервис", bMNR, bPDR, bNDSService);
+            pageSpecificationService = CreatePage(category, "Сервис");
+            CreatePageGroup(pageSpecificationService, "Сервис", bMNR, bPDR, bProductDocuments, bPayments);
+            pageSpecificationReports = CreatePage(category, "Отчеты");
+            CreatePageGroup(pageSpecificationReports, "Отчеты", bExportExcel);
+            pageFormatDTReports = CreatePage(category, "Отчеты");
+            CreatePageGroup(pageFormatDTReports, "Отчеты", bReports, bExportExcel, bProductRatesReport, bKedenExcelReportTransit);
+            pageGoodsTSReports = CreatePage(category, "Отчеты");
+            CreatePageGroup(pageGoodsTSReports, "Отчеты", bReports, bExportExcel);
+            pagePurchaseInvoiceReports = CreatePage(category, "Отчеты");
+            CreatePageGroup(pagePurchaseInvoiceReports, "Отчеты", bReports, bExportExcel);
+            pagePurchaseInvoicePTReports = CreatePage(category, "Отчеты");
+            CreatePageGroup(pagePurchaseInvoicePTReports, "Отчеты", bReports, bExportExcel);
+            pageExpenseInvoiceReports = CreatePage(category, "Отчеты");
+            CreatePageGroup(pageExpenseInvoiceReports, "Отчеты", bReports, bExportExcel, bReportQUALANOR);
+            pageFSReceiptReports = CreatePage(category, "Отчеты");
+            CreatePageGroup(pageFSReceiptReports, "Отчеты", bReports, bExportExcel);
+            pageCSReceiptReports = CreatePage(category, "Отчеты");
+            CreatePageGroup(pageCSReceiptReports, "Отчеты", bReports);
+            pageFSExpenseReports = CreatePage(category, "Отчеты");
+            CreatePageGroup(pageFSExpenseReports, "Отчеты", bReports, bExportExcel, bIdentificationStatement,
+                bIdentificationStatementFS, bIdentificationStatementNorlavanGroup, bInvestmentContractReport);
+            pageVskladMain = CreatePage(category, "Документ");
+            CreatePageGroup(pageVskladMain, "Поиск", bVskladFind, bVskladReplace, bVskladReplaceLat, bVskladFilter, bVskladExpand);
+            CreatePageGroup(pageVskladMain, "Документ", bSaveVskladGTD, bSaveVskladGTDFile, bVskladVersions);
+            CreatePageGroup(pageVskladMain, "Расчет", bVskladCalc, bVskladInvoiceCostDT, bVskladInvoiceCostSpec,
+                bCalcInvoiceCostFromCustomsCost, bVskladStatusDocument, bVskladUnitDT, bApplyQuantityKG,
+                bVskladAddAdditionalExpenses);
+            pageVskladService = CreatePage(category, "Сервис");
+            CreatePageGroup(pageVskladService, "Объединение", bVskladMerge, bVskladMergeInvoice, bVskladKDT);
+            pageVskladReports = CreatePage(category, "Отчеты");
+            CreatePageGroup(pageVskladReports, "Отчеты", bVskladReport);
 
             dalretroStatusBar = new RibbonStatusBarControl();
+            AddLinks(dalretroStatusBar.LeftItemLinks, statusKey, statusUser, statusServer, statusDB, statusCountProducts,
+                statusWarinings, statusCatSync, statusCloud, statusAction, statusProgress);
             System.Windows.Controls.DockPanel.SetDock(dalretroStatusBar, System.Windows.Controls.Dock.Bottom);
             dockPanel.Children.Add(dalretroStatusBar);
 
@@ -476,9 +626,13 @@ namespace DALRETRO
             System.Windows.Controls.DockPanel.SetDock(vskladStatusBar, System.Windows.Controls.Dock.Bottom);
             dockPanel.Children.Add(vskladStatusBar);
 
-            bVskladLinkCountDTProducts = new BarItemLink();
-            bVskladLinkCountErrors = new BarItemLink();
-            bVskladLinkCountWarnings = new BarItemLink();
+            // Tabs_OnSelectionChanged shows it in place of dalretroStatusBar for warehouse declarations.
+            vskladStatusBar.Visibility = Visibility.Collapsed;
+            bVskladLinkCountDTProducts = vskladStatusBar.LeftItemLinks.Add(vskladStatusCountDTProducts);
+            vskladStatusBar.LeftItemLinks.Add(vskladStatusCountSpecificationProducts);
+            bVskladLinkCountErrors = vskladStatusBar.LeftItemLinks.Add(vskladStatusCountErrors);
+            bVskladLinkCountWarnings = vskladStatusBar.LeftItemLinks.Add(vskladStatusCountWarnings);
+            AddLinks(vskladStatusBar.LeftItemLinks, vskladStatusProgress, vskladStatusConnectionState);
 
             tabs = new DXTabControl();
             tabs.SelectionChanged += Tabs_OnSelectionChanged;
@@ -496,12 +650,12 @@ namespace DALRETRO
         void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) { }
 
         /// <summary>
-        /// Registers the button with barManager. A null handler leaves the button with no click
-        /// action, as for bAbout and bNDSService.
+        /// Registers the button with barManager under its caption. A null handler leaves the
+        /// button with no click action, as for bAbout.
         /// </summary>
-        private BarButtonItem CreateButton(ItemClickEventHandler itemClick)
+        private BarButtonItem CreateButton(ItemClickEventHandler itemClick, string content)
         {
-            var item = new BarButtonItem();
+            var item = new BarButtonItem { Content = content };
             if (itemClick != null)
                 item.ItemClick += itemClick;
             barManager.Items.Add(item);
@@ -512,9 +666,9 @@ namespace DALRETRO
         /// Registers the check item with barManager. The handler runs on every CheckedChanged,
         /// whether the user or code changed the state.
         /// </summary>
-        private BarCheckItem CreateCheck(ItemClickEventHandler checkedChanged)
+        private BarCheckItem CreateCheck(ItemClickEventHandler checkedChanged, string content)
         {
-            var item = new BarCheckItem();
+            var item = new BarCheckItem { Content = content };
             item.CheckedChanged += checkedChanged;
             barManager.Items.Add(item);
             return item;
@@ -531,23 +685,54 @@ namespace DALRETRO
         }
 
         /// <summary>
-        /// A sub item for drop-down menus such as b1C and the report menus. It starts empty and
-        /// gets no click handler here.
+        /// A sub item for drop-down menus such as b1C and the report menus. Its menu links the
+        /// given items in order; it gets no click handler here.
         /// </summary>
-        private BarSubItem CreateSubItem()
+        private BarSubItem CreateSubItem(string content, params BarItem[] items)
         {
-            var item = new BarSubItem();
+            var item = new BarSubItem { Content = content };
+            AddLinks(item.ItemLinks, items);
             barManager.Items.Add(item);
             return item;
+        }
+
+        /// <summary>
+        /// Links the items in call order, which is their on-screen order: into a page group, a
+        /// sub item's menu, a status bar or the page header.
+        /// </summary>
+        private static void AddLinks(BarItemLinkCollection links, params BarItem[] items)
+        {
+            foreach (var item in items)
+                links.Add(item);
+        }
+
+        /// <summary>
+        /// A status bar counter: its caption, the count text block and the previous / next
+        /// buttons that move to the counted rows.
+        /// </summary>
+        private static StackPanel CreateNavigator(string caption, RoutedEventHandler countLoaded,
+            RoutedEventHandler prevClick, RoutedEventHandler nextClick)
+        {
+            var count = new TextBlock { VerticalAlignment = VerticalAlignment.Center };
+            count.Loaded += countLoaded;
+            var prev = new Button { Content = "<", Margin = new Thickness(5, 0, 0, 0) };
+            prev.Click += prevClick;
+            var next = new Button { Content = ">", Margin = new Thickness(2, 0, 0, 0) };
+            next.Click += nextClick;
+            return new StackPanel
+            {
+                Orientation = Orientation.Horizontal,
+                Children = { new TextBlock { Text = caption, VerticalAlignment = VerticalAlignment.Center }, count, prev, next }
+            };
         }
 
         /// <summary>
         /// Adds the button to the end of mainMenu.Items. The order of calls is the on-screen order
         /// of the backstage menu.
         /// </summary>
-        private BackstageButtonItem CreateBackstageButton(EventHandler click)
+        private BackstageButtonItem CreateBackstageButton(EventHandler click, string content)
         {
-            var item = new BackstageButtonItem();
+            var item = new BackstageButtonItem { Content = content };
             item.Click += click;
             mainMenu.Items.Add(item);
             return item;
@@ -557,9 +742,9 @@ namespace DALRETRO
         /// A null pane leaves ControlPane unset, as for menuTabItemInstructions. The tab is still
         /// added in call order, so it still counts toward tab indexes.
         /// </summary>
-        private BackstageTabItem CreateBackstageTab(object pane)
+        private BackstageTabItem CreateBackstageTab(object pane, string content)
         {
-            var item = new BackstageTabItem();
+            var item = new BackstageTabItem { Content = content };
             if (pane != null)
                 item.ControlPane = pane;
             mainMenu.Items.Add(item);
@@ -570,23 +755,34 @@ namespace DALRETRO
         /// Every page goes into the single RibbonDefaultPageCategory created in
         /// InitializeComponent.
         /// </summary>
-        private static RibbonPage CreatePage(RibbonPageCategoryBase category)
+        private static RibbonPage CreatePage(RibbonPageCategoryBase category, string caption)
         {
-            var page = new RibbonPage();
+            var page = new RibbonPage { Caption = caption };
             category.Pages.Add(page);
             return page;
         }
 
         /// <summary>
-        /// Groups appear on the page in the order this is called for that page.
+        /// Groups appear on the page in the order this is called for that page, each with links
+        /// to the given items.
         /// </summary>
-        private static RibbonPageGroup CreatePageGroup(RibbonPage page)
+        private static RibbonPageGroup CreatePageGroup(RibbonPage page, string caption, params BarItem[] items)
         {
-            var group = new RibbonPageGroup();
+            var group = new RibbonPageGroup { Caption = caption };
+            AddLinks(group.ItemLinks, items);
             page.Groups.Add(group);
             return group;
         }
         #endregion
+
+        /// <summary>
+        /// Opens the VAT rates dictionary, as the other dictionary buttons open theirs.
+        /// </summary>
+        private void bNDSService_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            var w = new Spr.NDSRatesWindow { Owner = Helpers.WindowHelper.GetWindow(this) };
+            w.ShowDialog();
+        }
 
 #if false // repeat: mainMenu_SelectedTabChanged stands in VRibbon.11.xaml.cs (the fuller copy)
         /// <summary>

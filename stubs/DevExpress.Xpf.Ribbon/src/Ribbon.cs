@@ -46,6 +46,7 @@ namespace DevExpress.Xpf.Ribbon
         public event EventHandler BackstageOpened;
         public event EventHandler BackstageClosed;
         public ObservableCollection<RibbonPageCategoryBase> Categories { get; } = new ObservableCollection<RibbonPageCategoryBase>();
+        public BarItemLinkCollection PageHeaderItemLinks { get; } = new BarItemLinkCollection();
     }
 
     [ContentProperty(nameof(Pages))]
@@ -84,6 +85,7 @@ namespace DevExpress.Xpf.Ribbon
 
         public object Caption { get => GetValue(CaptionProperty); set => SetValue(CaptionProperty, value); }
         public ObservableCollection<object> Items { get; } = new ObservableCollection<object>();
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
     }
 
     public class RibbonStatusBarControl : Control
