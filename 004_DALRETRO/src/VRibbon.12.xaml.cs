@@ -713,6 +713,7 @@ namespace DALRETRO
 		void bSavePurchaseInvoiceFile_ItemClick(object sender, ItemClickEventArgs e)
 		{
 			SaveFocusedElement();
+			biSaveFile_Click(null, null);
 		}
 
 		void bAddPurchaseInvoiceProduct_ItemClick(object sender, ItemClickEventArgs e)

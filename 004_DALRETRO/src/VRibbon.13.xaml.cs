@@ -132,6 +132,7 @@ namespace DALRETRO
         private void bSaveExpenseInvoiceFile_ItemClick(object sender, ItemClickEventArgs e)
         {
             SaveFocusedElement();
+            biSaveFile_Click(null, null);
         }
 
         private void bAddExpenseInvoiceProduct_ItemClick(object sender, ItemClickEventArgs e)
@@ -446,6 +447,7 @@ namespace DALRETRO
         }
         private void bSavePurchaseInvoicePTFile_ItemClick(object sender, ItemClickEventArgs e) {
             SaveFocusedElement();
+            biSaveFile_Click(null, null);
         }
 
         private void bAddPurchaseInvoicePTProduct_ItemClick(object sender, ItemClickEventArgs e) {

@@ -717,11 +717,12 @@ namespace DALRETRO
         }
 
         /// <summary>
-        /// Only commits the focused element; nothing is saved here.
+        /// Commits the focused element, then saves the document to a file.
         /// </summary>
         private void bSavePFSReceipt_ItemClick(object sender, ItemClickEventArgs e)
         {
             SaveFocusedElement();
+            biSaveFile_Click(null, null);
         }
 
         void bAddFSReceiptProduct_ItemClick(object sender, ItemClickEventArgs e)

@@ -489,7 +489,7 @@ namespace DALRETRO
 
         private void bSaveVskladGTDFile_ItemClick(object sender, ItemClickEventArgs e)
         {
-
+            biSaveFile_Click(null, null);
         }
         #endregion
 

@@ -163,6 +163,7 @@ namespace DALRETRO
         private void bSaveCSReceiptFile_ItemClick(object sender, DevExpress.Xpf.Bars.ItemClickEventArgs e)
         {
             this.SaveFocusedElement();
+            this.biSaveFile_Click(null, null);
         }
 
         private void bAddCSReceiptProduct_ItemClick(object sender, DevExpress.Xpf.Bars.ItemClickEventArgs e)

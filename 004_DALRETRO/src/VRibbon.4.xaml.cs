@@ -772,6 +772,7 @@ namespace DALRETRO
         private void bSaveFile_ItemClick_1(object sender, ItemClickEventArgs e)
         {
             SaveFocusedElement();
+            biSaveFile_Click(null, null);
         }
         #endregion
 
@@ -844,6 +845,7 @@ namespace DALRETRO
         private void bSaveFormatDTFile_ItemClick_1(object sender, ItemClickEventArgs e)
         {
             SaveFocusedElement();
+            biSaveFile_Click(null, null);
         }
 
         private void bSaveGoodsTSFile_ItemClick_1(object sender, ItemClickEventArgs e)
@@ -856,11 +858,13 @@ namespace DALRETRO
         private void bSaveNomenclatureFile_ItemClick(object sender, ItemClickEventArgs e)
         {
             SaveFocusedElement();
+            biSaveFile_Click(null, null);
         }
 
         private void bSaveExpressDTFile_ItemClick(object sender, ItemClickEventArgs e)
         {
             SaveFocusedElement();
+            biSaveFile_Click(null, null);
         }
     }
 }

@@ -246,6 +246,7 @@ namespace DALRETRO
         private void bSaveFSExpenseFile_ItemClick(object sender, ItemClickEventArgs e)
         {
             SaveFocusedElement();
+            biSaveFile_Click(null, null);
         }
 
         private void bAddFSExpenseProduct_ItemClick(object sender, ItemClickEventArgs e)
