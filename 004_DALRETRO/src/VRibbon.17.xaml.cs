@@ -564,7 +564,7 @@ namespace DALRETRO
                     // Turns on the expense-specific FLK rules for this document before the check
                     // runs.
                     formatDT.UseFLKCSExpense = true;
-                    if (!OpenFLK(formatDT, vFormatDTTabItem.ErrorsNavigator.WarningsCount, true, true, config2))
+                    if (!OpenFLK(formatDT, vFormatDTTabItem.ErrorsNavigator.WarningsCount, true, false, config2))
                     {
                         return;
                     }
