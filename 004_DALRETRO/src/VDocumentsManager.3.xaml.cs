@@ -465,6 +465,11 @@ namespace DALRETRO
             if (ButtonFSReceiptClick != null)
                 ButtonFSReceiptClick(this, new EventArgs());
         }
+        private void OnButtonMergeFSReceiptWithDtClick()
+        {
+            if (ButtonMergeFSReceiptWithDtClick != null)
+                ButtonMergeFSReceiptWithDtClick(this, new EventArgs());
+        }
 
         /// <summary>
         /// Raises ButtonCreateCopyFSReceipt77Click, the shared create and copy request for this
@@ -515,6 +520,11 @@ namespace DALRETRO
             if (ButtonFSExpenseClick != null)
                 ButtonFSExpenseClick(this, new EventArgs());
         }
+        private void OnButtonMergeFSExpenseWithDtClick()
+        {
+            if (ButtonMergeFSExpenseWithDtClick != null)
+                ButtonMergeFSExpenseWithDtClick(this, new EventArgs());
+        }
 
         /// <summary>
         /// Asks subscribers to reload the data. This control does not reload any grid itself here.
@@ -552,6 +562,11 @@ namespace DALRETRO
         {
             if (ButtonUnpoolCSReceiptClick != null)
                 ButtonUnpoolCSReceiptClick(this, new EventArgs());
+        }
+        private void OnButtonMergeCSReceiptWithDtClick()
+        {
+            if (ButtonMergeCSReceiptWithDtClick != null)
+                ButtonMergeCSReceiptWithDtClick(this, new EventArgs());
         }
 
         private void OnButtonOpenCSExpenseClick()

@@ -815,5 +815,334 @@ namespace DALRETRO
         {
             this.bPurchaseInvoicePTRefresh_Click(null, null);
         }
+
+        private void bFSReceiptCreateCopy_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonCreateFSReceiptClick();
+        }
+
+        private void bFSReceiptOpen_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonOpenFSReceiptClick();
+        }
+
+        private void bFSReceiptDelete_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonDeleteFSReceiptClick();
+        }
+
+        private void bFSReceiptMergeWithDt_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonMergeFSReceiptWithDtClick();
+        }
+
+        private void gridFSReceipt_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var hitInfo = this.viewFSReceipt.CalcHitInfo((DependencyObject)e.OriginalSource);
+            if (hitInfo != null && hitInfo.HitTest != TableViewHitTest.HeaderPanel && hitInfo.HitTest != TableViewHitTest.Header &&
+                this.gridFSReceipt.GetRow(hitInfo.RowHandle) != null)
+                this.bFSReceiptOpen_Click(null, null);
+        }
+
+        private void gridFSReceipt_FilterChanged(object sender, RoutedEventArgs e)
+        {
+            this.UpdateCountFSReceipt();
+        }
+
+        private void viewFSReceipt_FocusedRowChanged(object sender, FocusedRowChangedEventArgs e)
+        {
+            RefreshFSReceiptButtons();
+        }
+
+        private void menuItemFSReceiptCopy_Click(object sender, RoutedEventArgs e)
+        {
+            this.bFSReceiptCreateCopy_Click(null, null);
+        }
+
+        private void menuItemFSReceiptOpen_Click(object sender, RoutedEventArgs e)
+        {
+            this.bFSReceiptOpen_Click(null, null);
+        }
+
+        private void menuItemFSReceiptDelete_Click(object sender, RoutedEventArgs e)
+        {
+            this.bFSReceiptDelete_Click(null, null);
+        }
+
+        private void bFSReceipt77CreateCopy_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonCreateFSReceipt77Click();
+        }
+
+        private void bFSReceipt77Open_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonOpenFSReceipt77Click();
+        }
+
+        private void bFSReceipt77Delete_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonDeleteFSReceipt77Click();
+        }
+
+        private void gridFSReceipt77_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var hitInfo = this.viewFSReceipt77.CalcHitInfo((DependencyObject)e.OriginalSource);
+            if (hitInfo != null && hitInfo.HitTest != TableViewHitTest.HeaderPanel && hitInfo.HitTest != TableViewHitTest.Header &&
+                this.gridFSReceipt77.GetRow(hitInfo.RowHandle) != null)
+                this.bFSReceipt77Open_Click(null, null);
+        }
+
+        private void gridFSReceipt77_FilterChanged(object sender, RoutedEventArgs e)
+        {
+            this.UpdateCountFSReceipt77();
+        }
+
+        private void viewFSReceipt77_FocusedRowChanged(object sender, FocusedRowChangedEventArgs e)
+        {
+            RefreshFSReceipt77Buttons();
+        }
+
+        private void menuItemFSReceipt77Copy_Click(object sender, RoutedEventArgs e)
+        {
+            this.bFSReceipt77CreateCopy_Click(null, null);
+        }
+
+        private void menuItemFSReceipt77Open_Click(object sender, RoutedEventArgs e)
+        {
+            this.bFSReceipt77Open_Click(null, null);
+        }
+
+        private void menuItemFSReceipt77Delete_Click(object sender, RoutedEventArgs e)
+        {
+            this.bFSReceipt77Delete_Click(null, null);
+        }
+
+        private void bFSExpenseCreateCopy_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonCreateFSExpenseClick();
+        }
+
+        private void bFSExpenseOpen_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonOpenFSExpenseClick();
+        }
+
+        private void bFSExpenseDelete_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonDeleteFSExpenseClick();
+        }
+
+        private void bFSExpenseMergeWithDt_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonMergeFSExpenseWithDtClick();
+        }
+
+        private void gridFSExpense_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var hitInfo = this.viewFSExpense.CalcHitInfo((DependencyObject)e.OriginalSource);
+            if (hitInfo != null && hitInfo.HitTest != TableViewHitTest.HeaderPanel && hitInfo.HitTest != TableViewHitTest.Header &&
+                this.gridFSExpense.GetRow(hitInfo.RowHandle) != null)
+                this.bFSExpenseOpen_Click(null, null);
+        }
+
+        private void gridFSExpense_FilterChanged(object sender, RoutedEventArgs e)
+        {
+            this.UpdateCountFSExpense();
+        }
+
+        private void viewFSExpense_FocusedRowChanged(object sender, FocusedRowChangedEventArgs e)
+        {
+            RefreshFSExpenseButtons();
+        }
+
+        private void menuItemFSExpenseCopy_Click(object sender, RoutedEventArgs e)
+        {
+            this.bFSExpenseCreateCopy_Click(null, null);
+        }
+
+        private void menuItemFSExpenseOpen_Click(object sender, RoutedEventArgs e)
+        {
+            this.bFSExpenseOpen_Click(null, null);
+        }
+
+        private void menuItemFSExpenseDelete_Click(object sender, RoutedEventArgs e)
+        {
+            this.bFSExpenseDelete_Click(null, null);
+        }
+
+        private void bCSReceiptCreateCopy_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonCreateCSReceiptClick();
+        }
+
+        private void bCSReceiptOpen_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonOpenCSReceiptClick();
+        }
+
+        private void bCSReceiptDelete_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonDeleteCSReceiptClick();
+        }
+
+        private void bCSReceiptMergeWithDt_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonMergeCSReceiptWithDtClick();
+        }
+
+        private void gridCSReceipt_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var hitInfo = this.viewCSReceipt.CalcHitInfo((DependencyObject)e.OriginalSource);
+            if (hitInfo != null && hitInfo.HitTest != TableViewHitTest.HeaderPanel && hitInfo.HitTest != TableViewHitTest.Header &&
+                this.gridCSReceipt.GetRow(hitInfo.RowHandle) != null)
+                this.bCSReceiptOpen_Click(null, null);
+        }
+
+        private void gridCSReceipt_FilterChanged(object sender, RoutedEventArgs e)
+        {
+            this.UpdateCountCSReceipt();
+        }
+
+        private void viewCSReceipt_FocusedRowChanged(object sender, FocusedRowChangedEventArgs e)
+        {
+            RefreshCSReceiptButtons();
+        }
+
+        private void menuItemCSReceiptCopy_Click(object sender, RoutedEventArgs e)
+        {
+            this.bCSReceiptCreateCopy_Click(null, null);
+        }
+
+        private void menuItemCSReceiptOpen_Click(object sender, RoutedEventArgs e)
+        {
+            this.bCSReceiptOpen_Click(null, null);
+        }
+
+        private void menuItemCSReceiptDelete_Click(object sender, RoutedEventArgs e)
+        {
+            this.bCSReceiptDelete_Click(null, null);
+        }
+
+        private void bCSReceiptUnpol_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonUnpoolCSReceiptClick();
+        }
+
+        private void menuItemCSReceiptUnppol_Click(object sender, RoutedEventArgs e)
+        {
+            this.bCSReceiptUnpol_Click(null, null);
+        }
+
+        private void bCSExpenseCreateCopy_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonCreateCSExpenseClick();
+        }
+
+        private void bCSExpenseOpen_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonOpenCSExpenseClick();
+        }
+
+        private void bCSExpenseDelete_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonDeleteCSExpenseClick();
+        }
+
+        private void gridCSExpense_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var hitInfo = this.viewCSExpense.CalcHitInfo((DependencyObject)e.OriginalSource);
+            if (hitInfo != null && hitInfo.HitTest != TableViewHitTest.HeaderPanel && hitInfo.HitTest != TableViewHitTest.Header &&
+                this.gridCSExpense.GetRow(hitInfo.RowHandle) != null)
+                this.bCSExpenseOpen_Click(null, null);
+        }
+
+        private void gridCSExpense_FilterChanged(object sender, RoutedEventArgs e)
+        {
+            this.UpdateCountCSExpense();
+        }
+
+        private void viewCSExpense_FocusedRowChanged(object sender, FocusedRowChangedEventArgs e)
+        {
+            RefreshCSExpenseButtons();
+        }
+
+        private void menuItemCSExpenseCopy_Click(object sender, RoutedEventArgs e)
+        {
+            this.bCSExpenseCreateCopy_Click(null, null);
+        }
+
+        private void menuItemCSExpenseOpen_Click(object sender, RoutedEventArgs e)
+        {
+            this.bCSExpenseOpen_Click(null, null);
+        }
+
+        private void menuItemCSExpenseDelete_Click(object sender, RoutedEventArgs e)
+        {
+            this.bCSExpenseDelete_Click(null, null);
+        }
+
+        private void bCSExpenseUnpol_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonUnpoolCSExpenseClick();
+        }
+
+        private void menuItemCSExpenseUnpool_Click(object sender, RoutedEventArgs e)
+        {
+            this.bCSExpenseUnpol_Click(null, null);
+        }
+
+        private void bVskladGTDCreateCopy_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonCreateCopyVskladGTDClick();
+        }
+
+        private void bVskladGTDOpen_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonOpenVskladGTDClick();
+        }
+
+        private void bVskladGTDDelete_Click(object sender, RoutedEventArgs e)
+        {
+            OnButtonDeleteVskladGTDClick();
+        }
+
+        private void bVskladGTDRefresh_Click(object sender, RoutedEventArgs e)
+        {
+            // The ready declarations are not part of the shared refresh; they reload themselves.
+            RefreshVskladGTDBackground();
+        }
+
+        private void gridVskladGTD_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var hitInfo = this.viewVskladGTD.CalcHitInfo((DependencyObject)e.OriginalSource);
+            if (hitInfo != null && hitInfo.HitTest != TableViewHitTest.HeaderPanel && hitInfo.HitTest != TableViewHitTest.Header &&
+                this.viewVskladGTD.Grid.GetRow(hitInfo.RowHandle) != null)
+                this.bVskladGTDOpen_Click(null, null);
+        }
+
+        private void viewVskladGTD_FocusedRowChanged(object sender, FocusedRowChangedEventArgs e)
+        {
+            RefreshVskladGTDButtons();
+        }
+
+        private void menuItemVskladGTDCopy_Click(object sender, RoutedEventArgs e)
+        {
+            this.bVskladGTDCreateCopy_Click(null, null);
+        }
+
+        private void menuItemVskladGTDOpen_Click(object sender, RoutedEventArgs e)
+        {
+            this.bVskladGTDOpen_Click(null, null);
+        }
+
+        private void menuItemVskladGTDDelete_Click(object sender, RoutedEventArgs e)
+        {
+            this.bVskladGTDDelete_Click(null, null);
+        }
+
+        private void menuItemVskladGTDRefresh_Click(object sender, RoutedEventArgs e)
+        {
+            this.bVskladGTDRefresh_Click(null, null);
+        }
     }
 }
