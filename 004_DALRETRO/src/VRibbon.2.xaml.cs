@@ -341,6 +341,12 @@ namespace DALRETRO
 
         private void RefreshDocumentsManager()
         {
+            var specificDocuments = new ObservableCollection<DocumentInfoView>();
+            Context
+                .AllSpecifications(doc => doc.DocHeader.IsDeleted == false)
+                .ToList()
+                .ForEach(i => specificDocuments.Add(new DocumentInfoView(i)));
+
             var formatDTDocuments = new ObservableCollection<DocumentInfoView>();
             // Types 9 and 12 are left out of the FormatDT list, and type 12 is listed separately
             // below as CS expense. The date range is inclusive at both ends. This filter must stay
@@ -419,8 +425,12 @@ namespace DALRETRO
                 .ToList()
                 .ForEach(i => csExpenseDocuments.Add(new DocumentInfoView(i)));
 
+            // All documents are the base specifications and the FormatDT list above.
+            var allDocuments = new ObservableCollection<DocumentInfoView>(specificDocuments.Concat(formatDTDocuments));
+
             // Each collection is built in full before it is assigned, so bound views get one
             // replacement instead of a change notification per item.
+            vDocumentsManager.SpecificDocuments = specificDocuments;
             vDocumentsManager.FormatDTDocuments = formatDTDocuments;
             vDocumentsManager.NomenclatureDocuments = goodsNomenclatures;
             vDocumentsManager.ExpressDTDocuments = goodsExpressDT;
@@ -432,6 +442,7 @@ namespace DALRETRO
             vDocumentsManager.FSExpenseDocuments = fsExpenseDocuments;
             vDocumentsManager.CSReceiptDocuments = csReceiptDocuments;
             vDocumentsManager.CSExpenseDocuments = csExpenseDocuments;
+            vDocumentsManager.AllDocuments = allDocuments;
         }
 
         /// <summary>
