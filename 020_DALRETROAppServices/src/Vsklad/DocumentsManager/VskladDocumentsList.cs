@@ -2,16 +2,26 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
+using DALRETRO.AppServices.Cloud;
+using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Internal;
 using DALRETRO.Domain.Models.Vsklad;
+using Sector.Cloud.Models;
+using Document = DALRETRO.Domain.Models.Vsklad.Document;
 
 namespace DALRETRO.AppServices.Vsklad.DocumentsManager
 {
     /// <summary>
-    /// The ready declarations stored in this database, for the documents manager list.
+    /// The ready declarations stored in this database, for the documents manager list; with the
+    /// cloud on, also those kept only in the cloud store.
     /// </summary>
     public static class VskladDocumentsList
     {
+        /// <summary>Status of a document in the cloud: in use.</summary>
+        private const int StatusActive = 0;
+
+        private const int SyncPortion = 100;
+
         /// <summary>
         /// Declarations whose registration date lies in the range, both ends included; a document
         /// without a registration date is listed only when the range is open at both ends.
@@ -19,17 +29,96 @@ namespace DALRETRO.AppServices.Vsklad.DocumentsManager
         public static List<DocInfo> GetDocInfos(DateTime start, DateTime stop)
         {
             bool open = start == DateTime.MinValue && stop == DateTime.MaxValue;
+            List<DocInfo> docInfos;
             using (var dbContext = new VskladDbContext())
             {
                 List<Document> documents = dbContext.Set<Document>()
                     .Include(d => d.Products)
                     .Where(d => open || (d.GtdRegistryNumber2 >= start && d.GtdRegistryNumber2 <= stop))
                     .ToList();
-                return documents
-                    .OrderByDescending(d => d.GtdRegistryNumber2)
+                docInfos = documents
                     .Select(DocInfo.FromDocument)
                     .ToList();
             }
+            if (Context.SessionManager?.UserSettingsManager?.VskladSettings?.SyncCloudEnabled == true)
+            {
+                docInfos = WithCloud(docInfos, start, stop);
+            }
+            return docInfos
+                .OrderByDescending(d => d.GtdRegistryNumber2)
+                .ToList();
+        }
+
+        /// <summary>
+        /// Sets the cloud status of the local rows and adds the documents in use that are only in
+        /// the cloud, in the same date range. A local document whose cloud header differs from its
+        /// own is not synchronised. When the cloud cannot be read, the local rows stay as they are.
+        /// </summary>
+        internal static List<DocInfo> WithCloud(List<DocInfo> docInfos, DateTime start, DateTime stop)
+        {
+            bool open = start == DateTime.MinValue && stop == DateTime.MaxValue;
+            string bin = CloudManager.Bin;
+            var cloud = new Dictionary<Guid, DocInfo>();
+            for (int page = 0; ; page++)
+            {
+                int currentPage = page;
+                CloudResponse<SyncResult<Document>> portion = CloudManager.Call(client => client.SyncAsync<Document>(bin, 0, currentPage, SyncPortion));
+                if (portion.ResultCode != ResultCode.Ok)
+                {
+                    return docInfos;
+                }
+                foreach (SyncHeaders<Document> h in portion.Result.Headers.Where(h => h.Header != null))
+                {
+                    if (h.Status == StatusActive)
+                    {
+                        DocInfo header = DocInfo.FromDocument(h.Header);
+                        header.TotalCustCost = h.Header.TotalCustCost;
+                        cloud[header.ID] = header;
+                    }
+                    else
+                    {
+                        cloud.Remove(h.Header.ID);
+                    }
+                }
+                if (portion.Result.Headers.Count < SyncPortion)
+                {
+                    break;
+                }
+            }
+
+            foreach (DocInfo docInfo in docInfos)
+            {
+                DocInfo header;
+                if (cloud.TryGetValue(docInfo.ID, out header))
+                {
+                    docInfo.SyncDocStatus = (int)(IsSame(docInfo, header) ? SyncStatus.Sync : SyncStatus.NotSync);
+                    cloud.Remove(docInfo.ID);
+                }
+                else
+                {
+                    docInfo.SyncDocStatus = (int)SyncStatus.Local;
+                }
+            }
+            foreach (DocInfo header in cloud.Values)
+            {
+                header.SyncDocStatus = (int)SyncStatus.Cloud;
+            }
+            return docInfos
+                .Concat(cloud.Values.Where(d => open || (d.GtdRegistryNumber2 >= start && d.GtdRegistryNumber2 <= stop)))
+                .ToList();
+        }
+
+        private static bool IsSame(DocInfo local, DocInfo cloud)
+        {
+            return local.DocumentType == cloud.DocumentType &&
+                   local.RegistryNumber == cloud.RegistryNumber &&
+                   local.CustomsProcedure == cloud.CustomsProcedure &&
+                   local.CustomsModeCode == cloud.CustomsModeCode &&
+                   local.TotalCustCost == cloud.TotalCustCost &&
+                   local.ContractCurrencyCode == cloud.ContractCurrencyCode &&
+                   local.DTComment == cloud.DTComment &&
+                   local.Consignor == cloud.Consignor &&
+                   local.Consignee == cloud.Consignee;
         }
     }
 }
