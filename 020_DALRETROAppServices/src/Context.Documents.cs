@@ -150,7 +150,8 @@ namespace DALRETRO.AppServices
                     }
                     else
                     {
-                        header.ProductCount = header.Products.Count;
+                        if (header.State == PersistentState.Added || headersWithRows.TryGetValue(header, out _))
+                            header.ProductCount = header.Products.Count;
                         if (header.State != PersistentState.Added)
                             header.ModifyDate = DateTime.Now;
                         if (header.AuthorId == Guid.Empty && CurrentUser != null)
