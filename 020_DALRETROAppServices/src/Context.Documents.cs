@@ -181,13 +181,15 @@ namespace DALRETRO.AppServices
         }
 
         /// <summary>
-        /// Копия документа: новый документ текущего пользователя с копиями товаров
+        /// Копия документа: новый, ещё не сохранённый документ текущего пользователя с копиями товаров
         /// </summary>
         private static T Copy<T>(T document, Action<T, T> assign, Func<T, DocHeader> header) where T : EntityBase, new()
         {
             var copy = new T();
             assign(copy, document);
             var copyHeader = header(copy);
+            if (copyHeader != null)
+                copyHeader.Number = 0;
             if (copyHeader != null && CurrentUser != null)
                 copyHeader.User = CurrentUser;
 
@@ -284,7 +286,7 @@ namespace DALRETRO.AppServices
 
         public static FormatDt CreateDocumentCopy(FormatDt document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) => { c.Assign(d); c.IsHeld = null; }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(FormatDt document)
@@ -300,6 +302,7 @@ namespace DALRETRO.AppServices
             var formatDt = new FormatDt();
             formatDt.Assign(specification);
             formatDt.DocHeader.DocType = DocType.FormatDTDocument;
+            formatDt.DocHeader.Number = 0;
             if (CurrentUser != null)
                 formatDt.DocHeader.User = CurrentUser;
 
@@ -477,7 +480,7 @@ namespace DALRETRO.AppServices
 
         public static PurchaseInvoice CreateDocumentCopy(PurchaseInvoice document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) => { c.Assign(d); c.IsHeld = null; }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(PurchaseInvoice document)
@@ -526,7 +529,7 @@ namespace DALRETRO.AppServices
 
         public static PurchaseInvoicePT CreateDocumentCopy(PurchaseInvoicePT document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) => { c.Assign(d); c.IsHeld = null; }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(PurchaseInvoicePT document)
@@ -605,7 +608,7 @@ namespace DALRETRO.AppServices
 
         public static ExpenseInvoice CreateDocumentCopy(ExpenseInvoice document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) => { c.Assign(d); c.IsHeld = null; }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(ExpenseInvoice document)
@@ -677,7 +680,7 @@ namespace DALRETRO.AppServices
 
         public static FSReceipt CreateDocumentCopy(FSReceipt document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) => { c.Assign(d); c.IsHeld = null; }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(FSReceipt document)
@@ -697,7 +700,7 @@ namespace DALRETRO.AppServices
             return new FSExpense
             {
                 DocHeader = CreateHeader(name, DocType.FSExpense),
-                FormatDt = CreateFormatDt(name)
+                FormatDt = new FormatDt { DocHeader = CreateHeader(name, DocType.FSExpense) }
             };
         }
 
@@ -713,12 +716,12 @@ namespace DALRETRO.AppServices
 
         public static FSExpense LoadFSExpense(Guid id)
         {
-            return Opened(WithUnitOfWork(u => u.FSExpenseRepository().GetDocumentById(id)), d => d.DocHeader);
+            return Opened(WithUnitOfWork(u => u.FSExpenseRepository().GetDocumentById(id)), d => d.DocHeader, d => d.FormatDt?.DocHeader);
         }
 
         public static FSExpense LoadFSExpense(FSExpense document)
         {
-            return Opened(WithUnitOfWork(u => u.FSExpenseRepository().LoadDocument(document)), d => d.DocHeader);
+            return Opened(WithUnitOfWork(u => u.FSExpenseRepository().LoadDocument(document)), d => d.DocHeader, d => d.FormatDt?.DocHeader);
         }
 
         /// <summary>
@@ -740,6 +743,8 @@ namespace DALRETRO.AppServices
             }
 
             var formatDt = document.FormatDt;
+            if (formatDt != null)
+                formatDt.DocHeader.DocType = DocType.FSExpense;
             SaveParts(Part(document, document.DocHeader), formatDt == null ? null : Part(formatDt, formatDt.DocHeader));
         }
 
@@ -768,7 +773,14 @@ namespace DALRETRO.AppServices
 
         public static FSExpense CreateDocumentCopy(FSExpense document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) =>
+            {
+                c.Assign(d);
+                c.IsHeld = null;
+                c.IsPartReserve = null;
+                c.FormatDt.IsHeld = null;
+                c.FormatDt.DocHeader.Number = 0;
+            }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(FSExpense document)
@@ -817,7 +829,7 @@ namespace DALRETRO.AppServices
 
         public static CSReceipt CreateDocumentCopy(CSReceipt document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) => { c.Assign(d); c.IsHeld = null; }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(CSReceipt document)
@@ -840,12 +852,12 @@ namespace DALRETRO.AppServices
 
         public static ExpressDT LoadExpressDT(Guid id)
         {
-            return Opened(WithUnitOfWork(u => u.ExpressDTRepository().GetDocumentById(id)), d => d.Header1);
+            return Opened(WithUnitOfWork(u => u.ExpressDTRepository().GetDocumentById(id)), d => d.Header1, d => d.Header2);
         }
 
         public static ExpressDT LoadExpressDT(ExpressDT document)
         {
-            return Opened(WithUnitOfWork(u => u.ExpressDTRepository().LoadDocument(document)), d => d.Header1);
+            return Opened(WithUnitOfWork(u => u.ExpressDTRepository().LoadDocument(document)), d => d.Header1, d => d.Header2);
         }
 
         public static void SaveExpressDT(ExpressDT document)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Documents;
 
 namespace DALRETRO.AppServices
@@ -66,7 +67,9 @@ namespace DALRETRO.AppServices
         {
             using (var unitOfWork = SessionManager.UnitOfWork())
             {
-                return unitOfWork.FormatDtRepository().LoadCSExpenseXD3File(fileName, false);
+                var document = unitOfWork.FormatDtRepository().LoadCSExpenseXD3File(fileName, false);
+                document.DocHeader.DocType = DocType.CSExpense;
+                return document;
             }
         }
 

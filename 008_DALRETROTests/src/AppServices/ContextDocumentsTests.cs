@@ -47,9 +47,30 @@ namespace DALRETRO.Tests.AppServicesCore
         }
 
         [TestMethod]
+        public void CreateDocumentCopy_OfAPostedFSExpense_IsUnsavedAndNotPosted()
+        {
+            var source = Context.CreateFSExpense("Расход");
+            source.DocHeader.Number = 12;
+            source.IsHeld = true;
+            source.IsPartReserve = true;
+            source.FormatDt.DocHeader.Number = 13;
+            source.FormatDt.IsHeld = true;
+
+            var copy = Context.CreateDocumentCopy(source);
+
+            copy.DocHeader.Number.Should().Be(0);
+            copy.IsHeld.Should().BeNull();
+            copy.IsPartReserve.Should().BeNull();
+            copy.FormatDt.DocHeader.Number.Should().Be(0);
+            copy.FormatDt.IsHeld.Should().BeNull();
+            source.IsHeld.Should().BeTrue();
+        }
+
+        [TestMethod]
         public void CreateNewFormatDTbyDoc_TakesTheSpecificationRowsIntoADeclaration()
         {
             var specification = Context.CreateSpecification("Спецификация");
+            specification.DocHeader.Number = 7;
             specification.Items.Add(NewProduct("Test1"));
             specification.Items.Add(NewProduct("Test2"));
 
@@ -57,6 +78,7 @@ namespace DALRETRO.Tests.AppServicesCore
 
             formatDt.ID.Should().NotBe(specification.ID);
             formatDt.DocHeader.DocType.Should().Be(DocType.FormatDTDocument);
+            formatDt.DocHeader.Number.Should().Be(0);
             formatDt.Items.Select(p => p.Article).Should().Equal("Test1", "Test2");
             specification.DocHeader.DocType.Should().Be(DocType.SpecificDocument);
         }
@@ -68,7 +90,7 @@ namespace DALRETRO.Tests.AppServicesCore
 
             expense.DocHeader.DocType.Should().Be(DocType.FSExpense);
             expense.FormatDt.Should().NotBeNull();
-            expense.FormatDt.DocHeader.DocType.Should().Be(DocType.FormatDTDocument);
+            expense.FormatDt.DocHeader.DocType.Should().Be(DocType.FSExpense);
             expense.FormatDtID.Should().Be(expense.FormatDt.ID);
         }
 
