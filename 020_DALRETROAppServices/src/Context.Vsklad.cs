@@ -120,8 +120,22 @@ namespace DALRETRO.AppServices
             {
                 throw new Exception(loaded.ErrorMessage);
             }
-            document.Assign(loaded.Result);
+            AssignFromCloud(document, loaded.Result);
             SaveGoodsTS(document);
+        }
+
+        /// <summary>
+        /// Takes the cloud version into the document. The document keeps its own header (its ID is
+        /// the cloud key), whose stored rows give way to the cloud ones.
+        /// </summary>
+        private static void AssignFromCloud(GoodsTS document, GoodsTS cloud)
+        {
+            DocHeader header = document.DocHeader;
+            document.Assign(cloud);
+            header.Products.Clear();
+            header.Assign(cloud.DocHeader);
+            document.DocHeader = header;
+            MarkRowsLoaded(header);
         }
 
         /// <summary>
@@ -150,7 +164,7 @@ namespace DALRETRO.AppServices
                 messageError = loaded.ErrorMessage;
                 return false;
             }
-            document.Assign(loaded.Result);
+            AssignFromCloud(document, loaded.Result);
             document.DocHeader.RevisionNum = revision.Version;
             document.DocHeader.RevisionDate = revision.EventDate;
             SaveGoodsTS(document);
