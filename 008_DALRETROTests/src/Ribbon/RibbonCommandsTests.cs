@@ -4,6 +4,7 @@ using System.Reflection;
 using AwesomeAssertions;
 using DALRETRO.AppServices;
 using DALRETRO.AppServices.FSRegistry;
+using DALRETRO.AppServices.Vsklad;
 using DALRETRO.Core;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Documents;
@@ -44,6 +45,25 @@ namespace DALRETRO.Tests.Ribbon
             Context.GetDocTypeByXml(Serializer.Serialize(csExpense)).Should().Be(DocType.CSExpense);
             Context.GetDocTypeByXml(Serializer.Serialize(new GoodsTS { DocHeader = new DocHeader() })).Should().Be(DocType.GoodsTS);
             Context.GetDocTypeByXml(new System.Xml.Linq.XDocument(new System.Xml.Linq.XElement("Other"))).Should().Be(DocType.None);
+        }
+
+        [TestMethod]
+        public void OpenFile_TheProgramsOwnSpecFileIsNoBrokerFile()
+        {
+            // The way the repository saves a document to a file; "Открыть" reads the extension
+            // first and only a non-broker file reaches the type of the document.
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dalretro_" + Guid.NewGuid().ToString("N") + ".spec");
+            try
+            {
+                Serializer.Serialize(new Specification { DocHeader = new DocHeader { DocType = DocType.SpecificDocument } }).Save(path);
+
+                VskladContext.GetBrokerFileExtension(path).Should().Be(BrokerFileExtension.None);
+                Context.GetDocTypeByXml(System.Xml.Linq.XDocument.Load(path)).Should().Be(DocType.SpecificDocument);
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
         }
 
         [TestMethod]

@@ -5,7 +5,7 @@ namespace DALRETRO.AppServices.Vsklad
     /// </summary>
     public enum BrokerFileExtension
     {
-        /// <summary>No file name.</summary>
+        /// <summary>No file name, or a document file of the program itself (*.spec).</summary>
         None = 0,
         /// <summary>Declaration file of the declaration module (zip).</summary>
         Xd3,

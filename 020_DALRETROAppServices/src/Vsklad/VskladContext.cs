@@ -38,6 +38,8 @@ namespace DALRETRO.AppServices.Vsklad
                     return BrokerFileExtension.Sbuh;
                 case ".xc3":
                     return BrokerFileExtension.Xc3;
+                case ".spec":
+                    return BrokerFileExtension.None;
                 default:
                     return BrokerFileExtension.Unsupported;
             }
