@@ -620,7 +620,7 @@ namespace DALRETRO
 
             try
             {
-                var resolver = new ConflictResolver(WindowHelper.GetWindow(this));
+                var resolver = new DALRETRO.Vsklad.ConflictResolver(WindowHelper.GetWindow(this));
                 var result = DocumentsManager.DocumentsManagerContext.SaveDocument(document, resolver, null);
                 if (result.CloudError.IsError)
                 {

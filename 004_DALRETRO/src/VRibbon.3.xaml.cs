@@ -533,6 +533,7 @@ namespace DALRETRO
                   delegate
                   {
                       Specification newDoc = Context.CreateDocumentCopy(doc);
+                      Context.UnlockDocument(doc.DocHeader);
                       tab.Specification = newDoc;
                   }));
                 mainMenu.IsOpen = false;
@@ -578,6 +579,7 @@ namespace DALRETRO
                       // while the source gets its own values back.
                       doc.DocHeader.EventDate = eventDate;
                       doc.DocHeader.State = state;
+                      Context.UnlockDocument(doc.DocHeader);
                       tab.FormatDT = newDoc;
                   }));
                 mainMenu.IsOpen = false;

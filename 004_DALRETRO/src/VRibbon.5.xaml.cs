@@ -310,18 +310,33 @@ namespace DALRETRO
             {
                 Owner = WindowHelper.GetWindow(this)
             };
-            // The handler is attached only for the life of the modal dialog and removed in
+            // The handlers are attached only for the life of the modal dialog and removed in
             // finally, so a repeated import never subscribes twice and no ImportWindow instance is
             // kept alive by the event.
             try
             {
                 dialog.ImportCompleate += ImportWindow_ImportCompleate;
+                dialog.NeedOpenDocument += ImportWindow_NeedOpenDocument;
                 dialog.ShowDialog();
             }
             finally
             {
                 dialog.ImportCompleate -= ImportWindow_ImportCompleate;
+                dialog.NeedOpenDocument -= ImportWindow_NeedOpenDocument;
             }
+        }
+
+        /// <summary>
+        /// The import made a new specification or DT ("Создать спецификацию", "Создать ДТ"): it
+        /// opens in a tab of its own.
+        /// </summary>
+        void ImportWindow_NeedOpenDocument(object sender, EventArgs e)
+        {
+            var document = ((ImportWindow)sender).Document;
+            if (document is Specification)
+                AddSpecificationTabItem().Specification = (Specification)document;
+            else if (document is FormatDt)
+                AddFormatDTTabItem(false, false).FormatDT = (FormatDt)document;
         }
 
         void ImportWindow_ImportCompleate(object sender, EventArgs e)
