@@ -182,13 +182,15 @@ namespace DALRETRO.AppServices
         }
 
         /// <summary>
-        /// Копия документа: новый документ текущего пользователя с копиями товаров
+        /// Копия документа: новый, ещё не сохранённый документ текущего пользователя с копиями товаров
         /// </summary>
         private static T Copy<T>(T document, Action<T, T> assign, Func<T, DocHeader> header) where T : EntityBase, new()
         {
             var copy = new T();
             assign(copy, document);
             var copyHeader = header(copy);
+            if (copyHeader != null)
+                copyHeader.Number = 0;
             if (copyHeader != null && CurrentUser != null)
                 copyHeader.User = CurrentUser;
 
@@ -285,7 +287,7 @@ namespace DALRETRO.AppServices
 
         public static FormatDt CreateDocumentCopy(FormatDt document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) => { c.Assign(d); c.IsHeld = null; }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(FormatDt document)
@@ -301,6 +303,7 @@ namespace DALRETRO.AppServices
             var formatDt = new FormatDt();
             formatDt.Assign(specification);
             formatDt.DocHeader.DocType = DocType.FormatDTDocument;
+            formatDt.DocHeader.Number = 0;
             if (CurrentUser != null)
                 formatDt.DocHeader.User = CurrentUser;
 
@@ -478,7 +481,7 @@ namespace DALRETRO.AppServices
 
         public static PurchaseInvoice CreateDocumentCopy(PurchaseInvoice document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) => { c.Assign(d); c.IsHeld = null; }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(PurchaseInvoice document)
@@ -527,7 +530,7 @@ namespace DALRETRO.AppServices
 
         public static PurchaseInvoicePT CreateDocumentCopy(PurchaseInvoicePT document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) => { c.Assign(d); c.IsHeld = null; }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(PurchaseInvoicePT document)
@@ -606,7 +609,7 @@ namespace DALRETRO.AppServices
 
         public static ExpenseInvoice CreateDocumentCopy(ExpenseInvoice document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) => { c.Assign(d); c.IsHeld = null; }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(ExpenseInvoice document)
@@ -678,7 +681,7 @@ namespace DALRETRO.AppServices
 
         public static FSReceipt CreateDocumentCopy(FSReceipt document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) => { c.Assign(d); c.IsHeld = null; }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(FSReceipt document)
@@ -698,7 +701,7 @@ namespace DALRETRO.AppServices
             return new FSExpense
             {
                 DocHeader = CreateHeader(name, DocType.FSExpense),
-                FormatDt = CreateFormatDt(name)
+                FormatDt = new FormatDt { DocHeader = CreateHeader(name, DocType.FSExpense) }
             };
         }
 
@@ -714,12 +717,12 @@ namespace DALRETRO.AppServices
 
         public static FSExpense LoadFSExpense(Guid id)
         {
-            return Opened(WithUnitOfWork(u => u.FSExpenseRepository().GetDocumentById(id)), d => d.DocHeader);
+            return Opened(WithUnitOfWork(u => u.FSExpenseRepository().GetDocumentById(id)), d => d.DocHeader, d => d.FormatDt?.DocHeader);
         }
 
         public static FSExpense LoadFSExpense(FSExpense document)
         {
-            return Opened(WithUnitOfWork(u => u.FSExpenseRepository().LoadDocument(document)), d => d.DocHeader);
+            return Opened(WithUnitOfWork(u => u.FSExpenseRepository().LoadDocument(document)), d => d.DocHeader, d => d.FormatDt?.DocHeader);
         }
 
         /// <summary>
@@ -741,6 +744,8 @@ namespace DALRETRO.AppServices
             }
 
             var formatDt = document.FormatDt;
+            if (formatDt != null)
+                formatDt.DocHeader.DocType = DocType.FSExpense;
             SaveParts(Part(document, document.DocHeader), formatDt == null ? null : Part(formatDt, formatDt.DocHeader));
         }
 
@@ -769,7 +774,14 @@ namespace DALRETRO.AppServices
 
         public static FSExpense CreateDocumentCopy(FSExpense document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) =>
+            {
+                c.Assign(d);
+                c.IsHeld = null;
+                c.IsPartReserve = null;
+                c.FormatDt.IsHeld = null;
+                c.FormatDt.DocHeader.Number = 0;
+            }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(FSExpense document)
@@ -818,7 +830,7 @@ namespace DALRETRO.AppServices
 
         public static CSReceipt CreateDocumentCopy(CSReceipt document)
         {
-            return Copy(document, (c, d) => c.Assign(d), d => d.DocHeader);
+            return Copy(document, (c, d) => { c.Assign(d); c.IsHeld = null; }, d => d.DocHeader);
         }
 
         public static void MarkDocumentDelete(CSReceipt document)
@@ -841,12 +853,12 @@ namespace DALRETRO.AppServices
 
         public static ExpressDT LoadExpressDT(Guid id)
         {
-            return Opened(WithUnitOfWork(u => u.ExpressDTRepository().GetDocumentById(id)), d => d.Header1);
+            return Opened(WithUnitOfWork(u => u.ExpressDTRepository().GetDocumentById(id)), d => d.Header1, d => d.Header2);
         }
 
         public static ExpressDT LoadExpressDT(ExpressDT document)
         {
-            return Opened(WithUnitOfWork(u => u.ExpressDTRepository().LoadDocument(document)), d => d.Header1);
+            return Opened(WithUnitOfWork(u => u.ExpressDTRepository().LoadDocument(document)), d => d.Header1, d => d.Header2);
         }
 
         public static void SaveExpressDT(ExpressDT document)
