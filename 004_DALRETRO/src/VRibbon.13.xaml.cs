@@ -415,9 +415,9 @@ namespace DALRETRO
                 // the selected name, separated by spaces, in display order.
                 if (selectedProduct.ProductType == ProductType.Complex || selectedProduct.ProductType == ProductType.Two)
                 {
-                    // Only items whose Id equals the selected product's ParentKeyId are added,
-                    // so at most the parent's name is appended when Ids are unique.
-                    foreach (var prod in model.Items.Where(p => selectedProduct.ParentKeyId == p.ID).OrderBy(p => p.OrderView).ToList())
+                    // Only the item whose KeyId equals the selected product's ParentKeyId (its
+                    // parent row in the tree grid) is added.
+                    foreach (var prod in model.Items.Where(p => selectedProduct.ParentKeyId == p.KeyId).OrderBy(p => p.OrderView).ToList())
                     {
                         sb.Append(" " + prod.Name);
                     }

@@ -87,6 +87,7 @@ namespace DALRETRO
             tnvedWindow.TnvedForProductInfo = iData.Tnved;
             tnvedWindow.ProductNameForProductInfo = iData.ProductName;
             tnvedWindow.Country = iData.Country;
+            tnvedWindow.Direction = iData.Direction;
             tnvedWindow.IsShowProductInfo = true;
             tnvedWindow.ShowDialog();
         }

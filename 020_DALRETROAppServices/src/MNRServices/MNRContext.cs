@@ -17,6 +17,11 @@ namespace DALRETRO.AppServices.MNRServices
     /// </summary>
     public class MNRContext
     {
+        /// <summary>
+        /// The country whose own acts apply besides the union's (as in GoodsInfo.ProductInfoBuilder).
+        /// </summary>
+        private static readonly Guid WorkCountryId = Guid.Parse("CB260BDC-9CC0-46CC-87B6-756EC8FC43F9");
+
         private readonly SessionManager session;
 
         public MNRContext(SessionManager session)
@@ -25,8 +30,9 @@ namespace DALRETRO.AppServices.MNRServices
         }
 
         /// <summary>
-        /// One row per product and measure that applies on the date to its code, direction,
-        /// procedure and country of origin. A measure with an exception for the code is left out.
+        /// One row per product and measure that applies on the date to its code, direction and
+        /// procedure, by acts of the union or of the work country. A measure with an exception for
+        /// the code is left out.
         /// Each product keeps the short names of its measures.
         /// </summary>
         public List<MNRProductResult> GetMNRProducts(List<IMNRProduct> products, GtdDirectionEnum direction,
@@ -39,9 +45,9 @@ namespace DALRETRO.AppServices.MNRServices
                 {
                     TnvedCodes = byCountry.Select(p => p.TnvedCode).Where(c => !string.IsNullOrEmpty(c)).Distinct().ToList(),
                     Date = date.Date,
-                    CountryId = byCountry.Key,
+                    CountryId = WorkCountryId,
                     Regime = codeGtdRegime,
-                    Direction = (byte)direction,
+                    Direction = (byte)(direction == GtdDirectionEnum.Import ? 0 : 1), // the image holds 0 for import, 1 for export
                 };
                 if (request.TnvedCodes.Count == 0)
                 {
@@ -58,7 +64,7 @@ namespace DALRETRO.AppServices.MNRServices
                     var rows = measures
                         .Where(m => m.TnvedIt == product.TnvedCode && m.Doc != null
                             && !(m.Codes != null && excluded.Contains(Tuple.Create(m.TnvedIt, m.Codes.DocId))))
-                        .GroupBy(m => m.Doc.ID)
+                        .GroupBy(m => m.Codes.DocumentId)
                         .Select(g => g.First())
                         .Select(m => new MNRProductResult
                         {
