@@ -213,7 +213,7 @@ namespace DALRETRO.AppServices
             {
                 command.CommandText =
                     "update p set CountDocuments = (select count(*) from [Documents].[ProductDocuments] pd where pd.ProductID = p.ID) " +
-                    "from [Catalogs].[Products] p where p.DocumentID is null";
+                    "from [Documents].[Products] p where p.DocumentID is null";
                 command.ExecuteNonQuery();
             }
         }
@@ -268,7 +268,7 @@ namespace DALRETRO.AppServices
         /// </summary>
         public Task CreateUniqueIndexAsync()
         {
-            return Task.Run(() => Execute("create unique index [" + UniqueIndexName + "] on [Catalogs].[Products]([Article], [Manufacturer]) where [DocumentID] is null"));
+            return Task.Run(() => Execute("create unique index [" + UniqueIndexName + "] on [Documents].[Products]([Article], [Manufacturer]) where [DocumentID] is null"));
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace DALRETRO.AppServices
             return Task.Run(() =>
             {
                 foreach (var name in FindKeyIndexes(false))
-                    Execute("drop index [" + name.Replace("]", "]]") + "] on [Catalogs].[Products]");
+                    Execute("drop index [" + name.Replace("]", "]]") + "] on [Documents].[Products]");
             });
         }
 
@@ -294,7 +294,7 @@ namespace DALRETRO.AppServices
             {
                 command.CommandText =
                     "select i.name from sys.indexes i " +
-                    "where i.object_id = object_id('[Catalogs].[Products]') and i.is_primary_key = 0 and i.is_unique = @isUnique " +
+                    "where i.object_id = object_id('[Documents].[Products]') and i.is_primary_key = 0 and i.is_unique = @isUnique " +
                     "and (select count(*) from sys.index_columns ic where ic.object_id = i.object_id and ic.index_id = i.index_id and ic.is_included_column = 0) = 2 " +
                     "and (select count(*) from sys.index_columns ic join sys.columns c on c.object_id = ic.object_id and c.column_id = ic.column_id " +
                     "     where ic.object_id = i.object_id and ic.index_id = i.index_id and ic.is_included_column = 0 and c.name in ('Article', 'Manufacturer')) = 2";

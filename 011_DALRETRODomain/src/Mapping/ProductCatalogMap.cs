@@ -9,7 +9,7 @@ namespace DALRETRO.Domain.Mapping
         {
             HasKey(t => t.ID);
 
-            ToTable("Products", "Catalogs");
+            ToTable("Products", "Documents");
             Property(t => t.ID).HasColumnName("ID");
             // The user-field object is stored through UserFields.
             Ignore(t => t.UserFieldsObject);
