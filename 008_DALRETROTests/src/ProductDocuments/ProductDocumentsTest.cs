@@ -403,6 +403,30 @@ values('F04FC793-09D2-4D13-B85D-DD07C73442F2', '03EBD0AD-3F11-4059-B562-13A3FFB6
         }
 
         /// <summary>
+        /// The report finds a product's documents through its catalog row (same article and
+        /// manufacturer): the first product is productId1 with documentId1 and documentId2, the
+        /// second has no catalog row and so no documents.
+        /// </summary>
+        [TestMethod]
+        public void GetProductDocumentItemsTest()
+        {
+            var first = new Product() { Position = 1, Manufacturer = "test_mfc_1", Article = "test_art_1" };
+            var second = new Product() { Position = 2, Manufacturer = "test_mfc_x", Article = "test_art_x" };
+            var h = new DocHeader();
+            h.Products.Add(first);
+            h.Products.Add(second);
+
+            var items = context.GetProductDocumentItems(h);
+            if (items.Count != 2 || items.Any(i => i.Product != first)
+                || !items.Any(i => i.Document.ID == documentId1) || !items.Any(i => i.Document.ID == documentId2))
+                Assert.Fail("Должны быть documentId1 и documentId2 первого товара");
+
+            var woDocs = context.GetProductDocumentItemsWoDocuments(h);
+            if (woDocs.Count != 1 || woDocs[0].Product != second)
+                Assert.Fail("Без документов должен быть только второй товар");
+        }
+
+        /// <summary>
         /// Each call is expected to create one link for every pair of document and product. With
         /// two documents and one product that gives two rows; with two products it gives four.
         /// </summary>

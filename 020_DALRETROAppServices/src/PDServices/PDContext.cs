@@ -15,7 +15,7 @@ namespace DALRETRO.AppServices.PDServices
 {
     /// <summary>
     /// Accompanying documents of products (catalog Catalogs.Documents) and their links to the
-    /// products of documents (Documents.ProductDocuments).
+    /// products of the product catalog (Documents.ProductDocuments).
     /// </summary>
     public class PDContext
     {
@@ -153,35 +153,40 @@ namespace DALRETRO.AppServices.PDServices
 
         /// <summary>
         /// One row per product of the document and document linked to it, in product order.
+        /// Documents are linked to the product's catalog row (same article and manufacturer).
         /// </summary>
         public List<ProductDocumentItem> GetProductDocumentItems(DocHeader docHeader)
         {
             List<Product> products = GetProducts(docHeader);
-            List<ProductDocuments> links = GetLinks(products.Select(p => p.ID).ToList());
+            Dictionary<Guid, Guid> catalogIds = GetCatalogIds(docHeader);
+            List<ProductDocuments> links = GetLinks(catalogIds.Values.Distinct().ToList());
             Dictionary<Guid, Document> documents = GetDocuments(links.Select(l => l.DocumentID).Distinct().ToList());
-            return BuildItems(products, links, documents);
+            return BuildItems(products, catalogIds, links, documents);
         }
 
         /// <summary>
-        /// The products of the document that have no document linked.
+        /// The products of the document that have no document linked to their catalog row.
         /// </summary>
         public List<ProductDocumentItem> GetProductDocumentItemsWoDocuments(DocHeader docHeader)
         {
             List<Product> products = GetProducts(docHeader);
-            var linked = new HashSet<Guid>(GetLinks(products.Select(p => p.ID).ToList()).Select(l => l.ProductID));
-            return products.Where(p => !linked.Contains(p.ID)).Select(p => new ProductDocumentItem(p, null)).ToList();
+            Dictionary<Guid, Guid> catalogIds = GetCatalogIds(docHeader);
+            var linked = new HashSet<Guid>(GetLinks(catalogIds.Values.Distinct().ToList()).Select(l => l.ProductID));
+            return products.Where(p => !catalogIds.ContainsKey(p.ID) || !linked.Contains(catalogIds[p.ID]))
+                .Select(p => new ProductDocumentItem(p, null)).ToList();
         }
 
         /// <summary>
-        /// Rows of the report from the links that were read: each product with each of its
-        /// documents, in product order.
+        /// Rows of the report from the links that were read: each product with each of the
+        /// documents of its catalog row, in product order.
         /// </summary>
-        private static List<ProductDocumentItem> BuildItems(List<Product> products, List<ProductDocuments> links, Dictionary<Guid, Document> documents)
+        private static List<ProductDocumentItem> BuildItems(List<Product> products, Dictionary<Guid, Guid> catalogIds,
+            List<ProductDocuments> links, Dictionary<Guid, Document> documents)
         {
             var result = new List<ProductDocumentItem>();
-            foreach (Product product in products)
+            foreach (Product product in products.Where(p => catalogIds.ContainsKey(p.ID)))
             {
-                foreach (ProductDocuments link in links.Where(l => l.ProductID == product.ID))
+                foreach (ProductDocuments link in links.Where(l => l.ProductID == catalogIds[product.ID]))
                 {
                     Document document;
                     if (documents.TryGetValue(link.DocumentID, out document))
@@ -254,6 +259,15 @@ namespace DALRETRO.AppServices.PDServices
         private static List<Product> GetProducts(DocHeader docHeader)
         {
             return docHeader.Products.OrderBy(p => p.Position ?? int.MaxValue).ToList();
+        }
+
+        /// <summary>
+        /// The catalog row ID of each product of the document that has one.
+        /// </summary>
+        private Dictionary<Guid, Guid> GetCatalogIds(DocHeader docHeader)
+        {
+            return new ProductCatalogContext(session).GetProductCatalogsByDocument(docHeader, false)
+                .ToDictionary(p => p.Key, p => p.Value.ID);
         }
 
         private List<ProductDocuments> GetLinks(List<Guid> productIds)
