@@ -1,9 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using AwesomeAssertions;
+using DALRETRO.AppServices;
+using DALRETRO.AppServices.Services;
+using DALRETRO.Domain;
+using DALRETRO.Domain.Catalog.Internal;
 using GoodsInfo;
 using GoodsInfo.Domain;
 using GoodsInfo.ProductInfo;
@@ -109,6 +114,28 @@ namespace DALRETRO.Tests.GoodsInfo
                 "<li><font size=\"3\" color=\"black\">Лицензирование</font>" + NL + "<ul>" + NL + "<li><font size=\"3\" color=\"black\">кроме бывших в употреблении</font>" + NL + "</ul>" + NL +
                 "<li><font size=\"3\" color=\"black\">Разрешительный порядок</font>" + NL + "<br>" + NL +
                 "</ul>" + NL);
+        }
+
+        [TestMethod]
+        public void GetGoodsHelp_BuildsTheReportFromTheProgramsDatabase()
+        {
+            var session = new SessionManager(Guid.NewGuid()) { Connection = new SqlConnection("Data Source=127.0.0.1,1;Connect Timeout=1") };
+            var catalogs = new StaticCatalogs(session);
+            var code = new DALRETRO.Domain.Models.Catalogs.TnvedTree { Code = "8471300000", Name = "Машины вычислительные портативные", StartDate = new DateTime(2007, 1, 1) };
+            typeof(StaticCatalogs).GetProperty("TnvedTree").SetValue(catalogs, new TnvedTreeCatalog(new Dictionary<Guid, DALRETRO.Domain.Models.Catalogs.TnvedTree> { { code.ID, code } }));
+            typeof(SessionManager).GetProperty("Catalogs").SetValue(session, catalogs);
+            Context.SessionManager = session;
+            try
+            {
+                Func<string> help = () => new CatalogsService().GetGoodsHelp(GoodsHelpDirection.Import, "8471300000", new DateTime(2024, 5, 1), true).Result;
+
+                // Отчет строится по базе программы: здесь она недоступна, и ошибка приходит от SQL Server.
+                help.Should().Throw<AggregateException>().WithInnerException<SqlException>();
+            }
+            finally
+            {
+                Context.SessionManager = null;
+            }
         }
     }
 }
