@@ -51,16 +51,17 @@ namespace Sector.Cloud
             return String.Compare(hc.Status, "Healthy", true) == 0;
         }
 
-        public async Task<Revision> SaveAsync(string bin, Guid docId, DateTime createDate, string docNumber, object document, object header, int status, int workplace, Guid accountId, string comment = "")
+        public async Task<Revision> SaveAsync<T>(string bin, Guid docId, DateTime createDate, string docNumber, object document, object header, int status, int workplace, Guid accountId, string comment = "")
         {
             // Header and document are serialized separately and travel as JSON strings nested
-            // inside the request's own JSON.
+            // inside the request's own JSON. T names the document type, as in the other calls,
+            // so that a document given as its JSON is saved under its own type.
             var request = new SaveRequest()
             {
                 Document = new Models.Document()
                 {
                     RefId = docId,
-                    DocType = document.GetType().GUID,
+                    DocType = typeof(T).GUID,
                     Bin = bin,
                     CreateDate = createDate,
                     DocNumber = docNumber,
@@ -237,14 +238,15 @@ namespace Sector.Cloud
 
         /// <summary>
         /// A single request per call. The paging values are sent exactly as given, and MaxRowId and
-        /// TotalChanges are copied from the response for the caller.
+        /// TotalChanges are copied from the response for the caller. docType is the type the
+        /// documents are saved under when their headers are of another type; by default T.
         /// </summary>
-        public async Task<SyncResult<T>> SyncAsync<T>(string bin, Int64 rowId, int page, int portion)
+        public async Task<SyncResult<T>> SyncAsync<T>(string bin, Int64 rowId, int page, int portion, Type docType = null)
         {
             var result = new SyncResult<T>();
             var request = new SyncRequest()
             {
-                DocType = typeof(T).GUID,
+                DocType = (docType ?? typeof(T)).GUID,
                 RowId = rowId,
                 Page = page,
                 Portion = portion
@@ -256,8 +258,8 @@ namespace Sector.Cloud
                 result.TotalChanges = response.TotalChanges;
                 foreach (var doc in response.Documents)
                 {
-                    // T is used twice: its GUID selects the document type in the request, and each
-                    // header's JSON is deserialized into it.
+                    // T is used twice: its GUID selects the document type in the request unless
+                    // docType is given, and each header's JSON is deserialized into it.
                     result.Headers.Add(new SyncHeaders<T> { Status = doc.Status, Header = JsonConvert.DeserializeObject<T>(doc.Header), LastRevision = doc.LastRevision });
                 }
                 return result;

@@ -92,7 +92,7 @@ namespace DALRETRO.AppServices
                 string bin = CloudManager.Bin;
                 JToken value = JToken.FromObject(document, CloudSerializer);
                 JToken header = JToken.FromObject(document.DocHeader, CloudSerializer);
-                CloudResponse<Revision> saved = CloudManager.Call(client => client.SaveAsync(bin, document.DocHeader.ID,
+                CloudResponse<Revision> saved = CloudManager.Call(client => client.SaveAsync<GoodsTS>(bin, document.DocHeader.ID,
                     document.DocHeader.EventDate, document.DocHeader.NumberView, value, header, 0, 0, Guid.Empty));
                 if (saved.ResultCode == ResultCode.Ok && saved.Result != null)
                 {

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Xml.Serialization;
 using DALRETRO.Domain.Enum;
+using Newtonsoft.Json;
 
 namespace DALRETRO.Domain.Models.Vsklad
 {
@@ -188,10 +189,12 @@ namespace DALRETRO.Domain.Models.Vsklad
 
         /// <summary>
         /// The invoices of graph 44 of a declaration line as text; empty for other lines. Writing
-        /// replaces the invoices and keeps the other documents.
+        /// replaces the invoices and keeps the other documents. Not serialized: G44 carries the
+        /// invoices, and writing throws for lines other than declaration lines.
         /// </summary>
         [XmlIgnore]
         [NotMapped]
+        [JsonIgnore]
         public string InvoiceDocumentsText
         {
             get { return G44InvoiceDocuments.GetSearchText(this); }

@@ -86,7 +86,7 @@ namespace DALRETRO.AppServices.Vsklad.DocumentsManager
             {
                 JToken value = JToken.FromObject(document, Serializer);
                 DocInfo header = DocInfo.FromDocument(document);
-                Call(client => client.SaveAsync(bin, document.ID, DateTime.Now, GetNumber(document), value, header,
+                Call(client => client.SaveAsync<Document>(bin, document.ID, DateTime.Now, GetNumber(document), value, header,
                     StatusActive, 0, Guid.Empty, comment ?? string.Empty), result.CloudError);
             }
             return result;
@@ -202,7 +202,7 @@ namespace DALRETRO.AppServices.Vsklad.DocumentsManager
             for (int page = 0; ; page++)
             {
                 int currentPage = page;
-                SyncResult<DocInfo> portion = Task.Run(() => CloudManager.CreateClient().SyncAsync<DocInfo>(bin, 0, currentPage, SyncPortion))
+                SyncResult<DocInfo> portion = Task.Run(() => CloudManager.CreateClient().SyncAsync<DocInfo>(bin, 0, currentPage, SyncPortion, typeof(Document)))
                     .GetAwaiter().GetResult();
                 result.AddRange(portion.Headers.Where(h => h.Status == StatusTrash && h.Header != null).Select(h =>
                 {
