@@ -387,10 +387,16 @@ namespace DALRETRO.AppServices
 
         private static string GetCostCalcFileName() => Path.Combine(GetPath(), "CostCalc", "CostCalc.exe");
 
+        private static string updatesHistoryUrl;
+
         /// <summary>
-        /// Файл истории обновлений рядом с программой
+        /// Адрес истории обновлений: настройка "UpdateApiHistoryUrl" конфигурации программы, иначе сервер обновлений
         /// </summary>
-        private static string GetUpdatesHistoryFileName() => Path.Combine(GetPath(), "UpdatesHistory.html");
+        public static string UpdatesHistoryUrl
+        {
+            get { return updatesHistoryUrl ?? (updatesHistoryUrl = System.Configuration.ConfigurationManager.AppSettings["UpdateApiHistoryUrl"] ?? Urls.UpdateApiHistoryUrl); }
+            set { updatesHistoryUrl = value; }
+        }
 
         /// <summary>
         /// Отметка о версии, для которой история обновлений уже показана
@@ -398,14 +404,15 @@ namespace DALRETRO.AppServices
         private static string GetUpdatesHistoryShownFileName() => Path.Combine(GetAppDataPath(), "UpdatesHistory.version");
 
         /// <summary>
-        /// История обновлений (HTML)
+        /// История обновлений (HTML) с сервера обновлений
         /// </summary>
         public static Task<string> GetUpdatesHistoryHTML()
         {
             return Task.Run(() =>
             {
-                var file = GetUpdatesHistoryFileName();
-                var html = File.Exists(file) ? File.ReadAllText(file, Encoding.UTF8) : "";
+                string html;
+                using (var client = new System.Net.WebClient { Encoding = Encoding.UTF8 })
+                    html = client.DownloadString(UpdatesHistoryUrl);
                 File.WriteAllText(GetUpdatesHistoryShownFileName(), GetVersion());
                 return html;
             });
