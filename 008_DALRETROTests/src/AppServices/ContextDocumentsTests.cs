@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using AwesomeAssertions;
 using DALRETRO.AppServices;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models;
+using DALRETRO.Domain.Models.Authorize;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Domain.UserField;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
@@ -83,13 +85,29 @@ namespace DALRETRO.Tests.AppServicesCore
             Context.SessionManager.Should().BeNull();
         }
 
+        /// An administrator, whom the roles allow everything, is logged in: only the licence refuses.
         [TestMethod]
         public void AllowLic_WithoutTheProgramLicence_RefusesEverything()
         {
             Info.LicContext.LicenseData.IsAllowDALRETRO.Should().BeFalse();
+            var session = new DALRETRO.Domain.SessionManager(Guid.Empty);
+            ((DALRETRO.Domain.Internal.UserManager)session.UserManager).CurrentUser = new User
+            {
+                Name = "Администратор",
+                RoleLinks = new List<RoleLink> { new RoleLink { Role = new Role { IsAdministrator = true } } }
+            };
+            Context.SessionManager = session;
+            try
+            {
+                Context.CurrentUser.IsAdmin().Should().BeTrue();
 
-            Context.AllowLic(LicItem.DtDoc, LicOper.Create).Should().BeFalse();
-            Context.AllowFeature(Feature.BaseSpecification).Should().BeFalse();
+                Context.AllowLic(LicItem.DtDoc, LicOper.Create).Should().BeFalse();
+                Context.AllowFeature(Feature.BaseSpecification).Should().BeFalse();
+            }
+            finally
+            {
+                Context.SessionManager = null;
+            }
         }
     }
 }

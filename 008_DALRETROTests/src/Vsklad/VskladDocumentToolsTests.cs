@@ -2,6 +2,9 @@ using DALRETRO.AppServices.Vsklad;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Vsklad;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using System.Data.Entity.Core.Mapping;
+using System.Data.Entity.Core.Metadata.Edm;
+using System.Data.Entity.Core.Objects;
 using System.Linq;
 
 namespace DALRETRO.Tests.Vsklad
@@ -47,7 +50,14 @@ namespace DALRETRO.Tests.Vsklad
         {
             System.Data.Entity.Infrastructure.DbCompiledModel model = VskladDbContext.GetModel();
 
-            Assert.IsNotNull(model);
+            using (var context = model.CreateObjectContext<ObjectContext>(new System.Data.SqlClient.SqlConnection()))
+            {
+                var tables = context.MetadataWorkspace.GetItems<EntityContainerMapping>(DataSpace.CSSpace).Single().EntitySetMappings
+                    .ToDictionary(m => m.EntitySet.ElementType.Name, m => m.EntityTypeMappings.SelectMany(t => t.Fragments)
+                        .Select(f => f.StoreEntitySet.Schema + "." + f.StoreEntitySet.Table).Single());
+                Assert.AreEqual("Invoice.Documents", tables[nameof(Document)]);
+                Assert.AreEqual("Invoice.Products", tables[nameof(Product)]);
+            }
         }
 
         /// Фактурная стоимость ДТ раскладывается по строкам спецификации; остаток округления — в последнюю строку.
