@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 using AwesomeAssertions;
 using DALRETRO.AppServices.Vsklad.DocumentsManager;
 using DALRETRO.Domain.Enum;
+using DocHeader = DALRETRO.Domain.Models.Documents.DocHeader;
+using GoodsTS = DALRETRO.Domain.Models.Documents.GoodsTS;
 using DALRETRO.Domain.Models.Vsklad;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Newtonsoft.Json;
@@ -215,6 +217,27 @@ namespace DALRETRO.Tests.Cloud
 
                 loaded.Products.Select(p => p.Name).Should().Equal("Болты", "Болт М8");
                 loaded.Products.Last().ParentKey.Should().Be(1);
+            }
+        }
+
+        /// Товары ТС сохраняются в облако так, как их сохраняет программа, и загружаются обратно с теми же строками.
+        [TestMethod]
+        public async Task GoodsTS_ComesBackFromTheCloudWithItsRowsOnce()
+        {
+            if (!DALRETRO.Domain.UserField.UserFieldsHelper.IsInitialized)
+                DALRETRO.Domain.UserField.UserFieldsHelper.InitType(null);
+            var document = new GoodsTS { DocHeader = new DocHeader() };
+            document.Items.Add(new DALRETRO.Domain.Models.Documents.Product { Name = "Товар 1" });
+            var serializer = JsonSerializer.Create(new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
+            using (var store = new LocalStore())
+            {
+                var client = new CloudClient(new LocalSettings { Url = store.Url });
+                await client.SaveAsync<GoodsTS>("123456789012", document.DocHeader.ID, DateTime.Now, "1",
+                    JToken.FromObject(document, serializer), JToken.FromObject(document.DocHeader, serializer), 0, 0, Guid.Empty);
+
+                GoodsTS loaded = await client.LoadDocAsync<GoodsTS>("123456789012", document.DocHeader.ID);
+
+                loaded.Items.Select(p => p.Name).Should().Equal("Товар 1");
             }
         }
     }

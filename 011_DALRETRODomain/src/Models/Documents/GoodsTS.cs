@@ -71,8 +71,10 @@ namespace DALRETRO.Domain.Models.Documents
             }
         }
 
+        // The rows travel in DocHeader.Products; a second copy in the cloud JSON would double them on load.
         [XmlIgnore]
         [NotMapped]
+        [Newtonsoft.Json.JsonIgnore]
         public ProductItems Items { get; set; }
 
         public Guid? InvCostCurrencyId
