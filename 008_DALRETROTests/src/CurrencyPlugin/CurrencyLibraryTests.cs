@@ -152,16 +152,14 @@ namespace DALRETRO.Tests.CurrencyPlugin
         }
 
         /// <summary>
-        /// CurrencyConnector loads Currency\CurrencyLibrary.dll under the application base. Under
-        /// Mono the plug-in's WPF controls cannot load, so GetTypes fails there after the
+        /// CurrencyConnector loads Currency\CurrencyLibrary.dll under the application base: the
+        /// program's build puts it there, and it comes into the tests' output with the program's.
+        /// Under Mono the plug-in's WPF controls cannot load, so GetTypes fails there after the
         /// assembly has been found; the connector type must still be CurrencyAdapter.
         /// </summary>
         [TestMethod]
         public void CurrencyConnector_LoadsPluginFromCurrencyFolder()
         {
-            var baseDir = AppDomain.CurrentDomain.BaseDirectory;
-            Directory.CreateDirectory(Path.Combine(baseDir, "Currency"));
-            File.Copy(Path.Combine(baseDir, "CurrencyLibrary.dll"), Path.Combine(baseDir, "Currency", "CurrencyLibrary.dll"), true);
             var country = new Country { Program = CountryProgram.KZT };
 
             try
