@@ -3,11 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using AwesomeAssertions;
+using ClosedXML.Excel;
 using DALRETRO.AppServices;
 using DALRETRO.AppServices.Grouping;
+using DALRETRO.AppServices.Reports;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;
+using DALRETRO.Domain.Models.Reports;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace DALRETRO.Tests.Grouping
@@ -78,6 +81,51 @@ namespace DALRETRO.Tests.Grouping
                 }
                 formatDt.Items.Count.Should().Be(5);
                 manager.UngroupedProductsCount.Should().Be(mode.Value.Length == 0 ? 0 : 5 - mode.Value[0].Split(',').Length);
+            }
+        }
+
+        [TestMethod]
+        public void GroupAndUngroup_GoodsWithGroupName_KeepTheirNames()
+        {
+            FormatDt formatDt = Context.CreateNewFormatDTbyDoc(NewSpecification());
+            foreach (var product in formatDt.Items)
+                product.GoodyName = "НАПИТКИ";
+            var manager = GroupManager.GetGroupManager(formatDt);
+
+            manager.Execute(FormatDTGroupType.Tnved);
+            formatDt.Items.Select(p => p.Name).Should().Equal("A1", "A2", "A3", "B1", "A4");
+            manager.Execute(FormatDTGroupType.UnGroup);
+            formatDt.Items.Select(p => p.Name).Should().Equal("A1", "A2", "A3", "B1", "A4");
+        }
+
+        /// <summary>
+        /// Отчет для транзитной декларации KEDEN перечисляет товары так, как они идут в декларацию:
+        /// строку группы и несгруппированные товары.
+        /// </summary>
+        [TestMethod]
+        public void KedenTransitReport_GroupedDT_ListsGroupRowAndUngroupedGoods()
+        {
+            FormatDt formatDt = Context.CreateNewFormatDTbyDoc(NewSpecification());
+            GroupManager.GetGroupManager(formatDt).Execute(FormatDTGroupType.Tnved);
+            var template = new ReportTemplate();
+            template.Parameters.Add(new ReportParameter { ParameterType = ParameterType.Name, Name = "Наименование" });
+            template.Parameters.Add(new ReportParameter { ParameterType = ParameterType.InvoiceCost, Name = "Стоимость" });
+            var fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+
+            try
+            {
+                new FormatDTKedenTransitReportBuilder(formatDt).Build(template, fileName);
+
+                using (var workbook = new XLWorkbook(fileName))
+                {
+                    workbook.Worksheet(1).RowsUsed().Skip(1)
+                        .Select(r => (r.Cell(1).GetString(), r.Cell(2).GetValue<decimal>()))
+                        .Should().BeEquivalentTo(new[] { ("A1", 60m), ("B1", 40m), ("A4", 50m) });
+                }
+            }
+            finally
+            {
+                File.Delete(fileName);
             }
         }
 

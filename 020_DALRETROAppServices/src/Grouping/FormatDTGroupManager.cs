@@ -192,12 +192,7 @@ namespace DALRETRO.AppServices.Grouping
                 sumInto.KeyId = productTreeItem.ID;
 
                 foreach (Product product in productTreeItem.ProductItems)
-                {
-                    // Наименование группы (GoodyName) заменяет наименования товаров группы
-                    if (product.IsGoodyNameFilled)
-                        product.Name = "";
                     product.ParentKeyId = productTreeItem.ID;
-                }
             }
 
             var nodes = GetChildNodesOfEveryRoot().ToList();

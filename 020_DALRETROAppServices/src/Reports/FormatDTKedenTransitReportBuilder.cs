@@ -16,6 +16,8 @@ namespace DALRETRO.AppServices.Reports
 
         public FormatDTKedenTransitReportBuilder(FormatDt document) { this.document = document; }
 
+        protected override bool ListsGroupRows => true;
+
         protected override IEnumerable<Product> GetProducts()
         {
             return document.GroupingType == FormatDTGroupType.UnGroup

@@ -56,10 +56,15 @@ namespace DALRETRO.AppServices.Reports
                 .ToList();
         }
 
+        /// <summary>
+        /// The report lists the group rows (virtual products) that GetProducts gives.
+        /// </summary>
+        protected virtual bool ListsGroupRows => false;
+
         public void Build(ReportTemplate template, string fileName)
         {
             var columns = template.Parameters.ToList();
-            IEnumerable<Product> products = GetProducts().Where(p => !p.IsVirtual);
+            IEnumerable<Product> products = GetProducts().Where(p => ListsGroupRows || !p.IsVirtual);
 
             IOrderedEnumerable<Product> sorted = null;
             foreach (var sort in columns.Where(c => c.SortIndex.HasValue && c.SortOrderInt.HasValue).OrderBy(c => c.SortIndex))
