@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using DALRETRO.AppServices.CalculateParametersServices;
 using DALRETRO.Domain.Expressions;
 using DALRETRO.Domain.Models.Documents;
@@ -71,12 +72,14 @@ namespace DALRETRO.AppServices
             return sum;
         }
 
+        private static readonly ConditionalWeakTable<IExpressionDocument, ProductCalculator> productCalculators = new ConditionalWeakTable<IExpressionDocument, ProductCalculator>();
+
         /// <summary>
-        /// Калькулятор расчетных полей документа
+        /// Калькулятор расчетных полей документа: один на документ, пока документ жив
         /// </summary>
         public static ProductCalculator GetProductCalculator(IExpressionDocument document)
         {
-            return new ProductCalculator(document);
+            return productCalculators.GetValue(document, d => new ProductCalculator(d));
         }
 
         /// <summary>
