@@ -212,17 +212,21 @@ namespace DALRETRO.AppServices
         }
 
         /// <summary>
-        /// Нужно ли обновить программу запуска перед запуском модуля себестоимости:
-        /// программа запуска старше самой программы.
+        /// Нужно ли обновить программу запуска перед запуском модуля себестоимости: программы
+        /// запуска нет в каталоге Диспетчера программ (из реестра, как в UpdaterHelper.GetLauncherPath)
+        /// или она старше 2.0.21.
         /// </summary>
         public static bool NeedUpdateLauncherForRunCostCalc()
         {
-            var launcher = Path.Combine(GetPath(), LauncherFileName);
-            if (!File.Exists(launcher))
+            var path = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Sector\Utils\Updater")?.GetValue("InstallDir") as string;
+            if (string.IsNullOrEmpty(path))
+                path = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Sector\Utils\Updater")?.GetValue("InstallDir") as string;
+            var launcher = Path.Combine(path ?? string.Empty, LauncherFileName);
+            if (string.IsNullOrEmpty(path) || !File.Exists(launcher))
                 return true;
 
             var launcherVersion = AssemblyName.GetAssemblyName(launcher).Version;
-            return launcherVersion < GetAssembly().GetName().Version;
+            return launcherVersion < new Version(2, 0, 21);
         }
 
         /// <summary>
