@@ -38,11 +38,11 @@ namespace DALRETRO.AppServices.RatesServices
         }
 
         /// <summary>
-        /// Постановления из образа справочников
+        /// Постановления из образа справочников: общие и страны программы
         /// </summary>
         internal IQueryable<GovermentResolutions> GetResolutions()
         {
-            return session.RatesService.GetGovernmentResolutions(Guid.Empty)
+            return session.RatesService.GetGovernmentResolutions(PaymentsServices.Rates.RatesContextProducts.WorkCountryId)
                 .Select(ToResolution)
                 .ToList()
                 .AsQueryable();

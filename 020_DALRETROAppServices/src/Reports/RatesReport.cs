@@ -41,7 +41,7 @@ namespace DALRETRO.AppServices.Reports
                     var summary = i < rates.Count ? rates[i].Rates : null;
                     sheet.Cell(row, 1).Value = i + 1;
                     sheet.Cell(row, 2).Value = product.Name;
-                    sheet.Cell(row, 3).Value = product.TnvedCode;
+                    sheet.Cell(row, 3).SetValue(product.TnvedCode);
                     if (summary != null)
                     {
                         var columns = isExport

@@ -33,7 +33,7 @@ namespace DALRETRO.AppServices.PaymentsServices.Rates
         /// <summary>
         /// Страна, постановления которой применяются (как в GoodsInfo.ProductInfoBuilder)
         /// </summary>
-        private static readonly Guid WorkCountryId = Guid.Parse("CB260BDC-9CC0-46CC-87B6-756EC8FC43F9");
+        internal static readonly Guid WorkCountryId = Guid.Parse("CB260BDC-9CC0-46CC-87B6-756EC8FC43F9");
 
         private readonly SessionManager session;
 
