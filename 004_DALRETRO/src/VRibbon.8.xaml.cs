@@ -384,13 +384,12 @@ namespace DALRETRO
                         visibleRequiredParameters.Add(ParameterType.AddExpenses10);
 
                     // With no grouping, or grouping by frequency of use, the flat item list is
-                    // sent. Otherwise grouped items are sent, ordered by Position. Virtual group
-                    // rows are not filtered out here, unlike in bMNR_ItemClick, so the payments
-                    // view gets them as well.
+                    // sent. Otherwise grouped items are sent, ordered by Position, without the
+                    // virtual group rows, as in bMNR_ItemClick.
                     if (formatDt.GroupingType == FormatDTGroupType.None || formatDt.GroupingType == FormatDTGroupType.UnGroup)                    
                         formatDt.Items.ToList().ForEach(p => products.Add(p));
                     else
-                        formatDt.GroupItems.OrderBy(p => p.Position).ToList().ForEach(p => products.Add(p));
+                        formatDt.GroupItems.Where(p => !p.IsVirtual).OrderBy(p => p.Position).ToList().ForEach(p => products.Add(p));
 
                     docID = formatDt.ID;
                     docRegime = formatDt;

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
+using System.Windows.Input;
 using DALRETRO.AppServices;
 using DALRETRO.AppServices.PaymentsServices;
+using DALRETRO.AppServices.PaymentsServices.Payment;
 using DALRETRO.Domain;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Catalogs;
@@ -14,11 +16,16 @@ namespace DALRETRO.Payments
 {
     /// <summary>
     /// Таможенные платежи по товарам документа: строка на товар и строка итогов, под таблицей —
-    /// ошибки расчета. Ставку, выбор которой неоднозначен, пользователь выбирает в RateSelectWindow.
+    /// ошибки расчета. Ставку, выбор которой неоднозначен, пользователь выбирает в RateSelectWindow
+    /// (и меняет по ссылке "Изменить ставку"), способ распределения таможенного сбора по товарам —
+    /// в SborAllocationModeWindow.
     /// </summary>
     public partial class VPayments : UserControl
     {
         private CurrencyRateConverter converter;
+        private List<ProductPayments> rows;
+        private List<string> sborErrors;
+        private AllocationMode sborAllocationMode = AllocationMode.Cost;
 
         public VPayments()
         {
@@ -39,8 +46,30 @@ namespace DALRETRO.Payments
                 new RateSelector(WindowHelper.GetWindow(this)), converter, transportRateUSD: 0,
                 parametersForRecalculationWithValueOfZero: addExpParameters, isFAC: false, isZeroCustoms: false).ToList();
 
-            grid.ItemsSource = payments;
-            listErrors.ItemsSource = payments.SelectMany(p => p.ErrorList).Distinct().ToList();
+            rows = payments.OfType<ProductPayments>().ToList();
+            sborErrors = payments.Single(p => p.IsTotal).ErrorList.Except(rows.SelectMany(r => r.ErrorList)).ToList();
+            // Строку пересчитывает ProductPayments, подписанный раньше; здесь обновляются итог и таблица
+            foreach (var item in rows.SelectMany(r => r.Items))
+                item.RateRequested += (sender, e) => ShowPayments();
+            ShowPayments();
+        }
+
+        private void ShowPayments()
+        {
+            var total = new TotalProductPayments(rows);
+            total.ErrorList.AddRange(sborErrors);
+            grid.ItemsSource = rows.Cast<BaseProductPayments>().Concat(new[] { total }).ToList();
+            listErrors.ItemsSource = total.ErrorList.Distinct().ToList();
+        }
+
+        private void Sbor_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            var window = new SborAllocationModeWindow { Owner = WindowHelper.GetWindow(this), AllocationMode = sborAllocationMode };
+            if (window.ShowDialog() != true)
+                return;
+            sborAllocationMode = window.AllocationMode;
+            PaymentsContext.AllocateSbor(rows, rows.Sum(r => r.SborCost), sborAllocationMode);
+            ShowPayments();
         }
 
         /// <summary>

@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AwesomeAssertions;
+using ClosedXML.Excel;
 using Cat.Desktop.SDK.Helpers;
 using Cat.Desktop.SDK.Services;
 using DALRETRO.AppServices;
+using DALRETRO.AppServices.Grouping;
 using DALRETRO.AppServices.PaymentsServices;
 using DALRETRO.AppServices.PaymentsServices.Payment;
 using DALRETRO.AppServices.RatesServices;
+using DALRETRO.AppServices.Reports;
 using DALRETRO.Domain;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Catalogs;
@@ -125,6 +128,89 @@ namespace DALRETRO.Tests.PaymentsTest
             rows.Select(r => (r.CustomsCost, r.Duty.Cost, r.Antideping.Cost, r.NDS.Cost, r.TotalCost))
                 .Should().Equal((450000m, 45000m, 22500m, 62100m, 579600m), (450000m, 45000m, 0m, 59400m, 554400m));
             payments.Single(p => p.IsTotal).TotalCost.Should().Be(579600m + 554400m);
+        }
+
+        /// <summary>
+        /// Товары сгруппированной ДТ так, как их передает кнопка "Платежи" (без виртуальных строк групп,
+        /// по номеру): итог - итог товаров; сбор документа 0,5% распределяется по товарам по таможенной
+        /// стоимости, а после выбора в окне распределения - по весу брутто.
+        /// </summary>
+        [TestMethod]
+        public void GetPayments_GroupedDT_TotalIsGoodsTotal_FeeSpreadByChosenMode()
+        {
+            using var image = new CatalogImage(RatesSchema);
+            var decree = Guid.NewGuid();
+            image.Insert("GovermentResolutions", new { ID = decree });
+            image.Insert("Rates", Rate("2208", decree, RateType.ImpTax, 10));
+            image.Insert("Rates", new { ID = Guid.NewGuid(), RateID = 8, BeginDate = new DateTime(2020, 1, 1), CData = CatalogImage.CData(new { TaxAdvalor = 0.5 }) });
+            var specification = Context.CreateSpecification("Платежи");
+            specification.DocHeader.Products.Add(new Product { Name = "A", TnvedCode = "2208201400", Country = China, InvoiceCost = 10m, Brutto = 1m, InvCurrency = Usd });
+            specification.DocHeader.Products.Add(new Product { Name = "B", TnvedCode = "2208201400", Country = China, InvoiceCost = 50m, Brutto = 1m, InvCurrency = Usd });
+            specification.DocHeader.Products.Add(new Product { Name = "C", TnvedCode = "0101210000", Country = China, InvoiceCost = 100m, Brutto = 2m, InvCurrency = Usd });
+            var formatDt = Context.CreateNewFormatDTbyDoc(specification);
+            GroupManager.GetGroupManager(formatDt).Execute(FormatDTGroupType.Tnved);
+            formatDt.GroupItems.Count(p => p.IsVirtual).Should().Be(1);
+
+            var products = formatDt.GroupItems.Where(p => !p.IsVirtual).OrderBy(p => p.Position).Cast<IPaymentProduct>().ToList();
+            var payments = new PaymentsContext(Session(image)).GetPayments(products, formatDt, Date, formatDt.ID, new FirstRateSelector(),
+                new FixedRateConverter(), 0, new List<ParameterType>(), false, false).ToList();
+
+            var rows = payments.OfType<ProductPayments>().ToList();
+            var total = payments.Single(p => p.IsTotal);
+            // 160 USD × 450 = 72000; сбор 0,5% = 360: 22,50 + 112,50 + 225,00 по стоимости
+            total.CustomsCost.Should().Be(72000m);
+            total.ErrorList.Should().BeEmpty();
+            total.SborCost.Should().Be(360m);
+            rows.Select(r => r.SborCost).Should().Equal(22.5m, 112.5m, 225m);
+            total.TotalCost.Should().Be(rows.Sum(r => r.TotalCost));
+
+            PaymentsContext.AllocateSbor(rows, total.SborCost, AllocationMode.Brutto);
+
+            rows.Select(r => r.SborCost).Should().Equal(90m, 90m, 180m);
+            new TotalProductPayments(rows).SborCost.Should().Be(360m);
+        }
+
+        [TestMethod]
+        public void GetRates_DecreeOfProgramCountry_HasItsName()
+        {
+            using var image = new CatalogImage(RatesSchema);
+            var decree = Guid.NewGuid();
+            image.Insert("GovermentResolutions", new { ID = decree, Number = "80", Name = "Постановление РК", CountryID = "CB260BDC-9CC0-46CC-87B6-756EC8FC43F9" });
+            image.Insert("Rates", Rate("2208", decree, RateType.ImpTax, 10));
+
+            var rate = new RatesContext(Session(image)).GetRates(RateType.ImpTax, "2208201400", null, Date).Single();
+
+            rate.Resolution.Name.Should().Be("Постановление РК");
+        }
+
+        [TestMethod]
+        public void RatesReport_WritesCodeAsTextWithItsDutyRate()
+        {
+            using var image = new CatalogImage(RatesSchema);
+            var decree = Guid.NewGuid();
+            image.Insert("GovermentResolutions", new { ID = decree });
+            image.Insert("Rates", Rate("0101", decree, RateType.ImpTax, 10));
+            var specification = Context.CreateSpecification("Ставки");
+            specification.DocHeader.Products.Add(new Product { Name = "Лошади", TnvedCode = "0101210000", Country = China });
+            var formatDt = Context.CreateNewFormatDTbyDoc(specification);
+            formatDt.DocHeader.EventDate = Date;
+            var fileName = System.IO.Path.Combine(image.Directory, "rates.xlsx");
+            Context.SessionManager = Session(image);
+            try
+            {
+                new RatesReport().BuildReport(formatDt, fileName);
+            }
+            finally
+            {
+                Context.SessionManager = null;
+            }
+
+            using (var workbook = new XLWorkbook(fileName))
+            {
+                var row = workbook.Worksheet(1).Row(2);
+                row.Cell(3).DataType.Should().Be(XLDataType.Text);
+                (row.Cell(3).GetString(), row.Cell(4).GetString()).Should().Be(("0101210000", "10%"));
+            }
         }
 
         [TestMethod]

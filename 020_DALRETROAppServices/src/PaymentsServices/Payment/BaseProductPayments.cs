@@ -30,9 +30,14 @@ namespace DALRETRO.AppServices.PaymentsServices.Payment
         public decimal NDSCost { get; protected set; }
 
         /// <summary>
+        /// Таможенный сбор: у товара - его доля в сборе документа
+        /// </summary>
+        public decimal SborCost { get; protected internal set; }
+
+        /// <summary>
         /// Сумма платежей
         /// </summary>
-        public decimal PaymentsCost => DutyCost + ExciseCost + SafeDutyCost + AntidempingCost + SpecialCost + NDSCost;
+        public decimal PaymentsCost => DutyCost + ExciseCost + SafeDutyCost + AntidempingCost + SpecialCost + NDSCost + SborCost;
 
         /// <summary>
         /// Таможенная стоимость вместе с платежами
@@ -58,6 +63,7 @@ namespace DALRETRO.AppServices.PaymentsServices.Payment
                 AntidempingCost += row.AntidempingCost;
                 SpecialCost += row.SpecialCost;
                 NDSCost += row.NDSCost;
+                SborCost += row.SborCost;
                 ErrorList.AddRange(row.ErrorList);
             }
         }
