@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DALRETRO.Domain.Models.Catalogs;
+using DALRETRO.Infrastructure.Import;
 
 namespace DALRETRO.AppServices
 {
@@ -11,6 +12,12 @@ namespace DALRETRO.AppServices
     /// </summary>
     public static partial class Context
     {
+        static Context()
+        {
+            // Imported country, currency and unit cells are looked up in the session's catalogs.
+            CellDataType.Catalogs = () => SessionManager?.Catalogs;
+        }
+
         /// <summary>
         /// Saves the purchase invoices of the declaration files as new documents; an invoice
         /// whose registration number is already in the database is not imported again.

@@ -22,16 +22,14 @@ namespace DALRETRO.Infrastructure.Import
 
         public DataRow Row { get; private set; }
 
-        /// <summary>The text of the cell; setting it drops the result of the last check.</summary>
+        /// <summary>The text of the cell; setting it checks the new text.</summary>
         public string StrValue
         {
             get { return strValue; }
             set
             {
                 strValue = value;
-                ValidValue = value;
-                ErrortType = ErrortType.None;
-                ErrorContent = null;
+                Validate();
             }
         }
 

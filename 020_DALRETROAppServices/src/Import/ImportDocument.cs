@@ -167,7 +167,15 @@ namespace DALRETRO.AppServices.Import
                 object value = group != null && group.Columns.Contains(column) ? group.GetValue(row) : cell.ValidValue;
                 if (value == null || value is string text && string.IsNullOrWhiteSpace(text)) continue;
 
-                product.SetValue(info.ParameterType, info.ParameterType == ParameterType.UserField ? info.UserFieldName : string.Empty, value);
+                // Country, currency and unit cells hold the ID of the catalog entry their check found.
+                if (info.ParameterType == ParameterType.OriginCountry)
+                    product.Country = Context.SessionManager.Catalogs.Country.GetById((Guid)value);
+                else if (info.ParameterType == ParameterType.InvoiceCostCurrency)
+                    product.InvCurrency = Context.SessionManager.Catalogs.Currency.GetById((Guid)value);
+                else if (info.ParameterType == ParameterType.QtyTranspUnit)
+                    product.Unit = Context.SessionManager.Catalogs.Unit.GetById((Guid)value) ?? Context.SessionManager.Catalogs.Unit1C.GetById((Guid)value);
+                else
+                    product.SetValue(info.ParameterType, info.ParameterType == ParameterType.UserField ? info.UserFieldName : string.Empty, value);
             }
 
             var containers = ContainerImportBuilder.Build(containerCells);
@@ -244,6 +252,53 @@ namespace DALRETRO.AppServices.Import
 
                 pdContext.SaveDocument(document);
                 documents.Add(document);
+                count++;
+            }
+            return count;
+        }
+
+        /// <summary>
+        /// Saves an ENS TRU identifier for every row (from the start row on) that has an
+        /// identifier; the name and comment columns give its name and comment. An identifier
+        /// already in the list is updated, a new one is added to the list. Returns the number of
+        /// rows saved.
+        /// </summary>
+        public int AddEnsTruIdentifiers(ICollection<EnsTruIdentifier> identifiers, Action<EnsTruIdentifier> save)
+        {
+            var columns = table.Columns.OfType<ExDataColumn>().Where(c => c.ParameterInfo != null).ToList();
+            var rows = table.Rows.Cast<DataRow>().Skip(Math.Max(table.StartRowImport, 1) - 1).Where(r => r.RowState != DataRowState.Deleted).ToList();
+
+            int count = 0;
+            for (int i = 0; i < rows.Count && !isInterrupt; i++)
+            {
+                string identifier = null, name = null, comment = null;
+                foreach (var column in columns)
+                {
+                    if (!(rows[i][column] is CellDataType cell) || cell.ErrortType == ErrortType.Error || cell.ValidValue == null) continue;
+
+                    string text = Convert.ToString(cell.ValidValue).Trim();
+                    if (column.ParameterInfo.ParameterType == ParameterType.EnsTruIdentifier)
+                        identifier = text;
+                    else if (column.ParameterInfo.ParameterType == ParameterType.EnsTruName)
+                        name = text;
+                    else if (column.ParameterInfo.ParameterType == ParameterType.EnsTruComment)
+                        comment = text;
+                }
+
+                ProgressChanged?.Invoke(this, new ProgressChangedEventArgs((i + 1) * 100 / rows.Count, null));
+                if (string.IsNullOrEmpty(identifier))
+                    continue;
+
+                var item = identifiers.FirstOrDefault(e => e.Identifier == identifier);
+                var isNew = item == null;
+                if (isNew)
+                    item = new EnsTruIdentifier { Identifier = identifier, Name = "", Comment = "" };
+                item.Name = name ?? item.Name;
+                item.Comment = comment ?? item.Comment;
+
+                save(item);
+                if (isNew)
+                    identifiers.Add(item);
                 count++;
             }
             return count;

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using ClosedXML.Excel;
+using DALRETRO.AppServices;
+using DALRETRO.AppServices.Import;
+using DALRETRO.Domain;
+using DALRETRO.Domain.Catalog.Internal;
+using DALRETRO.Domain.Models.Catalogs;
+using DALRETRO.Domain.Models.Documents;
+using DALRETRO.Infrastructure.Import;
+using DALRETRO.Tests.Grouping;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+
+namespace DALRETRO.Tests.Import
+{
+    /// <summary>
+    /// Импорт файла Excel и CSV в спецификацию: числа, даты, страна, валюта и единица получают свои типы,
+    /// неверные ячейки попадают в ошибки.
+    /// </summary>
+    [TestClass]
+    public class ImportTypedValuesTests
+    {
+        private static readonly DateTime Date = new DateTime(2024, 5, 1);
+
+        private static readonly string[][] Rows =
+        {
+            new[] { "Наименование товара", "Код ТНВЭД", "Количество товара", "Единица измерения количества товара", "Количество мест", "Фактурная стоимость", "Валюта стоимости", "Страна происхождения товара", "Дата инвойса" },
+            new[] { "БОЛТ", "7318150000", "10", "шт.", "2", "12,5", "USD", "CN", "01.02.2024" },
+            new[] { "ГАЙКА", "731816000", "много", "шт", "1,5", "3", "840", "КИТАЙ", "32.01.2024" },
+        };
+
+        private Language previousLanguage;
+        private Country china;
+        private Currency usd;
+        private Unit piece;
+
+        [TestInitialize]
+        public void Init()
+        {
+            EmptyUserFields.Initialize();
+            previousLanguage = SessionManager.CurrenLanguage;
+            SessionManager.CurrenLanguage = new Language { ID = Guid.NewGuid() };
+            var languageId = SessionManager.CurrenLanguage.ID;
+            china = new Country { ID = Guid.NewGuid(), Code = "156", Alpha2 = "CN", Alpha3 = "CHN", StartDate = Date.AddYears(-5),
+                CountryValues = new List<CountryValue> { new CountryValue { LanguageId = languageId, Name = "КИТАЙ" } } };
+            china.CountryValues.First().OwnerId = china.ID;
+            usd = new Currency { ID = Guid.NewGuid(), Code = "840", Alpha3 = "USD", BeginDate = Date.AddYears(-5), CurrencyValues = new List<CurrencyValue>() };
+            piece = new Unit { ID = Guid.NewGuid(), Code = "796", StartDate = Date.AddYears(-5) };
+            piece.UnitValues = new List<UnitValue> { new UnitValue { OwnerId = piece.ID, LanguageId = languageId, Name = "шт", DisplayName = "шт" } };
+
+            var session = new SessionManager(Guid.NewGuid());
+            var catalogs = new StaticCatalogs(session);
+            SetProperty(catalogs, "Country", new CountryCatalog(new Dictionary<Guid, Country> { { china.ID, china } }));
+            SetProperty(catalogs, "Currency", new CurrencyCatalog(new Dictionary<Guid, Currency> { { usd.ID, usd } }));
+            SetProperty(catalogs, "Unit", new UnitCatalog(new Dictionary<Guid, Unit> { { piece.ID, piece } }));
+            SetProperty(session, "Catalogs", catalogs);
+            Context.SessionManager = session;
+        }
+
+        [TestCleanup]
+        public void Cleanup()
+        {
+            Context.SessionManager = null;
+            SessionManager.CurrenLanguage = previousLanguage;
+        }
+
+        private static void SetProperty(object target, string name, object value)
+        {
+            target.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public).SetValue(target, value);
+        }
+
+        [TestMethod]
+        public void XlsxAndCsv_ImportIntoSpecificationWithTypedValues_BadCellsAreErrors()
+        {
+            var directory = Path.Combine(Path.GetTempPath(), "import-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(directory);
+            try
+            {
+                var xlsx = Path.Combine(directory, "инвойс.xlsx");
+                using (var book = new XLWorkbook())
+                {
+                    var sheet = book.AddWorksheet("Лист1");
+                    for (int r = 0; r < Rows.Length; r++)
+                        for (int c = 0; c < Rows[r].Length; c++)
+                            sheet.Cell(r + 1, c + 1).SetValue(Rows[r][c]);
+                    sheet.Cell(2, 3).SetValue(10);
+                    sheet.Cell(2, 6).SetValue(12.5);
+                    sheet.Cell(2, 9).SetValue(new DateTime(2024, 2, 1));
+                    book.SaveAs(xlsx);
+                }
+                var csv = Path.Combine(directory, "инвойс.csv");
+                File.WriteAllText(csv, string.Join("\r\n", Rows.Select(r => string.Join(";", r))), new UTF8Encoding(false));
+
+                var excelLoader = new ExcelLoader(xlsx, Date);
+                AssertImported(excelLoader.LoadFromFile(excelLoader.GetDefaultSheetName()));
+                AssertImported(new CSVLoader(csv, Date).LoadFromFile());
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
+        }
+
+        /// <summary>As the import window does: columns from the header row, check from the row below it, then the specification.</summary>
+        private void AssertImported(ExDataTable table)
+        {
+            var finder = new ParameterFinder(table);
+            finder.TryRecognizeColumnParameter();
+            Assert.AreEqual(0, finder.HeaderRowIndex);
+            table.StartRowImport = finder.HeaderRowIndex + 2;
+            table.Validate();
+
+            CollectionAssert.AreEquivalent(new[] { "B3", "C3", "E3", "I3" },
+                table.ErrorCells.Select(c => c.Column.ColumnName + (table.Rows.IndexOf(c.Row) + 1)).ToArray(),
+                string.Join("; ", table.ErrorCells.Select(c => c.StrValue + ": " + c.ErrorContent)));
+
+            Specification specification;
+            using (var import = new ImportDocument(table))
+                specification = import.CreateSpecification();
+
+            var products = specification.Items.Cast<Product>().ToList();
+            Assert.AreEqual(2, products.Count);
+            Assert.AreEqual("7318150000", products[0].TnvedCode);
+            Assert.AreEqual(10m, products[0].QtyTransp);
+            Assert.AreEqual(2, products[0].PackCount);
+            Assert.AreEqual(12.5m, products[0].InvoiceCost);
+            Assert.AreEqual(new DateTime(2024, 2, 1), products[0].InvoiceDate);
+            Assert.AreSame(china, products[0].Country);
+            Assert.AreSame(usd, products[0].InvCurrency);
+            Assert.AreSame(piece, products[0].Unit);
+
+            Assert.AreEqual(string.Empty, products[1].TnvedCode ?? string.Empty);
+            Assert.IsNull(products[1].QtyTransp);
+            Assert.IsNull(products[1].PackCount);
+            Assert.IsNull(products[1].InvoiceDate);
+            Assert.AreEqual(3m, products[1].InvoiceCost);
+            Assert.AreSame(china, products[1].Country);
+            Assert.AreSame(usd, products[1].InvCurrency);
+            Assert.AreSame(piece, products[1].Unit);
+        }
+    }
+}
