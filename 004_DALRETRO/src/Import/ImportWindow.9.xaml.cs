@@ -742,6 +742,42 @@ namespace DALRETRO.Import
             this.Close();
         }
 
+        private void bSendToEnsTruIdentifiers_Click(object sender, RoutedEventArgs e)
+        {
+            if (!this.ProceedOnErrors()) return;
+
+            this.importWindowState = ImportWindowState.DocumentGeneration;
+            try
+            {
+                this.SetProgress(1, "Добавление идентификаторов");
+                using (this.impDoc = new ImportDocument(this.dataTable))
+                {
+                    this.impDoc.ProgressChanged += ((s, a) =>
+                    {
+                        this.SetProgress(a.ProgressPercentage, "Добавление идентификаторов");
+                    });
+
+                    // The identifiers are saved through the catalog and added to the list that
+                    // the ENS TRU window shows.
+                    this.AddedEnsTruIdentifiersCount = this.impDoc.AddEnsTruIdentifiers((ICollection<EnsTruIdentifier>)this.document,
+                        Context.SessionManager.Catalogs.EnsTruIdentifierCatalog.Save);
+                }
+
+                this.impDoc = null;
+                this.SetProgress(0, string.Empty);
+            }
+            finally
+            {
+                this.importWindowState = ImportWindowState.None;
+            }
+
+            if (!this.isInterrupt)
+            {
+                this.OnImportCompleate();
+            }
+            this.Close();
+        }
+
 #if false // repeat: AddedPresentedDocumentsCount and AddedEnsTruIdentifiersCount stand in ImportWindow.xaml.cs
         public int AddedPresentedDocumentsCount { get; set; }
 

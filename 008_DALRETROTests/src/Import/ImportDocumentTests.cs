@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using BindingFlags = System.Reflection.BindingFlags;
 using DALRETRO.AppServices.Import;
 using DALRETRO.Domain.Enum;
+using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Domain.UserField;
 using DALRETRO.Infrastructure.Import;
@@ -51,6 +54,31 @@ namespace DALRETRO.Tests.Import
                 import.SendToSpecification(document, true);
                 CollectionAssert.AreEqual(new[] { "БОЛТ", "ГАЙКА" }, document.Items.Select(p => p.Name).ToArray());
             }
+        }
+
+        [TestMethod]
+        public void AddEnsTruIdentifiers_SavesRowsWithIdentifier_UpdatesKnownAndAddsNew()
+        {
+            var table = new ExDataTable(DateTime.Today) { StartRowImport = 2 };
+            table.AddColumn().ParameterInfo = ParameterInfo.Create(ParameterType.EnsTruIdentifier);
+            table.AddColumn().ParameterInfo = ParameterInfo.Create(ParameterType.EnsTruName);
+            table.AddColumn();
+            AddRow(table, "Идентификатор", "Наименование по ЕНС ТРУ", "шапка");
+            AddRow(table, "100", "БОЛТ", "");
+            AddRow(table, "", "БЕЗ ИДЕНТИФИКАТОРА", "");
+            AddRow(table, "200", "ГАЙКА", "");
+
+            var known = new EnsTruIdentifier { Identifier = "100", Name = "СТАРОЕ", Comment = "остается" };
+            var identifiers = new ObservableCollection<EnsTruIdentifier> { known };
+            var saved = new List<EnsTruIdentifier>();
+            using (var import = new ImportDocument(table))
+                Assert.AreEqual(2, import.AddEnsTruIdentifiers(identifiers, saved.Add));
+
+            CollectionAssert.AreEqual(new[] { "100", "200" }, identifiers.Select(i => i.Identifier).ToArray());
+            CollectionAssert.AreEqual(identifiers.ToArray(), saved.ToArray());
+            Assert.AreEqual("БОЛТ", known.Name);
+            Assert.AreEqual("остается", known.Comment);
+            Assert.AreEqual("ГАЙКА", identifiers[1].Name);
         }
 
         private static void AddRow(ExDataTable table, params string[] values)
