@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
 using ClosedXML.Excel;
 using DALRETRO.Domain.Models.Documents;
-using DALRETRO.Domain.UserField;
 
 namespace DALRETRO.AppServices.DataSets
 {
@@ -52,16 +50,19 @@ namespace DALRETRO.AppServices.DataSets
         }
 
         /// <summary>
-        /// The user field's value, or the product property named as the parameter.
+        /// The product's value of the column's parameter (or user field); blank for a parameter
+        /// the product gives no value of.
         /// </summary>
         private static object GetValue(Product product, ExportColumnInfo column)
         {
-            if (!string.IsNullOrEmpty(column.UserField))
+            try
             {
-                return UserFieldsHelper.GetData(product.UserFieldsObject, column.UserField, false);
+                return product.GetValue(column.ParameterType, column.UserField);
             }
-            PropertyInfo property = typeof(Product).GetProperty(column.ParameterType.ToString(), BindingFlags.Public | BindingFlags.Instance);
-            return property == null ? null : property.GetValue(product);
+            catch (Exception)
+            {
+                return null;
+            }
         }
     }
 }
