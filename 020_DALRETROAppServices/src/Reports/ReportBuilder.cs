@@ -29,7 +29,7 @@ namespace DALRETRO.AppServices.Reports
         public virtual List<ReportParameter> GetAllReportParameters()
         {
             var parameters = System.Enum.GetValues(typeof(ParameterType)).Cast<ParameterType>()
-                .Where(p => p != ParameterType.None && p != ParameterType.UserField && HasDescription(p))
+                .Where(p => p != ParameterType.None && p != ParameterType.UserField && HasDescription(p) && HasValue(p))
                 .Select(p => new ReportParameter { ParameterType = p, Name = Enumerations.GetEnumDescription(p) })
                 .ToList();
 
@@ -128,6 +128,23 @@ namespace DALRETRO.AppServices.Reports
         {
             var field = typeof(ParameterType).GetField(parameter.ToString());
             return field != null && field.IsDefined(typeof(DescriptionAttribute), false);
+        }
+
+        /// <summary>
+        /// Whether a product gives a value of the parameter: Product.GetValue throws for the
+        /// parameters of other data (presented documents, ENS TRU identifiers, ...).
+        /// </summary>
+        private static bool HasValue(ParameterType parameter)
+        {
+            try
+            {
+                new Product().GetValue(parameter);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         private static void SetCell(IXLCell cell, object value)

@@ -121,9 +121,17 @@ namespace DALRETRO.Domain.Models.Documents
 				case ParameterType.Manufacturer:
 					return Manufacturer;
 				case ParameterType.ProductBrand:
+				case ParameterType.AutoBrand:
 					return Brand;
 				case ParameterType.ProductModel:
+				case ParameterType.AutoModel:
 					return Model;
+				case ParameterType.Supplier:
+					return Supplier == null ? "" : Supplier.Name;
+				case ParameterType.EnergyType:
+					return EnergyType;
+				case ParameterType.Cost:
+					return Cost == null ? returnNullAsZero == false ? Cost : (decimal?)0 : Cost;
 				case ParameterType.SerialNum:
 					return SerialNum;
 				case ParameterType.Trademark:
