@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ClosedXML.Excel;
 using DALRETRO.Domain.Models.Vsklad;
 
@@ -47,6 +48,24 @@ namespace DALRETRO.AppServices.Vsklad.Reports
 
                 List<Product> rows = ReportRows.GetRows(document);
                 Dictionary<Product, string> markingCodes = ReportRows.DealMarkingCodes(document, rows);
+
+                // The rows follow the template's sort parameters in their sort order.
+                IOrderedEnumerable<Product> sorted = null;
+                foreach (ParameterInfo sort in template.Parameters.Where(p => p.SortIndex.HasValue).OrderBy(p => p.SortIndex))
+                {
+                    Func<Product, object> key = p => sort.Parameter == Domain.Enum.VskladParameterType.MarkingCode
+                        ? markingCodes[p]
+                        : ReportRows.GetValue(document, p, sort.Parameter);
+                    bool descending = sort.SortOrder == Domain.Enum.SortOrder.Descending;
+                    sorted = sorted == null
+                        ? (descending ? rows.OrderByDescending(key) : rows.OrderBy(key))
+                        : (descending ? sorted.ThenByDescending(key) : sorted.ThenBy(key));
+                }
+                if (sorted != null)
+                {
+                    rows = sorted.ToList();
+                }
+
                 int row = HeaderRow + 1;
                 foreach (Product product in rows)
                 {
