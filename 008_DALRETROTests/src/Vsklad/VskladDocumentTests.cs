@@ -74,6 +74,23 @@ namespace DALRETRO.Tests.Vsklad
         }
 
         [TestMethod]
+        public void AllocatePayments_FeeOverAllProductsOfDT_SpreadsTheDTFeeOverEveryPositionByCost()
+        {
+            Document document = BuildDocument();
+            var second = new Product { Key = 5, ProductType = VskladProductType.DTProduct, DTProductNumber = 2, Document = document };
+            document.Products.Add(second);
+            document.Products.Add(new Product { Key = 6, ParentKey = 5, ProductType = VskladProductType.SpecificationProduct, Document = document, InvoiceCost = 5m });
+            foreach (Product goods in document.Products.Where(p => p.ProductType == VskladProductType.DTProduct))
+                goods.PaymentSborAllocationAlgorithm = AllocationAlgorithm.CostAllProductsDT;
+
+            VskladContext.AllocatePayments(document, AllocateDiffMode.ByLargerAmount);
+
+            // The fee of 100 stands on goods 1 only; the positions cost 1, 1, 1 and 5.
+            document.Products.Where(p => p.ParentKey.HasValue).OrderBy(p => p.Key).Select(p => p.PaymentSbor)
+                .Should().Equal(12.5m, 12.5m, 12.5m, 62.5m);
+        }
+
+        [TestMethod]
         public void SaveToFile_OpensAgainWithItsNumberAndProducts()
         {
             Document document = BuildDocument();

@@ -44,6 +44,24 @@ namespace DALRETRO.AppServices.Vsklad
         {
             List<Product> products = document.Products.ToList();
             ILookup<int?, Product> children = products.Where(p => p.ParentKey.HasValue).ToLookup(p => p.ParentKey);
+            List<Product> dtGoods = products.Where(p => p.ProductType == VskladProductType.DTProduct || p.ProductType == VskladProductType.DTTotalProduct).ToList();
+            foreach (AllocatedField field in AllocatedFields)
+            {
+                // "По всем товарам ДТ": the sum of the DT's goods is spread over the positions of
+                // all of them by invoice cost.
+                List<Product> allGoods = dtGoods.Where(g => field.Algorithm(g) == AllocationAlgorithm.CostAllProductsDT).ToList();
+                List<Product> allPositions = allGoods.SelectMany(g => children[g.Key]).OrderBy(p => p.Key).ToList();
+                if (allPositions.Count == 0)
+                {
+                    continue;
+                }
+                decimal? total = allGoods.Any(g => field.Get(g).HasValue) ? allGoods.Sum(field.Get) : null;
+                decimal[] shares = total == null ? null : Allocate(total.Value, allPositions.Select(p => p.InvoiceCost ?? 0m).ToArray(), mode);
+                for (int i = 0; i < allPositions.Count; i++)
+                {
+                    field.Set(allPositions[i], shares == null ? (decimal?)null : shares[i]);
+                }
+            }
             foreach (Product goods in products)
             {
                 List<Product> positions = children[goods.Key].OrderBy(p => p.Key).ToList();
@@ -53,6 +71,10 @@ namespace DALRETRO.AppServices.Vsklad
                 }
                 foreach (AllocatedField field in AllocatedFields)
                 {
+                    if (dtGoods.Contains(goods) && field.Algorithm(goods) == AllocationAlgorithm.CostAllProductsDT)
+                    {
+                        continue;
+                    }
                     decimal? total = field.Get(goods);
                     if (total == null)
                     {
