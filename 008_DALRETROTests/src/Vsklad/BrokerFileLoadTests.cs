@@ -127,6 +127,29 @@ namespace DALRETRO.Tests.Vsklad
             }
         }
 
+        /// <summary>
+        /// Число файла ДТ, которое не читается, доходит до загрузки и попадает в ее ошибки.
+        /// </summary>
+        [TestMethod]
+        public void Xd3File_BadNumber_IsReportedByTheLoad()
+        {
+            var xd3 = new XDocument(new XElement("Root",
+                new XElement("Goodys",
+                    new XElement("Item",
+                        new XElement("GoodyNum", "1"),
+                        new XElement("g33", "8516108000"),
+                        new XElement("g35", "двадцать один"),
+                        new XElement("g38", "20")))));
+
+            var result = new FileImportResult();
+            Document document = SbuhLoader.LoadDTElCopy(TransformXD3ToElCopy.Transform(xd3), false, false, false, false, false, " ", 12m, false, true, result);
+
+            result.Errors.Should().ContainSingle();
+            result.Errors[0].Title.Should().Contain("GrossWeightQuantity");
+            result.Errors[0].Details.Should().Contain("двадцать один");
+            document.Products.Single(p => p.ProductType == VskladProductType.DTProduct).Netto.Should().Be(20m);
+        }
+
         [TestMethod]
         public void KedenDeclaration_ConvertsAndLoadsIntoVskladDocument()
         {

@@ -107,6 +107,19 @@ namespace DALRETRO.Tests.Vsklad
         }
 
         /// <summary>
+        /// Дата электронного документа есть в каждой декларации Кеден: она известна шаблону и не
+        /// считается нераспознанным тегом.
+        /// </summary>
+        [TestMethod]
+        public void Convert_WithReport_EDocDateTimeIsNoUnrecognizedTag()
+        {
+            var report = new ConversionReport();
+            Converter.Convert(LoadFixture("keden_small.xml"), report);
+
+            report.Issues.Should().NotContain(i => i.Kind == ConversionIssueKind.Unrecognized && i.Name == "csdo:EDocDateTime");
+        }
+
+        /// <summary>
         /// Дедупликация: повторяющийся в документе тег даёт одну запись с корректным
         /// количеством, путь индексированный ([*]).
         /// </summary>

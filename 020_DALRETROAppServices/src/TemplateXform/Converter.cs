@@ -27,6 +27,7 @@ namespace TemplateXform
         {
             { "csdo:EDocCode", "Код электронного документа" },
             { "csdo:EDocId", "Идентификатор электронного документа" },
+            { "csdo:EDocDateTime", "Дата и время электронного документа" },
             { "csdo:AddressKindCode", "Код вида адреса" },
             { "csdo:PostCode", "Почтовый индекс" },
             { "csdo:BuildingNumberId", "Номер дома" },

@@ -285,7 +285,8 @@ namespace DALRETRO.AppServices.Vsklad
         }
 
         /// <summary>
-        /// A number of the declaration module written with an invariant decimal point.
+        /// A number of the declaration module written with an invariant decimal point; a value
+        /// that is no number goes over as it is, for the loader to report.
         /// </summary>
         private static string Number(string value)
         {
@@ -293,7 +294,10 @@ namespace DALRETRO.AppServices.Vsklad
             {
                 return null;
             }
-            return XD3Helper.ParseDecimalFromXD3(value).ToString(CultureInfo.InvariantCulture);
+            decimal number;
+            return decimal.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out number)
+                ? number.ToString(CultureInfo.InvariantCulture)
+                : value;
         }
 
         private static XElement Out(XNamespace ns, string name, string value)
