@@ -427,7 +427,7 @@ namespace DALRETRO
             vDocumentsManager.ButtonDeleteGoodsTSClick -= vDocumentsManager_ButtonDeleteDocument;
             vDocumentsManager.ButtonDeleteVskladGTDClick -= vDocumentsManager_ButtonDeleteVskladGTD;
             vDocumentsManager.ButtonDeleteNomenclatureClick -= vDocumentsManager_ButtonDeleteDocument;
-            vDocumentsManager.ButtonDeleteExpressDTClick += vDocumentsManager_ButtonDeleteDocument;
+            vDocumentsManager.ButtonDeleteExpressDTClick -= vDocumentsManager_ButtonDeleteDocument;
             vDocumentsManager.ButtonDeletePurchaseInvoiceClick -= vDocumentsManager_ButtonDeleteDocument;
             vDocumentsManager.ButtonDeletePurchaseInvoicePTClick -= vDocumentsManager_ButtonDeleteDocument;
             vDocumentsManager.ButtonDeleteExpenseInvoiceClick -= vDocumentsManager_ButtonDeleteDocument;

@@ -57,6 +57,7 @@ namespace DALRETRO
             bAddPurchaseInvoicePTProduct, bDeletePurchaseInvoicePTProduct,
             bAddExpenseInvoiceProduct, bDeleteExpenseInvoiceProduct,
             bAddFSReceiptProduct, bDeleteFSReceiptProduct, bAddFSExpenseProduct, bDeleteFSExpenseProduct,
+            bAddCSReceiptProduct, bDeleteCSReceiptProduct,
             bCalculatedFields, bCalculatedSchemas, bCalculatedSaveSchema, bCalculatedSaveSchemaFile,
             bCalculatedOpenSchemaFile, bMergeColumns, bNDSService, bImport, bExportExcel, bFLK, bExportSe1,
             bExecDT, bExecExpressDT, bExecStatementDT, bKedenExcelReportTransit, bExportSbuh, bExecCostCalc,
@@ -214,6 +215,8 @@ namespace DALRETRO
             bDeleteFSReceiptProduct = CreateButton(bDeleteFSReceiptProduct_ItemClick, "Удалить товар");
             bAddFSExpenseProduct = CreateButton(bAddFSExpenseProduct_ItemClick, "Добавить товар");
             bDeleteFSExpenseProduct = CreateButton(bDeleteFSExpenseProduct_ItemClick, "Удалить товар");
+            bAddCSReceiptProduct = CreateButton(bAddCSReceiptProduct_ItemClick, "Добавить товар");
+            bDeleteCSReceiptProduct = CreateButton(bDeleteCSReceiptProduct_ItemClick, "Удалить товар");
 
             bCalculatedFields = CreateButton(bCalculatedFields_ItemClick, "Вычисляемые поля");
             bCalculatedSchemas = CreateButton(bCalculatedSchemas_ItemClick, "Схемы вычислений");
@@ -562,7 +565,7 @@ namespace DALRETRO
             CreatePageGroup(pageFSExpenseDocument, "Расход", bFLK, bRecalc, bLookupIdentifiersFSExpense, bFSMinusProductsDetails,
                 bReserveExpense, bUnreserveExpense, bWriteOffFromStore, bPoolStackFSExpense, bUnPoolStackFSExpense);
             pageCSReceiptDocument = CreatePage(category, "Документ");
-            CreatePageGroup(pageCSReceiptDocument, "Товары", bCopyProducts, bCutProducts, bPasteProducts);
+            CreatePageGroup(pageCSReceiptDocument, "Товары", bAddCSReceiptProduct, bDeleteCSReceiptProduct, bCopyProducts, bCutProducts, bPasteProducts);
             CreatePageGroup(pageCSReceiptDocument, "Поиск", bFind, bFindAndReplace, bShowFilterRow);
             CreatePageGroup(pageCSReceiptDocument, "Документ", bSaveCSReceipt, bSaveCSReceiptFile, bDeleteCSReceipt, bImport);
             CreatePageGroup(pageCSReceiptDocument, "Приход", bFLK, bCSAllocate, bPoolStackCSReceipt, bUnPoolStackCSReceipt);

@@ -607,6 +607,7 @@ namespace DALRETRO
                       GoodsTS newDoc = Context.CreateDocumentCopy(doc);
                       doc.DocHeader.EventDate = eventDate;
                       doc.DocHeader.State = state;
+                      Context.UnlockDocument(doc.DocHeader);
                       tab.GoodsTS = newDoc;
                   }));
                 mainMenu.IsOpen = false;
@@ -633,6 +634,7 @@ namespace DALRETRO
                       Nomenclature newDoc = Context.CreateDocumentCopy(doc);
                       doc.DocHeader.EventDate = eventDate;
                       doc.DocHeader.State = state;
+                      Context.UnlockDocument(doc.DocHeader);
                       tab.Nomenclature = newDoc;
                   }));
                 mainMenu.IsOpen = false;
@@ -664,6 +666,8 @@ namespace DALRETRO
                       doc.Header1.State = state;
                       doc.Header2.EventDate = eventDate;
                       doc.Header2.State = state;
+                      Context.UnlockDocument(doc.Header1);
+                      Context.UnlockDocument(doc.Header2);
                       tab.ExpressDT = newDoc;
                   }));
                 mainMenu.IsOpen = false;
@@ -715,6 +719,7 @@ namespace DALRETRO
                           newDoc.RegNum3 = regNum3;
                           doc.DocHeader.EventDate = eventDate;
                           doc.DocHeader.State = state;
+                          Context.UnlockDocument(doc.DocHeader);
                           Context.SavePurchaseInvoice(newDoc, isRewrite);
                           tab.PurchaseInvoice = newDoc;
                       }));
@@ -748,6 +753,7 @@ namespace DALRETRO
                       PurchaseInvoicePT newDoc = Context.CreateDocumentCopy(doc);
                       doc.DocHeader.EventDate = eventDate;
                       doc.DocHeader.State = state;
+                      Context.UnlockDocument(doc.DocHeader);
                       tab.PurchaseInvoicePT = newDoc;
                   }));
                 mainMenu.IsOpen = false;
@@ -799,6 +805,7 @@ namespace DALRETRO
                           newDoc.Regime = regime;
                           doc.DocHeader.EventDate = eventDate;
                           doc.DocHeader.State = state;
+                          Context.UnlockDocument(doc.DocHeader);
                           Context.SaveExpenseInvoice(newDoc, isRewrite);
                           tab.ExpenseInvoice = newDoc;
                       }));

@@ -55,6 +55,7 @@ namespace DALRETRO
                     // made.
                     doc.DocHeader.EventDate = eventDate;
                     doc.DocHeader.State = state;
+                    Context.UnlockDocument(doc.DocHeader);
                     tab.FSReceipt = copy;
                 }
                     ));
@@ -87,6 +88,8 @@ namespace DALRETRO
                     var copy = Context.CreateDocumentCopy(doc);
                     doc.DocHeader.EventDate = eventDate;
                     doc.DocHeader.State = state;
+                    Context.UnlockDocument(doc.DocHeader);
+                    Context.UnlockDocument(doc.FormatDt?.DocHeader);
                     tab.FSExpense = copy;
                 }
                     ));
@@ -117,6 +120,7 @@ namespace DALRETRO
                     var copy = Context.CreateDocumentCopy(doc);
                     doc.DocHeader.EventDate = eventDate;
                     doc.DocHeader.State = state;
+                    Context.UnlockDocument(doc.DocHeader);
                     tab.CSReceipt = copy;
                 }
                    ));

@@ -25,6 +25,7 @@ namespace DALRETRO.Tests.Reports
             var document = Context.CreateFormatDt("Отчет");
             var product = document.Items.Add();
             product.Name = "НАСОС";
+            product.TnvedCode = "0101210000";
             product.Supplier = new Supplier { Name = "ООО ПОСТАВЩИК" };
             var builder = new FormatDTReportBuilder(document);
             var template = new ReportTemplate { Parameters = new ObservableCollection<ReportParameter>(builder.GetAllReportParameters()) };
@@ -40,6 +41,7 @@ namespace DALRETRO.Tests.Reports
                     sheet.LastColumnUsed().ColumnNumber().Should().Be(columns.Count);
                     sheet.Cell(2, columns.FindIndex(p => p.ParameterType == ParameterType.Supplier) + 1).GetString().Should().Be("ООО ПОСТАВЩИК");
                     sheet.Cell(2, columns.FindIndex(p => p.ParameterType == ParameterType.Name) + 1).GetString().Should().Be("НАСОС");
+                    sheet.Cell(2, columns.FindIndex(p => p.ParameterType == ParameterType.TnvedCode) + 1).GetString().Should().Be("0101210000");
                 }
             }
             finally

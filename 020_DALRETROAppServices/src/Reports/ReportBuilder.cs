@@ -174,7 +174,8 @@ namespace DALRETRO.AppServices.Reports
                     cell.Value = flag ? "Да" : "Нет";
                     break;
                 default:
-                    cell.Value = value.ToString();
+                    // As text: a TN VED code such as 0101210000 keeps its leading zero.
+                    cell.SetValue(value.ToString());
                     break;
             }
         }

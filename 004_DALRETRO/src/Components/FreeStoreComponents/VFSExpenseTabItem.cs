@@ -425,6 +425,7 @@ namespace DALRETRO.Components.FreeStoreComponents
 
 			// The document is unlocked on every path that closes the tab, including No.
 			Context.UnlockDocument(fsExpense.DocHeader);
+			Context.UnlockDocument(fsExpense.FormatDt?.DocHeader);
 
 			DeleteTab();
 
