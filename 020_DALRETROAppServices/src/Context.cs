@@ -213,20 +213,37 @@ namespace DALRETRO.AppServices
 
         /// <summary>
         /// Нужно ли обновить программу запуска перед запуском модуля себестоимости: программы
-        /// запуска нет в каталоге Диспетчера программ (из реестра, как в UpdaterHelper.GetLauncherPath)
-        /// или она старше 2.0.21.
+        /// запуска нет в каталоге Диспетчера программ или она старше 2.0.21.
         /// </summary>
         public static bool NeedUpdateLauncherForRunCostCalc()
         {
-            var path = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Sector\Utils\Updater")?.GetValue("InstallDir") as string;
-            if (string.IsNullOrEmpty(path))
-                path = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Sector\Utils\Updater")?.GetValue("InstallDir") as string;
-            var launcher = Path.Combine(path ?? string.Empty, LauncherFileName);
-            if (string.IsNullOrEmpty(path) || !File.Exists(launcher))
+            if (!GetLauncherPath(out string path))
+                return true;
+            var launcher = Path.Combine(path, LauncherFileName);
+            if (!File.Exists(launcher))
                 return true;
 
             var launcherVersion = AssemblyName.GetAssemblyName(launcher).Version;
             return launcherVersion < new Version(2, 0, 21);
+        }
+
+        /// <summary>
+        /// The native key is tried first, then the Wow6432Node one. A path counts only when it is
+        /// non-empty and the directory exists.
+        /// </summary>
+        public static bool GetLauncherPath(out string path)
+        {
+            path = null;
+            var pathKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Sector\Utils\Updater", writable: false);
+            if (pathKey is object)
+                path = (string)pathKey.GetValue("InstallDir", null);
+            if (string.IsNullOrEmpty(path))
+            {
+                pathKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Sector\Utils\Updater", writable: false);
+                if (pathKey is object)
+                    path = (string)pathKey.GetValue("InstallDir", null);
+            }
+            return !string.IsNullOrEmpty(path) && Directory.Exists(path);
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace DALRETRO.Helpers
 
         public static bool AllowLauncher()
         {
-            if (GetLauncherPath(out string path))
+            if (Context.GetLauncherPath(out string path))
             {
                 var launcher = Path.Combine(path, "Launcher.exe");
 
@@ -104,7 +104,7 @@ namespace DALRETRO.Helpers
         /// </summary>
         private void CreateBackup(string fileName, bool isRemovable, string registryInstance)
         {
-            if (!GetLauncherPath(out string updPath))
+            if (!Context.GetLauncherPath(out string updPath))
                 throw new Exception("Диспетчер программ не установлен.");
 
             var dllPath = Path.Combine(updPath, "Updater.dll");
@@ -152,25 +152,6 @@ namespace DALRETRO.Helpers
                 throw new Exception("Метод CreateRecoveryPointToFile не найден у Updater.RecoveryPoints.RecoveryPointsContext");
 
             CreateRecoveryPointToFile.Invoke(rpInstance, new object[] { instancesValue, fileName, isRemovable });
-        }
-
-        /// <summary>
-        /// The native key is tried first, then the Wow6432Node one. A path counts only when it is
-        /// non-empty and the directory exists.
-        /// </summary>
-        private static bool GetLauncherPath(out string path)
-        {
-            path = null;
-            var pathKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Sector\Utils\Updater", writable: false);
-            if (pathKey is object)
-                path = (string)pathKey.GetValue("InstallDir", null);
-            if (string.IsNullOrEmpty(path))
-            {
-                pathKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node\Sector\Utils\Updater", writable: false);
-                if (pathKey is object)
-                    path = (string)pathKey.GetValue("InstallDir", null);
-            }
-            return !string.IsNullOrEmpty(path) && Directory.Exists(path);
         }
     }
 }
