@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using AwesomeAssertions;
@@ -20,13 +19,7 @@ namespace DALRETRO.Tests.AppServicesCore
         public async Task GetUpdatesHistoryHTML_ShowsTheHistoryOfTheUpdateServer_AndMarksTheVersionShown()
         {
             const string history = "<html><body><h2>Версия 2.0</h2><p>Исправления</p></body></html>";
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
+            var listener = LocalHttp.Listen(out string url);
             string previousUrl = Context.UpdatesHistoryUrl;
             try
             {
@@ -40,7 +33,7 @@ namespace DALRETRO.Tests.AppServicesCore
                     return context.Request.Url.PathAndQuery;
                 });
                 File.Delete(Path.Combine(Context.GetAppDataPath(), "UpdatesHistory.version"));
-                Context.UpdatesHistoryUrl = $"http://127.0.0.1:{port}/api/v1/versions/history?programId=10&page=1";
+                Context.UpdatesHistoryUrl = url + "/api/v1/versions/history?programId=10&page=1";
 
                 string html = await Context.GetUpdatesHistoryHTML();
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using AwesomeAssertions;
@@ -46,17 +45,14 @@ namespace DALRETRO.Tests.Catalogs
         /// </summary>
         private static async Task<CatalogsSynchronizationImageResult> Synchronize(CatalogImage image, int status, string body = "")
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            CatalogsService.SqliteSyncOptions = new SQLiteSynchronizerOptions { ServerBaseUri = $"http://127.0.0.1:{port}" };
+            string url = LocalHttp.FreeUrl();
+            CatalogsService.SqliteSyncOptions = new SQLiteSynchronizerOptions { ServerBaseUri = url };
 
             var listener = new HttpListener();
             Task serve = Task.CompletedTask;
             if (status != 0)
             {
-                listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+                listener.Prefixes.Add(url + "/");
                 listener.Start();
                 serve = Task.Run(async () =>
                 {

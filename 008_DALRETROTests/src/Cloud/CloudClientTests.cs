@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading.Tasks;
@@ -39,13 +38,7 @@ namespace DALRETRO.Tests.Cloud
 
         private static async Task<(T result, string path, string auth, Exception error)> Exchange<T>(string answer, Func<CloudClient, Task<T>> call)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
+            var listener = LocalHttp.Listen(out string url);
             try
             {
                 var serve = Task.Run(async () =>
@@ -58,7 +51,7 @@ namespace DALRETRO.Tests.Cloud
                     context.Response.Close();
                     return seen;
                 });
-                var client = new CloudClient(new LocalSettings { Url = $"http://127.0.0.1:{port}" });
+                var client = new CloudClient(new LocalSettings { Url = url });
                 T result = default;
                 Exception error = null;
                 try { result = await call(client); } catch (Exception ex) { error = ex; }
@@ -103,17 +96,13 @@ namespace DALRETRO.Tests.Cloud
         /// </summary>
         private sealed class LocalStore : IDisposable
         {
-            private readonly HttpListener listener = new HttpListener();
+            private readonly HttpListener listener;
             private readonly List<SaveRequest> saved = new List<SaveRequest>();
 
             public LocalStore()
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}";
-                probe.Stop();
-                listener.Prefixes.Add(Url + "/");
-                listener.Start();
+                listener = LocalHttp.Listen(out string url);
+                Url = url;
                 Task.Run(Serve);
             }
 

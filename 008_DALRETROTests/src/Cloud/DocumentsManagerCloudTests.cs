@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using AwesomeAssertions;
@@ -45,13 +44,7 @@ namespace DALRETRO.Tests.Cloud
         /// </summary>
         private static async Task<(string Path, string Body)> ServeOnce(string answer, Action call)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
+            var listener = LocalHttp.Listen(out string url);
             try
             {
                 var serve = Task.Run(async () =>
@@ -64,7 +57,7 @@ namespace DALRETRO.Tests.Cloud
                     context.Response.Close();
                     return (context.Request.Url.AbsolutePath, body);
                 });
-                CloudManager.Url = $"http://127.0.0.1:{port}";
+                CloudManager.Url = url;
                 await Task.Run(call);
                 return await serve;
             }

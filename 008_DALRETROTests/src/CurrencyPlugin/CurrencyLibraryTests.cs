@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -181,7 +180,7 @@ namespace DALRETRO.Tests.CurrencyPlugin
         /// </summary>
         private sealed class BankServer : IDisposable
         {
-            private readonly HttpListener listener = new HttpListener();
+            private readonly HttpListener listener;
             private readonly IDictionary<string, string> answers;
             public readonly List<string> Requests = new List<string>();
             public readonly string Root;
@@ -189,13 +188,8 @@ namespace DALRETRO.Tests.CurrencyPlugin
             public BankServer(IDictionary<string, string> answers)
             {
                 this.answers = answers;
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Root = $"http://127.0.0.1:{port}/";
-                listener.Prefixes.Add(Root);
-                listener.Start();
+                listener = LocalHttp.Listen(out string url);
+                Root = url + "/";
                 Task.Run(Serve);
             }
 
