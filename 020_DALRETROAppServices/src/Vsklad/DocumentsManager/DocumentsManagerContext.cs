@@ -21,7 +21,7 @@ namespace DALRETRO.AppServices.Vsklad.DocumentsManager
     public static class DocumentsManagerContext
     {
         /// <summary>Status of a document in the cloud: in use.</summary>
-        private const int StatusActive = 0;
+        internal const int StatusActive = 0;
         /// <summary>Status of a document in the cloud: moved to the trash.</summary>
         private const int StatusTrash = 1;
         /// <summary>Status of a document in the cloud: deleted from the trash.</summary>
@@ -197,18 +197,27 @@ namespace DALRETRO.AppServices.Vsklad.DocumentsManager
         /// </summary>
         public static List<DocInfo> GetDocsFromTrash()
         {
+            return GetCloudHeaders().Where(h => h.Status == StatusTrash).Select(h =>
+            {
+                h.Header.SyncDocStatus = h.Status;
+                return h.Header;
+            }).ToList();
+        }
+
+        /// <summary>
+        /// Headers of all the cloud documents with their status, read page by page; a cloud error
+        /// is thrown.
+        /// </summary>
+        internal static List<SyncHeaders<DocInfo>> GetCloudHeaders()
+        {
             string bin = CloudManager.Bin;
-            var result = new List<DocInfo>();
+            var result = new List<SyncHeaders<DocInfo>>();
             for (int page = 0; ; page++)
             {
                 int currentPage = page;
                 SyncResult<DocInfo> portion = Task.Run(() => CloudManager.CreateClient().SyncAsync<DocInfo>(bin, 0, currentPage, SyncPortion, typeof(Document)))
                     .GetAwaiter().GetResult();
-                result.AddRange(portion.Headers.Where(h => h.Status == StatusTrash && h.Header != null).Select(h =>
-                {
-                    h.Header.SyncDocStatus = h.Status;
-                    return h.Header;
-                }));
+                result.AddRange(portion.Headers.Where(h => h.Header != null));
                 if (portion.Headers.Count < SyncPortion)
                 {
                     break;

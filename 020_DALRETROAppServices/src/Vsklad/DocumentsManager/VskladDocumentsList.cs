@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
-using DALRETRO.AppServices.Cloud;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Internal;
 using DALRETRO.Domain.Models.Vsklad;
@@ -17,11 +16,6 @@ namespace DALRETRO.AppServices.Vsklad.DocumentsManager
     /// </summary>
     public static class VskladDocumentsList
     {
-        /// <summary>Status of a document in the cloud: in use.</summary>
-        private const int StatusActive = 0;
-
-        private const int SyncPortion = 100;
-
         /// <summary>
         /// Declarations whose registration date lies in the range, both ends included; a document
         /// without a registration date is listed only when the range is open at both ends.
@@ -57,32 +51,25 @@ namespace DALRETRO.AppServices.Vsklad.DocumentsManager
         internal static List<DocInfo> WithCloud(List<DocInfo> docInfos, DateTime start, DateTime stop)
         {
             bool open = start == DateTime.MinValue && stop == DateTime.MaxValue;
-            string bin = CloudManager.Bin;
-            var cloud = new Dictionary<Guid, DocInfo>();
-            for (int page = 0; ; page++)
+            List<SyncHeaders<DocInfo>> headers;
+            try
             {
-                int currentPage = page;
-                CloudResponse<SyncResult<Document>> portion = CloudManager.Call(client => client.SyncAsync<Document>(bin, 0, currentPage, SyncPortion));
-                if (portion.ResultCode != ResultCode.Ok)
+                headers = DocumentsManagerContext.GetCloudHeaders();
+            }
+            catch (Exception)
+            {
+                return docInfos;
+            }
+            var cloud = new Dictionary<Guid, DocInfo>();
+            foreach (SyncHeaders<DocInfo> h in headers)
+            {
+                if (h.Status == DocumentsManagerContext.StatusActive)
                 {
-                    return docInfos;
+                    cloud[h.Header.ID] = h.Header;
                 }
-                foreach (SyncHeaders<Document> h in portion.Result.Headers.Where(h => h.Header != null))
+                else
                 {
-                    if (h.Status == StatusActive)
-                    {
-                        DocInfo header = DocInfo.FromDocument(h.Header);
-                        header.TotalCustCost = h.Header.TotalCustCost;
-                        cloud[header.ID] = header;
-                    }
-                    else
-                    {
-                        cloud.Remove(h.Header.ID);
-                    }
-                }
-                if (portion.Result.Headers.Count < SyncPortion)
-                {
-                    break;
+                    cloud.Remove(h.Header.ID);
                 }
             }
 
