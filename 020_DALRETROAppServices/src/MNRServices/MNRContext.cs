@@ -17,11 +17,6 @@ namespace DALRETRO.AppServices.MNRServices
     /// </summary>
     public class MNRContext
     {
-        /// <summary>
-        /// The country whose own acts apply besides the union's (as in GoodsInfo.ProductInfoBuilder).
-        /// </summary>
-        private static readonly Guid WorkCountryId = Guid.Parse("CB260BDC-9CC0-46CC-87B6-756EC8FC43F9");
-
         private readonly SessionManager session;
 
         public MNRContext(SessionManager session)
@@ -45,7 +40,7 @@ namespace DALRETRO.AppServices.MNRServices
                 {
                     TnvedCodes = byCountry.Select(p => p.TnvedCode).Where(c => !string.IsNullOrEmpty(c)).Distinct().ToList(),
                     Date = date.Date,
-                    CountryId = WorkCountryId,
+                    CountryId = PaymentsServices.Rates.RatesContextProducts.WorkCountryId, // the work country, whose own acts apply besides the union's
                     Regime = codeGtdRegime,
                     Direction = (byte)(direction == GtdDirectionEnum.Import ? 0 : 1), // the image holds 0 for import, 1 for export
                 };
