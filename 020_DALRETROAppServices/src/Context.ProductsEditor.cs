@@ -84,7 +84,7 @@ namespace DALRETRO.AppServices
         /// Доли итога пропорционально основаниям (поровну, когда все основания нулевые), округленные
         /// до precision знаков; остаток от округления прибавляется к наибольшей доле
         /// </summary>
-        private static decimal[] Allocate(decimal total, decimal[] bases, int precision)
+        internal static decimal[] Allocate(decimal total, decimal[] bases, int precision)
         {
             if (bases.Length == 0)
                 return bases;

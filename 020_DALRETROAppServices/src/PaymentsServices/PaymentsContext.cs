@@ -79,21 +79,14 @@ namespace DALRETRO.AppServices.PaymentsServices
         }
 
         /// <summary>
-        /// Распределить таможенный сбор документа по товарам: доли пропорциональны основе выбранного
-        /// способа (поровну, если основа у всех товаров нулевая) и округляются до копеек, остаток
-        /// округления - к наибольшей доле
+        /// Распределить таможенный сбор документа по товарам пропорционально основе выбранного способа,
+        /// до копеек (Context.Allocate: поровну при нулевой основе, остаток округления - к наибольшей доле)
         /// </summary>
         public static void AllocateSbor(List<ProductPayments> rows, decimal sbor, AllocationMode mode)
         {
-            var bases = rows.Select(r => GetAllocationBase(r, mode)).ToList();
-            if (bases.Sum() == 0)
-                bases = rows.Select(r => 1m).ToList();
-            var sum = bases.Sum();
+            var shares = Context.Allocate(sbor, rows.Select(r => GetAllocationBase(r, mode)).ToArray(), 2);
             for (int i = 0; i < rows.Count; i++)
-                rows[i].SborCost = Math.Round(sbor * bases[i] / sum, 2, MidpointRounding.AwayFromZero);
-            var largest = rows.OrderByDescending(r => r.SborCost).FirstOrDefault();
-            if (largest != null)
-                largest.SborCost += sbor - rows.Sum(r => r.SborCost);
+                rows[i].SborCost = shares[i];
         }
 
         private static decimal GetAllocationBase(ProductPayments row, AllocationMode mode)
