@@ -66,16 +66,9 @@ namespace DALRETRO.AppServices.Reports
             var columns = template.Parameters.ToList();
             IEnumerable<Product> products = GetProducts().Where(p => ListsGroupRows || !p.IsVirtual);
 
-            IOrderedEnumerable<Product> sorted = null;
-            foreach (var sort in columns.Where(c => c.SortIndex.HasValue && c.SortOrderInt.HasValue).OrderBy(c => c.SortIndex))
-            {
-                Func<Product, object> key = p => p.GetValue(sort.ParameterType, sort.UserField);
-                bool descending = sort.SortOrder == SortOrder.Descending;
-                sorted = sorted == null
-                    ? (descending ? products.OrderByDescending(key) : products.OrderBy(key))
-                    : (descending ? sorted.ThenByDescending(key) : sorted.ThenBy(key));
-            }
-            var rows = (sorted ?? products.OrderBy(p => p.OrderView)).ToList();
+            var rows = Sort(products, columns.Where(c => c.SortIndex.HasValue && c.SortOrderInt.HasValue).OrderBy(c => c.SortIndex)
+                    .Select(c => ((Func<Product, object>)(p => p.GetValue(c.ParameterType, c.UserField)), c.SortOrder == SortOrder.Descending)))
+                ?? products.OrderBy(p => p.OrderView).ToList();
 
             using (var workbook = new XLWorkbook())
             {
@@ -97,6 +90,21 @@ namespace DALRETRO.AppServices.Reports
                 sheet.Columns().AdjustToContents();
                 workbook.SaveAs(fileName);
             }
+        }
+
+        /// <summary>
+        /// The rows ordered by each sort key in turn; null when there is no key.
+        /// </summary>
+        internal static List<T> Sort<T>(IEnumerable<T> rows, IEnumerable<(Func<T, object> Key, bool Descending)> keys)
+        {
+            IOrderedEnumerable<T> sorted = null;
+            foreach (var (key, descending) in keys)
+            {
+                sorted = sorted == null
+                    ? (descending ? rows.OrderByDescending(key) : rows.OrderBy(key))
+                    : (descending ? sorted.ThenByDescending(key) : sorted.ThenBy(key));
+            }
+            return sorted?.ToList();
         }
 
         /// <summary>

@@ -50,21 +50,11 @@ namespace DALRETRO.AppServices.Vsklad.Reports
                 Dictionary<Product, string> markingCodes = ReportRows.DealMarkingCodes(document, rows);
 
                 // The rows follow the template's sort parameters in their sort order.
-                IOrderedEnumerable<Product> sorted = null;
-                foreach (ParameterInfo sort in template.Parameters.Where(p => p.SortIndex.HasValue).OrderBy(p => p.SortIndex))
-                {
-                    Func<Product, object> key = p => sort.Parameter == Domain.Enum.VskladParameterType.MarkingCode
-                        ? markingCodes[p]
-                        : ReportRows.GetValue(document, p, sort.Parameter);
-                    bool descending = sort.SortOrder == Domain.Enum.SortOrder.Descending;
-                    sorted = sorted == null
-                        ? (descending ? rows.OrderByDescending(key) : rows.OrderBy(key))
-                        : (descending ? sorted.ThenByDescending(key) : sorted.ThenBy(key));
-                }
-                if (sorted != null)
-                {
-                    rows = sorted.ToList();
-                }
+                rows = AppServices.Reports.ReportBuilder.Sort(rows, template.Parameters.Where(p => p.SortIndex.HasValue).OrderBy(p => p.SortIndex)
+                        .Select(sort => ((Func<Product, object>)(p => sort.Parameter == Domain.Enum.VskladParameterType.MarkingCode
+                            ? markingCodes[p]
+                            : ReportRows.GetValue(document, p, sort.Parameter)), sort.SortOrder == Domain.Enum.SortOrder.Descending)))
+                    ?? rows;
 
                 int row = HeaderRow + 1;
                 foreach (Product product in rows)
