@@ -456,7 +456,7 @@ namespace DALRETRO
 				// The non-short-circuit & gives the same result here as &&, since both operands
 				// are plain bools with no side effects.
 				ribbon.bCutProducts.IsEnabled = !isReadOnly & selectedRowsExist;
-				ribbon.bDeleteFSReceiptProduct.IsEnabled = !isReadOnly & selectedRowsExist;
+				ribbon.bDeleteCSReceiptProduct.IsEnabled = !isReadOnly & selectedRowsExist;
 
 				// Exactly one of the post and unpost buttons is shown, chosen by the posted flag;
 				// IsVisible is only set when it actually changes.

@@ -481,6 +481,21 @@ namespace DALRETRO
             }
         }
 
+        private void bGoodsTSExcel_Click(object sender, RoutedEventArgs e)
+        {
+            ExportToExcel(viewGoodsTS);
+        }
+
+        /// <summary>
+        /// Asks for an .xlsx file name and writes the list there through the view's own export.
+        /// </summary>
+        private static void ExportToExcel(TableView view)
+        {
+            var dlg = new Microsoft.Win32.SaveFileDialog { FileName = $"Отчет_{DateTime.Now:yyyyMMdd_HHmmss}", Filter = "*.xlsx|*.xlsx" };
+            if (dlg.ShowDialog() == true)
+                view.ExportToXlsx(dlg.FileName);
+        }
+
         private void gridGoodsTS_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var hitInfo = this.viewGoodsTS.CalcHitInfo((DependencyObject)e.OriginalSource);
@@ -598,6 +613,11 @@ namespace DALRETRO
         private void bExpressDTRefresh_Click(object sender, RoutedEventArgs e)
         {
             OnButtonRefreshClick();
+        }
+
+        private void bExpressDTExcel_Click(object sender, RoutedEventArgs e)
+        {
+            ExportToExcel(viewExpressDT);
         }
 
         private void gridExpressDT_MouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -1110,6 +1130,11 @@ namespace DALRETRO
         {
             // The ready declarations are not part of the shared refresh; they reload themselves.
             RefreshVskladGTDBackground();
+        }
+
+        private void bVskladGTDExcel_Click(object sender, RoutedEventArgs e)
+        {
+            ExportToExcel(viewVskladGTD);
         }
 
         private void gridVskladGTD_MouseDoubleClick(object sender, MouseButtonEventArgs e)

@@ -59,6 +59,7 @@ namespace DALRETRO
                 bAddExpenseInvoiceProduct.IsEnabled = !value;
                 bAddFSReceiptProduct.IsEnabled = !value;
                 bAddFSExpenseProduct.IsEnabled = !value;
+                bAddCSReceiptProduct.IsEnabled = !value;
 
                 bDeleteSpecificationProduct.IsEnabled = !value;
                 bDeleteFormatDTProduct.IsEnabled = !value;
@@ -70,6 +71,7 @@ namespace DALRETRO
                 bDeleteExpenseInvoiceProduct.IsEnabled = !value;
                 bDeleteFSReceiptProduct.IsEnabled = !value;
                 bDeleteFSExpenseProduct.IsEnabled = !value;
+                bDeleteCSReceiptProduct.IsEnabled = !value;
 
                 bImport.IsEnabled = !value;
                 bPayments.IsEnabled = !value;

@@ -390,7 +390,7 @@ namespace DALRETRO
             ribbon.Loaded += ribbon_Loaded;
             System.Windows.Controls.DockPanel.SetDock(ribbon, System.Windows.Controls.Dock.Top);
             dockPanel.Children.Add(ribbon);
-            AddLinks(ribbon.PageHeaderItemLinks, bLicense, bAbout);
+            AddLinks(ribbon.PageHeaderItemLinks, bLicense);
 
             bToolbarSaveSpecification = new BarItemLink();
             bToolbarSaveFormatDT = new BarItemLink();
@@ -567,7 +567,7 @@ namespace DALRETRO
             pageCSReceiptDocument = CreatePage(category, "Документ");
             CreatePageGroup(pageCSReceiptDocument, "Товары", bAddCSReceiptProduct, bDeleteCSReceiptProduct, bCopyProducts, bCutProducts, bPasteProducts);
             CreatePageGroup(pageCSReceiptDocument, "Поиск", bFind, bFindAndReplace, bShowFilterRow);
-            CreatePageGroup(pageCSReceiptDocument, "Документ", bSaveCSReceipt, bSaveCSReceiptFile, bDeleteCSReceipt, bImport);
+            CreatePageGroup(pageCSReceiptDocument, "Документ", bSaveCSReceipt, bSaveCSReceiptFile, bDeleteCSReceipt);
             CreatePageGroup(pageCSReceiptDocument, "Приход", bFLK, bCSAllocate, bPoolStackCSReceipt, bUnPoolStackCSReceipt);
             pageNomenclatureService = CreatePage(category, "Сервис");
             CreatePageGroup(pageNomenclatureService, "Вычисления", bCalculatedFields, bCalculatedSchemas, bCalculatedSaveSchema,
@@ -756,11 +756,11 @@ namespace DALRETRO
 
         /// <summary>
         /// Every page goes into the single RibbonDefaultPageCategory created in
-        /// InitializeComponent.
+        /// InitializeComponent, hidden until a document tab's Show*Pages shows it.
         /// </summary>
         private static RibbonPage CreatePage(RibbonPageCategoryBase category, string caption)
         {
-            var page = new RibbonPage { Caption = caption };
+            var page = new RibbonPage { Caption = caption, IsVisible = false };
             category.Pages.Add(page);
             return page;
         }

@@ -89,6 +89,7 @@ namespace DALRETRO
             bToolbarSavePurchaseInvoice.IsEnabled = Context.AllowLic(LicItem.PurchaseInvoice, LicOper.Update);
             pagePurchaseInvoiceDocument.IsVisible = true;
             pagePurchaseInvoiceReports.IsVisible = true;
+            bFillIdentifiers.IsVisible = true;
             ribbon.SelectedPage = pagePurchaseInvoiceDocument;
         }
 
@@ -105,6 +106,7 @@ namespace DALRETRO
             bToolbarSavePurchaseInvoicePT.IsEnabled = Context.AllowLic(LicItem.PurchaseInvoice, LicOper.Update);
             pagePurchaseInvoicePTDocument.IsVisible = true;
             pagePurchaseInvoicePTReports.IsVisible = true;
+            bFillIdentifiers.IsVisible = true;
             ribbon.SelectedPage = pagePurchaseInvoicePTDocument;
         }
 
@@ -121,6 +123,8 @@ namespace DALRETRO
             bToolbarSaveExpenseInvoice.IsEnabled = Context.AllowLic(LicItem.PurchaseInvoice, LicOper.Update);
             pageExpenseInvoiceDocument.IsVisible = true;
             pageExpenseInvoiceReports.IsVisible = true;
+            bPickUpDT.IsVisible = true;
+            bFillIdentifiers.IsVisible = true;
             ribbon.SelectedPage = pageExpenseInvoiceDocument;
         }
 
@@ -205,6 +209,7 @@ namespace DALRETRO
             pageVskladMain.IsVisible = true;
             pageVskladService.IsVisible = true;
             pageVskladReports.IsVisible = true;
+            bApplyQuantityKG.IsVisible = true;
             ribbon.SelectedPage = pageVskladMain;
         }
 

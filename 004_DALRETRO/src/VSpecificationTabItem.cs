@@ -486,6 +486,16 @@ namespace DALRETRO
             if (this.tabs.SelectedItem == this)
             {
                 ribbon.HideFormatDTPages();
+                ribbon.HideGoodsTSPages();
+                ribbon.HideNomenclaturePages();
+                ribbon.HideExpressDTPages();
+                ribbon.HidePurchaseInvoicePages();
+                ribbon.HidePurchaseInvoicePTPages();
+                ribbon.HideExpenseInvoicePages();
+                ribbon.HideFSReceiptPages();
+                ribbon.HideFSExpensePages();
+                ribbon.HideCSReceiptPages();
+                ribbon.HideVskladGTDPages();
                 ribbon.ShowSpecificDocumentPages();
             }
         }

@@ -201,6 +201,11 @@ namespace DevExpress.Xpf.Grid
 
         public FrameworkElement GetCellElementByRowHandleAndColumn(int rowHandle, ColumnBase column) => null;
 
+        /// <summary>The stand-in draws nothing, so it writes no file.</summary>
+        public void ExportToXlsx(string filePath)
+        {
+        }
+
         private static void OnFocusedRowChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var view = (DataViewBase)d;
