@@ -71,6 +71,7 @@ namespace DALRETRO.Components.FreeStoreComponents {
             ribbon.HideGoodsTSPages();
             ribbon.HideNomenclaturePages();
             ribbon.HideFormatDTPages();
+            ribbon.HideExpressDTPages();
             ribbon.HideExpenseInvoicePages();
             ribbon.HidePurchaseInvoicePages();
             ribbon.HidePurchaseInvoicePTPages();
@@ -526,6 +527,7 @@ namespace DALRETRO.Components.FreeStoreComponents {
                 ribbon.HideFormatDTPages();
                 ribbon.HideNomenclaturePages();
                 ribbon.HideGoodsTSPages();
+                ribbon.HideExpressDTPages();
                 ribbon.HideExpenseInvoicePages();
                 ribbon.HidePurchaseInvoicePages();
                 ribbon.HidePurchaseInvoicePTPages();
