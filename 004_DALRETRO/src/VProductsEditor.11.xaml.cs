@@ -69,23 +69,23 @@ namespace DALRETRO
 		/// </summary>
 		private void CreateDTAutoColumns()
 		{
-			grid.Columns.Add(CreateColumn(ParameterType.UNECEGoodsNumeric, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.TradeName, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.GoodsNo, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Position, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Name, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.TnvedCode, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.PackInfoKind, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.PackageKind, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.ContainerNumber, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.DescriptionOfGoods, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.CountryCode, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.GrossWeightQuantity, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.NetWeightQuantity, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.UnitPriceAmount, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.OriginCountry, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Brutto, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Netto, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Cost, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.DutiableCostAmount, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.InvoiceCostAmount, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.InvoiceCostCurrencyCode, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.InvoiceCost, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.InvoiceCostCurrency, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.InvoiceGTDCostAmount, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.SupplementaryQuantity, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.SupplementaryMeasureUnitCode, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.TnvedUnitQty, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.TnvedUnit, "", ""));
 
 			// These four columns are the ones SetCustomsPaymentColumnsVisible shows or hides. If
 			// one is renamed or removed here, update that method as well.
@@ -106,21 +106,21 @@ namespace DALRETRO
 			grid.Columns.Add(CreateColumn(ParameterType.QuotaMeasureUnitCode, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.StatisticalCostAmount, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.ValuationMethodCode, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.CustomsValueAmount, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.ManufacturerName, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.CustomsCost, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Manufacturer, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.Trademark, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.GoodsModel, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.GoodsSort, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.ProductModel, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Grade, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.TsMark, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.GoodsMarking, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.GoodsStandard, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.ManufactureDate, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Gost, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.ReleaseDate, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.ExpiryDate, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.SerialNumber, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.GoodsQuantity, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.MeasureUnitQualifierName, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.SerialNum, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.QtyTransp, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.QtyTranspUnit, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.MeasureUnitQualifierCode, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.IntellectualPropertySign, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.IntellectPropertySign, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.LicenseNumber, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.LicenseDate, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.CertificateNumber, "", ""));
@@ -128,16 +128,16 @@ namespace DALRETRO
 			grid.Columns.Add(CreateColumn(ParameterType.PermitDocumentNumber, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.PermitDocumentDate, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.PermitDocumentKind, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.ExciseStampSeries, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.ExciseSeries, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.ExciseStampNumber, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.AdditionalInfo, "", ""));
 			// The header object must be a ProductEditorHeaderData. Otherwise the "as" cast yields
 			// null and setting Title throws. The title replaces the header that CreateColumn
 			// builds for this parameter type.
-			DevExpress.Xpf.Grid.GridColumn column = CreateColumn(ParameterType.CommonNameOfGoodsCode, "", "");
+			DevExpress.Xpf.Grid.GridColumn column = CreateColumn(ParameterType.PhysicalQty1, "", "");
 			(column.Header as ProductEditorHeaderData).Title = "Количество физического объема";
 			grid.Columns.Add(column);
-			DevExpress.Xpf.Grid.GridColumn column1 = CreateColumn(ParameterType.CommonNameOfGoodsEx, "", "");
+			DevExpress.Xpf.Grid.GridColumn column1 = CreateColumn(ParameterType.PhysicalQtyUnit1, "", "");
 			(column1.Header as ProductEditorHeaderData).Title = "Единица измерения физического объема";
 			grid.Columns.Add(column1);
 			grid.Columns.Add(CreateColumn(ParameterType.TNVEDOfCustomsUnionCode, "", ""));
@@ -173,28 +173,28 @@ namespace DALRETRO
 		}
 
 		/// <summary>
-		/// This builds the goods list layout. TradeName gets a custom header here, while in the
+		/// This builds the goods list layout. Name gets a custom header here, while in the
 		/// full declaration it keeps the header that CreateColumn produces.
 		/// </summary>
 		private void CreateGoodsTSColumns()
 		{
-			grid.Columns.Add(CreateColumn(ParameterType.UNECEGoodsNumeric, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.TradeName, "Полное наименование товара", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Position, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Name, "Полное наименование товара", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.CommercialAndCatalogName, "", ""));		
-			grid.Columns.Add(CreateColumn(ParameterType.GoodsNo, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.TnvedCode, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.PackInfoKind, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.CountryCode, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.OriginCountry, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.ManufacturerItemCode, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.CostAmount, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.NetWeightQuantity, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.UnitPriceAmount, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.GrossWeightQuantity, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.InvoiceCost, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Netto, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Cost, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Brutto, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.GoodsTSPaymentRate, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.GoodsTSPaymentRate2, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.GoodsTSPaymentCurrency, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.GoodsTSDescription, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.GoodsTSPackageKind, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.NumberOfPack, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.PackCount, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.AccompanyingDoc, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.GoodsTNVEDCode, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.TsMark, "", ""));
@@ -216,13 +216,13 @@ namespace DALRETRO
 		/// </summary>
 		private void CreateNomenclatureColumns()
 		{
-			grid.Columns.Add(CreateColumn(ParameterType.UNECEGoodsNumeric, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.TradeName, "Полное наименование товара", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Position, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Name, "Полное наименование товара", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.CommercialAndCatalogName, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.GoodsNo, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.TnvedCode, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.CustomsCost, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.CostAmount, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.NumberOfPack, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.InvoiceCost, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.PackCount, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.GoodsTNVEDCode, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.TsMark, "", ""));
 			grid.Columns.Add(CreateColumn(ParameterType.GoodsComment, "", ""));
@@ -238,24 +238,24 @@ namespace DALRETRO
 		}
 
 		/// <summary>
-		/// This builds the express-courier layout. CountryCode is reused with a sender-specific
-		/// header. The recipient's country uses its own type, KPU_IP_COUNTRY.
+		/// This builds the express-courier layout. OriginCountry is reused with a sender-specific
+		/// header. The recipient's country uses its own type, ConsigneeCountry.
 		/// </summary>
 		private void CreateExpressDTColumns()
 		{
 			grid.Columns.Add(CreateColumn(ParameterType.KPU_ExpressNumber, "Инд. накладная", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.KPU_IO_NAMELATIN, "Инд. отправитель (ИО)", ""));
-			// The header marks this as the sender's country. The same CountryCode type appears
+			grid.Columns.Add(CreateColumn(ParameterType.Consignor, "Инд. отправитель (ИО)", ""));
+			// The header marks this as the sender's country. The same OriginCountry type appears
 			// with its default header in the other layouts.
-			grid.Columns.Add(CreateColumn(ParameterType.CountryCode, "Страна (ИО)", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.KPU_IO_REGION, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.KPU_IO_CITY, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.KPU_IO_INDEX, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.KPU_IP_NAME, "Инд. получатель (ИП)", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.KPU_IP_COUNTRY, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.KPU_IP_REGION, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.KPU_IP_CITY, "", ""));
-			grid.Columns.Add(CreateColumn(ParameterType.KPU_IP_INDEX, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.OriginCountry, "Страна (ИО)", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.ConsignorRegion, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.ConsignorCity, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.ConsignorStreetHouse, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.Consignee, "Инд. получатель (ИП)", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.ConsigneeCountry, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.ConsigneeRegion, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.ConsigneeCity, "", ""));
+			grid.Columns.Add(CreateColumn(ParameterType.ConsigneeStreetHouse, "", ""));
 
 			DevExpress.Xpf.Grid.GridColumn colIsWarning = new DevExpress.Xpf.Grid.GridColumn();
 			colIsWarning.Name = "clmIsWarning";

@@ -25,15 +25,15 @@ namespace DALRETRO
             // The second argument gives this column its own caption. Columns added without one
             // keep whatever caption CreateColumn produces for the parameter.
             grid.Columns.Add(CreateColumn(ParameterType.IndividualInvoice, "Инд. наклданая"));
-            grid.Columns.Add(CreateColumn(ParameterType.Code));
-            grid.Columns.Add(CreateColumn(ParameterType.Caption));
-            grid.Columns.Add(CreateColumn(ParameterType.Quantity));
+            grid.Columns.Add(CreateColumn(ParameterType.TnvedCode));
+            grid.Columns.Add(CreateColumn(ParameterType.Name));
+            grid.Columns.Add(CreateColumn(ParameterType.QtyTransp));
             grid.Columns.Add(CreateColumn(ParameterType.TnvdCode));
             grid.Columns.Add(CreateColumn(ParameterType.Price));
             grid.Columns.Add(CreateColumn(ParameterType.Cost));
-            grid.Columns.Add(CreateColumn(ParameterType.Currency));
-            grid.Columns.Add(CreateColumn(ParameterType.TotaGrossWeigth));
-            grid.Columns.Add(CreateColumn(ParameterType.TotalNetWeigth));
+            grid.Columns.Add(CreateColumn(ParameterType.InvoiceCostCurrency));
+            grid.Columns.Add(CreateColumn(ParameterType.Brutto));
+            grid.Columns.Add(CreateColumn(ParameterType.Netto));
             grid.Columns.Add(CreateColumn(ParameterType.TotalJunkWeigth));
             // Each metal gets three columns in the same order: weight, then Basic, then Specific.
             // Keep new metals in this pattern so the groups stay side by side.
@@ -89,14 +89,14 @@ namespace DALRETRO
             grid.Columns.Add(CreateColumn(ParameterType.GTDNumber));
             grid.Columns.Add(CreateColumn(ParameterType.GTDGoodsNumber));
             grid.Columns.Add(CreateColumn(ParameterType.DocOrder));
-            grid.Columns.Add(CreateColumn(ParameterType.Code));
-            grid.Columns.Add(CreateColumn(ParameterType.Caption));
-            grid.Columns.Add(CreateColumn(ParameterType.GoodsNumber));
-            grid.Columns.Add(CreateColumn(ParameterType.Quantity));
-            grid.Columns.Add(CreateColumn(ParameterType.Unit));
-            grid.Columns.Add(CreateColumn(ParameterType.Weight));
-            grid.Columns.Add(CreateColumn(ParameterType.GrossWeight));
-            grid.Columns.Add(CreateColumn(ParameterType.CountryOrigin));
+            grid.Columns.Add(CreateColumn(ParameterType.TnvedCode));
+            grid.Columns.Add(CreateColumn(ParameterType.Name));
+            grid.Columns.Add(CreateColumn(ParameterType.Position));
+            grid.Columns.Add(CreateColumn(ParameterType.QtyTransp));
+            grid.Columns.Add(CreateColumn(ParameterType.QtyTranspUnit));
+            grid.Columns.Add(CreateColumn(ParameterType.Netto));
+            grid.Columns.Add(CreateColumn(ParameterType.Brutto));
+            grid.Columns.Add(CreateColumn(ParameterType.OriginCountry));
             grid.Columns.Add(CreateColumn(ParameterType.DocumentType));
             grid.Columns.Add(CreateColumn(ParameterType.DocumentName));
             grid.Columns.Add(CreateColumn(ParameterType.DocumentNumber));
@@ -104,8 +104,8 @@ namespace DALRETRO
             grid.Columns.Add(CreateColumn(ParameterType.TnvdCode));
             grid.Columns.Add(CreateColumn(ParameterType.Cost));
             grid.Columns.Add(CreateColumn(ParameterType.CustomsCost));
-            grid.Columns.Add(CreateColumn(ParameterType.ContractNumber));
-            grid.Columns.Add(CreateColumn(ParameterType.ContractDate));
+            grid.Columns.Add(CreateColumn(ParameterType.G44ContractName));
+            grid.Columns.Add(CreateColumn(ParameterType.G44ContractDate));
             grid.Columns.Add(CreateColumn(ParameterType.InvoiceNumber));
             grid.Columns.Add(CreateColumn(ParameterType.InvoiceDate));
             grid.Columns.Add(CreateColumn(ParameterType.Rate));
@@ -130,20 +130,20 @@ namespace DALRETRO
         /// </summary>
         private void CreatePurchaseInvoicePTColumns()
         {
-            grid.Columns.Add(CreateColumn(ParameterType.GoodsNumber));
-            grid.Columns.Add(CreateColumn(ParameterType.Caption));
-            grid.Columns.Add(CreateColumn(ParameterType.Code));
+            grid.Columns.Add(CreateColumn(ParameterType.Position));
+            grid.Columns.Add(CreateColumn(ParameterType.Name));
+            grid.Columns.Add(CreateColumn(ParameterType.TnvedCode));
             // These captions are passed here only for this layout. The same parameters used
             // elsewhere without a caption keep the CreateColumn default.
-            grid.Columns.Add(CreateColumn(ParameterType.Quantity, "Количество"));
-            grid.Columns.Add(CreateColumn(ParameterType.Unit, "Ед. измерения"));
-            grid.Columns.Add(CreateColumn(ParameterType.GTDGoodsSum));
-            grid.Columns.Add(CreateColumn(ParameterType.ContractNumber, "Номер договора"));
-            grid.Columns.Add(CreateColumn(ParameterType.ContractDate));
+            grid.Columns.Add(CreateColumn(ParameterType.QtyTransp, "Количество"));
+            grid.Columns.Add(CreateColumn(ParameterType.QtyTranspUnit, "Ед. измерения"));
+            grid.Columns.Add(CreateColumn(ParameterType.Contractor));
+            grid.Columns.Add(CreateColumn(ParameterType.G44ContractName, "Номер договора"));
+            grid.Columns.Add(CreateColumn(ParameterType.G44ContractDate));
             grid.Columns.Add(CreateColumn(ParameterType.InvoiceNumber, "Номер инвойса"));
             grid.Columns.Add(CreateColumn(ParameterType.InvoiceDate, "Дата инвойса"));
             grid.Columns.Add(CreateColumn(ParameterType.InvoiceCost));
-            grid.Columns.Add(CreateColumn(ParameterType.InvoiceCurrency));
+            grid.Columns.Add(CreateColumn(ParameterType.InvoiceCostCurrency));
             grid.Columns.Add(CreateColumn(ParameterType.CustomsCost));
             grid.Columns.Add(CreateColumn(ParameterType.Cost));
             grid.Columns.Add(CreateColumn(ParameterType.Currency));
@@ -174,23 +174,23 @@ namespace DALRETRO
         /// </summary>
         private void CreateExpenseInvoiceColumns()
         {
-            grid.Columns.Add(CreateColumn(ParameterType.GoodsNumber));
-            grid.Columns.Add(CreateColumn(ParameterType.Caption));
-            grid.Columns.Add(CreateColumn(ParameterType.Unit, "Ед. изм."));
+            grid.Columns.Add(CreateColumn(ParameterType.Position));
+            grid.Columns.Add(CreateColumn(ParameterType.Name));
+            grid.Columns.Add(CreateColumn(ParameterType.QtyTranspUnit, "Ед. изм."));
             // The caption here differs from the one the precursor purchase layout gives the same
-            // Quantity parameter. Captions are set per layout, not per parameter.
-            grid.Columns.Add(CreateColumn(ParameterType.Quantity, "Количество прихода по анализу"));
-            grid.Columns.Add(CreateColumn(ParameterType.GTDGoodsSum));
+            // QtyTransp parameter. Captions are set per layout, not per parameter.
+            grid.Columns.Add(CreateColumn(ParameterType.QtyTransp, "Количество прихода по анализу"));
+            grid.Columns.Add(CreateColumn(ParameterType.Contractor));
             grid.Columns.Add(CreateColumn(ParameterType.IdentityNumber));
             grid.Columns.Add(CreateColumn(ParameterType.RealQuantity));
             grid.Columns.Add(CreateColumn(ParameterType.OperationalQuantity));
             grid.Columns.Add(CreateColumn(ParameterType.GTDGoodsNumber));
             grid.Columns.Add(CreateColumn(ParameterType.DocOrder));
-            // The Code column gets a caption of its own in this layout only.
-            grid.Columns.Add(CreateColumn(ParameterType.Code, "Код ТНВЭД товара в ДТ по приходу"));
+            // The TnvedCode column gets a caption of its own in this layout only.
+            grid.Columns.Add(CreateColumn(ParameterType.TnvedCode, "Код ТНВЭД товара в ДТ по приходу"));
             grid.Columns.Add(CreateColumn(ParameterType.RealCost));
             grid.Columns.Add(CreateColumn(ParameterType.OperationalCost));
-            grid.Columns.Add(CreateColumn(ParameterType.Currency, "Валюта"));
+            grid.Columns.Add(CreateColumn(ParameterType.InvoiceCostCurrency, "Валюта"));
             grid.Columns.Add(CreateColumn(ParameterType.CostInDollar));
             grid.Columns.Add(CreateColumn(ParameterType.RealCostInDollar));
             grid.Columns.Add(CreateColumn(ParameterType.OperationalCostInDollar));

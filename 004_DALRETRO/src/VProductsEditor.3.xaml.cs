@@ -24,33 +24,33 @@ namespace DALRETRO
         {
             ContextMenu contextMenu = new ContextMenu();
 
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductTemplateNumber));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodDescription));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodNumber));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Position));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Name));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.TnvedCode));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.CustomsCost));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodsHSCode));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodsAdditionalCode));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.LGotsCategory));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.BalanceCost));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.WarehouseCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.OriginCountry));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.InvoiceCost));
 
             // The default caption for this parameter is replaced with a volume-specific header.
             // The item is kept in a local variable only so its Header can be set before it is
             // added.
-            var PackagesCount = CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductAdditionalMeasureQuantity);
+            var PackagesCount = CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.PhysicalQty1);
             PackagesCount.Header = "Количество физического объема";
             contextMenu.Items.Add(PackagesCount);
 
             // The default caption is overridden here too, so this item pairs visibly with the
             // quantity item above it as the unit of the same physical volume.
-            var PackagingType = CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductAdditionalMeasureType);
+            var PackagingType = CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.PhysicalQtyUnit1);
             PackagingType.Header = "Единица измерения физического объема";
             contextMenu.Items.Add(PackagingType);
 
             MenuItem weightMenu = new MenuItem() { Header = "Вес" };
 
-            weightMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodMassQuantity));
-            weightMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductGrossWeight));
+            weightMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Netto));
+            weightMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Brutto));
 
             contextMenu.Items.Add(weightMenu);
 
@@ -152,10 +152,10 @@ namespace DALRETRO
 
                 foreach (UserFieldSettings userField in userFields)
                 {
-                    // Every user field shares the ProductUserFields parameter, and only the
+                    // Every user field shares the UserField parameter, and only the
                     // FieldName tells the columns apart. The grid column is found by that pair, so
                     // two settings with the same FieldName resolve to the same column.
-                    var column = GetColumn(DALRETRO.Domain.Enum.ParameterType.ProductUserFields, userField.FieldName);
+                    var column = GetColumn(DALRETRO.Domain.Enum.ParameterType.UserField, userField.FieldName);
                     // Unlike the other items, this one is built directly and not through
                     // CreateMenuItemByParameter. The column goes in Tag and the user's own Caption
                     // becomes the header, so the chooser can match the item to its grid column
@@ -189,11 +189,11 @@ namespace DALRETRO
             ContextMenu contextMenu = new ContextMenu();
 
 
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodDescription));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodNumber));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Name));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.TnvedCode));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.CustomsCost));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.BalanceCost));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.WarehouseCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.OriginCountry));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.InvoiceCost));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductTaxesPaymentsCode));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductPosition));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductId));
@@ -205,13 +205,13 @@ namespace DALRETRO
             // menu, by contrast, the measure quantities stand alone at the top level.
             MenuItem countMenu = new MenuItem() { Header = "Количество" };
 
-            countMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductPackagesCount));
+            countMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.QtyTransp));
             countMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductGoodsCount));
             contextMenu.Items.Add(countMenu);
 
             MenuItem weightMenu = new MenuItem() { Header = "Вес" };
-            weightMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodMassQuantity));
-            weightMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductGrossWeight));
+            weightMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Netto));
+            weightMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Brutto));
 
             contextMenu.Items.Add(weightMenu);
 
@@ -234,7 +234,7 @@ namespace DALRETRO
 
                 foreach (UserFieldSettings userField in userFields)
                 {
-                    GridColumn column = GetColumn(DALRETRO.Domain.Enum.ParameterType.ProductUserFields, userField.FieldName);
+                    GridColumn column = GetColumn(DALRETRO.Domain.Enum.ParameterType.UserField, userField.FieldName);
                     MenuItem item = new MenuItem() { Header = userField.Caption, Tag = column };
 
                     userFieldsMenu.Items.Add(item);
@@ -255,8 +255,8 @@ namespace DALRETRO
         {
             ContextMenu contextMenu = new ContextMenu();
 
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodDescription));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodNumber));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Name));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.TnvedCode));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.BalanceCount));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductGoodsCount));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductDescriptionOfGoods));
@@ -278,7 +278,7 @@ namespace DALRETRO
 
                 foreach (UserFieldSettings userField in userFields)
                 {
-                    GridColumn column = GetColumn(DALRETRO.Domain.Enum.ParameterType.ProductUserFields, userField.FieldName);
+                    GridColumn column = GetColumn(DALRETRO.Domain.Enum.ParameterType.UserField, userField.FieldName);
                     MenuItem item = new MenuItem() { Header = userField.Caption, Tag = column };
 
                     userFieldsMenu.Items.Add(item);
@@ -302,18 +302,18 @@ namespace DALRETRO
             // The second argument supplies the visible header. Without it, the item would show the
             // parameter's own default caption.
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.IndividualInvoice, "Инд. накладная"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ExpDTIndividualSenderGoods, "Инд. отправитель (ИО)"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.BalanceCost));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ExpDTInvoiceLineNumber));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ExpDTIndividualSenderCode));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ExpDTIndividualSenderName));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Consignor, "Инд. отправитель (ИО)"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.OriginCountry));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ConsignorRegion));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ConsignorCity));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ConsignorStreetHouse));
             // The recipient block mirrors the sender block above it: a goods flag with a short
             // caption, then the code, then the name.
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ExpDTIndividualRecipientGoods, "Инд. получатель (ИП)"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ExpDTIndividualRecipientCode));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ExpDTIndividualRecipientName));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ExpDTExportCodeIND));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ExpDTExportCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Consignee, "Инд. получатель (ИП)"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ConsigneeCountry));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ConsigneeRegion));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ConsigneeCity));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ConsigneeStreetHouse));
 
             // The user field group is built the same way as in the other kinds and is added after
             // the export code items.
@@ -324,7 +324,7 @@ namespace DALRETRO
 
                 foreach (UserFieldSettings userField in userFields)
                 {
-                    GridColumn column = GetColumn(DALRETRO.Domain.Enum.ParameterType.ProductUserFields, userField.FieldName);
+                    GridColumn column = GetColumn(DALRETRO.Domain.Enum.ParameterType.UserField, userField.FieldName);
                     MenuItem item = new MenuItem() { Header = userField.Caption, Tag = column };
 
                     userFieldsMenu.Items.Add(item);
@@ -348,12 +348,12 @@ namespace DALRETRO
         {
             ContextMenu contextMenu = new ContextMenu();
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.IndividualInvoice, "Инд. накладная"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodNumber));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodDescription));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductPackagesCount));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductGrossWeight));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodMassQuantity));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.WarehouseCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.TnvedCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Name));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.QtyTransp));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Brutto));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Netto));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.InvoiceCost));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductPackagingType));
 
 
@@ -432,7 +432,7 @@ namespace DALRETRO
 
                 foreach (UserFieldSettings userField in userFields)
                 {
-                    GridColumn column = GetColumn(DALRETRO.Domain.Enum.ParameterType.ProductUserFields, userField.FieldName);
+                    GridColumn column = GetColumn(DALRETRO.Domain.Enum.ParameterType.UserField, userField.FieldName);
                     MenuItem item = new MenuItem() { Header = userField.Caption, Tag = column };
 
                     userFieldsMenu.Items.Add(item);
@@ -455,9 +455,9 @@ namespace DALRETRO
 
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.PMGoodNumber));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.PMGoodDescription));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodNumber));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodDescription));
-            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.WarehouseCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.TnvedCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Name));
+            contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.InvoiceCost));
             contextMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.PMLineCostNative));
 
 
@@ -465,13 +465,13 @@ namespace DALRETRO
             // storage menu.
             MenuItem countMenu = new MenuItem() { Header = "Количество" };
 
-            countMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductPackagesCount));
+            countMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.QtyTransp));
             countMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductGoodsCount));
             contextMenu.Items.Add(countMenu);
 
             MenuItem weightMenu = new MenuItem() { Header = "Вес" };
-            weightMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodMassQuantity));
-            weightMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductGrossWeight));
+            weightMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Netto));
+            weightMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.Brutto));
 
             contextMenu.Items.Add(weightMenu);
 
@@ -484,7 +484,7 @@ namespace DALRETRO
             specMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductGoodBarCode));
             specMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductSKUProdBuh));
             specMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.GoodsTNVEDCode));
-            specMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.ProductOriginCountry));
+            specMenu.Items.Add(CreateMenuItemByParameter(DALRETRO.Domain.Enum.ParameterType.OriginCountry));
 
 
 
@@ -515,9 +515,9 @@ namespace DALRETRO
 
                 foreach (UserFieldSettings userField in userFields)
                 {
-                    // The column is resolved by the shared ProductUserFields parameter together
+                    // The column is resolved by the shared UserField parameter together
                     // with the field's own name, the same way as in the other kinds.
-                    GridColumn column = GetColumn(DALRETRO.Domain.Enum.ParameterType.ProductUserFields, userField.FieldName);
+                    GridColumn column = GetColumn(DALRETRO.Domain.Enum.ParameterType.UserField, userField.FieldName);
                     MenuItem item = new MenuItem() { Header = userField.Caption, Tag = column };
 
                     userFieldsMenu.Items.Add(item);

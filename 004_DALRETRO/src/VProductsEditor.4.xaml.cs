@@ -27,14 +27,14 @@ namespace DALRETRO
         {
             var contextMenu = new ContextMenu();
 
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductCode));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductName));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CodeTNVED));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Count, "Количество"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Unit, "Ед. измерения"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCost));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractNumber, "Номер договора"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractDate, "Дата договора"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Position));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Name));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.TnvedCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyTransp, "Количество"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyTranspUnit, "Ед. измерения"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Contractor));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44ContractName, "Номер договора"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44ContractDate, "Дата договора"));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceNumber, "Номер инвойса"));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceDate, "Дата инвойса"));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.COOCode));
@@ -43,9 +43,9 @@ namespace DALRETRO
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductBrand));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductModel));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductArticle));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCost));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CountryCode));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceCostCurrency));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.NomenclatureCode));
 
             //Пользовательские поля.
@@ -80,18 +80,18 @@ namespace DALRETRO
         {
             var contextMenu = new ContextMenu();
 
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductCode));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductName));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Unit, "Ед. изм."));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Count, "Количество прихода по анализу"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Position));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Name));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyTranspUnit, "Ед. изм."));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyTransp, "Количество прихода по анализу"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Contractor));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyValue));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyRate));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyDate));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CodeTNVED, "Код ТНВЭД товара в ДТ по приходу"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.TnvedCode, "Код ТНВЭД товара в ДТ по приходу"));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Form));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Grade));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyCode, "Валюта"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceCostCurrency, "Валюта"));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.NomenclatureCode));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsDeclaration));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PackageType));
@@ -132,45 +132,45 @@ namespace DALRETRO
         }
 
         /// <summary>
-        /// Column chooser for a free-warehouse receipt. With isPT set, ExecutedCount and
-        /// ActualCount are left out of the menu.
+        /// Column chooser for a free-warehouse receipt. With isPT set, Netto and
+        /// WeightWriteOff are left out of the menu.
         /// </summary>
         private void InitColumnsChooserFSReceipt(bool isPT)
         {
             var contextMenu = new ContextMenu();
 
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.DocumentBookmark));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillBookmark));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillDate));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillNumber));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CounterpartyBookmark));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CodeTNVED));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductName));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Count));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Unit));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSProcedure));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSNumDT));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSDateDT));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSGoodyNum));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSIdentifier));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.TnvedCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Name));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyTransp));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyTranspUnit));
 
             if (!isPT)
             {
-                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ExecutedCount));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Netto));
             }
 
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductCost));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductVatCost));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyRate));
-
-            if (!isPT)
-            {
-                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ActualCount));
-            }
-
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PackageType));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.OriginCountryCode));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyAmount));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCost));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractNumber, "Номер договора"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractDate));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceNumber, "Номер инвойса"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceDate, "Дата инвойса"));            
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyWriteOff));
+
+            if (!isPT)
+            {
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WeightWriteOff));
+            }
+
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCostWriteOff));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSDateWriteOff));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSNumStatement));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Contractor));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44ContractName, "Номер договора"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44ContractDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44InvoiceName, "Номер инвойса"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44InvoiceDate, "Дата инвойса"));            
 
             //Пользовательские поля.
             var listUserFields = Context.GetUserFields();
@@ -197,30 +197,30 @@ namespace DALRETRO
         {
             var contextMenu = new ContextMenu();
 
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillNumber));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CounterpartyBookmark));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CodeTNVED));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductName));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Count));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Unit));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ExecutedCount));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductCost));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductVatCost));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractNumber));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractDate));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceNumber));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceDate));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.DeliveryPlace));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSGoodyNum));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSIdentifier));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.TnvedCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Name));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyTransp));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyTranspUnit));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Netto));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44ContractName));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44ContractDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44InvoiceName));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44InvoiceDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PackCount));
             // The nested submenu holds the same kind of column-tagged items as the top level.
             var customDuty = new MenuItem() { Header = "Таможенные платежи" };
-            customDuty.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPayment));
-            customDuty.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPaymentVAT));
-            customDuty.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPenalty));
-            customDuty.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsPaymentDate));
+            customDuty.Items.Add(CreateMenuItemByParameter(ParameterType.Sbor));
+            customDuty.Items.Add(CreateMenuItemByParameter(ParameterType.DutySum));
+            customDuty.Items.Add(CreateMenuItemByParameter(ParameterType.AntidempingSum));
+            customDuty.Items.Add(CreateMenuItemByParameter(ParameterType.NDSSum));
             contextMenu.Items.Add(customDuty);
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CarBrand));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CarModel));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.VIN));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.OriginCountry));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Manufacturer));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Brutto));
 
             //Пользовательские поля.
             var listUserFields = Context.GetUserFields();
@@ -241,53 +241,53 @@ namespace DALRETRO
         }
 
         /// <summary>
-        /// Column chooser for a free-warehouse expense. With isPT set, the cost, VAT, extra-cost,
-        /// actual-count and coefficient columns are left out.
+        /// Column chooser for a free-warehouse expense. With isPT set, the net and gross weight
+        /// columns are left out.
         /// </summary>
         private void InitColumnsChooserFSExpense(bool isPT)
         {
             var contextMenu = new ContextMenu();
 
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FinishedProductCode, "Код готовой продукции (VIN)"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CounterpartyBookmark));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillBookmark));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillNumber));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductName));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductDescription));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CurrencyRate));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ReceivedCount));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CodeTNVED));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Unit));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.NetWeight));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.GrossWeight));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.VinCode, "Код готовой продукции (VIN)"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSIdentifier));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSNumDT));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSGoodyNum));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Name));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ReceiptName));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyWriteOff));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.RateWriteOff));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.TnvedCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyTranspUnit));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyRemainder));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyAfterWriteOff));
 
             if (!isPT)
             {
-                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ExpenseCustomsCost));
-                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ExpenseCost));
-                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ActualCount));
-                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ExpenseVatCost));
-                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductExtraCost));
-                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CoefSumForCost));
-                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CoefAmountForCost));
-                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CoefCountForCost));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.NettoPrevDT));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.NettoRemainder));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WeightWriteOff));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.NettoAfterWriteOff));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.BruttoPrevDT));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.BruttoRemainder));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.BruttoWriteOff));
+                contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.BruttoAfterWriteOff));
             }
 
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PalletCount));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PlacesCount));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PackageType));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCostPrevDT));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCostRemainder));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCostWriteOff));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.StickerNumber));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsLoadingUnload));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CustomsCost));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Contractor));
 
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractNumber, "Номер договора"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractDate));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceNumber, "Номер инвойса"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceDate, "Дата инвойса"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.DocumentBookmark, "Предшествующая процедура"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WriteOffBasis));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CarBrand));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CarModel));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44ContractName, "Номер договора"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44ContractDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44InvoiceName, "Номер инвойса"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44InvoiceDate, "Дата инвойса"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSProcedure, "Предшествующая процедура"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ReceiptType));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.OriginCountry));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Manufacturer));
 
 
             //Пользовательские поля.
@@ -315,25 +315,25 @@ namespace DALRETRO
         {
             var contextMenu = new ContextMenu();
 
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.WaybillNumber));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Code));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductName));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Count));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.VIN));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ExecutedCount));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CountryCode));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CounterpartyBookmark));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.DeliveryPlace));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CodeTNVED));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Weight));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Unit));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.VatAmount));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CarModel));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PrevDocBookmark, "Предшествующий документ"));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractNumber));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ContractDate));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceNumber));
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.InvoiceDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSGoodyNum));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ArticleDT));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Name));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyTransp));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Brutto));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Netto));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.CSLimitDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.FSIdentifier));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PackCount));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.TnvedCode));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductBrand));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.QtyTranspUnit));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.PackingView));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Manufacturer));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G40NumDT, "Предшествующий документ"));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44ContractName));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44ContractDate));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44InvoiceName));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.G44InvoiceDate));
 
             //Пользовательские поля.
             var listUserFields = Context.GetUserFields();
@@ -359,7 +359,7 @@ namespace DALRETRO
         {
             var contextMenu = new ContextMenu();
 
-            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Code));
+            contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ArticleDT));
 
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.Type));
             contextMenu.Items.Add(CreateMenuItemByParameter(ParameterType.ProductBrand));

@@ -175,7 +175,7 @@ namespace DALRETRO
             grid.Columns.Add(CreateColumn(ParameterType.StorageTime, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.Comment, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.StorageCount, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.Count, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.QtyTransp, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.BC, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.DD, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.PrintCount, "", ""));

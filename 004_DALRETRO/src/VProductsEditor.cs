@@ -23,17 +23,17 @@ namespace DALRETRO
     {
         private void CreateMnrProductComplianceCatalogColumns()
         {
-            GridColumn productComplianceCatalog = CreateColumn(ParameterType.MnrProductComplianceCatalog, "", "");
+            GridColumn productComplianceCatalog = CreateColumn(ParameterType.ArticleDT, "", "");
             productComplianceCatalog.CellTemplate = (DataTemplate)grid.FindResource("articleDTMnrProductComplianceTemplate");
             grid.Columns.Add(productComplianceCatalog);
 
-            grid.Columns.Add(CreateColumn(ParameterType.MnrProductManufacturerProducer, "", ""));   //"Производитель",
+            grid.Columns.Add(CreateColumn(ParameterType.Manufacturer, "", ""));   //"Производитель",
             grid.Columns.Add(CreateColumn(ParameterType.MnrProductComplianceContract, "", ""));   //"Номер контракта соответствия",
             grid.Columns.Add(CreateColumn(ParameterType.MnrProductComplianceSertDate, "", ""));   //"Срок годности",
-            grid.Columns.Add(CreateColumn(ParameterType.MnrProductComplianceUnit, "", ""));   //"Единица измерения",
+            grid.Columns.Add(CreateColumn(ParameterType.QtyTranspUnit, "", ""));   //"Единица измерения",
             grid.Columns.Add(CreateColumn(ParameterType.MnrProductBatchNumber, "", ""));   //"Номер партии",
             grid.Columns.Add(CreateColumn(ParameterType.MnrProductComplianceDocs, "", ""));   //"Документы соответствия"
-            grid.Columns.Add(CreateColumn(ParameterType.MnrProductBarCode, "", ""));   //"Штриход",
+            grid.Columns.Add(CreateColumn(ParameterType.Gtin, "", ""));   //"Штриход",
             grid.Columns.Add(CreateColumn(ParameterType.MnrProductArticleNumber, "", ""));   //"Артикул",
             grid.Columns.Add(CreateColumn(ParameterType.MnrProductArticleName, "", ""));   //"Наименование артикула",
 
