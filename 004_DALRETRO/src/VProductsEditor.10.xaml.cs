@@ -20,22 +20,22 @@ namespace DALRETRO
         private void CreateFormatDTColumns()
         {
             //VAT и все что до него - так же как и в стандартной матрице
-            grid.Columns.Add(CreateColumn(ParameterType.CM_NUM, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_CODE_INTERNAL, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.Position, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.Article, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_EMPLOYEE_NAME, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_EMPLOYEE_POSITION, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_UKTV, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_NAME_OF_GOODS, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.TnvedCode, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.Name, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_FULL_NAME_OF_GOODS_EN, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_BRAND, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_MODEL, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_COUNTRY_ORIGIN, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_CURRENCY, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_UNIT, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_QUANTITY, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_UNIT_PRICE, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.ProductBrand, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.ProductModel, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.OriginCountry, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.InvoiceCostCurrency, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.QtyTranspUnit, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.QtyTransp, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.Cost, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_GOODS_COST, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_COST_INVOICE, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.InvoiceCost, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_COST_INVOICE_WITH_INS, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_ADDITIONAL_COSTS, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_UNIT_PRICE_WITHOUT_COSTS, "", ""));
@@ -44,13 +44,13 @@ namespace DALRETRO
             grid.Columns.Add(CreateColumn(ParameterType.CM_INSURANCE_COST, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_INSURANCE_COST_RUB, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_PREFERENTIAL_DUTY, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_DUTY, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.DutySum, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_VAT_DUTY_SUM, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_AMOUNT_WITHOUT_PREFERENTIAL_DUTY, "", ""));
             
             //VAT
-            grid.Columns.Add(CreateColumn(ParameterType.CM_VAT_RATE, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_VAT, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.NDSRate, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.NDSSum, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_VAT_TOTAL, "", ""));
             
             // The four excise columns exist only for this deal type, and they are added hidden.
@@ -87,27 +87,27 @@ namespace DALRETRO
             grid.Columns.Add(CreateColumn(ParameterType.CM_DATE_ARRIVAL_DOCS, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_DESCRIPTION_GOODS, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_NOTE_BUYERS, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_INVOICE_NUM, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_INVOICE_DATE, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_CONTRACT_NUM, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_CONTRACT_DATE, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.InvoiceNumber, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.InvoiceDate, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.G44ContractName, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.G44ContractDate, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_SELLER_NAME, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_BUYER_NAME, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_MANUFACTURER, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.Manufacturer, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_PLACE_OF_LOADING, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_TRANSPORT_DOC_NUM, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_TRANSPORT_DOC_DATE, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_EXPORT_COUNTRY, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_ORIGIN_COUNTRY, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_PACKAGE_QUANTITY, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_PACKAGE_TYPE, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.PackCount, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.PackingView, "", ""));
             //CM_PACKAGE_TOTAL_AMOUNT justa gap id
             
             grid.Columns.Add(CreateColumn(ParameterType.CM_DEAL_SUBTYPE, "", ""));
 
             // Only this column passes a caption instead of an empty string. The caption asks for
             // the codes as a comma-separated list in one cell.
-            grid.Columns.Add(CreateColumn(ParameterType.CM_MNN, "Код МНР в ИС Кеден (через запятую)", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.MnrAstana, "Код МНР в ИС Кеден (через запятую)", ""));
 
             // The marking columns keep the group order shown here. A group column precedes the
             // fields of its group.
@@ -209,7 +209,7 @@ namespace DALRETRO
             grid.Columns.Add(CreateColumn(ParameterType.CM_TROFR_GROSS_WEIGHT, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_TROFR_NET_WEIGHT, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_TROFR_SEAL_NUMBER, "", ""));
-            grid.Columns.Add(CreateColumn(ParameterType.CM_TROFR_CONTAINER_NUMBER, "", ""));
+            grid.Columns.Add(CreateColumn(ParameterType.ContainerNumber, "", ""));
             grid.Columns.Add(CreateColumn(ParameterType.CM_TROFR_NOTE, "", ""));
 
             grid.Columns.Add(CreateColumn(ParameterType.CM_TROFR_RECIPIENT_NAME, "", ""));
@@ -243,23 +243,23 @@ namespace DALRETRO
             // The declaration columns go through AddColumn rather than CreateColumn with empty
             // arguments. They follow the hidden service columns, so they come last among the
             // visible columns.
-            AddColumn(ParameterType.CM_DT_GOODS_NUMBER);
+            AddColumn(ParameterType.DTGoodsNumeric);
             AddColumn(ParameterType.CM_DT_DECLARATION_NUMBER);
-            AddColumn(ParameterType.CM_DT_PROCEDURE_CODE);
-            AddColumn(ParameterType.CM_DT_PREVIOUS_PROCEDURE_CODE);
+            AddColumn(ParameterType.Procedure);
+            AddColumn(ParameterType.ProcPrevDT);
             AddColumn(ParameterType.CM_DT_PREFERENCE_CODE);
             AddColumn(ParameterType.CM_DT_QUOTA_CODE);
-            AddColumn(ParameterType.CM_DT_CUSTOMS_VALUE);
+            AddColumn(ParameterType.CustomsCost);
             AddColumn(ParameterType.CM_DT_STATISTICAL_VALUE);
-            AddColumn(ParameterType.CM_DT_GROSS_WEIGHT);
-            AddColumn(ParameterType.CM_DT_NET_WEIGHT);
-            AddColumn(ParameterType.CM_DT_ADDITIONAL_UNIT_QUANTITY);
-            AddColumn(ParameterType.CM_DT_ADDITIONAL_UNIT_CODE);
+            AddColumn(ParameterType.Brutto);
+            AddColumn(ParameterType.Netto);
+            AddColumn(ParameterType.TnvedUnitQty);
+            AddColumn(ParameterType.TnvedUnit);
             AddColumn(ParameterType.CM_DT_VALUATION_METHOD);
             AddColumn(ParameterType.CM_DT_DUTY_PAYMENT_METHOD);
             AddColumn(ParameterType.CM_DT_VAT_PAYMENT_METHOD);
             AddColumn(ParameterType.CM_DT_EXCISE_PAYMENT_METHOD);
-            AddColumn(ParameterType.CM_DT_FEE_AMOUNT);
+            AddColumn(ParameterType.Sbor);
             AddColumn(ParameterType.CM_DT_FEE_PAYMENT_METHOD);
 
             // This row-level column binds to the IsWarning field of each row instead of a

@@ -23,19 +23,19 @@ namespace DALRETRO
             {
                 var clmDriverCertificate = this.CreateColumn(ParameterType.DriverCertificate, "", "");
                 var clmDriverCertificateDate = this.CreateColumn(ParameterType.DriverCertificateDate, "", "");
-                var clmCustomsProcedureCode = this.CreateColumn(ParameterType.CustomsProcedureCode, "", "");
+                var clmCustomsProcedureCode = this.CreateColumn(ParameterType.Procedure, "", "");
                 var clmDisclaimerCode = this.CreateColumn(ParameterType.DisclaimerCode, "", "");
                 // This is the only column here given its own caption. The header tells users to
                 // enter several codes separated by commas. An empty caption elsewhere leaves the
                 // header to CreateColumn.
-                var clmOperationType_Code = this.CreateColumn(ParameterType.OperationType_Code, "Код МНР (через запятую)", "");
+                var clmOperationType_Code = this.CreateColumn(ParameterType.MnrAstana, "Код МНР (через запятую)", "");
                 var clmTradingCountry = this.CreateColumn(ParameterType.TradingCountry, "", "");
                 var clmProductSku_ProductType = this.CreateColumn(ParameterType.ProductSku_ProductType, "", "");
                 var clmProductSku_ProductQuality = this.CreateColumn(ParameterType.ProductSku_ProductQuality, "", "");
                 var clmProductSku_ProductAlcoholicType = this.CreateColumn(ParameterType.ProductSku_ProductAlcoholic, "", "");
-                var clmProductSku_Manufacturer = this.CreateColumn(ParameterType.ProductSku_Manufacturer, "", "");
+                var clmProductSku_Manufacturer = this.CreateColumn(ParameterType.Manufacturer, "", "");
                 var clmProductSku_PackingTypeEnum = this.CreateColumn(ParameterType.ProductSku_PackingType, "", "");
-                var clmProductSub_Qty = this.CreateColumn(ParameterType.ProductSub_Qty, "", "");
+                var clmProductSub_Qty = this.CreateColumn(ParameterType.QtyTransp, "", "");
                 var clmProductSub_Article = CreateColumn(ParameterType.Article, "", "");
                 // The Article column shows its value through the articleDTTemplate cell template
                 // from the grid's resources. The lookup throws if that key is absent.
@@ -57,16 +57,16 @@ namespace DALRETRO
                 var clmWriteOffStatusEGAIS = CreateColumn(ParameterType.WriteOffStatusEGAIS, "", "");
                 var clmWriteOffEGAISID = CreateColumn(ParameterType.WriteOffEGAISID, "", "");
                 var clmWriteOffCurrencyName = CreateColumn(ParameterType.WriteOffCurrencyName, "", "");
-                var clmWriteOffQty = CreateColumn(ParameterType.WriteOffQty, "", "");
+                var clmWriteOffQty = CreateColumn(ParameterType.QtyWriteOff, "", "");
                 var clmQtyAfterWriteOff = CreateColumn(ParameterType.QtyAfterWriteOff, "", "");
                 // Each "after write-off" remainder column (quantity, netto, brutto, invoice cost)
                 // gets its own cell style resource, so its cells can be styled apart from the
                 // matching write-off amount column beside it.
                 clmQtyAfterWriteOff.CellStyle = (Style)this.grid.FindResource("csQtyAfterWriteOffCellStyle");
-                var clmWriteOffNetto = CreateColumn(ParameterType.WriteOffNetto, "", "");
+                var clmWriteOffNetto = CreateColumn(ParameterType.WeightWriteOff, "", "");
                 var clmNettoAfterWriteOff = CreateColumn(ParameterType.NettoAfterWriteOff, "", "");
                 clmNettoAfterWriteOff.CellStyle = (Style)this.grid.FindResource("csNettoAfterWriteOffCellStyle");
-                var clmWriteOffBrutto = CreateColumn(ParameterType.WriteOffBrutto, "", "");
+                var clmWriteOffBrutto = CreateColumn(ParameterType.BruttoWriteOff, "", "");
                 var clmBruttoAfterWriteOff = CreateColumn(ParameterType.BruttoAfterWriteOff, "", "");
                 clmBruttoAfterWriteOff.CellStyle = (Style)this.grid.FindResource("csBruttoAfterWriteOffCellStyle");
                 var clmWriteOffInvoiceCost = CreateColumn(ParameterType.WriteOffInvoiceCost, "", "");
@@ -131,30 +131,30 @@ namespace DALRETRO
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductPart_BagQty, "", ""));
                 #endregion
                 this.grid.Columns.Add(CreateColumn(ParameterType.CustomsOfficeName, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSku_Name, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.Name, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSku_Description, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSku_Barcode, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSku_Brand, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.ProductBrand, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSku_AlcoholicStrength, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSku_Volume, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSku_ManufacturerCountry, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.OriginCountry, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_TransportPackageQty, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_Netto, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_Brutto, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.Netto, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.Brutto, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_ItemNumber, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_Cost, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_Currency, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_HSCode, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.InvoiceCost, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.InvoiceCostCurrency, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.TnvedCode, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_Description, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductCreateEGAISDate, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_Volume, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_PlacesQty, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_PackageType, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.PackCount, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.PackingView, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_StorageLocation, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_BatchNumber, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_ProductionDate, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.ReleaseDate, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_ExpirationDate, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_SerialNumber, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.SerialNum, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_Comment, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.CustomsPostQty, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.CustomsPostNetto, "", ""));
@@ -167,12 +167,12 @@ namespace DALRETRO
                 this.grid.Columns.Add(CreateColumn(ParameterType.CustomsRecycledPostCost, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.CustomsRecycledPostCurrencyName, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ReceiptQty, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ReceiptNetto, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ReceiptBrutto, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.ReceiptTotalNetto, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.ReceiptTotalBrutto, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ReceiptInvoiceCost, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ReceiptCurrencyName, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ReceiptDate, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.StorageEndDate, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.CSLimitDate, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.StorageStartDate, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.StorageDays, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_Remark, "", ""));
@@ -211,7 +211,7 @@ namespace DALRETRO
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductEGAISComment, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_Marking, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_MarkingQty, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_ExciseStampSeries, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.ExciseSeries, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_ExciseStampNumbers, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_ExciseStampQty, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_CertificateNumber, "", ""));
@@ -220,7 +220,7 @@ namespace DALRETRO
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_LicenseDate, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_PermitNumber, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_PermitDate, "", ""));
-                this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_CustomsValue, "", ""));
+                this.grid.Columns.Add(CreateColumn(ParameterType.CustomsCost, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_CustomsValueCurrency, "", ""));
                 this.grid.Columns.Add(CreateColumn(ParameterType.ProductSub_StatisticalValue, "", ""));
                 #region Доп формулы 1-10

@@ -22,32 +22,32 @@ namespace DALRETRO
         {
             var cm = new ContextMenu();
             // These first entries sit at the root level, before any submenu.
-            cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsNumber));
+            cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.Position));
             cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.PreviousDocumentRadioButtonsGroup));
             cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.NationalGoodsMark));
             cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsCode));
             cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.Etsng));
             cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.Okpd2));
-            cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.DescriptionOfGoods));
+            cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.Name));
             cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDescriptionAdditional));
             cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDescriptionMarking));
             // Each topic group is a MenuItem whose Items hold the per-column entries. A group is
             // attached to the root only after all of its children are added.
             MenuItem quantityMenu = new MenuItem { Header = "Количество" };
-            quantityMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.PlacesCount));
-            quantityMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.UnitId));
-            quantityMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.Quantity));
+            quantityMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.PackCount));
+            quantityMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.QtyTranspUnit));
+            quantityMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.QtyTransp));
             quantityMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.AdditionalUnitNeoCount));
             quantityMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.AdditionalUnitDecCount));
             quantityMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.AdditionalUnitPrimaryCount));
             cm.Items.Add(quantityMenu);
             MenuItem weightMenu = new MenuItem { Header = "Вес" };
             weightMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.Weight));
-            weightMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsNetWeight));
-            weightMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsGrossWeight));
+            weightMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.Netto));
+            weightMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.Brutto));
             cm.Items.Add(weightMenu);
             MenuItem packageMenu = new MenuItem { Header = "Грузовые места и упаковка" };
-            packageMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.PackageKind));
+            packageMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.PackingView));
             packageMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.PackageKind1));
             packageMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.PackageMark));
             packageMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.PackageQuantity));
@@ -58,8 +58,8 @@ namespace DALRETRO
             packageMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.PackageMarkingText));
             // This group is a child of packageMenu, not of the root menu.
             MenuItem palletPackageMenu = new MenuItem { Header = "Сведения о поддонах и паллетах" };
-            palletPackageMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.PaletteCount));
-            palletPackageMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.PaletteKind));
+            palletPackageMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.PalleteQuantity));
+            palletPackageMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.PalletePack));
             palletPackageMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.PackageCountPallete));
             // The pallet submenu is nested inside the packaging group and comes after the plain
             // packaging entries. The packaging group is attached to the root only after it is
@@ -88,24 +88,24 @@ namespace DALRETRO
                 cm.Items.Add(cmt);
             }
             MenuItem attributes = new MenuItem { Header = "Характеристики" };
-            attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.BrandMark));
+            attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.ProductBrand));
             attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsBrandModelsArticles));
             attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.RegimeGoodsAuxiliary));
-            attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsTNVEDCode));
+            attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.TnvedCode));
             attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsReason));
-            attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsPrice));
+            attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.Cost));
             attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsPrice2));
             attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.CarriageCost));
             attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.PricelPairmentCurrencyCode));
             attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsPairmentCurrency));
             attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.AddedValueFormCode));
             attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.Classifier));
-            attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.CommodityMark));
+            attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.Trademark));
             attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.SpecialClassifier));
             attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.TechnicalRegulationsMark));
             attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.TechnicalRegulationsMarking));
             attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.Manufacturer));
-            attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsStandard));
+            attributes.Items.Add(this.CreateMenuItemByParameter(ParameterType.Gost));
 
             // The characteristics group is attached to the root only once all eighteen entries
             // have been added.
@@ -114,15 +114,14 @@ namespace DALRETRO
 
             // Each "Документ N" submenu lists the same seven kinds of field in the same order:
             // kind, number, date, additional, form number, law date and currency contract.
-            // Document 1 uses the unsuffixed parameters. From document 2 on, the suffixes on the
-            // kind, number and date parameters run two below N. For example, document 4 uses
-            // PreviousDocumentKind2, GoodsDocumentNumber2 and GoodsDocumentDate2. The additional,
-            // form number and law date suffixes run one below N, so document 4 uses
+            // The kind, number and date are DocumentCodeN, DocumentNumberN and DocumentDateN.
+            // Document 1 uses the unsuffixed additional, form number and law date parameters;
+            // from document 2 on their suffixes run one below N, so document 4 uses
             // DocumentAdditional3.
             MenuItem graph44Filldocuments1item = new MenuItem { Header = "Документ 1" };
-            graph44Filldocuments1item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentKind));
-            graph44Filldocuments1item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentNumber));
-            graph44Filldocuments1item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentDate));
+            graph44Filldocuments1item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentCode1));
+            graph44Filldocuments1item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentNumber1));
+            graph44Filldocuments1item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentDate1));
             graph44Filldocuments1item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentAdditional));
             graph44Filldocuments1item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentFormNumber));
             graph44Filldocuments1item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentLawDate));
@@ -130,12 +129,9 @@ namespace DALRETRO
             graph44Filldocuments.Items.Add(graph44Filldocuments1item);
 
             MenuItem graph44Filldocuments2item = new MenuItem { Header = "Документ 2" };
-            // Documents 2 to 10 take their kind from the PreviousDocumentKind parameters, while
-            // document 1 takes it from DocumentKind. Their number and date come from the
-            // GoodsDocument parameters, not Document ones.
-            graph44Filldocuments2item.Items.Add(this.CreateMenuItemByParameter(ParameterType.PreviousDocumentKind));
-            graph44Filldocuments2item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentNumber));
-            graph44Filldocuments2item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentDate));
+            graph44Filldocuments2item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentCode2));
+            graph44Filldocuments2item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentNumber2));
+            graph44Filldocuments2item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentDate2));
             graph44Filldocuments2item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentAdditional1));
             graph44Filldocuments2item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentFormNumber1));
             graph44Filldocuments2item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentLawDate1));
@@ -143,9 +139,9 @@ namespace DALRETRO
             graph44Filldocuments.Items.Add(graph44Filldocuments2item);
 
             MenuItem graph44Filldocuments3item = new MenuItem { Header = "Документ 3" };
-            graph44Filldocuments3item.Items.Add(this.CreateMenuItemByParameter(ParameterType.PreviousDocumentKind1));
-            graph44Filldocuments3item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentNumber1));
-            graph44Filldocuments3item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentDate1));
+            graph44Filldocuments3item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentCode3));
+            graph44Filldocuments3item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentNumber3));
+            graph44Filldocuments3item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentDate3));
             graph44Filldocuments3item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentAdditional2));
             graph44Filldocuments3item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentFormNumber2));
             graph44Filldocuments3item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentLawDate2));
@@ -153,9 +149,9 @@ namespace DALRETRO
             graph44Filldocuments.Items.Add(graph44Filldocuments3item);
 
             MenuItem graph44Filldocuments4item = new MenuItem { Header = "Документ 4" };
-            graph44Filldocuments4item.Items.Add(this.CreateMenuItemByParameter(ParameterType.PreviousDocumentKind2));
-            graph44Filldocuments4item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentNumber2));
-            graph44Filldocuments4item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentDate2));
+            graph44Filldocuments4item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentCode4));
+            graph44Filldocuments4item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentNumber4));
+            graph44Filldocuments4item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentDate4));
             graph44Filldocuments4item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentAdditional3));
             graph44Filldocuments4item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentFormNumber3));
             graph44Filldocuments4item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentLawDate3));
@@ -163,9 +159,9 @@ namespace DALRETRO
             graph44Filldocuments.Items.Add(graph44Filldocuments4item);
 
             MenuItem graph44Filldocuments5item = new MenuItem { Header = "Документ 5" };
-            graph44Filldocuments5item.Items.Add(this.CreateMenuItemByParameter(ParameterType.PreviousDocumentKind3));
-            graph44Filldocuments5item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentNumber3));
-            graph44Filldocuments5item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentDate3));
+            graph44Filldocuments5item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentCode5));
+            graph44Filldocuments5item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentNumber5));
+            graph44Filldocuments5item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentDate5));
             graph44Filldocuments5item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentAdditional4));
             graph44Filldocuments5item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentFormNumber4));
             graph44Filldocuments5item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentLawDate4));
@@ -173,9 +169,9 @@ namespace DALRETRO
             graph44Filldocuments.Items.Add(graph44Filldocuments5item);
 
             MenuItem graph44Filldocuments6item = new MenuItem { Header = "Документ 6" };
-            graph44Filldocuments6item.Items.Add(this.CreateMenuItemByParameter(ParameterType.PreviousDocumentKind4));
-            graph44Filldocuments6item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentNumber4));
-            graph44Filldocuments6item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentDate4));
+            graph44Filldocuments6item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentCode6));
+            graph44Filldocuments6item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentNumber6));
+            graph44Filldocuments6item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentDate6));
             graph44Filldocuments6item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentAdditional5));
             graph44Filldocuments6item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentFormNumber5));
             graph44Filldocuments6item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentLawDate5));
@@ -183,9 +179,9 @@ namespace DALRETRO
             graph44Filldocuments.Items.Add(graph44Filldocuments6item);
 
             MenuItem graph44Filldocuments7item = new MenuItem { Header = "Документ 7" };
-            graph44Filldocuments7item.Items.Add(this.CreateMenuItemByParameter(ParameterType.PreviousDocumentKind5));
-            graph44Filldocuments7item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentNumber5));
-            graph44Filldocuments7item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentDate5));
+            graph44Filldocuments7item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentCode7));
+            graph44Filldocuments7item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentNumber7));
+            graph44Filldocuments7item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentDate7));
             graph44Filldocuments7item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentAdditional6));
             graph44Filldocuments7item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentFormNumber6));
             graph44Filldocuments7item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentLawDate6));
@@ -193,9 +189,9 @@ namespace DALRETRO
             graph44Filldocuments.Items.Add(graph44Filldocuments7item);
 
             MenuItem graph44Filldocuments8item = new MenuItem { Header = "Документ 8" };
-            graph44Filldocuments8item.Items.Add(this.CreateMenuItemByParameter(ParameterType.PreviousDocumentKind6));
-            graph44Filldocuments8item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentNumber6));
-            graph44Filldocuments8item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentDate6));
+            graph44Filldocuments8item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentCode8));
+            graph44Filldocuments8item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentNumber8));
+            graph44Filldocuments8item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentDate8));
             graph44Filldocuments8item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentAdditional7));
             graph44Filldocuments8item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentFormNumber7));
             graph44Filldocuments8item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentLawDate7));
@@ -203,9 +199,9 @@ namespace DALRETRO
             graph44Filldocuments.Items.Add(graph44Filldocuments8item);
 
             MenuItem graph44Filldocuments9item = new MenuItem { Header = "Документ 9" };
-            graph44Filldocuments9item.Items.Add(this.CreateMenuItemByParameter(ParameterType.PreviousDocumentKind7));
-            graph44Filldocuments9item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentNumber7));
-            graph44Filldocuments9item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentDate7));
+            graph44Filldocuments9item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentCode9));
+            graph44Filldocuments9item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentNumber9));
+            graph44Filldocuments9item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentDate9));
             graph44Filldocuments9item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentAdditional8));
             graph44Filldocuments9item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentFormNumber8));
             graph44Filldocuments9item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentLawDate8));
@@ -213,9 +209,9 @@ namespace DALRETRO
             graph44Filldocuments.Items.Add(graph44Filldocuments9item);
 
             MenuItem graph44Filldocuments10item = new MenuItem { Header = "Документ 10" };
-            graph44Filldocuments10item.Items.Add(this.CreateMenuItemByParameter(ParameterType.PreviousDocumentKind8));
-            graph44Filldocuments10item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentNumber8));
-            graph44Filldocuments10item.Items.Add(this.CreateMenuItemByParameter(ParameterType.GoodsDocumentDate8));
+            graph44Filldocuments10item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentCode10));
+            graph44Filldocuments10item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentNumber10));
+            graph44Filldocuments10item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentDate10));
             graph44Filldocuments10item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentAdditional9));
             graph44Filldocuments10item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentFormNumber9));
             graph44Filldocuments10item.Items.Add(this.CreateMenuItemByParameter(ParameterType.DocumentLawDate9));
@@ -245,7 +241,7 @@ namespace DALRETRO
             MenuItem aktsizmarki= new MenuItem { Header = "Сведения об акцизных марках" };
             aktsizmarki.Items.Add(this.CreateMenuItemByParameter(ParameterType.ExciseMarkes));
             aktsizmarki.Items.Add(this.CreateMenuItemByParameter(ParameterType.ExciseMarkesCount));
-            aktsizmarki.Items.Add(this.CreateMenuItemByParameter(ParameterType.ExciseMarkesSeries));
+            aktsizmarki.Items.Add(this.CreateMenuItemByParameter(ParameterType.ExciseSeries));
             cm.Items.Add(aktsizmarki);
 
             MenuItem additionalcharge = new MenuItem { Header = "ДТС. Доп. начисления" };
@@ -269,7 +265,7 @@ namespace DALRETRO
 
             // Loose root-level entries placed between the additional-charge group and the IM3141
             // group.
-            cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.AdditionalCode));
+            cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.DopCode));
             cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.PropertyCode));
             cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.PropertyCode97));
             cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.PropertyCode10));
@@ -278,15 +274,15 @@ namespace DALRETRO
             // The header text is shown as written, including its bracketed prefix. The four IM3141
             // parameters are listed together under it.
             var IM3141Itemes = new MenuItem { Header = "[31.1] Размеры"};
-            IM3141Itemes.Items.Add(this.CreateMenuItemByParameter(ParameterType.IM3141Width));
-            IM3141Itemes.Items.Add(this.CreateMenuItemByParameter(ParameterType.IM3141Height));
-            IM3141Itemes.Items.Add(this.CreateMenuItemByParameter(ParameterType.IM3141Depth));
+            IM3141Itemes.Items.Add(this.CreateMenuItemByParameter(ParameterType.DimensionsWidth));
+            IM3141Itemes.Items.Add(this.CreateMenuItemByParameter(ParameterType.DimensionsHeight));
+            IM3141Itemes.Items.Add(this.CreateMenuItemByParameter(ParameterType.DimensionsLength));
             IM3141Itemes.Items.Add(this.CreateMenuItemByParameter(ParameterType.IM3141Radius));
             cm.Items.Add(IM3141Itemes);
 
             var IM31 = new MenuItem { Header = "[31.15] Прослеживаемый товар" };
             IM31.Items.Add(this.CreateMenuItemByParameter(ParameterType.IM31SerialNumberGroup));
-            IM31.Items.Add(this.CreateMenuItemByParameter(ParameterType.IM31UnitName));
+            IM31.Items.Add(this.CreateMenuItemByParameter(ParameterType.TraceableGoodsUnit));
             cm.Items.Add(IM31);
 
             // The balances group and the income document number are offered only in the CSExpense
@@ -296,14 +292,14 @@ namespace DALRETRO
             if (productsEditorView == ProductsEditorView.CSExpense)
             {
                 MenuItem balanceMenu = new MenuItem { Header = "Остатки" };
-                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.BalanceQuantity));
-                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.BalanceNetWeight));
-                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.BalanceGrossWeight));
-                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.BalanceCost));
-                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.BalanceAfterQuantity));
-                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.BalanceAfterNetWeight));
-                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.BalanceAfterGrossWeight));
-                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.BalanceAfterCost));
+                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.QtyRemainder));
+                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.NettoRemainder));
+                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.BruttoRemainder));
+                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.InvoiceCostRemainder));
+                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.QtyAfterWriteOff));
+                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.NettoAfterWriteOff));
+                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.BruttoAfterWriteOff));
+                balanceMenu.Items.Add(this.CreateMenuItemByParameter(ParameterType.InvoiceCostAfterWriteOff));
                 cm.Items.Add(balanceMenu);
                 cm.Items.Add(this.CreateMenuItemByParameter(ParameterType.IncomeDocumentNumber));
             }

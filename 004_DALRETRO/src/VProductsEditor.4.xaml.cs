@@ -379,8 +379,7 @@ namespace DALRETRO
         /// <summary>
         /// Finds the grid column whose GridColumnTagObject matches the parameter; for UserField the
         /// match is by field name instead. Columns without that tag are never matched. Throws if no
-        /// column matches, so every parameter a menu lists must have a tagged column in the grid,
-        /// or building that menu fails.
+        /// column matches.
         /// </summary>
         private GridColumn GetColumn(ParameterType parameterType, string userFieldName = "")
         {
@@ -410,9 +409,9 @@ namespace DALRETRO
         /// </summary>
         private MenuItem CreateMenuItemByParameter(ParameterType parameterType, string header = "")
         {
-            // The lookup runs before the header check, so a parameter with no column throws even
-            // when a header is given.
-            GridColumn gc = GetColumn(parameterType, "");
+            // A parameter with no column in this view gets an entry without a column; the chooser
+            // collapses such an entry, so it is left out of the menu.
+            GridColumn gc = grid.Columns.FirstOrDefault(c => (c.Tag as GridColumnTagObject)?.ParameterType == parameterType);
             if (string.IsNullOrEmpty(header))
             {
                 header = Enumerations.GetEnumDescription(parameterType);
