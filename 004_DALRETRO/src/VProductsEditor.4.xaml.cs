@@ -21,7 +21,7 @@ namespace DALRETRO
     {
         /// <summary>
         /// Builds the column chooser for the purchase invoice. Menu order is display order, and
-        /// every listed parameter must have a tagged column or GetColumn throws.
+        /// a listed parameter without a tagged column is left out.
         /// </summary>
         private void InitColumnsChooserPurchaseInvoicePT()
         {
