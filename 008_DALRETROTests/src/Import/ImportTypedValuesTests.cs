@@ -9,17 +9,21 @@ using DALRETRO.AppServices;
 using DALRETRO.AppServices.Import;
 using DALRETRO.Domain;
 using DALRETRO.Domain.Catalog.Internal;
+using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;
+using DALRETRO.Domain.UserField;
 using DALRETRO.Infrastructure.Import;
+using DALRETRO.Infrastructure.Import.Validators;
 using DALRETRO.Tests.Grouping;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using ParameterInfo = DALRETRO.Infrastructure.Import.ParameterInfo;
 
 namespace DALRETRO.Tests.Import
 {
     /// <summary>
     /// Импорт файла Excel и CSV в спецификацию: числа, даты, страна, валюта и единица получают свои типы,
-    /// неверные ячейки попадают в ошибки.
+    /// неверные ячейки попадают в ошибки. Таблица в товары ТС: да/нет, пользовательское поле и единица из справочника 1С.
     /// </summary>
     [TestClass]
     public class ImportTypedValuesTests
@@ -102,6 +106,52 @@ namespace DALRETRO.Tests.Import
             finally
             {
                 Directory.Delete(directory, true);
+            }
+        }
+
+        public class UserFields { public double? UserField1 { get; set; } }
+
+        [TestMethod]
+        public void GoodsTS_YesNoUserFieldAnd1CUnit_ReachProducts_BadYesNoIsError()
+        {
+            var unit1C = new Unit { ID = Guid.NewGuid(), Code = "839", StartDate = Date.AddYears(-5), UnitValues = new List<UnitValue>() };
+            SetProperty(Context.SessionManager.Catalogs, "Unit1C", new Unit1CCatalog(new Dictionary<Guid, Unit> { { unit1C.ID, unit1C } }));
+            var helperFields = new[] { "userFieldsType", "fields", "isInitialized" }.Select(n => typeof(UserFieldsHelper).GetField(n, BindingFlags.NonPublic | BindingFlags.Static)).ToList();
+            var previous = helperFields.Select(f => f.GetValue(null)).ToList();
+            helperFields[0].SetValue(null, typeof(UserFields));
+            helperFields[1].SetValue(null, new FieldInfo[0]);
+            helperFields[2].SetValue(null, true);
+            UnitValidator.Allow1C = true;
+            try
+            {
+                // The columns as the window's GoodsTS menu tags them; a user field carries its name and type.
+                var table = new ExDataTable(Date) { StartRowImport = 2 };
+                table.AddColumn().ParameterInfo = ParameterInfo.Create(ParameterType.IsEquipment);
+                table.AddColumn().ParameterInfo = new ParameterInfo { ParameterType = ParameterType.GoodsUserField, UserFieldName = "UserField1", AllowMerge = false, UserFieldType = UserColumnType.Double };
+                table.AddColumn().ParameterInfo = ParameterInfo.Create(ParameterType.QtyTranspUnit);
+                foreach (var values in new[] { new[] { "Оборудование", "Вес", "Единица" }, new[] { "да", "1,5", "839" }, new[] { "нет", "", "шт" }, new[] { "может быть", "2", "839" } })
+                {
+                    var row = table.AddRow();
+                    for (int i = 0; i < values.Length; i++)
+                        ((CellDataType)row[i]).StrValue = values[i];
+                }
+                table.Validate();
+                CollectionAssert.AreEqual(new[] { table.Rows[3][0] }, table.ErrorCells.ToArray());
+
+                var document = new GoodsTS { DocHeader = new DocHeader() };
+                using (var import = new ImportDocument(table))
+                    import.SendToGoodsTS(document, false);
+
+                var products = document.Items.Cast<Product>().ToList();
+                CollectionAssert.AreEqual(new bool?[] { true, false, null }, products.Select(p => p.IsEquipment).ToArray());
+                CollectionAssert.AreEqual(new object[] { 1.5, null, 2.0 }, products.Select(p => UserFieldsHelper.GetData(p.UserFieldsObject, "UserField1", false)).ToArray());
+                CollectionAssert.AreEqual(new[] { unit1C, piece, unit1C }, products.Select(p => p.Unit).ToArray());
+            }
+            finally
+            {
+                UnitValidator.Allow1C = false;
+                for (int i = 0; i < helperFields.Count; i++)
+                    helperFields[i].SetValue(null, previous[i]);
             }
         }
 

@@ -7,6 +7,7 @@ using DALRETRO.Domain;
 using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models;
 using DALRETRO.Domain.Models.Documents;
+using DALRETRO.Domain.UserField;
 using DALRETRO.Infrastructure.Import.DataConverter;
 using DALRETRO.Infrastructure.Import.Validators;
 
@@ -50,16 +51,26 @@ namespace DALRETRO.Infrastructure.Import
                     ValidateCatalogItem(info.ParameterType);
                     break;
                 default:
-                    // Numbers and dates take the type of the product's property of the same name,
-                    // the one Product.SetValue sets.
-                    var property = typeof(Product).GetProperty(info.ParameterType.ToString());
+                    // Numbers, dates and yes/no take the type of the product's property of the same
+                    // name, the one Product.SetValue sets; a user field the type of its field.
+                    var property = info.ParameterType == ParameterType.GoodsUserField
+                        ? UserFieldsHelper.UserFieldsType.GetProperty(info.UserFieldName)
+                        : typeof(Product).GetProperty(info.ParameterType.ToString());
                     var type = property == null ? null : Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
                     if (type == typeof(decimal))
                         DecimalValidator.Validate(this);
+                    else if (type == typeof(double))
+                    {
+                        DecimalValidator.Validate(this);
+                        if (ValidValue is decimal number)
+                            ValidValue = (double)number;
+                    }
                     else if (type == typeof(int) || type == typeof(byte))
                         ValidateInteger(type);
                     else if (type == typeof(DateTime))
                         ValidateDate();
+                    else if (type == typeof(bool))
+                        ValidateBool();
                     break;
             }
         }
@@ -86,6 +97,20 @@ namespace DALRETRO.Infrastructure.Import
                 ValidValue = date;
             else
                 SetError("Значение должно быть датой.");
+        }
+
+        /// <summary>Yes/no as the program's sheets write it: да/нет, 1/0, true/false.</summary>
+        private void ValidateBool()
+        {
+            var text = (strValue ?? string.Empty).Trim().ToLowerInvariant();
+            if (text.Length == 0)
+                ValidValue = null;
+            else if (text == "да" || text == "1" || text == "true")
+                ValidValue = true;
+            else if (text == "нет" || text == "0" || text == "false")
+                ValidValue = false;
+            else
+                SetError("Значение должно быть: да или нет.");
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Document;
 using DALRETRO.Domain.Models.Documents;
+using DALRETRO.Domain.UserField;
 using DALRETRO.Infrastructure.Import;
 
 namespace DALRETRO.AppServices.Import
@@ -167,13 +168,16 @@ namespace DALRETRO.AppServices.Import
                 object value = group != null && group.Columns.Contains(column) ? group.GetValue(row) : cell.ValidValue;
                 if (value == null || value is string text && string.IsNullOrWhiteSpace(text)) continue;
 
-                // Country, currency and unit cells hold the ID of the catalog entry their check found.
+                // Country, currency and unit cells hold the ID of the catalog entry their check found;
+                // a unit is in the units catalog or in the 1C one.
                 if (info.ParameterType == ParameterType.OriginCountry)
                     product.Country = Context.SessionManager.Catalogs.Country.GetById((Guid)value);
                 else if (info.ParameterType == ParameterType.InvoiceCostCurrency)
                     product.InvCurrency = Context.SessionManager.Catalogs.Currency.GetById((Guid)value);
                 else if (info.ParameterType == ParameterType.QtyTranspUnit)
-                    product.Unit = Context.SessionManager.Catalogs.Unit.GetById((Guid)value) ?? Context.SessionManager.Catalogs.Unit1C.GetById((Guid)value);
+                    product.Unit = Context.SessionManager.Catalogs.Unit.ContainsKey((Guid)value) ? Context.SessionManager.Catalogs.Unit.GetById((Guid)value) : Context.SessionManager.Catalogs.Unit1C.GetById((Guid)value);
+                else if (info.ParameterType == ParameterType.GoodsUserField)
+                    UserFieldsHelper.SetData(product.UserFieldsObject, info.UserFieldName, value);
                 else
                     product.SetValue(info.ParameterType, info.ParameterType == ParameterType.UserField ? info.UserFieldName : string.Empty, value);
             }
