@@ -47,9 +47,8 @@ namespace DALRETRO
             // need a hint set HeaderToolTip on the column instead.
             string toolTip = null;
 
-            // Cases with no match in this switch leave the column with only the shared defaults
-            // above, the header and the tag: no Name, no FieldName, and the width and editor left
-            // at their defaults.
+            // A parameter with no case in this switch gets a hidden column with only the shared
+            // defaults above, the header and the tag: no Name and no FieldName.
             switch (parameterType)
             {
                 case ParameterType.NomenclatureStatus:
@@ -257,7 +256,9 @@ namespace DALRETRO
                     break;
                 case ParameterType.InvoiceCostCurrency:
                     column.Name = "clmCurrency";
-                    column.FieldName = "Currency";
+                    // FS rows carry only Currency; the other documents keep the invoice currency in InvCurrency.
+                    column.FieldName = productsEditorView == ProductsEditorView.FSReceipt || productsEditorView == ProductsEditorView.FSReceipt77 || productsEditorView == ProductsEditorView.FSReceiptPT ||
+                        productsEditorView == ProductsEditorView.FSExpense || productsEditorView == ProductsEditorView.FSExpensePT ? "Currency" : "InvCurrency";
                     column.Width = 150;
                     column.AllowSorting = DefaultBoolean.True;
                     column.CellTemplate =
@@ -2393,6 +2394,9 @@ namespace DALRETRO
                     column.ReadOnly = true;
                     // The unit is derived, so editing is turned off completely.
                     column.AllowEditing = DefaultBoolean.False;
+                    break;
+                default:
+                    column.Visible = false;
                     break;
             }
 

@@ -26,21 +26,21 @@ namespace DALRETRO.Import
 
             // These top-level entries are added straight to the view, so they show before all the
             // group submenus that follow.
-            AddMenuItem(view, ParameterType.GoodsModel);
+            AddMenuItem(view, ParameterType.ProductModel);
             AddMenuItem(view, ParameterType.GoodsModelRu);
-            AddMenuItem(view, ParameterType.GoodsInvoiceCost);
+            AddMenuItem(view, ParameterType.InvoiceCost);
             AddMenuItem(view, ParameterType.GoodsCustomsPayments);
             AddMenuItem(view, ParameterType.GoodsFromRegistryName);
             AddMenuItem(view, ParameterType.OwnSign);
             AddMenuItem(view, ParameterType.InventorySign);
-            AddMenuItem(view, ParameterType.GoodsPrice);
-            AddMenuItem(view, ParameterType.GoodsOriginCountry);
+            AddMenuItem(view, ParameterType.Cost);
+            AddMenuItem(view, ParameterType.OriginCountry);
             AddMenuItem(view, ParameterType.DocumentBypass);
 
             // Each group is filled completely and only then added to the view. The group's place
             // in the menu is set by when that Add call runs, not by when the group is created.
             BarSubItem itemQuantityGroup = new BarSubItem { Content = "Количество" };
-            AddMenuItem(itemQuantityGroup, ParameterType.GoodsQuantity);
+            AddMenuItem(itemQuantityGroup, ParameterType.QtyTransp);
             AddMenuItem(itemQuantityGroup, ParameterType.DocumentQuantity);
             AddMenuItem(itemQuantityGroup, ParameterType.AdditionalQuantity);
             AddMenuItem(itemQuantityGroup, ParameterType.DocumentQuantity1);
@@ -49,27 +49,27 @@ namespace DALRETRO.Import
             view.ColumnMenuCustomizations.Add(itemQuantityGroup);
 
             BarSubItem itemWeightGroup = new BarSubItem { Content = "Вес" };
-            AddMenuItem(itemWeightGroup, ParameterType.GrossMass);
+            AddMenuItem(itemWeightGroup, ParameterType.Brutto);
             AddMenuItem(itemWeightGroup, ParameterType.AdditionalMass);
-            AddMenuItem(itemWeightGroup, ParameterType.NetMass);
+            AddMenuItem(itemWeightGroup, ParameterType.Netto);
             view.ColumnMenuCustomizations.Add(itemWeightGroup);
 
             // This group is added to the view only after the pallet submenu has been nested inside
             // it, so the pallet entries appear as the last item of this group.
             BarSubItem itemCargoAndPackagingGroup = new BarSubItem { Content = "Грузовые места и упаковка" };
             AddMenuItem(itemCargoAndPackagingGroup, ParameterType.TransportTicket);
-            AddMenuItem(itemCargoAndPackagingGroup, ParameterType.PackageTypeId);
-            AddMenuItem(itemCargoAndPackagingGroup, ParameterType.PackageCount);
+            AddMenuItem(itemCargoAndPackagingGroup, ParameterType.PackingView);
+            AddMenuItem(itemCargoAndPackagingGroup, ParameterType.PackCount);
             AddMenuItem(itemCargoAndPackagingGroup, ParameterType.PackageMark);
             AddMenuItem(itemCargoAndPackagingGroup, ParameterType.AdditionalUnitId);
             AddMenuItem(itemCargoAndPackagingGroup, ParameterType.AdditionalUnitQuantity);
-            AddMenuItem(itemCargoAndPackagingGroup, ParameterType.ContainerCount);
+            AddMenuItem(itemCargoAndPackagingGroup, ParameterType.ContainerQuantity);
             AddMenuItem(itemCargoAndPackagingGroup, ParameterType.ContainersOwner);
 
             BarSubItem palletGroup = new BarSubItem { Content = "Сведения о поддонах и паллетах" };
-            AddMenuItem(palletGroup, ParameterType.BaseTransportTypeId);
-            AddMenuItem(palletGroup, ParameterType.BaseTransportCount);
-            AddMenuItem(palletGroup, ParameterType.EmptyBaseTransportId);
+            AddMenuItem(palletGroup, ParameterType.PalletePack);
+            AddMenuItem(palletGroup, ParameterType.PalleteQuantity);
+            AddMenuItem(palletGroup, ParameterType.PalleteDescription);
 
             // The pallet submenu is linked as a child of the cargo group, not of the view, so it
             // has no top-level entry of its own.
@@ -95,16 +95,16 @@ namespace DALRETRO.Import
             view.ColumnMenuCustomizations.Add(itemPaymentGroup);
 
             BarSubItem itemSheet31 = new BarSubItem { Content = "[31.1] Размеры" };
-            AddMenuItem(itemSheet31, ParameterType.Sheet31SizeLength);
-            AddMenuItem(itemSheet31, ParameterType.Sheet31SizeWidth);
-            AddMenuItem(itemSheet31, ParameterType.Sheet31SizeHeight);
+            AddMenuItem(itemSheet31, ParameterType.DimensionsLength);
+            AddMenuItem(itemSheet31, ParameterType.DimensionsWidth);
+            AddMenuItem(itemSheet31, ParameterType.DimensionsHeight);
             AddMenuItem(itemSheet31, ParameterType.Sheet31SizeVolume);
             view.ColumnMenuCustomizations.Add(itemSheet31);
 
             BarSubItem itemDescriptionGroup = new BarSubItem { Content = "Характеристики" };
-            AddMenuItem(itemDescriptionGroup, ParameterType.GoodsDescription);
-            AddMenuItem(itemDescriptionGroup, ParameterType.GoodsGoodsDescription);
-            AddMenuItem(itemDescriptionGroup, ParameterType.ManufacturerName);
+            AddMenuItem(itemDescriptionGroup, ParameterType.Name);
+            AddMenuItem(itemDescriptionGroup, ParameterType.GoodyName);
+            AddMenuItem(itemDescriptionGroup, ParameterType.Manufacturer);
             AddMenuItem(itemDescriptionGroup, ParameterType.ManufacturerNameRus);
             AddMenuItem(itemDescriptionGroup, ParameterType.ManufacturerCountry);
             AddMenuItem(itemDescriptionGroup, ParameterType.ManufacturerAddress);
@@ -125,88 +125,88 @@ namespace DALRETRO.Import
             itemDescriptionGroup.ItemLinks.Add(igisGroup);
             view.ColumnMenuCustomizations.Add(itemDescriptionGroup);
 
-            // The document parameter suffixes are offset by one from the captions. "Документ 1"
-            // uses the unsuffixed parameters, and "Документ N" uses suffix N-1. For example,
-            // "Документ 3" maps to DocumentCode2 and "Документ 10" maps to DocumentCode9. Each of
-            // the ten submenus holds the same seven fields in the same order.
+            // "Документ N" takes DocumentCodeN, DocumentNumberN, DocumentDateN and
+            // DocumentPresentingDateN; its other three fields are unsuffixed for "Документ 1" and
+            // take suffix N-1 after it. Each of the ten submenus holds the same seven fields in
+            // the same order.
             BarSubItem itemDocumentGroup = new BarSubItem { Content = "Документы" };
             BarSubItem itemDocument1Group = new BarSubItem { Content = "Документ 1" };
-            AddMenuItem(itemDocument1Group, ParameterType.DocumentCode);
-            AddMenuItem(itemDocument1Group, ParameterType.DocumentNumber);
-            AddMenuItem(itemDocument1Group, ParameterType.DocumentDate);
-            AddMenuItem(itemDocument1Group, ParameterType.DocumentPresentedDate);
+            AddMenuItem(itemDocument1Group, ParameterType.DocumentCode1);
+            AddMenuItem(itemDocument1Group, ParameterType.DocumentNumber1);
+            AddMenuItem(itemDocument1Group, ParameterType.DocumentDate1);
+            AddMenuItem(itemDocument1Group, ParameterType.DocumentPresentingDate1);
             AddMenuItem(itemDocument1Group, ParameterType.DocumentRecipientId);
             AddMenuItem(itemDocument1Group, ParameterType.DocumentSignOriginOriginal);
             AddMenuItem(itemDocument1Group, ParameterType.DocumentSignOriginCurrent);
             BarSubItem itemDocument2Group = new BarSubItem { Content = "Документ 2" };
-            AddMenuItem(itemDocument2Group, ParameterType.DocumentCode1);
-            AddMenuItem(itemDocument2Group, ParameterType.DocumentNumber1);
-            AddMenuItem(itemDocument2Group, ParameterType.DocumentDate1);
-            AddMenuItem(itemDocument2Group, ParameterType.DocumentPresentedDate1);
+            AddMenuItem(itemDocument2Group, ParameterType.DocumentCode2);
+            AddMenuItem(itemDocument2Group, ParameterType.DocumentNumber2);
+            AddMenuItem(itemDocument2Group, ParameterType.DocumentDate2);
+            AddMenuItem(itemDocument2Group, ParameterType.DocumentPresentingDate2);
             AddMenuItem(itemDocument2Group, ParameterType.DocumentRecipientId1);
             AddMenuItem(itemDocument2Group, ParameterType.DocumentSignOriginOriginal1);
             AddMenuItem(itemDocument2Group, ParameterType.DocumentSignOriginCurrent1);
             BarSubItem itemDocument3Group = new BarSubItem { Content = "Документ 3" };
-            AddMenuItem(itemDocument3Group, ParameterType.DocumentCode2);
-            AddMenuItem(itemDocument3Group, ParameterType.DocumentNumber2);
-            AddMenuItem(itemDocument3Group, ParameterType.DocumentDate2);
-            AddMenuItem(itemDocument3Group, ParameterType.DocumentPresentedDate2);
+            AddMenuItem(itemDocument3Group, ParameterType.DocumentCode3);
+            AddMenuItem(itemDocument3Group, ParameterType.DocumentNumber3);
+            AddMenuItem(itemDocument3Group, ParameterType.DocumentDate3);
+            AddMenuItem(itemDocument3Group, ParameterType.DocumentPresentingDate3);
             AddMenuItem(itemDocument3Group, ParameterType.DocumentRecipientId2);
             AddMenuItem(itemDocument3Group, ParameterType.DocumentSignOriginOriginal2);
             AddMenuItem(itemDocument3Group, ParameterType.DocumentSignOriginCurrent2);
             BarSubItem itemDocument4Group = new BarSubItem { Content = "Документ 4" };
-            AddMenuItem(itemDocument4Group, ParameterType.DocumentCode3);
-            AddMenuItem(itemDocument4Group, ParameterType.DocumentNumber3);
-            AddMenuItem(itemDocument4Group, ParameterType.DocumentDate3);
-            AddMenuItem(itemDocument4Group, ParameterType.DocumentPresentedDate3);
+            AddMenuItem(itemDocument4Group, ParameterType.DocumentCode4);
+            AddMenuItem(itemDocument4Group, ParameterType.DocumentNumber4);
+            AddMenuItem(itemDocument4Group, ParameterType.DocumentDate4);
+            AddMenuItem(itemDocument4Group, ParameterType.DocumentPresentingDate4);
             AddMenuItem(itemDocument4Group, ParameterType.DocumentRecipientId3);
             AddMenuItem(itemDocument4Group, ParameterType.DocumentSignOriginOriginal3);
             AddMenuItem(itemDocument4Group, ParameterType.DocumentSignOriginCurrent3);
             BarSubItem itemDocument5Group = new BarSubItem { Content = "Документ 5" };
-            AddMenuItem(itemDocument5Group, ParameterType.DocumentCode4);
-            AddMenuItem(itemDocument5Group, ParameterType.DocumentNumber4);
-            AddMenuItem(itemDocument5Group, ParameterType.DocumentDate4);
-            AddMenuItem(itemDocument5Group, ParameterType.DocumentPresentedDate4);
+            AddMenuItem(itemDocument5Group, ParameterType.DocumentCode5);
+            AddMenuItem(itemDocument5Group, ParameterType.DocumentNumber5);
+            AddMenuItem(itemDocument5Group, ParameterType.DocumentDate5);
+            AddMenuItem(itemDocument5Group, ParameterType.DocumentPresentingDate5);
             AddMenuItem(itemDocument5Group, ParameterType.DocumentRecipientId4);
             AddMenuItem(itemDocument5Group, ParameterType.DocumentSignOriginOriginal4);
             AddMenuItem(itemDocument5Group, ParameterType.DocumentSignOriginCurrent4);
             BarSubItem itemDocument6Group = new BarSubItem { Content = "Документ 6" };
-            AddMenuItem(itemDocument6Group, ParameterType.DocumentCode5);
-            AddMenuItem(itemDocument6Group, ParameterType.DocumentNumber5);
-            AddMenuItem(itemDocument6Group, ParameterType.DocumentDate5);
-            AddMenuItem(itemDocument6Group, ParameterType.DocumentPresentedDate5);
+            AddMenuItem(itemDocument6Group, ParameterType.DocumentCode6);
+            AddMenuItem(itemDocument6Group, ParameterType.DocumentNumber6);
+            AddMenuItem(itemDocument6Group, ParameterType.DocumentDate6);
+            AddMenuItem(itemDocument6Group, ParameterType.DocumentPresentingDate6);
             AddMenuItem(itemDocument6Group, ParameterType.DocumentRecipientId5);
             AddMenuItem(itemDocument6Group, ParameterType.DocumentSignOriginOriginal5);
             AddMenuItem(itemDocument6Group, ParameterType.DocumentSignOriginCurrent5);
             BarSubItem itemDocument7Group = new BarSubItem { Content = "Документ 7" };
-            AddMenuItem(itemDocument7Group, ParameterType.DocumentCode6);
-            AddMenuItem(itemDocument7Group, ParameterType.DocumentNumber6);
-            AddMenuItem(itemDocument7Group, ParameterType.DocumentDate6);
-            AddMenuItem(itemDocument7Group, ParameterType.DocumentPresentedDate6);
+            AddMenuItem(itemDocument7Group, ParameterType.DocumentCode7);
+            AddMenuItem(itemDocument7Group, ParameterType.DocumentNumber7);
+            AddMenuItem(itemDocument7Group, ParameterType.DocumentDate7);
+            AddMenuItem(itemDocument7Group, ParameterType.DocumentPresentingDate7);
             AddMenuItem(itemDocument7Group, ParameterType.DocumentRecipientId6);
             AddMenuItem(itemDocument7Group, ParameterType.DocumentSignOriginOriginal6);
             AddMenuItem(itemDocument7Group, ParameterType.DocumentSignOriginCurrent6);
             BarSubItem itemDocument8Group = new BarSubItem { Content = "Документ 8" };
-            AddMenuItem(itemDocument8Group, ParameterType.DocumentCode7);
-            AddMenuItem(itemDocument8Group, ParameterType.DocumentNumber7);
-            AddMenuItem(itemDocument8Group, ParameterType.DocumentDate7);
-            AddMenuItem(itemDocument8Group, ParameterType.DocumentPresentedDate7);
+            AddMenuItem(itemDocument8Group, ParameterType.DocumentCode8);
+            AddMenuItem(itemDocument8Group, ParameterType.DocumentNumber8);
+            AddMenuItem(itemDocument8Group, ParameterType.DocumentDate8);
+            AddMenuItem(itemDocument8Group, ParameterType.DocumentPresentingDate8);
             AddMenuItem(itemDocument8Group, ParameterType.DocumentRecipientId7);
             AddMenuItem(itemDocument8Group, ParameterType.DocumentSignOriginOriginal7);
             AddMenuItem(itemDocument8Group, ParameterType.DocumentSignOriginCurrent7);
             BarSubItem itemDocument9Group = new BarSubItem { Content = "Документ 9" };
-            AddMenuItem(itemDocument9Group, ParameterType.DocumentCode8);
-            AddMenuItem(itemDocument9Group, ParameterType.DocumentNumber8);
-            AddMenuItem(itemDocument9Group, ParameterType.DocumentDate8);
-            AddMenuItem(itemDocument9Group, ParameterType.DocumentPresentedDate8);
+            AddMenuItem(itemDocument9Group, ParameterType.DocumentCode9);
+            AddMenuItem(itemDocument9Group, ParameterType.DocumentNumber9);
+            AddMenuItem(itemDocument9Group, ParameterType.DocumentDate9);
+            AddMenuItem(itemDocument9Group, ParameterType.DocumentPresentingDate9);
             AddMenuItem(itemDocument9Group, ParameterType.DocumentRecipientId8);
             AddMenuItem(itemDocument9Group, ParameterType.DocumentSignOriginOriginal8);
             AddMenuItem(itemDocument9Group, ParameterType.DocumentSignOriginCurrent8);
             BarSubItem itemDocument10Group = new BarSubItem { Content = "Документ 10" };
-            AddMenuItem(itemDocument10Group, ParameterType.DocumentCode9);
-            AddMenuItem(itemDocument10Group, ParameterType.DocumentNumber9);
-            AddMenuItem(itemDocument10Group, ParameterType.DocumentDate9);
-            AddMenuItem(itemDocument10Group, ParameterType.DocumentPresentedDate9);
+            AddMenuItem(itemDocument10Group, ParameterType.DocumentCode10);
+            AddMenuItem(itemDocument10Group, ParameterType.DocumentNumber10);
+            AddMenuItem(itemDocument10Group, ParameterType.DocumentDate10);
+            AddMenuItem(itemDocument10Group, ParameterType.DocumentPresentingDate10);
             AddMenuItem(itemDocument10Group, ParameterType.DocumentRecipientId9);
             AddMenuItem(itemDocument10Group, ParameterType.DocumentSignOriginOriginal9);
             AddMenuItem(itemDocument10Group, ParameterType.DocumentSignOriginCurrent9);
@@ -231,27 +231,27 @@ namespace DALRETRO.Import
             // Every entry here passes an explicit caption, so GetHeaderNameByParameterType is not
             // consulted for this group.
             BarSubItem itemGTD40Group = new BarSubItem { Content = "Графа 40" };
-            AddMenuItem(itemGTD40Group, ParameterType.GTD40BlankCode, "Код документа");
-            AddMenuItem(itemGTD40Group, ParameterType.GTD40GTDNumber, "№ ДТ");
-            AddMenuItem(itemGTD40Group, ParameterType.GTD40GoodNum, "№ товара");
-            AddMenuItem(itemGTD40Group, ParameterType.GTD40CustomsCountryCode, "Страна таможни");
-            AddMenuItem(itemGTD40Group, ParameterType.GTD40NetMassForWriteOff, "Масса нетто для списания");
-            AddMenuItem(itemGTD40Group, ParameterType.GTD40NetMass, "Масса нетто");
-            AddMenuItem(itemGTD40Group, ParameterType.GTD40Quantity, "Количество");
-            AddMenuItem(itemGTD40Group, ParameterType.GTD40UnitCode, "Единица измерения");
-            AddMenuItem(itemGTD40Group, ParameterType.GTD40Code29, "Код ТНВЭД");
+            AddMenuItem(itemGTD40Group, ParameterType.G40DocCode, "Код документа");
+            AddMenuItem(itemGTD40Group, ParameterType.G40NumDT, "№ ДТ");
+            AddMenuItem(itemGTD40Group, ParameterType.G40NumProduct, "№ товара");
+            AddMenuItem(itemGTD40Group, ParameterType.G40Country, "Страна таможни");
+            AddMenuItem(itemGTD40Group, ParameterType.G40NettoWriteOff, "Масса нетто для списания");
+            AddMenuItem(itemGTD40Group, ParameterType.G40Netto, "Масса нетто");
+            AddMenuItem(itemGTD40Group, ParameterType.G40Qty, "Количество");
+            AddMenuItem(itemGTD40Group, ParameterType.G40Unit, "Единица измерения");
+            AddMenuItem(itemGTD40Group, ParameterType.G40Tnved, "Код ТНВЭД");
             view.ColumnMenuCustomizations.Add(itemGTD40Group);
 
             BarSubItem itemCarGroup = new BarSubItem { Content = "Автомобили" };
             AddMenuItem(itemCarGroup, ParameterType.PassportNumber);
-            AddMenuItem(itemCarGroup, ParameterType.VehicleModel);
-            AddMenuItem(itemCarGroup, ParameterType.VehicleIdNumber);
-            AddMenuItem(itemCarGroup, ParameterType.VehicleBodyNumber);
-            AddMenuItem(itemCarGroup, ParameterType.VehicleChassisNumber);
+            AddMenuItem(itemCarGroup, ParameterType.AutoModel);
+            AddMenuItem(itemCarGroup, ParameterType.VinCode);
+            AddMenuItem(itemCarGroup, ParameterType.BodyNumber);
+            AddMenuItem(itemCarGroup, ParameterType.ChassisNumber);
             AddMenuItem(itemCarGroup, ParameterType.VehicleColor);
             AddMenuItem(itemCarGroup, ParameterType.VehicleCategory);
-            AddMenuItem(itemCarGroup, ParameterType.VehicleYearProduction);
-            AddMenuItem(itemCarGroup, ParameterType.VehicleEffort);
+            AddMenuItem(itemCarGroup, ParameterType.YearOfConstruct);
+            AddMenuItem(itemCarGroup, ParameterType.EnergyValue);
             AddMenuItem(itemCarGroup, ParameterType.VehicleToUnladenMass);
             AddMenuItem(itemCarGroup, ParameterType.VehicleAllowedWeight);
             AddMenuItem(itemCarGroup, ParameterType.VehicleSaleRecM);
@@ -260,14 +260,14 @@ namespace DALRETRO.Import
             AddMenuItem(itemCarGroup, ParameterType.VehicleWeightDifferenceTare);
             AddMenuItem(itemCarGroup, ParameterType.VehicleWeightDifferenceBrand);
             AddMenuItem(itemCarGroup, ParameterType.VehicleFSET);
-            AddMenuItem(itemCarGroup, ParameterType.EngineModelNum);
+            AddMenuItem(itemCarGroup, ParameterType.EngineNumber);
             view.ColumnMenuCustomizations.Add(itemCarGroup);
 
             // These top-level entries are added after many groups, so they appear between the
             // vehicle and excise groups rather than with the entries at the top.
-            AddMenuItem(view, ParameterType.GoodsDutyRates);
+            AddMenuItem(view, ParameterType.DutyRate);
 
-            AddMenuItem(view, ParameterType.GoodsDateProduce);
+            AddMenuItem(view, ParameterType.ReleaseDate);
             AddMenuItem(view, ParameterType.GoodsRef);
 
             BarSubItem itemExciseGroup = new BarSubItem { Content = "Сведения об акцизных марках" };
@@ -308,7 +308,7 @@ namespace DALRETRO.Import
             if (userFields.Count > 0)
             {
                 BarSubItem itemUserFieldGroup = new BarSubItem { Content = "Пользовательские поля" };
-                // Every entry shares ParameterType.GoodsUserField. The clicked field can therefore
+                // Every entry shares ParameterType.UserField. The clicked field can therefore
                 // be told apart only by UserFieldName and UserFieldType in the tag.
                 foreach (UserFieldSettings field in userFields)
                 {
@@ -320,7 +320,7 @@ namespace DALRETRO.Import
                         Content = field.Caption,
                         Tag = new ParameterInfo()
                         {
-                            ParameterType = ParameterType.GoodsUserField,
+                            ParameterType = ParameterType.UserField,
                             UserFieldName = field.FieldName,
                             AllowMerge = false,
                             UserFieldType = field.FieldType

@@ -60,7 +60,7 @@ namespace DALRETRO.Import
 
 			this.itemContainersGroup.ItemLinks.Add(this.itemAddContainerSlot);
 
-			this.AddMenuItem(this.itemContainersGroup, ParameterType.ContainerNumbers, ContainerNumbersTitle);
+			this.AddMenuItem(this.itemContainersGroup, ParameterType.ContainerNumber, ContainerNumbersTitle);
 			this.view.ColumnMenuCustomizations.Add(this.itemContainersGroup);
 		}
 
@@ -76,7 +76,7 @@ namespace DALRETRO.Import
 				Content = "Контейнер " + index
 			};
 
-			this.AddMenuItem(containerItem, ParameterType.ContainerNumbers, "Номер контейнера", index);
+			this.AddMenuItem(containerItem, ParameterType.ContainerNumber, "Номер контейнера", index);
 			this.AddMenuItem(containerItem, ParameterType.ContainerActualWeight, "", index);
 			this.AddMenuItem(containerItem, ParameterType.ContainerDescription, "", index);
 			this.AddMenuItem(containerItem, ParameterType.ContainerSeal, "", index);
@@ -137,20 +137,20 @@ namespace DALRETRO.Import
 
 		/// <summary>
 		/// For a slotted parameter the title carries the container number, e.g. Index 2 with
-		/// ContainerNumbers gives "Контейнер 2. Номер контейнера". Index 0 or below falls back to
+		/// ContainerNumber gives "Контейнер 2. Номер контейнера". Index 0 or below falls back to
 		/// the plain title, using ContainerNumbersTitle for the container number field.
 		/// </summary>
 		private string GetContainerFieldTitle(DALRETRO.Infrastructure.Import.ParameterInfo parameterInfo)
 		{
 			if (parameterInfo.Index > 0)
 			{
-				string baseTitle = parameterInfo.ParameterType == ParameterType.ContainerNumbers
+				string baseTitle = parameterInfo.ParameterType == ParameterType.ContainerNumber
 					? "Номер контейнера"
 					: this.GetHeaderNameByParameterType(parameterInfo.ParameterType);
 				return String.Format("Контейнер {0}. {1}", parameterInfo.Index, baseTitle);
 			}
 
-			if (parameterInfo.ParameterType == ParameterType.ContainerNumbers)
+			if (parameterInfo.ParameterType == ParameterType.ContainerNumber)
 				return ContainerNumbersTitle;
 
 			return this.GetHeaderNameByParameterType(parameterInfo.ParameterType);
@@ -179,23 +179,23 @@ namespace DALRETRO.Import
 
 			// The top-level items go straight onto the view and are followed by the grouped
 			// submenus. The user fields from AddChooserUserFields always come last.
-			this.AddMenuItem(this.view, ParameterType.GoodsName, "Полное наименование товара");
+			this.AddMenuItem(this.view, ParameterType.Name, "Полное наименование товара");
 			this.AddMenuItem(this.view, ParameterType.CustomsNumber);
-			this.AddMenuItem(this.view, ParameterType.Code);
+			this.AddMenuItem(this.view, ParameterType.TnvedCode);
 			this.AddMenuItem(this.view, ParameterType.OriginCountry);
 			this.AddMenuItem(this.view, ParameterType.Country);
-			this.AddMenuItem(this.view, ParameterType.CustomsValue);
+			this.AddMenuItem(this.view, ParameterType.CustomsCost);
 
 			DevExpress.Xpf.Bars.BarSubItem itemCountGroup = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Количество" };
 			// Grouped fields pass index 0, the unslotted form, so one column maps to the field for
 			// the whole row.
-			this.AddMenuItem(itemCountGroup, ParameterType.GoodsQuantity, "", 0);
-			this.AddMenuItem(itemCountGroup, ParameterType.GoodsQuantityUom, "", 0);
+			this.AddMenuItem(itemCountGroup, ParameterType.QtyTransp, "", 0);
+			this.AddMenuItem(itemCountGroup, ParameterType.QtyTranspUnit, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemCountGroup);
 
 			DevExpress.Xpf.Bars.BarSubItem itemWeightGroup = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Вес" };
-			this.AddMenuItem(itemWeightGroup, ParameterType.GrossWeight, "", 0);
-			this.AddMenuItem(itemWeightGroup, ParameterType.NetWeight, "", 0);
+			this.AddMenuItem(itemWeightGroup, ParameterType.Brutto, "", 0);
+			this.AddMenuItem(itemWeightGroup, ParameterType.Netto, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemWeightGroup);
 
 			DevExpress.Xpf.Bars.BarSubItem itemSizeGroup = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Характеристики" };
@@ -212,15 +212,15 @@ namespace DALRETRO.Import
 			this.view.ColumnMenuCustomizations.Clear();
 			this.RemovePopupMenuItems();
 
-			this.AddMenuItem(this.view, ParameterType.GoodsName, "Полное наименование товара");
+			this.AddMenuItem(this.view, ParameterType.Name, "Полное наименование товара");
 			this.AddMenuItem(this.view, ParameterType.CustomsNumber);
-			this.AddMenuItem(this.view, ParameterType.Code);
+			this.AddMenuItem(this.view, ParameterType.TnvedCode);
 			this.AddMenuItem(this.view, ParameterType.Manufacturer);
-			this.AddMenuItem(this.view, ParameterType.GoodsQuantityUom);
+			this.AddMenuItem(this.view, ParameterType.QtyTranspUnit);
 			this.AddMenuItem(this.view, ParameterType.Sign);
 			this.AddMenuItem(this.view, ParameterType.ProductModel);
 			this.AddMenuItem(this.view, ParameterType.Article);
-			this.AddMenuItem(this.view, ParameterType.Marking);
+			this.AddMenuItem(this.view, ParameterType.MarkingCodes);
 
 			this.AddChooserUserFields();
 		}
@@ -230,12 +230,12 @@ namespace DALRETRO.Import
 			this.view.ColumnMenuCustomizations.Clear();
 			this.RemovePopupMenuItems();
 			this.AddMenuItem(this.view, ParameterType.DtInvoice, "Инд. накладная");
-			this.AddMenuItem(this.view, ParameterType.ReceiveIndividualName, "Инд. отправитель (ИО)");
+			this.AddMenuItem(this.view, ParameterType.Consignor, "Инд. отправитель (ИО)");
 			this.AddMenuItem(this.view, ParameterType.Country, "Страна (ИО)");
 			this.AddMenuItem(this.view, ParameterType.ReceiveIndividualDocType);
 			this.AddMenuItem(this.view, ParameterType.ReceiveIndividualDocSeries);
 			this.AddMenuItem(this.view, ParameterType.ReceiveIndividualDocNumber);
-			this.AddMenuItem(this.view, ParameterType.SendIndividalName, "Инд. получатель (ИП)");
+			this.AddMenuItem(this.view, ParameterType.Consignee, "Инд. получатель (ИП)");
 			this.AddMenuItem(this.view, ParameterType.SendIndividalDocType);
 			this.AddMenuItem(this.view, ParameterType.SendIndividalDocSeries);
 			this.AddMenuItem(this.view, ParameterType.SendIndividalDocNummber);
@@ -248,74 +248,74 @@ namespace DALRETRO.Import
 			this.view.ColumnMenuCustomizations.Clear();
 			this.RemovePopupMenuItems();
 			this.AddMenuItem(this.view, ParameterType.DtInvoice, "Инд. наклданая");
-			this.AddMenuItem(this.view, ParameterType.Code);
-			this.AddMenuItem(this.view, ParameterType.GoodsName);
-			this.AddMenuItem(this.view, ParameterType.GoodsQuantity);
-			this.AddMenuItem(this.view, ParameterType.NetWeight);
-			this.AddMenuItem(this.view, ParameterType.GrossWeight);
-			this.AddMenuItem(this.view, ParameterType.CustomsValue);
-			this.AddMenuItem(this.view, ParameterType.Currency);
+			this.AddMenuItem(this.view, ParameterType.TnvedCode);
+			this.AddMenuItem(this.view, ParameterType.Name);
+			this.AddMenuItem(this.view, ParameterType.QtyTransp);
+			this.AddMenuItem(this.view, ParameterType.Netto);
+			this.AddMenuItem(this.view, ParameterType.Brutto);
+			this.AddMenuItem(this.view, ParameterType.CustomsCost);
+			this.AddMenuItem(this.view, ParameterType.InvoiceCostCurrency);
 
 			// Each of the ten document submenus uses its own numbered parameter types rather than
 			// a slot index. Adding an eleventh means new parameter types, not just a new index.
 			DevExpress.Xpf.Bars.BarSubItem itemDoc1 = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Документ 1" };
-			this.AddMenuItem(itemDoc1, ParameterType.DtExpDocCode, "", 0);
-			this.AddMenuItem(itemDoc1, ParameterType.DtExpDocNumber, "", 0);
-			this.AddMenuItem(itemDoc1, ParameterType.DtExpDocDate, "", 0);
+			this.AddMenuItem(itemDoc1, ParameterType.DocumentCode1, "", 0);
+			this.AddMenuItem(itemDoc1, ParameterType.DocumentNumber1, "", 0);
+			this.AddMenuItem(itemDoc1, ParameterType.DocumentDate1, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemDoc1);
 
 			DevExpress.Xpf.Bars.BarSubItem itemDoc2 = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Документ 2" };
-			this.AddMenuItem(itemDoc2, ParameterType.DtExpDocCode2, "", 0);
-			this.AddMenuItem(itemDoc2, ParameterType.DtExpDocNumber2, "", 0);
-			this.AddMenuItem(itemDoc2, ParameterType.DtExpDocDate2, "", 0);
+			this.AddMenuItem(itemDoc2, ParameterType.DocumentCode2, "", 0);
+			this.AddMenuItem(itemDoc2, ParameterType.DocumentNumber2, "", 0);
+			this.AddMenuItem(itemDoc2, ParameterType.DocumentDate2, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemDoc2);
 
 			DevExpress.Xpf.Bars.BarSubItem itemDoc3 = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Документ 3" };
-			this.AddMenuItem(itemDoc3, ParameterType.DtExpDocCode3, "", 0);
-			this.AddMenuItem(itemDoc3, ParameterType.DtExpDocNumber3, "", 0);
-			this.AddMenuItem(itemDoc3, ParameterType.DtExpDocDate3, "", 0);
+			this.AddMenuItem(itemDoc3, ParameterType.DocumentCode3, "", 0);
+			this.AddMenuItem(itemDoc3, ParameterType.DocumentNumber3, "", 0);
+			this.AddMenuItem(itemDoc3, ParameterType.DocumentDate3, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemDoc3);
 
 			DevExpress.Xpf.Bars.BarSubItem itemDoc4 = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Документ 4" };
-			this.AddMenuItem(itemDoc4, ParameterType.DtExpDocCode4, "", 0);
-			this.AddMenuItem(itemDoc4, ParameterType.DtExpDocNumber4, "", 0);
-			this.AddMenuItem(itemDoc4, ParameterType.DtExpDocDate4, "", 0);
+			this.AddMenuItem(itemDoc4, ParameterType.DocumentCode4, "", 0);
+			this.AddMenuItem(itemDoc4, ParameterType.DocumentNumber4, "", 0);
+			this.AddMenuItem(itemDoc4, ParameterType.DocumentDate4, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemDoc4);
 
 			DevExpress.Xpf.Bars.BarSubItem itemDoc5 = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Документ 5" };
-			this.AddMenuItem(itemDoc5, ParameterType.DtExpDocCode5, "", 0);
-			this.AddMenuItem(itemDoc5, ParameterType.DtExpDocNumber5, "", 0);
-			this.AddMenuItem(itemDoc5, ParameterType.DtExpDocDate5, "", 0);
+			this.AddMenuItem(itemDoc5, ParameterType.DocumentCode5, "", 0);
+			this.AddMenuItem(itemDoc5, ParameterType.DocumentNumber5, "", 0);
+			this.AddMenuItem(itemDoc5, ParameterType.DocumentDate5, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemDoc5);
 
 			DevExpress.Xpf.Bars.BarSubItem itemDoc6 = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Документ 6" };
-			this.AddMenuItem(itemDoc6, ParameterType.DtExpDocCode6, "", 0);
-			this.AddMenuItem(itemDoc6, ParameterType.DtExpDocNumber6, "", 0);
-			this.AddMenuItem(itemDoc6, ParameterType.DtExpDocDate6, "", 0);
+			this.AddMenuItem(itemDoc6, ParameterType.DocumentCode6, "", 0);
+			this.AddMenuItem(itemDoc6, ParameterType.DocumentNumber6, "", 0);
+			this.AddMenuItem(itemDoc6, ParameterType.DocumentDate6, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemDoc6);
 
 			DevExpress.Xpf.Bars.BarSubItem itemDoc7 = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Документ 7" };
-			this.AddMenuItem(itemDoc7, ParameterType.DtExpDocCode7, "", 0);
-			this.AddMenuItem(itemDoc7, ParameterType.DtExpDocNumber7, "", 0);
-			this.AddMenuItem(itemDoc7, ParameterType.DtExpDocDate7, "", 0);
+			this.AddMenuItem(itemDoc7, ParameterType.DocumentCode7, "", 0);
+			this.AddMenuItem(itemDoc7, ParameterType.DocumentNumber7, "", 0);
+			this.AddMenuItem(itemDoc7, ParameterType.DocumentDate7, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemDoc7);
 
 			DevExpress.Xpf.Bars.BarSubItem itemDoc8 = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Документ 8" };
-			this.AddMenuItem(itemDoc8, ParameterType.DtExpDocCode8, "", 0);
-			this.AddMenuItem(itemDoc8, ParameterType.DtExpDocNumber8, "", 0);
-			this.AddMenuItem(itemDoc8, ParameterType.DtExpDocDate8, "", 0);
+			this.AddMenuItem(itemDoc8, ParameterType.DocumentCode8, "", 0);
+			this.AddMenuItem(itemDoc8, ParameterType.DocumentNumber8, "", 0);
+			this.AddMenuItem(itemDoc8, ParameterType.DocumentDate8, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemDoc8);
 
 			DevExpress.Xpf.Bars.BarSubItem itemDoc9 = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Документ 9" };
-			this.AddMenuItem(itemDoc9, ParameterType.DtExpDocCode9, "", 0);
-			this.AddMenuItem(itemDoc9, ParameterType.DtExpDocNumber9, "", 0);
-			this.AddMenuItem(itemDoc9, ParameterType.DtExpDocDate9, "", 0);
+			this.AddMenuItem(itemDoc9, ParameterType.DocumentCode9, "", 0);
+			this.AddMenuItem(itemDoc9, ParameterType.DocumentNumber9, "", 0);
+			this.AddMenuItem(itemDoc9, ParameterType.DocumentDate9, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemDoc9);
 
 			DevExpress.Xpf.Bars.BarSubItem itemDoc10 = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Документ 10" };
-			this.AddMenuItem(itemDoc10, ParameterType.DtExpDocCode10, "", 0);
-			this.AddMenuItem(itemDoc10, ParameterType.DtExpDocNumber10, "", 0);
-			this.AddMenuItem(itemDoc10, ParameterType.DtExpDocDate10, "", 0);
+			this.AddMenuItem(itemDoc10, ParameterType.DocumentCode10, "", 0);
+			this.AddMenuItem(itemDoc10, ParameterType.DocumentNumber10, "", 0);
+			this.AddMenuItem(itemDoc10, ParameterType.DocumentDate10, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemDoc10);
 
 			this.AddChooserUserFields();
@@ -329,35 +329,35 @@ namespace DALRETRO.Import
 			this.AddMenuItem(this.view, ParameterType.SellerTitle);
 			this.AddMenuItem(this.view, ParameterType.BuyerTitle);
 
-			this.AddMenuItem(this.view, ParameterType.Code);
-			this.AddMenuItem(this.view, ParameterType.GoodsName);
-			this.AddMenuItem(this.view, ParameterType.CustomsValue);
-			this.AddMenuItem(this.view, ParameterType.LineNumber);
+			this.AddMenuItem(this.view, ParameterType.TnvedCode);
+			this.AddMenuItem(this.view, ParameterType.Name);
+			this.AddMenuItem(this.view, ParameterType.CustomsCost);
+			this.AddMenuItem(this.view, ParameterType.Position);
 
 			DevExpress.Xpf.Bars.BarSubItem itemCountGroup = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Количество" };
-			this.AddMenuItem(itemCountGroup, ParameterType.GoodsQuantity, "", 0);
-			this.AddMenuItem(itemCountGroup, ParameterType.GoodsQuantityUom, "", 0);
+			this.AddMenuItem(itemCountGroup, ParameterType.QtyTransp, "", 0);
+			this.AddMenuItem(itemCountGroup, ParameterType.QtyTranspUnit, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemCountGroup);
 
 			DevExpress.Xpf.Bars.BarSubItem itemWeightGroup = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Вес" };
-			this.AddMenuItem(itemWeightGroup, ParameterType.GrossWeight, "", 0);
-			this.AddMenuItem(itemWeightGroup, ParameterType.NetWeight, "", 0);
+			this.AddMenuItem(itemWeightGroup, ParameterType.Brutto, "", 0);
+			this.AddMenuItem(itemWeightGroup, ParameterType.Netto, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemWeightGroup);
 
 			DevExpress.Xpf.Bars.BarSubItem itemSizeGroup = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Характеристики" };
 			this.AddMenuItem(itemSizeGroup, ParameterType.ProductModel, "", 0);
 			this.AddMenuItem(itemSizeGroup, ParameterType.GoodsCode, "", 0);
-			this.AddMenuItem(itemSizeGroup, ParameterType.GoodsPrice, "", 0);
-			this.AddMenuItem(itemSizeGroup, ParameterType.GoodsSum, "", 0);
+			this.AddMenuItem(itemSizeGroup, ParameterType.Cost, "", 0);
+			this.AddMenuItem(itemSizeGroup, ParameterType.InvoiceCost, "", 0);
 			this.AddMenuItem(itemSizeGroup, ParameterType.Article, "", 0);
 			this.AddMenuItem(itemSizeGroup, ParameterType.SimplePolynom, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemSizeGroup);
 
 			DevExpress.Xpf.Bars.BarSubItem itemDocumentsGroup = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Документы" };
-			this.AddMenuItem(itemDocumentsGroup, ParameterType.BuyAgreementCode, "", 0);
-			this.AddMenuItem(itemDocumentsGroup, ParameterType.BuyAgreementDate, "", 0);
-			this.AddMenuItem(itemDocumentsGroup, ParameterType.BuyInvoiceCode, "", 0);
-			this.AddMenuItem(itemDocumentsGroup, ParameterType.BuyInvoiceDate, "", 0);
+			this.AddMenuItem(itemDocumentsGroup, ParameterType.G44ContractName, "", 0);
+			this.AddMenuItem(itemDocumentsGroup, ParameterType.G44ContractDate, "", 0);
+			this.AddMenuItem(itemDocumentsGroup, ParameterType.InvoiceNumber, "", 0);
+			this.AddMenuItem(itemDocumentsGroup, ParameterType.InvoiceDate, "", 0);
 			this.view.ColumnMenuCustomizations.Add(itemDocumentsGroup);
 
 			DevExpress.Xpf.Bars.BarSubItem itemPaymentsGroup = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Платежи" };
@@ -373,23 +373,23 @@ namespace DALRETRO.Import
 			this.RemovePopupMenuItems();
 
 			this.AddMenuItem(this.view, ParameterType.GoodsCode);
-			this.AddMenuItem(this.view, ParameterType.GoodsName);
-			this.AddMenuItem(this.view, ParameterType.Code);
-			this.AddMenuItem(this.view, ParameterType.GoodsQuantity, "Количество");
-			this.AddMenuItem(this.view, ParameterType.GoodsQuantityUom, "Ед. измерения");
+			this.AddMenuItem(this.view, ParameterType.Name);
+			this.AddMenuItem(this.view, ParameterType.TnvedCode);
+			this.AddMenuItem(this.view, ParameterType.QtyTransp, "Количество");
+			this.AddMenuItem(this.view, ParameterType.QtyTranspUnit, "Ед. измерения");
 			this.AddMenuItem(this.view, ParameterType.GoodsPriceUom);
-			this.AddMenuItem(this.view, ParameterType.BuyAgreementCode, "Номер договора");
-			this.AddMenuItem(this.view, ParameterType.BuyAgreementDate, "Дата договора");
-			this.AddMenuItem(this.view, ParameterType.BuyInvoiceCode, "Номер инвойса");
-			this.AddMenuItem(this.view, ParameterType.BuyInvoiceDate, "Дата инвойса");
+			this.AddMenuItem(this.view, ParameterType.G44ContractName, "Номер договора");
+			this.AddMenuItem(this.view, ParameterType.G44ContractDate, "Дата договора");
+			this.AddMenuItem(this.view, ParameterType.InvoiceNumber, "Номер инвойса");
+			this.AddMenuItem(this.view, ParameterType.InvoiceDate, "Дата инвойса");
 			this.AddMenuItem(this.view, ParameterType.ControlGrCustomsVal);
 			this.AddMenuItem(this.view, ParameterType.ControlGrGoodsVal);
 			this.AddMenuItem(this.view, ParameterType.Reference1);
 			this.AddMenuItem(this.view, ParameterType.Reference2);
 			this.AddMenuItem(this.view, ParameterType.Reference3);
-			this.AddMenuItem(this.view, ParameterType.LineNumber);
-			this.AddMenuItem(this.view, ParameterType.CustomsValue);
-			this.AddMenuItem(this.view, ParameterType.Currency);
+			this.AddMenuItem(this.view, ParameterType.Position);
+			this.AddMenuItem(this.view, ParameterType.CustomsCost);
+			this.AddMenuItem(this.view, ParameterType.InvoiceCostCurrency);
 			this.AddMenuItem(this.view, ParameterType.SellInvoiceCode);
 			DevExpress.Xpf.Bars.BarSubItem itemPaymentsGroup = new DevExpress.Xpf.Bars.BarSubItem() { Content = "Платежи" };
 			this.AddCustomsPaymentMenuItems(itemPaymentsGroup);
@@ -407,19 +407,19 @@ namespace DALRETRO.Import
 			this.RemovePopupMenuItems();
 
 			this.AddMenuItem(this.view, ParameterType.GoodsCode);
-			this.AddMenuItem(this.view, ParameterType.GoodsName);
-			this.AddMenuItem(this.view, ParameterType.GoodsQuantityUom, "Ед. изм.");
-			this.AddMenuItem(this.view, ParameterType.GoodsQuantity, "Количество прихода по инвойсу");
+			this.AddMenuItem(this.view, ParameterType.Name);
+			this.AddMenuItem(this.view, ParameterType.QtyTranspUnit, "Ед. изм.");
+			this.AddMenuItem(this.view, ParameterType.QtyTransp, "Количество прихода по инвойсу");
 			this.AddMenuItem(this.view, ParameterType.GoodsPriceUom);
-			this.AddMenuItem(this.view, ParameterType.UnitPrice);
+			this.AddMenuItem(this.view, ParameterType.Cost);
 			this.AddMenuItem(this.view, ParameterType.IncomeInvoiceCode);
 			this.AddMenuItem(this.view, ParameterType.IncomeInvoiceDate);
 			this.AddMenuItem(this.view, ParameterType.SellerTitle);
 			this.AddMenuItem(this.view, ParameterType.BuyerTitle);
-			this.AddMenuItem(this.view, ParameterType.Code, "Код ТНВЭД товара в ДТ по приходу");
+			this.AddMenuItem(this.view, ParameterType.TnvedCode, "Код ТНВЭД товара в ДТ по приходу");
 			this.AddMenuItem(this.view, ParameterType.LineNumber2);
 			this.AddMenuItem(this.view, ParameterType.Country2);
-			this.AddMenuItem(this.view, ParameterType.Currency, "Валюта");
+			this.AddMenuItem(this.view, ParameterType.InvoiceCostCurrency, "Валюта");
 			this.AddMenuItem(this.view, ParameterType.SellInvoiceCode);
 			this.AddMenuItem(this.view, ParameterType.SellInvoiceDate);
 			this.AddMenuItem(this.view, ParameterType.SellAgreementCode);

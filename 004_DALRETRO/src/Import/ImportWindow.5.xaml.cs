@@ -36,8 +36,8 @@ public partial class ImportWindow : DXRibbonWindow
         AddMenuItem(view, ParameterType.PackageTypeGp2);
         AddMenuItem(view, ParameterType.ProductDescription);
         AddMenuItem(view, ParameterType.CpcCode);
-        AddMenuItem(view, ParameterType.GrossWeight);
-        AddMenuItem(view, ParameterType.NetWeight);
+        AddMenuItem(view, ParameterType.Brutto);
+        AddMenuItem(view, ParameterType.Netto);
 
         // Slot and SenderName are offered only when isPT is false.
         if (!isPT)
@@ -45,7 +45,7 @@ public partial class ImportWindow : DXRibbonWindow
             AddMenuItem(view, ParameterType.Slot);
         }
 
-        AddMenuItem(view, ParameterType.PackageCountGp2);
+        AddMenuItem(view, ParameterType.PackCount);
         AddMenuItem(view, ParameterType.ShipperGLN);
 
         var customsPaymentMenu = new BarSubItem
@@ -63,13 +63,13 @@ public partial class ImportWindow : DXRibbonWindow
         }
         AddMenuItem(view, ParameterType.Manufacturer);
         AddMenuItem(view, ParameterType.Applicant);
-        AddMenuItem(view, ParameterType.NaimGp31);
+        AddMenuItem(view, ParameterType.Name);
         AddMenuItem(view, ParameterType.Packaging);
-        AddMenuItem(view, ParameterType.MergForm, "Номер договора");
-        AddMenuItem(view, ParameterType.CustomsValueGp12, "");
+        AddMenuItem(view, ParameterType.G44ContractName, "Номер договора");
+        AddMenuItem(view, ParameterType.CustomsCost, "");
 
-        AddMenuItem(view, ParameterType.NumberGp9, "Номер инвойса");
-        AddMenuItem(view, ParameterType.DateGp9, "Дата инвойса");
+        AddMenuItem(view, ParameterType.G44InvoiceName, "Номер инвойса");
+        AddMenuItem(view, ParameterType.G44InvoiceDate, "Дата инвойса");
 
         // User-defined fields are appended last, after the fixed parameters.
         AddChooserUserFields();
@@ -80,13 +80,13 @@ public partial class ImportWindow : DXRibbonWindow
         view.ColumnMenuCustomizations.Clear();
         RemovePopupMenuItems();
 
-        AddMenuItem(view, ParameterType.ProductCode, "Код готовой продукции (Идентификатор/VIN)");
+        AddMenuItem(view, ParameterType.VinCode, "Код готовой продукции (Идентификатор/VIN)");
         AddMenuItem(view, ParameterType.PackageTypeGp2);
         AddMenuItem(view, ParameterType.ProviderGs);
         AddMenuItem(view, ParameterType.GuaranteeLetterGp2);
         AddMenuItem(view, ParameterType.CpcCode);
         AddMenuItem(view, ParameterType.NetWeightPP);
-        AddMenuItem(view, ParameterType.CurrencyTypeID);
+        AddMenuItem(view, ParameterType.InvoiceCostCurrency);
 
         var customsPaymentMenu = new BarSubItem
         {
@@ -97,13 +97,13 @@ public partial class ImportWindow : DXRibbonWindow
         view.ColumnMenuCustomizations.Add(customsPaymentMenu);
 
         AddMenuItem(view, ParameterType.Packaging);
-        AddMenuItem(view, ParameterType.MergForm, "Номер договора");
-        AddMenuItem(view, ParameterType.CustomsValueGp12, "");
+        AddMenuItem(view, ParameterType.G44ContractName, "Номер договора");
+        AddMenuItem(view, ParameterType.CustomsCost, "");
 
-        AddMenuItem(view, ParameterType.NumberGp9, "Номер инвойса");
-        AddMenuItem(view, ParameterType.DateGp9, "Дата инвойса");
-        AddMenuItem(view, ParameterType.PackageCountOS);
-        AddMenuItem(view, ParameterType.TnvedCodeOS);
+        AddMenuItem(view, ParameterType.G44InvoiceName, "Номер инвойса");
+        AddMenuItem(view, ParameterType.G44InvoiceDate, "Дата инвойса");
+        AddMenuItem(view, ParameterType.PackCount);
+        AddMenuItem(view, ParameterType.TnvedCode);
 
         AddChooserUserFields();
     }
@@ -188,51 +188,51 @@ public partial class ImportWindow : DXRibbonWindow
                 {
                     column.ParameterInfo = (ParameterInfo)item.Tag;
 
-                    if (column.ParameterInfo.ParameterType == ParameterType.Packing)
+                    if (column.ParameterInfo.ParameterType == ParameterType.PalletePack)
                     {
                         column.Caption = "Сведения о поддонах и паллетах (вид упаковки)";
                     }
-                    else if (column.ParameterInfo.ParameterType == ParameterType.PlacesCount)
+                    else if (column.ParameterInfo.ParameterType == ParameterType.PalleteQuantity)
                     {
                         column.Caption = "Сведения о поддонах и паллетах (количество)";
                     }
-                    else if (column.ParameterInfo.ParameterType == ParameterType.GoodsPackDescr)
+                    else if (column.ParameterInfo.ParameterType == ParameterType.PalleteDescription)
                     {
                         column.Caption = "Сведения о поддонах и паллетах (описание)";
                     }
-                    else if (column.ParameterInfo.ParameterType == ParameterType.Gr40DocumentCode)
+                    else if (column.ParameterInfo.ParameterType == ParameterType.G40DocCode)
                     {
                         column.Caption = "гр.40 (Код документа)";
                     }
-                    else if (column.ParameterInfo.ParameterType == ParameterType.Gr40P47ExemptionCode)
+                    else if (column.ParameterInfo.ParameterType == ParameterType.G40NumDT)
                     {
                         column.Caption = "гр.40 (№ ДТ)";
                     }
-                    else if (column.ParameterInfo.ParameterType == ParameterType.Gr40DataClearance)
+                    else if (column.ParameterInfo.ParameterType == ParameterType.G40NumProduct)
                     {
                         column.Caption = "гр.40 (№ товара)";
                     }
-                    else if (column.ParameterInfo.ParameterType == ParameterType.Gr40AdditionalCodeOrCLNormedNetWeight)
+                    else if (column.ParameterInfo.ParameterType == ParameterType.G40NettoWriteOff)
                     {
                         column.Caption = "гр.40 (масса нетто для списания)";
                     }
-                    else if (column.ParameterInfo.ParameterType == ParameterType.Gr40AdditionalCodeOrCLNetWeight)
+                    else if (column.ParameterInfo.ParameterType == ParameterType.G40Netto)
                     {
                         column.Caption = "гр.40 (масса нетто)";
                     }
-                    else if (column.ParameterInfo.ParameterType == ParameterType.Gr40AdditionalCodeOrCLActualCount)
+                    else if (column.ParameterInfo.ParameterType == ParameterType.G40Qty)
                     {
                         column.Caption = "гр.40 (количество)";
                     }
-                    else if (column.ParameterInfo.ParameterType == ParameterType.Gr40AdditionalCodeOrCLMeasureUnitCode)
+                    else if (column.ParameterInfo.ParameterType == ParameterType.G40Unit)
                     {
                         column.Caption = "гр.40 (ед. изм.)";
                     }
-                    else if (column.ParameterInfo.ParameterType == ParameterType.Gr40CustomsAuthorityCodeMrn)
+                    else if (column.ParameterInfo.ParameterType == ParameterType.G40Country)
                     {
                         column.Caption = "гр.40 (Страна таможни)";
                     }
-                    else if (column.ParameterInfo.ParameterType == ParameterType.Gr40GoodsTnvedCodeFs)
+                    else if (column.ParameterInfo.ParameterType == ParameterType.G40Tnved)
                     {
                         column.Caption = "гр.40 (Код ТНВЭД)";
                     }
@@ -260,7 +260,7 @@ public partial class ImportWindow : DXRibbonWindow
                     // counted among the columns with that type.
                     DoGroup(column.ParameterInfo.ParameterType);
 
-                    if (column.ParameterInfo.ParameterType == ParameterType.KodMarking)
+                    if (column.ParameterInfo.ParameterType == ParameterType.MarkingCodes)
                     {
                         useCaption = true;
                     }

@@ -9,9 +9,11 @@ using DALRETRO.AppServices;
 using DALRETRO.AppServices.Import;
 using DALRETRO.Domain;
 using DALRETRO.Domain.Catalog.Internal;
+using DALRETRO.Domain.Enum;
 using DALRETRO.Domain.Models.Catalogs;
 using DALRETRO.Domain.Models.Documents;
 using DALRETRO.Infrastructure.Import;
+using ParameterInfo = DALRETRO.Infrastructure.Import.ParameterInfo;
 using DALRETRO.Tests.Grouping;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
@@ -103,6 +105,30 @@ namespace DALRETRO.Tests.Import
             {
                 Directory.Delete(directory, true);
             }
+        }
+
+        /// <summary>Columns marked from the import window's menu (invoice cost, net weight, quantity, currency) reach the product; the currency is read back by GetValue.</summary>
+        [TestMethod]
+        public void MenuMarkedColumns_ReachProducts_CurrencyReadByGetValue()
+        {
+            var table = new ExDataTable(Date);
+            foreach (var parameter in new[] { ParameterType.InvoiceCost, ParameterType.Netto, ParameterType.QtyTransp, ParameterType.InvoiceCostCurrency })
+                table.AddColumn().ParameterInfo = ParameterInfo.Create(parameter);
+            var row = table.AddRow();
+            var values = new[] { "12,5", "3,2", "10", "USD" };
+            for (int i = 0; i < values.Length; i++)
+                ((CellDataType)row[i]).StrValue = values[i];
+
+            var specification = new Specification { DocHeader = new DocHeader() };
+            specification.DocHeader.Specifications.Add(specification);
+            using (var import = new ImportDocument(table))
+                import.SendToSpecification(specification, false);
+
+            var product = specification.Items.Cast<Product>().Single();
+            Assert.AreEqual(12.5m, product.InvoiceCost);
+            Assert.AreEqual(3.2m, product.Netto);
+            Assert.AreEqual(10m, product.QtyTransp);
+            Assert.AreEqual("USD", product.GetValue(ParameterType.InvoiceCostCurrency));
         }
 
         /// <summary>As the import window does: columns from the header row, check from the row below it, then the specification.</summary>

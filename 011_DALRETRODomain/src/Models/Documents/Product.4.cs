@@ -306,7 +306,8 @@ namespace DALRETRO.Domain.Models.Documents
 				case ParameterType.WeightWriteOff:
 					return WeightWriteOff;
 				case ParameterType.InvoiceCostCurrency:
-					return Currency == null ? "" : Currency.Alpha3;
+					// FS rows carry only Currency; the other documents keep the invoice currency in InvCurrency.
+					return (InvCurrency ?? Currency) == null ? "" : (InvCurrency ?? Currency).Alpha3;
 				case ParameterType.NumPT:
 					return NumPT;
 				case ParameterType.DatePT:
