@@ -33,7 +33,7 @@ namespace DALRETRO.Tests.ProductsEditor
                 new ExportColumnInfo { ParameterType = ParameterType.Name, Title = "Наименование" },
                 new ExportColumnInfo { ParameterType = ParameterType.ProductBrand, Title = "Марка" },
                 new ExportColumnInfo { ParameterType = ParameterType.ProductModel, Title = "Модель" },
-                new ExportColumnInfo { ParameterType = ParameterType.CM_BRAND, Title = "Нет значения" },
+                new ExportColumnInfo { ParameterType = ParameterType.None, Title = "Нет значения" },
                 new ExportColumnInfo { ParameterType = ParameterType.QtyTransp, Title = "Количество" },
             };
             try
