@@ -155,7 +155,7 @@ namespace DALRETRO.Tests.Import
             }
         }
 
-        /// <summary>Columns marked from the import window's menu (invoice cost, net weight, quantity, currency) reach the product; the currency is read back by GetValue.</summary>
+        /// <summary>Columns marked from the import window's menu (invoice cost, net weight, quantity, currency) reach the product; the currency is read back by GetValue, and an FS row keeps it in Currency.</summary>
         [TestMethod]
         public void MenuMarkedColumns_ReachProducts_CurrencyReadByGetValue()
         {
@@ -177,6 +177,12 @@ namespace DALRETRO.Tests.Import
             Assert.AreEqual(3.2m, product.Netto);
             Assert.AreEqual(10m, product.QtyTransp);
             Assert.AreEqual("USD", product.GetValue(ParameterType.InvoiceCostCurrency));
+
+            // An FS receipt keeps the currency in Currency, which its grid and its save read.
+            var receipt = new FSReceipt { DocHeader = new DocHeader(), ReceiptType = 1 };
+            using (var import = new ImportDocument(table))
+                import.SendToFSReceipt(receipt, false);
+            Assert.AreEqual("USD", receipt.Items.Cast<Product>().Single().Currency.Alpha3);
         }
 
         /// <summary>As the import window does: columns from the header row, check from the row below it, then the specification.</summary>

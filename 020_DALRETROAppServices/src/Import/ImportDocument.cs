@@ -109,11 +109,15 @@ namespace DALRETRO.AppServices.Import
         public void SendToFSReceipt(FSReceipt document, bool isClear)
         {
             Fill(document.Items, isClear);
+            // FS rows keep the invoice currency in Currency.
+            foreach (Product product in document.Items) product.Currency = product.Currency ?? product.InvCurrency;
         }
 
         public void SendToFSExpense(FSExpense document, bool isClear)
         {
             Fill(document.Items, isClear);
+            // FS rows keep the invoice currency in Currency.
+            foreach (Product product in document.Items) product.Currency = product.Currency ?? product.InvCurrency;
         }
 
         public void SendToMnrProductCompliance(MnrProductComplianceCatalog document, bool isClear)
