@@ -308,7 +308,7 @@ namespace DALRETRO.Import
             if (userFields.Count > 0)
             {
                 BarSubItem itemUserFieldGroup = new BarSubItem { Content = "Пользовательские поля" };
-                // Every entry shares ParameterType.UserField. The clicked field can therefore
+                // Every entry shares ParameterType.GoodsUserField. The clicked field can therefore
                 // be told apart only by UserFieldName and UserFieldType in the tag.
                 foreach (UserFieldSettings field in userFields)
                 {
@@ -320,7 +320,7 @@ namespace DALRETRO.Import
                         Content = field.Caption,
                         Tag = new ParameterInfo()
                         {
-                            ParameterType = ParameterType.UserField,
+                            ParameterType = ParameterType.GoodsUserField,
                             UserFieldName = field.FieldName,
                             AllowMerge = false,
                             UserFieldType = field.FieldType
