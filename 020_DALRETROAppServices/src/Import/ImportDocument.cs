@@ -108,21 +108,24 @@ namespace DALRETRO.AppServices.Import
 
         public void SendToFSReceipt(FSReceipt document, bool isClear)
         {
-            Fill(document.Items, isClear);
-            // FS rows keep the invoice currency in Currency.
-            foreach (Product product in document.Items) product.Currency = product.Currency ?? product.InvCurrency;
+            FillFS(document.Items, isClear);
         }
 
         public void SendToFSExpense(FSExpense document, bool isClear)
         {
-            Fill(document.Items, isClear);
-            // FS rows keep the invoice currency in Currency.
-            foreach (Product product in document.Items) product.Currency = product.Currency ?? product.InvCurrency;
+            FillFS(document.Items, isClear);
         }
 
         public void SendToMnrProductCompliance(MnrProductComplianceCatalog document, bool isClear)
         {
             Fill(document.Items, isClear);
+        }
+
+        /// <summary>As Fill; FS rows keep the invoice currency in Currency.</summary>
+        private void FillFS(ProductItems items, bool isClear)
+        {
+            Fill(items, isClear);
+            foreach (Product product in items) product.Currency = product.Currency ?? product.InvCurrency;
         }
 
         private void Fill(ProductItems items, bool isClear)
