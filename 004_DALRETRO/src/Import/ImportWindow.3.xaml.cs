@@ -244,7 +244,7 @@ namespace DALRETRO.Import
 
             BarSubItem itemCarGroup = new BarSubItem { Content = "Автомобили" };
             AddMenuItem(itemCarGroup, ParameterType.PassportNumber);
-            AddMenuItem(itemCarGroup, ParameterType.AutoModel);
+            AddMenuItem(itemCarGroup, ParameterType.ModelAutomobile);
             AddMenuItem(itemCarGroup, ParameterType.VinCode);
             AddMenuItem(itemCarGroup, ParameterType.BodyNumber);
             AddMenuItem(itemCarGroup, ParameterType.ChassisNumber);

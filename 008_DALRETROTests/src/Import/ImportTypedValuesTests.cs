@@ -24,6 +24,7 @@ namespace DALRETRO.Tests.Import
     /// <summary>
     /// Импорт файла Excel и CSV в спецификацию: числа, даты, страна, валюта и единица получают свои типы,
     /// неверные ячейки попадают в ошибки. Таблица в товары ТС: да/нет, пользовательское поле и единица из справочника 1С.
+    /// Цена, модель автомобиля и графа 40 из меню столбцов.
     /// </summary>
     [TestClass]
     public class ImportTypedValuesTests
@@ -183,6 +184,33 @@ namespace DALRETRO.Tests.Import
             using (var import = new ImportDocument(table))
                 import.SendToFSReceipt(receipt, false);
             Assert.AreEqual("USD", receipt.Items.Cast<Product>().Single().Currency.Alpha3);
+        }
+
+        /// <summary>The price, car-model, box-40 and container-quantity menu entries: each value reaches the product, a box-40 country not in the catalog is an error, the container quantity is left out.</summary>
+        [TestMethod]
+        public void PriceCarModelBox40AndContainerQuantity_ReachProducts_UnknownCountryIsError()
+        {
+            var table = new ExDataTable(Date);
+            foreach (var parameter in new[] { ParameterType.Cost, ParameterType.ModelAutomobile, ParameterType.G40Country, ParameterType.G40Unit, ParameterType.ContainerQuantity })
+                table.AddColumn().ParameterInfo = ParameterInfo.Create(parameter);
+            foreach (var values in new[] { new[] { "7,25", "COROLLA", "КИТАЙ", "796", "3" }, new[] { "1", "", "АТЛАНТИДА", "шт", "1" } })
+            {
+                var row = table.AddRow();
+                for (int i = 0; i < values.Length; i++)
+                    ((CellDataType)row[i]).StrValue = values[i];
+            }
+            table.Validate();
+            CollectionAssert.AreEqual(new[] { table.Rows[1][2] }, table.ErrorCells.ToArray());
+
+            Specification specification;
+            using (var import = new ImportDocument(table))
+                specification = import.CreateSpecification();
+
+            var products = specification.Items.Cast<Product>().ToList();
+            CollectionAssert.AreEqual(new decimal?[] { 7.25m, 1m }, products.Select(p => p.Cost).ToArray());
+            Assert.AreEqual("COROLLA", products[0].ModelAutomobile);
+            CollectionAssert.AreEqual(new[] { china, null }, products.Select(p => p.G40Country).ToArray());
+            CollectionAssert.AreEqual(new[] { piece, piece }, products.Select(p => p.G40Unit).ToArray());
         }
 
         /// <summary>As the import window does: columns from the header row, check from the row below it, then the specification.</summary>

@@ -46,8 +46,10 @@ namespace DALRETRO.Infrastructure.Import
                         SetError("Код ТН ВЭД должен состоять из 10 цифр.");
                     break;
                 case ParameterType.OriginCountry:
+                case ParameterType.G40Country:
                 case ParameterType.InvoiceCostCurrency:
                 case ParameterType.QtyTranspUnit:
+                case ParameterType.G40Unit:
                     ValidateCatalogItem(info.ParameterType);
                     break;
                 default:
@@ -130,11 +132,11 @@ namespace DALRETRO.Infrastructure.Import
             var date = Column.Table is ExDataTable table ? table.CatalogsDate : DateTime.Today;
             var catalogs = Catalogs == null ? null : Catalogs();
             EntityBase item = null;
-            if (catalogs != null && parameterType == ParameterType.OriginCountry && catalogs.Country != null)
+            if (catalogs != null && (parameterType == ParameterType.OriginCountry || parameterType == ParameterType.G40Country) && catalogs.Country != null)
                 item = Single(catalogs.Country.GetAllOrdered(date), c => new[] { c.Code, c.Alpha2, c.Alpha3, c.Name }, text);
             else if (catalogs != null && parameterType == ParameterType.InvoiceCostCurrency && catalogs.Currency != null)
                 item = Single(catalogs.Currency.GetAllOrdered(date), c => new[] { c.Code, c.Alpha3, c.Name }, text);
-            else if (catalogs != null && parameterType == ParameterType.QtyTranspUnit && catalogs.Unit != null)
+            else if (catalogs != null && (parameterType == ParameterType.QtyTranspUnit || parameterType == ParameterType.G40Unit) && catalogs.Unit != null)
                 item = UnitLookup.Find(text, date, catalogs.Unit.GetAll(), UnitValidator.Allow1C && catalogs.Unit1C != null ? catalogs.Unit1C.GetAll() : null);
 
             if (item == null)

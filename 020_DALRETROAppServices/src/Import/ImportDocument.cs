@@ -131,7 +131,7 @@ namespace DALRETRO.AppServices.Import
         private void Fill(ProductItems items, bool isClear)
         {
             var columns = table.Columns.OfType<ExDataColumn>()
-                .Where(c => c.ParameterInfo != null && c.ParameterInfo.ParameterType != ParameterType.None)
+                .Where(c => c.ParameterInfo != null && c.ParameterInfo.ParameterType != ParameterType.None && ParameterInfo.IsImportable(c.ParameterInfo.ParameterType))
                 .ToList();
             // StartRowImport is 1-based; the rows above it are headers.
             var rows = table.Rows.Cast<DataRow>().Skip(Math.Max(table.StartRowImport, 1) - 1).Where(r => r.RowState != DataRowState.Deleted).ToList();
@@ -175,14 +175,21 @@ namespace DALRETRO.AppServices.Import
                 object value = group != null && group.Columns.Contains(column) ? group.GetValue(row) : cell.ValidValue;
                 if (value == null || value is string text && string.IsNullOrWhiteSpace(text)) continue;
 
-                // Country, currency and unit cells hold the ID of the catalog entry their check found;
-                // a unit is in the units catalog or in the 1C one.
+                // Country, currency and unit cells (box 40's too) hold the ID of the catalog entry their
+                // check found; a unit is in the units catalog or in the 1C one.
                 if (info.ParameterType == ParameterType.OriginCountry)
                     product.Country = Context.SessionManager.Catalogs.Country.GetById((Guid)value);
+                else if (info.ParameterType == ParameterType.G40Country)
+                    product.G40Country = Context.SessionManager.Catalogs.Country.GetById((Guid)value);
                 else if (info.ParameterType == ParameterType.InvoiceCostCurrency)
                     product.InvCurrency = Context.SessionManager.Catalogs.Currency.GetById((Guid)value);
-                else if (info.ParameterType == ParameterType.QtyTranspUnit)
-                    product.Unit = Context.SessionManager.Catalogs.Unit.ContainsKey((Guid)value) ? Context.SessionManager.Catalogs.Unit.GetById((Guid)value) : Context.SessionManager.Catalogs.Unit1C.GetById((Guid)value);
+                else if (info.ParameterType == ParameterType.QtyTranspUnit || info.ParameterType == ParameterType.G40Unit)
+                {
+                    var unit = Context.SessionManager.Catalogs.Unit.ContainsKey((Guid)value) ? Context.SessionManager.Catalogs.Unit.GetById((Guid)value) : Context.SessionManager.Catalogs.Unit1C.GetById((Guid)value);
+                    if (info.ParameterType == ParameterType.QtyTranspUnit) product.Unit = unit; else product.G40Unit = unit;
+                }
+                else if (info.ParameterType == ParameterType.Cost)
+                    product.Cost = (decimal?)value;
                 else if (info.ParameterType == ParameterType.GoodsUserField)
                     UserFieldsHelper.SetData(product.UserFieldsObject, info.UserFieldName, value);
                 else

@@ -208,34 +208,34 @@ namespace DALRETRO.Import.DataConverter
                 }
             }
 
-            ((ExDataColumn)spesDataTable.Columns[0]).ParameterInfo = ParameterInfo.Create(ParameterType.DescriptionRus);
-            ((ExDataColumn)spesDataTable.Columns[1]).ParameterInfo = ParameterInfo.Create(ParameterType.ManufacturerName);
-            ((ExDataColumn)spesDataTable.Columns[2]).ParameterInfo = ParameterInfo.Create(ParameterType.PartNumber);
-            ((ExDataColumn)spesDataTable.Columns[3]).ParameterInfo = ParameterInfo.Create(ParameterType.Weight);
-            ((ExDataColumn)spesDataTable.Columns[4]).ParameterInfo = ParameterInfo.Create(ParameterType.MeasureUnitName);
-            ((ExDataColumn)spesDataTable.Columns[5]).ParameterInfo = ParameterInfo.Create(ParameterType.UnitName);
-            ((ExDataColumn)spesDataTable.Columns[6]).ParameterInfo = ParameterInfo.Create(ParameterType.CurrencyName);
-            ((ExDataColumn)spesDataTable.Columns[7]).ParameterInfo = ParameterInfo.Create(ParameterType.OrderCount);
+            ((ExDataColumn)spesDataTable.Columns[0]).ParameterInfo = ParameterInfo.Create(ParameterType.OriginCountry);
+            ((ExDataColumn)spesDataTable.Columns[1]).ParameterInfo = ParameterInfo.Create(ParameterType.Manufacturer);
+            ((ExDataColumn)spesDataTable.Columns[2]).ParameterInfo = ParameterInfo.Create(ParameterType.Article);
+            ((ExDataColumn)spesDataTable.Columns[3]).ParameterInfo = ParameterInfo.Create(ParameterType.Netto);
+            ((ExDataColumn)spesDataTable.Columns[4]).ParameterInfo = ParameterInfo.Create(ParameterType.QtyTranspUnit);
+            // Column 5, the file's own unit, stays unmapped: column 4 gives the unit.
+            ((ExDataColumn)spesDataTable.Columns[6]).ParameterInfo = ParameterInfo.Create(ParameterType.InvoiceCostCurrency);
+            ((ExDataColumn)spesDataTable.Columns[7]).ParameterInfo = ParameterInfo.Create(ParameterType.QtyTransp);
             // Without both custom fields, columns 8 and 11 get no ParameterInfo, so the invoice
             // number and date are still copied into the rows but are not mapped to any item field.
             if (isAllUserFieldsExists)
             {
-                ((ExDataColumn)spesDataTable.Columns[8]).ParameterInfo = ParameterInfo.Create(ParameterType.UserField);
+                ((ExDataColumn)spesDataTable.Columns[8]).ParameterInfo = ParameterInfo.Create(ParameterType.GoodsUserField);
                 ((ExDataColumn)spesDataTable.Columns[8]).ParameterInfo.UserFieldType = UserColumnType.String;
                 ((ExDataColumn)spesDataTable.Columns[8]).ParameterInfo.UserFieldName = InvoiceNumberString;
             }
-            ((ExDataColumn)spesDataTable.Columns[9]).ParameterInfo = ParameterInfo.Create(ParameterType.Price);
+            ((ExDataColumn)spesDataTable.Columns[9]).ParameterInfo = ParameterInfo.Create(ParameterType.InvoiceCost);
 
-            ((ExDataColumn)spesDataTable.Columns[10]).ParameterInfo = ParameterInfo.Create(ParameterType.CustomsCode);
+            ((ExDataColumn)spesDataTable.Columns[10]).ParameterInfo = ParameterInfo.Create(ParameterType.TnvedCode);
 
             if (isAllUserFieldsExists)
             {
-                ((ExDataColumn)spesDataTable.Columns[11]).ParameterInfo = ParameterInfo.Create(ParameterType.UserField);
+                ((ExDataColumn)spesDataTable.Columns[11]).ParameterInfo = ParameterInfo.Create(ParameterType.GoodsUserField);
                 ((ExDataColumn)spesDataTable.Columns[11]).ParameterInfo.UserFieldType = UserColumnType.DateTime;
                 ((ExDataColumn)spesDataTable.Columns[11]).ParameterInfo.UserFieldName = InvoiceDate;
             }
 
-            ((ExDataColumn)spesDataTable.Columns[12]).ParameterInfo = ParameterInfo.Create(ParameterType.PackingOrderCount);
+            ((ExDataColumn)spesDataTable.Columns[12]).ParameterInfo = ParameterInfo.Create(ParameterType.PackCount);
 
             // Set on every completed conversion, even when no "№" header was found and the result
             // has no rows.

@@ -263,33 +263,31 @@ namespace DALRETRO.Import.DataConverter
             // numbers are copied but not mapped.
             if (isAllUserFieldsExists)
             {
-                ((ExDataColumn)spesDataTable.Columns[0]).ParameterInfo = ParameterInfo.Create(ParameterType.UserField);
+                ((ExDataColumn)spesDataTable.Columns[0]).ParameterInfo = ParameterInfo.Create(ParameterType.GoodsUserField);
                 ((ExDataColumn)spesDataTable.Columns[0]).ParameterInfo.UserFieldType = UserColumnType.Int;
                 ((ExDataColumn)spesDataTable.Columns[0]).ParameterInfo.UserFieldName = PositionField;
             }
-            ((ExDataColumn)spesDataTable.Columns[1]).ParameterInfo = ParameterInfo.Create(ParameterType.ManufacturerName);
-            ((ExDataColumn)spesDataTable.Columns[2]).ParameterInfo = ParameterInfo.Create(ParameterType.PartNumber);
-            ((ExDataColumn)spesDataTable.Columns[3]).ParameterInfo = ParameterInfo.Create(ParameterType.DescriptionRus);
-            ((ExDataColumn)spesDataTable.Columns[4]).ParameterInfo = ParameterInfo.Create(ParameterType.OrderCount);
-            ((ExDataColumn)spesDataTable.Columns[5]).ParameterInfo = ParameterInfo.Create(ParameterType.CurrencyName);
-            ((ExDataColumn)spesDataTable.Columns[6]).ParameterInfo = ParameterInfo.Create(ParameterType.Price);
-            ((ExDataColumn)spesDataTable.Columns[7]).ParameterInfo = ParameterInfo.Create(ParameterType.Weight);
-            ((ExDataColumn)spesDataTable.Columns[8]).ParameterInfo = ParameterInfo.Create(ParameterType.DocCustomDate);
-            ((ExDataColumn)spesDataTable.Columns[9]).ParameterInfo = ParameterInfo.Create(ParameterType.UnitName);
+            // Column 5 (the row sums that column 6 spreads the invoice total by), column 8 and the
+            // header cells in columns 10 and 11 have no goods field and stay unmapped.
+            ((ExDataColumn)spesDataTable.Columns[1]).ParameterInfo = ParameterInfo.Create(ParameterType.Manufacturer);
+            ((ExDataColumn)spesDataTable.Columns[2]).ParameterInfo = ParameterInfo.Create(ParameterType.Article);
+            ((ExDataColumn)spesDataTable.Columns[3]).ParameterInfo = ParameterInfo.Create(ParameterType.Name);
+            ((ExDataColumn)spesDataTable.Columns[4]).ParameterInfo = ParameterInfo.Create(ParameterType.QtyTransp);
+            ((ExDataColumn)spesDataTable.Columns[6]).ParameterInfo = ParameterInfo.Create(ParameterType.InvoiceCost);
+            ((ExDataColumn)spesDataTable.Columns[7]).ParameterInfo = ParameterInfo.Create(ParameterType.Netto);
+            ((ExDataColumn)spesDataTable.Columns[9]).ParameterInfo = ParameterInfo.Create(ParameterType.QtyTranspUnit);
             if (isAllUserFieldsExists)
             {
-                ((ExDataColumn)spesDataTable.Columns[12]).ParameterInfo = ParameterInfo.Create(ParameterType.UserField);
+                ((ExDataColumn)spesDataTable.Columns[12]).ParameterInfo = ParameterInfo.Create(ParameterType.GoodsUserField);
                 ((ExDataColumn)spesDataTable.Columns[12]).ParameterInfo.UserFieldType = UserColumnType.String;
                 ((ExDataColumn)spesDataTable.Columns[12]).ParameterInfo.UserFieldName = OrderNumberField;
             }
             if (isAllUserFieldsExists)
             {
-                ((ExDataColumn)spesDataTable.Columns[13]).ParameterInfo = ParameterInfo.Create(ParameterType.UserField);
+                ((ExDataColumn)spesDataTable.Columns[13]).ParameterInfo = ParameterInfo.Create(ParameterType.GoodsUserField);
                 ((ExDataColumn)spesDataTable.Columns[13]).ParameterInfo.UserFieldType = UserColumnType.DateTime;
                 ((ExDataColumn)spesDataTable.Columns[13]).ParameterInfo.UserFieldName = OrderDateField;
             }
-            ((ExDataColumn)spesDataTable.Columns[10]).ParameterInfo = ParameterInfo.Create(ParameterType.OrderNumber);
-            ((ExDataColumn)spesDataTable.Columns[11]).ParameterInfo = ParameterInfo.Create(ParameterType.CustomUnitName);
 
             isConvertCompete = true;
             return spesDataTable;
