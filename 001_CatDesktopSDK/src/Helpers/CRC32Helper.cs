@@ -87,9 +87,8 @@ namespace Cat.Desktop.SDK.Helpers
             if (!File.Exists(aFileName))
                 throw new FileNotFoundException(aFileName);
 
-            // FileMode.Open with no FileAccess argument asks for read/write access, so a read-only
-            // file fails to open.
-            using (var stream = new FileStream(aFileName, FileMode.Open))
+            // Opened for reading only, so read-only files can be checksummed.
+            using (var stream = new FileStream(aFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 return CRC(stream);
             }
@@ -109,7 +108,7 @@ namespace Cat.Desktop.SDK.Helpers
             long endPosition = beginPosition + length;
 
             // Checks only the end. A negative beginPosition fails later when Position is set, and
-            // that exception is swallowed below.
+            // that exception is passed on to the caller.
             if (endPosition > st.Length)
                 throw new Exception("Out of bounds. beginposition + length is greater than the length of the Stream");
 
@@ -124,15 +123,18 @@ namespace Cat.Desktop.SDK.Helpers
                 for (var i = beginPosition; i < endPosition; i++)
                 {
                     // At end of stream, ReadByte returns -1. Convert.ToByte then throws, and the
-                    // catch below turns that into the CRC of the bytes read up to that point.
+                    // catch below restores the position and passes the exception on.
                     b = Convert.ToByte(bs.ReadByte());
                     crcValue = (((crcValue) >> 8) & 0x00ffffff) ^ CRCLookup[(crcValue & 0xff) ^ b];
                 }
             }
             catch (Exception)
-            { }
+            {
+                st.Position = backPosision;
+                throw;
+            }
 
-            // Restores the caller's position, including after an exception has been swallowed.
+            // Restores the caller's position.
             st.Position = backPosision;
             // The value always fits in 32 bits, so Convert.ToInt64 cannot overflow and the result
             // is never negative.
