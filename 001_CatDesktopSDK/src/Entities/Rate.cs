@@ -64,7 +64,7 @@ namespace Cat.Desktop.SDK.Entities
         public short TaxSign { get; set; }
 
         /// <summary>
-        /// A short, and SqliteBulkInsertHelper binds no parameter for Int16.
+        /// A short, which SqliteBulkInsertHelper binds as INTEGER.
         /// </summary>
         public short HasException { get; set; }
 

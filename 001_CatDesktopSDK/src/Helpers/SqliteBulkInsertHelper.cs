@@ -50,22 +50,26 @@ namespace Cat.Desktop.SDK.Helpers
                     columnNames.Append($"{propertyInfo.Name}");
                     columnValues.Append($"{valueName}");
                 }
-                // A property type not named below (for example Int16 or Int64) still gets a column
+                // A property type not named below still gets a column
                 // but no parameter, so setting its value below fails.
                 switch (propertyInfo.PropertyType.Name)
                 {
                     case "Guid":
                     case "DateTime":
                     case "String":
+                    case "TimeSpan":
                         _ = command.Parameters.Add(valueName, SqliteType.Text);
                         break;
 
                     case "Byte":
+                    case "Int16":
                     case "Int32":
+                    case "Int64":
                     case "Boolean":
                         _ = command.Parameters.Add(valueName, SqliteType.Integer);
                         break;
 
+                    case "Single":
                     case "Double":
                     case "Decimal":
                         // Decimal is bound as REAL, so it is stored with double precision.
@@ -84,15 +88,19 @@ namespace Cat.Desktop.SDK.Helpers
                                 case "Guid":
                                 case "DateTime":
                                 case "String":
+                                case "TimeSpan":
                                     _ = command.Parameters.Add(valueName, SqliteType.Text);
                                     break;
 
                                 case "Byte":
+                                case "Int16":
                                 case "Int32":
+                                case "Int64":
                                 case "Boolean":
                                     _ = command.Parameters.Add(valueName, SqliteType.Integer);
                                     break;
 
+                                case "Single":
                                 case "Double":
                                 case "Decimal":
                                     _ = command.Parameters.Add(valueName, SqliteType.Real);
