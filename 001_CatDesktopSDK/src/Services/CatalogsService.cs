@@ -588,13 +588,13 @@ namespace Cat.Desktop.SDK.Services
                 var toKeepFromFound = false;
                 var toKeepToFound = false;
 
-                // The search moves in from both ends, checking integrity at each step. It stops as
-                // soon as either end finds an image that passes, or when the ends cross. If
+                // The search moves in from both ends, checking integrity at each step. It stops
+                // once both ends have found an image that passes, or when the ends cross. If
                 // nothing passes, this struct version keeps no image.
                 do
                 {
                     // поиск доступных для начала образов БД
-                    if (!toKeepFromFound)
+                    if (!toKeepFromFound && !(toKeepToFound && from == to))
                     {
                         var fromImageIntegrityCheckResult = IntegrityCheck(currentStructVersionImages[from]);
                         if (fromImageIntegrityCheckResult)
@@ -618,7 +618,7 @@ namespace Cat.Desktop.SDK.Services
                     if (!toKeepFromFound) from++;
                     if (!toKeepToFound) to--;
                 }
-                while (from <= to && !toKeepFromFound && !toKeepToFound);
+                while (from <= to && (!toKeepFromFound || !toKeepToFound));
             }
 
             // Images are matched by full path. Every image not chosen is deleted. A failed delete
@@ -982,19 +982,27 @@ namespace Cat.Desktop.SDK.Services
                             if (imageStructVersions.Any())
                                 maxDatabaseVersion = imageStructVersions.Max(p => p.SyncVersion);
 
-                            using (var database = reader.OpenEntryStream())
-                            {
-                                // This writes straight into the catalogs directory, with no
-                                // integrity check. It uses the next free sync version, or 0, just
-                                // as the instance path does.
-                                using (var fileOutput = new FileStream(
-                                    Path.Combine(
+                            var outputFilePath = Path.Combine(
                                         catalogsDirectory,
-                                        $"catalogs.{imageStructVersionRegex.Groups[1]}.{imageStructVersion}.{(maxDatabaseVersion == -1 ? 0 : (maxDatabaseVersion + 1))}.db"),
-                                    FileMode.Create))
+                                        $"catalogs.{imageStructVersionRegex.Groups[1]}.{imageStructVersion}.{(maxDatabaseVersion == -1 ? 0 : (maxDatabaseVersion + 1))}.db");
+                            try
+                            {
+                                using (var database = reader.OpenEntryStream())
                                 {
-                                    await database.CopyToAsync(fileOutput);
+                                    // This writes straight into the catalogs directory, with no
+                                    // integrity check. It uses the next free sync version, or 0, just
+                                    // as the instance path does.
+                                    using (var fileOutput = new FileStream(outputFilePath, FileMode.Create))
+                                    {
+                                        await database.CopyToAsync(fileOutput);
+                                    }
                                 }
+                            }
+                            catch
+                            {
+                                if (File.Exists(outputFilePath))
+                                    File.Delete(outputFilePath);
+                                throw;
                             }
                             // Only the first file entry is extracted.
                             break;

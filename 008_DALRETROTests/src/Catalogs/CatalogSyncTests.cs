@@ -122,5 +122,21 @@ namespace DALRETRO.Tests.Catalogs
                 Directory.GetFiles(Path.Combine(image.Directory, "temp")).Should().BeEmpty();
             }
         }
+
+        [TestMethod]
+        public void ExecuteRetentionPolicy_KeepsTheNewestImageThatPassesTheCheck()
+        {
+            using var image = UnitsImage();
+            File.Copy(image.Path, Path.Combine(image.Directory, "catalogs.dev.7.1.db"));
+            File.WriteAllText(Path.Combine(image.Directory, "catalogs.dev.7.2.db"), "не образ");
+
+            using (var service = new CatalogsService(image.Directory, "dev", () => 7, version => { }, ex => { }, msg => { }))
+            {
+                service.ExecuteRetentionPolicy();
+            }
+
+            Directory.GetFiles(image.Directory, "*.db").Select(Path.GetFileName)
+                .Should().BeEquivalentTo("catalogs.dev.7.0.db", "catalogs.dev.7.1.db");
+        }
     }
 }
