@@ -457,8 +457,8 @@ namespace Cat.Desktop.SDK.Services
 
                     const string CountryWorkId = "CB260BDC-9CC0-46CC-87B6-756EC8FC43F9";
                     object IgnoredResolutionParameters = new { CountryWorkId = Guid.Parse(CountryWorkId) };
-                    // This ignored-resolution list is pooled across all request keys. A decree
-                    // replaced for one key's date or code is left out for every key.
+                    // This ignored-resolution list is pooled across all request keys. It only
+                    // tells whether any key needs the per-key decree exclusion added below.
                     var ignoredResolutionIds = database.QueryMainDb<Guid>(@"
                         SELECT DISTINCT 
                             gr.InsteadOfID as ID 
@@ -533,18 +533,24 @@ namespace Cat.Desktop.SDK.Services
                                 )) 
                             AND (gr.CountryID IS NULL OR gr.CountryID = @CountryWorkId)";
 
-                    // The list is passed as one parameter and Dapper expands the IN list.
-                    // CountryWorkId has to stay in the object, or the query loses its parameter.
+                    // A decree is left out for a request key only when a decree valid for that
+                    // key's rate type, code and date replaces it.
                     if (ignoredResolutionIds.Any())
                     {
-                        query += " AND gr.ID NOT IN @IgnoredResolutionIds";
+                        query += @" AND NOT EXISTS(
+                            SELECT 1
+                            FROM {mainDbAlias}.Rates T2
+                            JOIN {mainDbAlias}.GovermentResolutions gr2 ON gr2.id = T2.ppid
+                            WHERE gr2.InsteadOfID = gr.ID
+                                AND T2.ignore_sign = 0
+                                AND T2.RateID = it.RateId
+                                AND (T2.GroupeCode = it.Tnved OR it.Tnved LIKE T2.GroupeCode || '%')
+                                AND T2.BeginDate IS NOT NULL
+                                AND DATE(T2.BeginDate) <= DATE(it.Date)
+                                AND (T2.EndDate IS NULL OR DATE(T2.EndDate) >= DATE(it.Date))
+                                AND (gr2.CountryID IS NULL OR gr2.CountryID = @CountryWorkId))";
                     }
                     query += " ORDER BY T.GroupeCode DESC";
-
-                    if (ignoredResolutionIds.Any())
-                    {
-                        IgnoredResolutionParameters = new { CountryWorkId = Guid.Parse(CountryWorkId), IgnoredResolutionIds = ignoredResolutionIds };
-                    }
 
                     // "Id" is the split column: columns before it map to the hash, and columns
                     // from it on map to Rate.

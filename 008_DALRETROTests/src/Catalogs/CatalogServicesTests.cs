@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using AwesomeAssertions;
+using Cat.Desktop.SDK.Dtos;
 using Cat.Desktop.SDK.Enums;
 using Cat.Desktop.SDK.Helpers;
 using Cat.Desktop.SDK.Models;
@@ -66,6 +67,27 @@ namespace DALRETRO.Tests.Catalogs
             rates.Keys.Should().Equal((correlationId, (short?)RateType.ImpTax));
             rates[(correlationId, (short?)RateType.ImpTax)].Select(r => (r.TaxAdvalor, r.TaxesCalc, r.CData))
                 .Should().Equal((5m, (short)1, (string)null));
+        }
+
+        [TestMethod]
+        public void LoadRates_LeavesOutAReplacedDecreeOnlyForTheCodesItIsReplacedFor()
+        {
+            using var image = new CatalogImage(RatesSchema + "CREATE TABLE RatesCountryOUT (RateID TEXT, CountryID TEXT);");
+            var oldDecree = Guid.NewGuid();
+            var newDecree = Guid.NewGuid();
+            image.Insert("GovermentResolutions", new { ID = oldDecree });
+            image.Insert("GovermentResolutions", new { ID = newDecree, InsteadOfID = oldDecree });
+            image.Insert("Rates", Rate("8471", oldDecree, 10));
+            image.Insert("Rates", Rate("847130", newDecree, 5));
+            var requests = new[] { "8471300000", "8471500000" }.ToDictionary(tnved => tnved, tnved => new RateRequestResult
+            {
+                Key = new RateRequestKeyDto { Hash = tnved, RateId = (byte)RateType.ImpTax, Tnved = tnved, Date = Date, CountryId = Guid.NewGuid() }
+            });
+
+            new RatesService(image.Path, new EncryptionService(CatalogImage.TestKey)).LoadRates(requests, false);
+
+            requests["8471300000"].Rates.Select(r => r.TaxAdvalor).Should().Equal(5m);
+            requests["8471500000"].Rates.Select(r => r.TaxAdvalor).Should().Equal(10m);
         }
 
         private const string TreeSchema = "CREATE TABLE TnvedTree (ID TEXT, Code TEXT, TreeName TEXT, Name TEXT, StartDate TEXT, EndDate TEXT, CData TEXT);";
