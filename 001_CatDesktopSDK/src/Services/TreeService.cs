@@ -158,12 +158,10 @@ namespace Cat.Desktop.SDK.Services
 
                 try
                 {
-                    // This returns the largest ID among the rows valid on date, not the number of
-                    // rows. It matches the row count only when the valid IDs run from 1 with no
-                    // gaps. When no rows match, SQL gives null, and ExecuteScalar<int> may then
-                    // throw.
+                    // This returns the number of rows valid on date. When no rows match, the
+                    // count is zero.
                     var count = connection
-                        .ExecuteScalar<int>("select max([ID]) from [TnvedTree] where @date >= StartDate and (@date <= EndDate or EndDate is null)", new { date });
+                        .ExecuteScalar<int>("select count([ID]) from [TnvedTree] where @date >= StartDate and (@date <= EndDate or EndDate is null)", new { date });
 
                     return count;
                 }
@@ -241,7 +239,7 @@ select
 from
     [TnvedDopCodes]
 where
-    @date >= CAST(FLOOR(CAST([StartDate] AS FLOAT)) AS DATETIME)
+    @date >= date([StartDate])
     and (
         EndDate is null
         or @date <= EndDate)", new { date });
@@ -278,7 +276,7 @@ select
 from
     [TnvedDopCodes]
 where
-    @date >= CAST(FLOOR(CAST([StartDate] AS FLOAT)) AS DATETIME)
+    @date >= date([StartDate])
     and (EndDate is null or @date <= EndDate)
 order by
     [Tnved],

@@ -109,6 +109,18 @@ namespace DALRETRO.Tests.Catalogs
         }
 
         [TestMethod]
+        public void GetAdditional_LeavesOutCodesThatStartAfterTheDate()
+        {
+            using var image = new CatalogImage("CREATE TABLE TnvedDopCodes (Tnved TEXT, ID TEXT, ParentID TEXT, Code TEXT, Name TEXT, StartDate TEXT, EndDate TEXT);");
+            image.Insert("TnvedDopCodes", new { Tnved = "8471300000", ID = Guid.NewGuid(), Code = "0001", Name = "действующий", StartDate = new DateTime(2022, 1, 1) });
+            image.Insert("TnvedDopCodes", new { Tnved = "8471300000", ID = Guid.NewGuid(), Code = "0002", Name = "будущий", StartDate = new DateTime(2025, 1, 1) });
+            var service = new TreeService(image.Path, new EncryptionService(CatalogImage.TestKey));
+
+            service.GetAdditional(Date).Select(c => c.Code).Should().Equal("0001");
+            service.GetAdditionalCount(Date).Should().Be(1);
+        }
+
+        [TestMethod]
         public void GetDescription_WithAnotherKey_Throws()
         {
             using var image = new CatalogImage(TreeSchema);
