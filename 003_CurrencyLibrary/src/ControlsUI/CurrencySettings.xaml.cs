@@ -137,15 +137,18 @@ namespace CurrencyLibrary.ControlsUI
             if (xRatesGrid.SelectedItem != null) {
                 curItem = xRatesGrid.SelectedItem as SettingsCurrency;
                 List<Currencies> SourceOrder = Database.context.Currencies.OrderBy(s => s.OrderView).ToList();
-                // Walks from the end back to the top, and each row takes the OrderView of the row
-                // before it. When the selected row is reached it takes Count - 1 and the loop
-                // stops.
-                for (int i = SourceOrder.Count - 1; i > 0; i--) {
-                    SourceOrder[i].OrderView = SourceOrder[i - 1].OrderView;
-                    if (i < SourceOrder.Count - 1 && SourceOrder[i].ID == curItem.CurrenciesID) {
-                        SourceOrder[i].OrderView = SourceOrder.Count - 1;
+                // Walks from the end back to the top, and each row after the selected one takes the
+                // OrderView of the row before it. When the selected row is reached it takes the
+                // former last value and the loop stops.
+                int? lastValue = SourceOrder.Count > 0 ? SourceOrder[SourceOrder.Count - 1].OrderView : null;
+                for (int i = SourceOrder.Count - 1; i >= 0; i--) {
+                    if (SourceOrder[i].ID == curItem.CurrenciesID) {
+                        if (i < SourceOrder.Count - 1)
+                            SourceOrder[i].OrderView = lastValue;
                         break;
                     }
+                    if (i > 0)
+                        SourceOrder[i].OrderView = SourceOrder[i - 1].OrderView;
                 }
             }
             Database.context.SubmitChanges();
@@ -182,10 +185,11 @@ namespace CurrencyLibrary.ControlsUI
         public void FocusItem()
         {
             // Moving the selection one down and back again makes the grid redraw the selected row
-            // after a reload. On the last row the +1 has no row to land on.
-            if (xRatesGrid.SelectedIndex != -1) {
-                xRatesGrid.SelectedIndex += 1;
-                xRatesGrid.SelectedIndex -= 1;
+            // after a reload. On the last row it moves one up and back instead.
+            int index = xRatesGrid.SelectedIndex;
+            if (index != -1) {
+                xRatesGrid.SelectedIndex = index < xRatesGrid.Items.Count - 1 ? index + 1 : index - 1;
+                xRatesGrid.SelectedIndex = index;
             }
 
             // scroll to see item after moving
@@ -243,12 +247,12 @@ namespace CurrencyLibrary.ControlsUI
         }
 
         /// <summary>
-        /// PreviewTextInput runs before the typed character reaches Text, so this filter uses the
-        /// text without the new character. KeyUp filters again once the text is complete.
+        /// PreviewTextInput runs before the typed character reaches Text, so the filter is queued
+        /// to run once the text includes the new character.
         /// </summary>
         private void Filter_Input(object sender, TextCompositionEventArgs e)
         {
-            FilterNow();
+            Dispatcher.BeginInvoke(new Action(FilterNow), System.Windows.Threading.DispatcherPriority.Background);
         }
 
         private void Filter_KeyDown(object sender, KeyEventArgs e)
