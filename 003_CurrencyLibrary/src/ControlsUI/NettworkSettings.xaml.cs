@@ -115,6 +115,8 @@ namespace CurrencyLibrary.ControlsUI
             // The wait cursor overrides every element's cursor until it is reset to null below.
             Mouse.OverrideCursor = Cursors.Wait;
 
+            if (Record == null) Record = new CurrencyLibrary.Model.CurrencySettings();
+
             Record.pIsUseProxy = isUseProxy.IsChecked.Value;
 
             if (xAuthomaticParametrs.IsChecked == false)
@@ -140,7 +142,8 @@ namespace CurrencyLibrary.ControlsUI
 
             // The first stored row is deleted and Record inserted in the same SubmitChanges, so
             // the table is left with the row this page reads back.
-            Database.context.CurrencySettings.DeleteOnSubmit(Database.context.CurrencySettings.FirstOrDefault());
+            var storedRecord = Database.context.CurrencySettings.FirstOrDefault();
+            if (storedRecord != null) Database.context.CurrencySettings.DeleteOnSubmit(storedRecord);
             Database.context.CurrencySettings.InsertOnSubmit(Record);
             Database.context.SubmitChanges();
 
