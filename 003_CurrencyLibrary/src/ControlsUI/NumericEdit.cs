@@ -84,8 +84,10 @@ namespace CurrencyLibrary.ControlsUI
 
         private void OnPaste(object sender, DataObjectPastingEventArgs e)
         {
-            // Pasting clears the box; pasted text is not checked here.
+            // Pasting clears the box; pasted text that is not a number is not inserted.
             this.Text = "";
+            decimal parsed;
+            if (!decimal.TryParse(e.DataObject.GetData(typeof(string)) as string, out parsed)) e.CancelCommand();
         }
 
         public int MaxDecimalCount
@@ -180,8 +182,8 @@ namespace CurrencyLibrary.ControlsUI
 
         protected override void OnGotFocus(RoutedEventArgs e)
         {
-            // Zero, like null, shows as an empty box on focus so typing starts fresh.
-            if (EditValue != null && EditValue != 0) this.Text = EditValue.Value.ToString();
+            // Null shows as an empty box on focus; the text is selected so typing starts fresh.
+            if (EditValue != null) this.Text = EditValue.Value.ToString();
             else this.Text = null;
             base.OnGotFocus(e);
             this.SelectAll();
@@ -238,13 +240,18 @@ namespace CurrencyLibrary.ControlsUI
                     if (expression.ParentBinding.Mode == BindingMode.OneWay) return;
             }
             
-            // Text that is blank or only a separator becomes null instead of failing the
-            // conversion.
+            // Text that is blank, only a separator or otherwise not a number becomes null instead
+            // of failing the conversion.
             if (string.IsNullOrEmpty(Text) || Text.Trim() == "" || Text.Trim() == "." || Text.Trim() == ",")
             {
                 this.SetValue(NumericEdit.EditValueProperty, null);
             }
-            else this.SetValue(NumericEdit.EditValueProperty, Convert.ToDecimal(Text));
+            else
+            {
+                decimal parsed;
+                if (decimal.TryParse(Text, out parsed)) this.SetValue(NumericEdit.EditValueProperty, parsed);
+                else this.SetValue(NumericEdit.EditValueProperty, null);
+            }
         }
     }
 }
