@@ -70,10 +70,16 @@ namespace CurrencyLibrary.Core
                 {
                     rate = new CurrencyRates();
                     // Items without a title, quantity or description are skipped instead of being
-                    // saved half-filled. Single() throws when the title matches no currency or
-                    // several, which aborts the whole download.
+                    // saved half-filled. Titles absent from the Currencies table are skipped;
+                    // SingleOrDefault() throws when several match, which aborts the whole download.
                     if (itemIterator.Current.SelectSingleNode("title").Value != null && !String.IsNullOrEmpty(itemIterator.Current.SelectSingleNode("title").Value))
-                        rate.CurrencyForeignID = (from s in Database.context.Currencies where s.Alpha3 == itemIterator.Current.SelectSingleNode("title").Value select s.ID).Single();
+                    {
+                        string title = itemIterator.Current.SelectSingleNode("title").Value;
+                        var currencyModel = (from s in Database.context.Currencies where s.Alpha3 == title select s).SingleOrDefault();
+                        if (currencyModel == null)
+                            continue;
+                        rate.CurrencyForeignID = currencyModel.ID;
+                    }
                     else
                         continue;
                     if (itemIterator.Current.SelectSingleNode("quant").Value != null && !String.IsNullOrEmpty(itemIterator.Current.SelectSingleNode("quant").Value))
