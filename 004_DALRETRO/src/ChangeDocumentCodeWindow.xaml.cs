@@ -85,31 +85,36 @@ namespace DALRETRO
             // not cut off partway.
             isBusy = true;
 
-            int count = 0;
-            // With an empty list the loop never runs, so total is never used as a divisor, and the
-            // success message still appears.
-            int total = documents.Count;
-            foreach (var item in documents)
+            try
             {
-                item.DocumentCode = tempDocument.DocumentCode;
-                context.SaveDocument(item);
-                count++;
+                int count = 0;
+                // With an empty list the loop never runs, so total is never used as a divisor, and the
+                // success message still appears.
+                int total = documents.Count;
+                foreach (var item in documents)
+                {
+                    item.DocumentCode = tempDocument.DocumentCode;
+                    context.SaveDocument(item);
+                    count++;
 
-                progressBarEdit.Content = string.Format("Обработано {0} из {1}", count, total);
-                // The double cast avoids integer division. For example, 3 of 12 gives 25 here,
-                // while int division would stay at 0 until the last item.
-                progressBarEdit.EditValue = (double)count / total * 100;
-                ThreadUtils.ProcessMessage();
+                    progressBarEdit.Content = string.Format("Обработано {0} из {1}", count, total);
+                    // The double cast avoids integer division. For example, 3 of 12 gives 25 here,
+                    // while int division would stay at 0 until the last item.
+                    progressBarEdit.EditValue = (double)count / total * 100;
+                    ThreadUtils.ProcessMessage();
+                }
             }
+            finally
+            {
+                Mouse.OverrideCursor = Cursors.Arrow;
 
-            Mouse.OverrideCursor = Cursors.Arrow;
+                bOK.IsEnabled = true;
+                bCancel.IsEnabled = true;
+                eCode.IsEnabled = true;
+                progressBarEdit.Visibility = Visibility.Collapsed;
 
-            bOK.IsEnabled = true;
-            bCancel.IsEnabled = true;
-            eCode.IsEnabled = true;
-            progressBarEdit.Visibility = Visibility.Collapsed;
-
-            isBusy = false;
+                isBusy = false;
+            }
 
             DXMessageBox.Show("Все коды успешно изменены.", "Внимание!", MessageBoxButton.OK, MessageBoxImage.Information);
             DialogResult = true;
