@@ -87,6 +87,12 @@ namespace DALRETRO
                 // The Success state stays on screen for five seconds before the window closes.
                 await Task.Delay(5000);
 
+                // The user may have closed the window during the delay.
+                if (PresentationSource.FromVisual(this) == null)
+                {
+                    return;
+                }
+
                 if (Owner != null)
                 {
                     Owner.Activate();
