@@ -122,7 +122,7 @@ namespace CurrencyLibrary.ControlsUI
                    ns = nfi.NegativeSign,
                    s = e.Text;
 
-            if (Char.IsDigit(e.Text[0]))
+            if (e.Text.Length > 0 && Char.IsDigit(e.Text[0]))
             {
                 string t = Text;
                 // The separator is searched as the culture separator, then dot, then comma,

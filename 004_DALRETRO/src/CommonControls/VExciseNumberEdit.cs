@@ -59,7 +59,7 @@ namespace DALRETRO.CommonControls
         {
             // Only the first character of the composition is checked. At MaxLength, further digits
             // are refused even when text is selected.
-            if (System.Char.IsDigit(e.Text[0]))
+            if (!string.IsNullOrEmpty(e.Text) && System.Char.IsDigit(e.Text[0]))
             {
                 if ((this.Text == null ? "" : this.Text).Length >= this.MaxLength)
                     e.Handled = true;

@@ -42,7 +42,7 @@ namespace DALRETRO.CommonControls
 
 		private void VTnvedEdit_PreviewTextInput(object sender, TextCompositionEventArgs e)
 		{
-			if (!Char.IsDigit(e.Text[0]))
+			if (e.Text.Length > 0 && !Char.IsDigit(e.Text[0]))
 			{
 				e.Handled = true;
 			}

@@ -37,7 +37,7 @@ namespace DALRETRO.Spr {
 		/// </summary>
 		private void eTnved_PreviewTextInput (object sender, TextCompositionEventArgs e)
 		{
-			if (!Char.IsDigit (e.Text[0])) {
+			if (e.Text.Length > 0 && !Char.IsDigit (e.Text[0])) {
 				e.Handled = true;
 			}
 		}

@@ -1670,7 +1670,7 @@ namespace DALRETRO.Spr
         /// </summary>
         private void eTnved_PreviewTextInput_1(object sender, TextCompositionEventArgs e)
         {
-            if (!Char.IsDigit(e.Text[0]))
+            if (e.Text.Length > 0 && !Char.IsDigit(e.Text[0]))
             {
                 e.Handled = true;
             }
