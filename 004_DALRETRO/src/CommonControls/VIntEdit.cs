@@ -129,7 +129,7 @@ namespace DALRETRO.CommonControls
             // A digit is refused only when the text already has a separator and the caret is after
             // it. For example, with MaxDecimalCount 2, "12.34" has its separator at 2, length 5 >=
             // 2+1+2, so a third fractional digit is rejected.
-            if (char.IsDigit(e.Text[0]))
+            if (!string.IsNullOrEmpty(nextText) && char.IsDigit(nextText[0]))
             {
                 string text = Text == null ? "" : Text;
                 //Выделение после текстового разделителя цифр
