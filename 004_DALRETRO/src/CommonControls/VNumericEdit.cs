@@ -165,7 +165,7 @@ namespace DALRETRO.CommonControls
                     e.Handled = true;
                 else
                 {
-                    string data = Text;
+                    string data = Text == null ? "" : Text;
                     //Выделение текстовой запятой
                     int pivot = data.IndexOf(decsep);
                     if (pivot == -1)
