@@ -50,7 +50,7 @@ namespace DALRETRO.CommonControls
 
         void VTnvedDopCodeEdit_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            if (!Char.IsDigit(e.Text[0]))
+            if (e.Text.Length > 0 && !Char.IsDigit(e.Text[0]))
                 e.Handled = true;
         }
 
@@ -180,6 +180,12 @@ namespace DALRETRO.CommonControls
         /// </summary>
         private bool isOpenedSpr = false;
 
+        /// <summary>
+        /// Key event last processed by VTnvedEdit_PreviewKeyDown; the handler is attached twice, so
+        /// the same event must be processed only once.
+        /// </summary>
+        private KeyEventArgs lastKeyEventArgs = null;
+
         private ObservableCollection<TnvedTree> tnved10;
         private ObservableCollection<TnvedTree> tnvedTree;
         private ObservableCollection<TnvedTree> tnved10All;
@@ -221,7 +227,7 @@ namespace DALRETRO.CommonControls
 
         void VTnvedEdit_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            if (!Char.IsDigit(e.Text[0]))
+            if (e.Text.Length > 0 && !Char.IsDigit(e.Text[0]))
                 e.Handled = true;
         }
 
@@ -231,6 +237,10 @@ namespace DALRETRO.CommonControls
         /// </summary>
         void VTnvedEdit_PreviewKeyDown(object sender, KeyEventArgs e)
         {
+            if (ReferenceEquals(e, this.lastKeyEventArgs))
+                return;
+            this.lastKeyEventArgs = e;
+
             if (e.Key == Key.Return)
             {
                 // Строго проверяем код на корректность
