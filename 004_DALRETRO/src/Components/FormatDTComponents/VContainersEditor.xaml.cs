@@ -176,7 +176,7 @@ namespace DALRETRO.Components.FormatDTComponents
                     {
                         // A handler is removed only from a product that was actually tracked; an
                         // unknown old item is skipped.
-                        if (subscribedProducts.Remove(p))
+                        if ((e.NewItems == null || !e.NewItems.Contains(p)) && subscribedProducts.Remove(p))
                         {
                             p.PropertyChanged -= Product_PropertyChanged;
                         }
