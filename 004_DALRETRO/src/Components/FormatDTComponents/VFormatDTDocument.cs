@@ -683,7 +683,7 @@ namespace DALRETRO.Components.FormatDTComponents
 
                             if (value.GroupType == FormatDTGroupType.UnGroup || value.GroupType == FormatDTGroupType.None)
                             {
-                                vDTProductsEditor.SetProductsEditorView(ProductsEditorView.DTProducts, false);
+                                vDTProductsEditor.SetProductsEditorView(isCSExpense ? ProductsEditorView.CSExpense : ProductsEditorView.DTProducts, false);
                                 vDTAutoEditor.SetProductsEditorView(ProductsEditorView.DTProductsAuto, false);
 
                                 vDTProductsEditor.Products = document.Items;
@@ -700,7 +700,7 @@ namespace DALRETRO.Components.FormatDTComponents
                                 vDTProductsEditor.SaveGridLayout();
                                 vDTAutoEditor.SaveGridLayout();
 
-                                vDTProductsEditor.SetProductsEditorView(ProductsEditorView.DTProducts, true);
+                                vDTProductsEditor.SetProductsEditorView(isCSExpense ? ProductsEditorView.CSExpense : ProductsEditorView.DTProducts, true);
                                 vDTAutoEditor.SetProductsEditorView(ProductsEditorView.DTProductsAuto, true);
 
                                 vDTProductsEditor.Products = document.GroupItems;
