@@ -136,9 +136,9 @@
               {
                   return;
               }
-              // Called with false for the expense flag whatever kind this tab is, unlike the
-              // constructor and RefreshRibbonPages, which pass isCSExpense.
-              ribbon.ShowFormatDTPages(false, false);
+              // Called with this tab's expense flag, as in the constructor and
+              // RefreshRibbonPages.
+              ribbon.ShowFormatDTPages(false, isCSExpense);
               RefreshRibbonStateButtons();
           }
           private void vDTAutoEditor_SelectionChanged(object sender, EventArgs e)
