@@ -242,10 +242,6 @@ namespace DALRETRO.Components.FormatDTComponents
                 foreach (var item in result)
                 {
                     document.MarkingItems.Add(item);
-                    // Add has already attached the handler through MarkingItems_CollectionChanged,
-                    // so this line subscribes each row twice. Clear cannot remove that extra
-                    // subscription.
-                    item.PropertyChanged += MarkingItem_PropertyChanged;
                 }
             }
             finally
