@@ -244,9 +244,9 @@ namespace DALRETRO.Components.FreeStoreComponents
                 vProductsEditor.Products = resProducts;
                 vProductsEditorNotProcessed.Products = notResProducts;
                 vProductsEditor.IsReadOnly = true;
-                // The not-processed editor is left editable even when the document itself is
-                // read-only.
-                vProductsEditorNotProcessed.IsReadOnly = false;                
+                // A part reserve is held, yet its not-processed goods stay editable so they can be
+                // reserved later; only a lock by another user makes them read-only.
+                vProductsEditorNotProcessed.IsReadOnly = Context.CheckIsLockingDocumet(document.DocHeader, out _, out _);                
                 tabExpense.Header = "Расход по ИМ-4077 (резерв)";
                 // The not-processed tab is selected because that is where the remaining work is.
                 tabExpenseNotProcessed.IsSelected = true;
@@ -338,17 +338,23 @@ namespace DALRETRO.Components.FreeStoreComponents
             {
                 // The filter is cleared and toggled so the new empty row is not hidden by an
                 // active filter and can be focused.
-                vProductsEditor.grid.FilterString = "";
-                vProductsEditor.grid.IsFilterEnabled = false;
-                vProductsEditor.grid.IsFilterEnabled = true;
+                var editor = vProductsEditorNotProcessed ?? vProductsEditor;
+                editor.grid.FilterString = "";
+                editor.grid.IsFilterEnabled = false;
+                editor.grid.IsFilterEnabled = true;
 
-                // The new item is added to the document's Items, not to the split lists used in
-                // part-reserve mode.
+                // The new item is added to the document's Items; in part-reserve mode the split
+                // lists are rebuilt so it shows in the not-processed grid.
                 var item = document.Items.Add();
+                if (vProductsEditorNotProcessed != null)
+                {
+                    RefreshView();
+                    editor = vProductsEditorNotProcessed;
+                }
                 // focus to last row
-                vProductsEditor.grid.View.ClearSelection();
-                vProductsEditor.FocusedRow = item;
-                vProductsEditor.grid.View.SelectRow(vProductsEditor.grid.View.FocusedRowHandle);
+                editor.grid.View.ClearSelection();
+                editor.FocusedRow = item;
+                editor.grid.View.SelectRow(editor.grid.View.FocusedRowHandle);
             }
         }
 
