@@ -26,7 +26,7 @@ namespace DALRETRO
         {
             var result = new ConflictResult();
 
-            var wnd = new DocumentConfilcWindow(DocumentConflictType.CloudConflict,
+            var wnd = new DocumentConfilcWindow(documentConflictType,
                 DateTimeHelper.DateTimeToLocalString(revisionDate, revisionNum), workplace, revisionComment);
             wnd.DeliveryNumber = document.DeleveryNumber;
             wnd.DeliveryDate = document.DeleveryDate;
