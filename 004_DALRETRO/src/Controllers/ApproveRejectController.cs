@@ -293,6 +293,10 @@ namespace DALRETRO.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult AddApproveorReject(BookingDetailModel _BookingDetailModel)
         {
+            if (Session["UserId"] == null)
+            {
+                return RedirectToAction("Index", "Login");
+            }
             bookingDetail = new BookingDetail();
             if (_BookingDetailModel.BookingDetailId == 0)
             {
@@ -606,10 +610,14 @@ namespace DALRETRO.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult AddIntervention(InterventionModel interventionModel)
         {
+            if (Session["UserId"] == null)
+            {
+                return RedirectToAction("Index", "Login");
+            }
             intervention = new Intervention();
             if (interventionModel.InterventionId == 0)
             {
-                intervention.RequestDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                intervention.RequestDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 intervention.DeadlineDate = DateTime.Parse(interventionModel.DeadlineDate, CultureInfo.CreateSpecificCulture("en-GB"));
                 intervention.FindingsRemark = interventionModel.FindingsRemark;
                 if (Convert.ToInt32(Session["RoleId"]) == 5)
@@ -696,6 +704,10 @@ namespace DALRETRO.Controllers
 
         public ActionResult DeleteIntervention(int InterventionId)
         {
+            if (Session["UserId"] == null)
+            {
+                return RedirectToAction("Index", "Login");
+            }
             if (interventionBL.DeleteIntervention(InterventionId))
             {
                 return Json(new { Result = "success", Message = "Intervention details deleted successfully!" }, JsonRequestBehavior.AllowGet);
@@ -726,6 +738,8 @@ namespace DALRETRO.Controllers
             Response.ClearContent();
             Response.ClearHeaders();
             var stream = reportDocument.ExportToStream(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat);
+            reportDocument.Close();
+            reportDocument.Dispose();
             stream.Seek(0, System.IO.SeekOrigin.Begin);
             return File(stream, "application/pdf", "Intervention.pdf");
         }

@@ -51,6 +51,10 @@ namespace DALRETRO.Controllers
         [HttpPost, ValidateAntiForgeryToken]
         public ActionResult AddBranch(BranchModel BranchModel)
         {
+            if (Session["UserId"] == null)
+            {
+                return RedirectToAction("Index", "Login");
+            }
             _branch = new Branch();
 
             //Is New Branch
@@ -89,6 +93,10 @@ namespace DALRETRO.Controllers
 
         public ActionResult DeleteBranch(int BranchId)
         {
+            if (Session["UserId"] == null)
+            {
+                return RedirectToAction("Index", "Login");
+            }
             if (_branchBL.DeleteBranch(BranchId))
             {
                 return Json(new { Status = "success", Msg = "Branch details deleted successfully!" }, JsonRequestBehavior.AllowGet);
@@ -243,6 +251,10 @@ namespace DALRETRO.Controllers
         [HttpPost, ValidateAntiForgeryToken]
         public ActionResult AddBrand(BrandModel brandModel)
         {
+            if (Session["UserId"] == null)
+            {
+                return RedirectToAction("Index", "Login");
+            }
             _brand = new Brand();
 
             //Is New Brand
@@ -275,6 +287,10 @@ namespace DALRETRO.Controllers
 
         public ActionResult DeleteBrand(int BrandId)
         {
+            if (Session["UserId"] == null)
+            {
+                return RedirectToAction("Index", "Login");
+            }
             if (_brandBL.DeleteBrand(BrandId))
             {
                 return Json(new { Status = "success", Msg = "Brand details deleted successfully!" }, JsonRequestBehavior.AllowGet);

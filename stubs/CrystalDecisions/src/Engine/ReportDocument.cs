@@ -34,5 +34,9 @@ namespace CrystalDecisions.CrystalReports.Engine
         {
             return new MemoryStream();
         }
+
+        public void Close()
+        {
+        }
     }
 }
