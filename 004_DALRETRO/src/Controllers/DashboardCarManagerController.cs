@@ -98,7 +98,7 @@ namespace DALRETRO.Controllers
                         IsApproved = booking.IsApproved,
                         IsInProcess = booking.IsInProcess,
                         IsCompleted = booking.IsCompleted,
-                        StatusClass = (booking.IsInProcess ? "Inprocess" : (booking.IsApproved ? "Active" : (!booking.IsApproved ? "Inactive" : "Completed")))
+                        StatusClass = (booking.IsInProcess ? "Inprocess" : (booking.IsCompleted ? "Completed" : (booking.IsApproved ? "Active" : "Inactive")))
                     });
                 }
                 // The cast always succeeds, because bookingDetails was created as a List.
@@ -168,7 +168,7 @@ namespace DALRETRO.Controllers
                         IsApproved = booking.IsApproved,
                         IsInProcess = booking.IsInProcess,
                         IsCompleted = booking.IsCompleted,
-                        StatusClass = (booking.IsInProcess ? "Inprocess" : (booking.IsApproved ? "Active" : (!booking.IsApproved ? "Inactive" : "Completed")))
+                        StatusClass = (booking.IsInProcess ? "Inprocess" : (booking.IsCompleted ? "Completed" : (booking.IsApproved ? "Active" : "Inactive")))
                     });
                 }
                 IList<BookingDetailModel> model = bookingDetails as List<BookingDetailModel>;
