@@ -90,7 +90,7 @@ namespace DALRETRO.Controllers
 
                 UserActivity userActivity = new UserActivity();
                 userActivity.UserId = _LoginCredential.UserId;
-                userActivity.LoginDate =TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                userActivity.LoginDate =TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 userActivity.UserId = _LoginCredential.UserId;
                 bool res = _user.AddUserActivity(userActivity);
                 //set session
