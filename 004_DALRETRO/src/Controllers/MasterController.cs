@@ -192,11 +192,11 @@ namespace DALRETRO.Controllers
             BrandList brandList = null;
             brandList = _brandBL.GetBrandList(searchText, Convert.ToInt32(Session["BranchId"]));
 
-            if (!string.IsNullOrEmpty(searchValue))
+            if (brandList != null && !string.IsNullOrEmpty(searchValue))
             {
                 brandList.BrandLists = brandList.BrandLists.Where(m => m.BrandName.Contains(searchValue) || m.Description.Contains(searchValue)).ToList();
             }
-            if (!string.IsNullOrEmpty(sortColumnName) && !string.IsNullOrEmpty(sortDirection))
+            if (brandList != null && !string.IsNullOrEmpty(sortColumnName) && !string.IsNullOrEmpty(sortDirection))
             {
                 if (sortColumnName == "BrandName" && sortDirection == "asc") { brandList.BrandLists = brandList.BrandLists.OrderBy(m => m.BrandName).ToList(); }
                 else if (sortColumnName == "BrandName" && sortDirection == "desc") { brandList.BrandLists = brandList.BrandLists.OrderByDescending(m => m.BrandName).ToList(); }
