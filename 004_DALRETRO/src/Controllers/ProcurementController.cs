@@ -92,6 +92,12 @@ namespace DALRETRO.Controllers
         [ValidateAntiForgeryToken]
         public JsonResult AddProcurement(ProcurementDetailModel procurementDetail)
         {
+            if (Session["UserId"] == null)
+            {
+                Response.StatusCode = 401;
+                return Json("Session expired. Please login again.");
+            }
+
             _Procurement = new Procurement();
             _Procurement.SupplierId = procurementDetail.SupplierId;
             _Procurement.BranchId = Convert.ToInt32(Session["BranchId"]);
