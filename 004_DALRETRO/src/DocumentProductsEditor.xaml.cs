@@ -171,7 +171,7 @@ namespace DALRETRO
                 // inside collapsed nodes are not selected.
                 for (int i = 0; i < grid.VisibleRowCount; i++)
                 {
-                    ((TableView)grid.View).SelectCell(i, activeColumn);
+                    ((TableView)grid.View).SelectCell(grid.GetRowHandleByVisibleIndex(i), activeColumn);
                 }
                 ((TableView)grid.View).EndSelection();
             }
