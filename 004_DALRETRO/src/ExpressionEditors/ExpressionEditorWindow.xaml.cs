@@ -149,6 +149,11 @@ namespace DALRETRO.ExpressionEditors
         /// <returns>True – есть циклические ссылки. False – нет циклических ссылок.</returns>
         private bool DetectCircularDependency(string identifier, string expression)
         {
+            return DetectCircularDependency(identifier, expression, new HashSet<string>());
+        }
+
+        private bool DetectCircularDependency(string identifier, string expression, HashSet<string> visited)
+        {
             // This walks the formulas held in the dialog, not the saved ones, so unsaved edits are
             // checked too. Example: if A uses B and B uses A, checking A finds A inside B's
             // formula and reports a cycle.
@@ -159,13 +164,16 @@ namespace DALRETRO.ExpressionEditors
             }
             foreach (var item in identifiers)
             {
+                if (!visited.Add(item))
+                {
+                    continue;
+                }
                 string innerExpression = GetExpressionByIdentifier(item);
                 if (!string.IsNullOrEmpty(innerExpression))
                 {
-                    // The recursion has no visited set. It ends because any cycle passes through
-                    // some formula, and checking that formula returns true at the Contains test
-                    // before going deeper.
-                    bool result = DetectCircularDependency(identifier, innerExpression);
+                    // The recursion keeps a visited set, so each identifier's formula is walked
+                    // at most once and cycles that do not pass through the start still end.
+                    bool result = DetectCircularDependency(identifier, innerExpression, visited);
                     if (result)
                     {
                         return true;
