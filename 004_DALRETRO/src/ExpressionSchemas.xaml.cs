@@ -31,11 +31,14 @@ namespace DALRETRO
 
         private void bApply_Click(object sender, RoutedEventArgs e)
         {
+            if (!(lstSchemas.SelectedItem is AppServices.CalculateParametersServices.ExpressionSchema))
+            {
+                return;
+            }
             // Errors from an earlier evaluation are cleared first so that only this schema's
             // results remain on the items.
             UserFieldsHelper.ClearAllErrors(document.Items.Select(p => (object)p.UserFieldsObject).ToList());
 
-            // The selected item is cast with "as", so having no selection leaves this null.
             document.ExpressionsMap = (lstSchemas.SelectedItem as AppServices.CalculateParametersServices.ExpressionSchema).Expressions;
             var calc = AppServices.Context.GetProductCalculator(document);
             calc.SetExpressions(document.ExpressionList);
