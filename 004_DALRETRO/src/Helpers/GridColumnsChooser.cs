@@ -142,7 +142,8 @@ namespace DALRETRO.Helpers
                         newIndex++;
                     }
                 }
-                columnShowHiddenColumns.VisibleIndex = newIndex;
+                if (columnShowHiddenColumns != null)
+                    columnShowHiddenColumns.VisibleIndex = newIndex;
             }
             finally
             {
