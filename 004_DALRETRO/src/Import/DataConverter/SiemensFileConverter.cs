@@ -155,14 +155,10 @@ namespace DALRETRO.Import.DataConverter
 
             for (int i = 11; i < dataTable.Rows.Count; i++)
             {
-                if (dataTable.Rows.Count > i + 1)
-                {
-                    // The row just before "ИТОГО:" is the last item row; checking one row ahead
-                    // means the totals row itself is never copied. With no "ИТОГО:" all rows from
-                    // 11 to the end are taken.
-                    if (string.Compare(dataTable.GetData(0, i + 1).StrValue, "ИТОГО:", true) == 0)
-                        break;
-                }
+                // Copying stops at the "ИТОГО:" row, so the totals row itself is never
+                // copied. With no "ИТОГО:" all rows from 11 to the end are taken.
+                if (string.Compare(dataTable.GetData(0, i).StrValue, "ИТОГО:", true) == 0)
+                    break;
 
                 var dataRow = spesDataTable.AddRow();
 
