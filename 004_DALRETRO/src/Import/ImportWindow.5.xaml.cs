@@ -171,6 +171,7 @@ public partial class ImportWindow : DXRibbonWindow
 
                 // A menu item without a tag means "unassign". The column loses its parameter, its
                 // order is reset to 0, and the error marks in its cells are cleared.
+                ParameterInfo previousParameterInfo = column.ParameterInfo;
                 if (item.Tag is null)
                 {
                     column.Caption = "Назначить!";
@@ -264,6 +265,10 @@ public partial class ImportWindow : DXRibbonWindow
                     {
                         useCaption = true;
                     }
+                }
+                if (previousParameterInfo is not null)
+                {
+                    DoGroup(previousParameterInfo.ParameterType);
                 }
                 // Expressions are evaluated again before validation, so that columns derived from
                 // the changed one hold current values.
