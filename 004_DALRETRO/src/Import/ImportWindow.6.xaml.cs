@@ -332,10 +332,11 @@ namespace DALRETRO.Import
 						dataTable.WarningCells.CollectionChanged += WarningCells_CollectionChanged;
 						dataTable.StartRowImport = (int)spinEditStartRow.Value;
 						SetProgress(0, string.Empty);
-						// Unlike the CSV path, PopulateColumns is not called here after swapping
+						// As in the CSV path, PopulateColumns is called here after swapping
 						// the source.
 						grid.Columns.Clear();
 						grid.ItemsSource = dataTable;
+						PopulateColumns(grid, dataTable);
 						base.Title = $"Импорт из файла - {Path.GetFileName(openFileDialog.FileName)}";
 						RefreshButtons();
 						SetHeaderColumns();
