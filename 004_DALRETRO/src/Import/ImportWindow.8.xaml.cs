@@ -554,7 +554,9 @@ namespace DALRETRO.Import
         /// <param name="e">Аргументы.</param>
         private void bCreateSpecification_ItemClick_1(object sender, ItemClickEventArgs e)
         {
-            // Unlike the send buttons, the create buttons do not call SaveFocusedElement first.
+            // As with the send buttons, the focused element is saved first.
+            this.SaveFocusedElement();
+
             if (!this.ProceedOnErrors())
             {
                 return;
@@ -604,6 +606,8 @@ namespace DALRETRO.Import
         /// <param name="e">Аргументы.</param>
         private void bCreateFormatDT_ItemClick_1(object sender, ItemClickEventArgs e)
         {
+            this.SaveFocusedElement();
+
             if (!this.ProceedOnErrors())
             {
                 return;
