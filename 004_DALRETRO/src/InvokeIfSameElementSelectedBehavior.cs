@@ -74,6 +74,11 @@ namespace DALRETRO
             {
                 InvokeChangeCommand(AssociatedObject.EditValue);
             }
+            else
+            {
+                // A value changed while the popup was open runs the command here.
+                InvokeChangeCommand(AssociatedObject.EditValue);
+            }
         }
 
         private void AssociatedObjectOnEditValueChanged(object sender, EditValueChangedEventArgs e)
