@@ -35,6 +35,8 @@ namespace DALRETRO.MNR
         public DateTime? Date { get; set; }
         private IRegime regime;
         private List<MNRProductResult> mnrResult;
+        private DateTime? shownDate;
+        private object shownGtdRegime;
 
         public VMNR()
         {
@@ -160,9 +162,11 @@ namespace DALRETRO.MNR
             : GtdDirectionEnum.Import;
 
             var codeGtdRegime = regime.GtdRegime.Code.ToString();
-            // The result is kept for the export, which saves this list rather than rerunning the
-            // query.
+            // The result is kept for the export, which saves this list and reruns the query only
+            // when the date or procedure has changed since.
             mnrResult = mnrContext.GetMNRProducts(products, direction, codeGtdRegime, this.Date.Value, documentID);
+            shownDate = this.Date;
+            shownGtdRegime = regime.GtdRegime;
             this.grid.ItemsSource = mnrResult;
             // The export button stays hidden for an empty result, so export is only reachable
             // after a report with rows.
@@ -369,6 +373,11 @@ namespace DALRETRO.MNR
                 MessageBox.Show(WindowHelper.GetWindow(this), @"Введите дату.", @"Внимание!", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 this.eDate.Focus();
                 return;
+            }
+
+            if (mnrResult == null || shownDate != this.Date || !ReferenceEquals(shownGtdRegime, regime.GtdRegime))
+            {
+                ShowMNR();
             }
 
             var dialog = new SaveFileDialog();
