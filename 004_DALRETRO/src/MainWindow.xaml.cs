@@ -97,6 +97,7 @@ namespace DALRETRO
                         {
                             MessageBox.Show(this, "Пожалуйста дождитесь завершения синхронизации справочников.", "Внимание!", MessageBoxButton.OK, MessageBoxImage.Warning);
                             e.Cancel = true;
+                            return;
                         }
                         else
                         {
