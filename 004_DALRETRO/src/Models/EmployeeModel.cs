@@ -75,6 +75,7 @@ namespace DALRETRO.Models
         [Required(ErrorMessage = "Please Enter Email Id")]
         [MaxLength(100, ErrorMessage = "Max length 100 characters")]
         [DataType(DataType.EmailAddress, ErrorMessage = "E-mail is not valid")]
+        [EmailAddress(ErrorMessage = "E-mail is not valid")]
         public string EmailId { get; set; }
         public string BloodGroup { get; set; }
         public bool IsActive { get; set; }

@@ -52,6 +52,7 @@ namespace DALRETRO.Models
         /// </summary>
         [Required(ErrorMessage = "Please Enter EmailId")]
         [DataType(DataType.EmailAddress, ErrorMessage = "E-mail is not valid")]
+        [EmailAddress(ErrorMessage = "E-mail is not valid")]
         public string EmailId { get; set; }
         /// <summary>
         /// At least one non-space character, up to 500 characters.
