@@ -60,7 +60,6 @@ namespace DALRETRO.Models
         /// </summary>
         [Required(ErrorMessage = "Please Enter No of Wheels")]
         [RegularExpression(@"^([0-9]{1,2})$", ErrorMessage = "Please Enter valid wheel no")]
-        [MaxLength(2, ErrorMessage = "Max length 2 characters")]
         [Range(2, 32, ErrorMessage = "Please Enter valid wheel no")]
         public Nullable<short> NoofWheels { get; set; }
 
