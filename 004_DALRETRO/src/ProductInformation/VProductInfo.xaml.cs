@@ -124,8 +124,8 @@ namespace DALRETRO.ProductInformation
 
             try
             {
-                // Date must have a value here; .Value throws when it is null.
-                DateTime date = data.Date.Value.Date;
+                // A cleared date falls back to today, as in the service calls.
+                DateTime date = (data.Date ?? DateTime.Today).Date;
                 var catalog = Context.SessionManager.Catalogs.TnvedTree;
                 var data2 = new System.Collections.ObjectModel.ObservableCollection<TnvedTree>(
                     catalog.GetAllOrdered(date));
@@ -269,7 +269,7 @@ namespace DALRETRO.ProductInformation
         private void eTnved_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             // Only the first character of the input is examined.
-            if (!Char.IsDigit(e.Text[0]))
+            if (e.Text.Length > 0 && !Char.IsDigit(e.Text[0]))
             {
                 e.Handled = true;
             }
@@ -351,6 +351,7 @@ namespace DALRETRO.ProductInformation
 
             if (!e.Uri.IsAbsoluteUri)
             {
+                e.Cancel = true;
                 DXMessageBox.Show($"Попытка открыть не-абсолютную ссылку ({e.Uri}) заблокирована в целях безопасности.",
                     "Внимание!", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
