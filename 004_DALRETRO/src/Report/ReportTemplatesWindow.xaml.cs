@@ -52,6 +52,8 @@ namespace DALRETRO.Report
         private void bEditTemplate_Click(object sender, RoutedEventArgs e)
         {
             var reportTemplate = this.view.FocusedRow as ReportTemplate;
+            if (reportTemplate == null)
+                return;
             if (reportTemplate.IsStandard)
             {
                 DevExpress.Xpf.Core.DXMessageBox.Show((System.Windows.FrameworkElement)this, "Выбранный шаблон изменить невозможно, т.к. он является стандартным.",
@@ -115,6 +117,8 @@ namespace DALRETRO.Report
         private void bDeleteTemplate_Click(object sender, RoutedEventArgs e)
         {
             var reportTemplate = this.view.FocusedRow as ReportTemplate;
+            if (reportTemplate == null)
+                return;
             if (reportTemplate.IsStandard)
             {
                 DevExpress.Xpf.Core.DXMessageBox.Show((System.Windows.FrameworkElement)this, "Выбранный шаблон удалить невозможно, т.к. он является стандартным.",
@@ -134,6 +138,8 @@ namespace DALRETRO.Report
         private void bCreateReport_Click(object sender, RoutedEventArgs e)
         {
             var reportTemplate = this.view.FocusedRow as ReportTemplate;
+            if (reportTemplate == null)
+                return;
             var d = new Microsoft.Win32.SaveFileDialog();
             // The default name carries a timestamp, e.g. Отчет_20240105_143012, so repeated
             // reports do not overwrite each other.
