@@ -105,7 +105,7 @@ namespace DALRETRO.Search
 
             for (int rowIndex = currentRowIndex; rowIndex < GetRowCount(); rowIndex++)
             {
-                for (int columnIndex = startColumnIndex; columnIndex < lastColumnIndex; columnIndex++)
+                for (int columnIndex = (rowIndex == currentRowIndex || comboSearchCriteria.SelectedIndex == 1) ? startColumnIndex : 0; columnIndex < lastColumnIndex; columnIndex++)
                 {
                     // When skipping, only the exact starting cell is passed over, so later cells
                     // in the same row are still checked.
@@ -272,19 +272,20 @@ namespace DALRETRO.Search
             }
 
             // After a replacement the search moves on from the current cell; if nothing follows,
-            // it wraps to the top-left and includes that cell.
+            // it wraps to the first row (of the same column when searching one column) and
+            // includes that cell.
             bool find = FindNext(eSearchText.Text, GetCurrentRowIndex(), GetCurrentColumnIndex(), true);
             if (!find)
-                find = FindNext(eSearchText.Text, 0, 0, false);
+                find = FindNext(eSearchText.Text, 0, comboSearchCriteria.SelectedIndex == 1 ? GetCurrentColumnIndex() : 0, false);
         }
 
         void bFindNext_Click_1(object sender, RoutedEventArgs e)
         {
             bool find = FindNext(eSearchText.Text, GetCurrentRowIndex(), GetCurrentColumnIndex(), true);
-            // A second pass from row 0, column 0 wraps the search around to the start of the
-            // table.
+            // A second pass from row 0 wraps the search around to the start of the table, or of
+            // the current column when searching one column.
             if (!find)
-                find = FindNext(eSearchText.Text, 0, 0, false);
+                find = FindNext(eSearchText.Text, 0, comboSearchCriteria.SelectedIndex == 1 ? GetCurrentColumnIndex() : 0, false);
 
             if (!find)
                 DevExpress.Xpf.Core.DXMessageBox.Show(this, String.Format("Не удалось найти искомые данные."), "Внимание!",

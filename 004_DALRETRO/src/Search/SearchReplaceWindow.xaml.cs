@@ -198,7 +198,7 @@ namespace DALRETRO.Search
         {
             // A negative index, for example when no row is focused, is clamped to 0 so searches
             // start at the top.
-            int rowIndex = SearchGrid.GetListIndexByRowHandle(searchGrid.View.FocusedRowHandle);
+            int rowIndex = SearchGrid.GetRowVisibleIndexByHandle(searchGrid.View.FocusedRowHandle);
 
             if (rowIndex < 0)
             {
@@ -252,7 +252,7 @@ namespace DALRETRO.Search
 
             if (find is string || find is decimal)
             {
-                string findString = (string)find;
+                string findString = Convert.ToString(find);
                 string currentValue = GetStringValue(rowIndex, columnIndex);
 
                 // An empty search string matches only empty cells. An empty string is contained in
@@ -310,7 +310,7 @@ namespace DALRETRO.Search
 
             for (int i = currentRowIndex; i < GetRowCount(); i++)
             {
-                for (int j = firstColumnIndex; j < lastColumnIndex; j++)
+                for (int j = (i == currentRowIndex || CurrentSearchRange == SearchTypesEnum.SearchColumn) ? firstColumnIndex : 0; j < lastColumnIndex; j++)
                 {
                     // The start cell is skipped only on the start row. This is why repeated "Find
                     // next" moves forward instead of finding the focused cell again.
@@ -429,6 +429,13 @@ namespace DALRETRO.Search
                 return true;
             }
 
+            if ((currentObjectValue is decimal) && (find is decimal)
+                && ((decimal)currentObjectValue == (decimal)find))
+            {
+                SetObjectValue(rowIndex, columnIndex, replace);
+                return true;
+            }
+
             EntityBase findEntity = find as EntityBase;
             EntityBase currentEntity = currentObjectValue as EntityBase;
             // Catalog-backed values are matched by entity equality, not by display text.
@@ -539,10 +546,10 @@ namespace DALRETRO.Search
             }else
             {
                 // After a successful replace, focus moves on to the next match. If there is none
-                // below, the search wraps to the first row and column.
+                // below, the search wraps to the first row of the same column.
                 if (!FindNext(this.GetFindObject(), this.GetCurrentRowIndex(), this.GetCurrentColumnIndex(), true))
                 {
-                    this.FindNext(this.GetFindObject(), 0, 0, false);
+                    this.FindNext(this.GetFindObject(), 0, this.GetCurrentColumnIndex(), false);
                 }
             }
         }
