@@ -63,9 +63,9 @@ namespace DALRETRO
                 return;
             }
 
-            // int.Parse throws on text that is not a whole number in the int range.
-            var splitCount = int.Parse(eSplitCount.Text);
-            if (splitCount <= 0)
+            // Text that is not a whole number in the int range is rejected like a non-positive count.
+            int splitCount;
+            if (!int.TryParse(eSplitCount.Text, out splitCount) || splitCount <= 0)
             {
                 DXMessageBox.Show(this, "Введете положительное кол-во товаров", "Внимание!", MessageBoxButton.OK, MessageBoxImage.Warning);
                 eSplitCount.Focus();
