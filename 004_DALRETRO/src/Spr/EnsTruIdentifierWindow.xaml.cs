@@ -92,6 +92,9 @@ namespace DALRETRO.Spr
 			}
 
 			var original = view.FocusedRow as Domain.Models.Catalogs.EnsTruIdentifier;
+			if (original == null) {
+				return;
+			}
 			// The edit runs on a copy. The grid row is updated only after a save, so Cancel leaves
 			// it as it was.
 			var item = AppServices.Context.SessionManager.Catalogs.EnsTruIdentifierCatalog.CreateEnsTruIdentifier ();
