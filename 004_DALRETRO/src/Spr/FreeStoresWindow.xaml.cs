@@ -47,6 +47,8 @@ namespace DALRETRO.Spr {
 
 		private void bEdit_Click(object sender, RoutedEventArgs e) {
 			FreeStore fStore = view.FocusedRow as FreeStore;
+			if (fStore == null)
+				return;
 			// The dialog edits a copy, so Cancel leaves the grid row as it was; only after Save
 			// succeeds is the copy assigned back.
 			FreeStore tempFStore = new FreeStore();
