@@ -71,6 +71,7 @@ namespace DALRETRO.Spr
 		{
 			if (!EditSprChecker.CheckAllowEditSpr(this)) return;
 
+			if (SelectedManufacturer == null) return;
 			var wind = new ManufacturerEditWindow(view.FocusedRow as Manufacturer)
 			{
 				Owner = this,
