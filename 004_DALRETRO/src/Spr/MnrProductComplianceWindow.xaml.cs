@@ -186,6 +186,8 @@ namespace DALRETRO.Spr {
 			// and clears cells instead.
 			if (!isReadOnly && e.Key == Key.Delete && e.KeyboardDevice.Modifiers == ModifierKeys.Control) {
 				bDeleteRecord_ItemClick(null, null);
+				e.Handled = true;
+				return;
 			}
 			if (!isReadOnly && e.Key == Key.S && e.KeyboardDevice.Modifiers == ModifierKeys.Control) {
 				Context.SaveMnrProductComplianceCatalog(document);
