@@ -42,6 +42,8 @@ namespace DALRETRO.Spr {
 
 		private void bEdit_Click(object sender, RoutedEventArgs e) {
 			NDSRate ndsRate = view.FocusedRow as NDSRate;
+			if (ndsRate == null)
+				return;
 			// The dialog edits a copy; the focused rate changes only when the dialog returns true.
 			NDSRate tempNDSRate = new NDSRate();
 			tempNDSRate.Assign(ndsRate);
