@@ -434,6 +434,10 @@ namespace DALRETRO.Spr
 
         private void bClearAll_Click(object sender, RoutedEventArgs e)
         {
+            if (!EditSprChecker.CheckAllowEditSpr(this))
+            {
+                return;
+            }
             MessageBoxResult dialogResult = DXMessageBox.Show(this,
                 "Вы действительно хотите полностью очистить номенклатурный справочник?",
                 "Внимание!", MessageBoxButton.YesNo, MessageBoxImage.Question);
