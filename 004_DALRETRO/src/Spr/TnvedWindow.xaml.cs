@@ -175,10 +175,11 @@ namespace DALRETRO.Spr
             // The popup appears only after the pointer has rested on a tree row's "..." button for
             // 350 ms. MouseLeave stops the timer, so just passing over the button shows nothing.
             delayPopupTimer = new DispatcherTimer() { Interval = TimeSpan.FromMilliseconds(350) };
-            // The handler does not stop the timer, so it ticks again every 350 ms while the
-            // pointer stays on the button. Tag holds the button set by the last MouseEnter.
+            // The handler stops the timer, so each MouseEnter opens at most one popup. Tag holds
+            // the button set by the last MouseEnter.
             delayPopupTimer.Tick += (a, b) =>
             {
+                delayPopupTimer.Stop();
                 var btntreeCodeActions = (Button)delayPopupTimer.Tag;
                 var item = (TnvedTree)btntreeCodeActions.DataContext;
 
@@ -631,7 +632,7 @@ namespace DALRETRO.Spr
 
         /// <summary>
         /// The text is used as a .NET regular expression, not a literal, so characters such as "("
-        /// or "+" change the match and a malformed pattern throws ArgumentException. Blank input
+        /// or "+" change the match and a malformed pattern finds nothing. Blank input
         /// returns an empty list.
         /// </summary>
         private List<TnvedTree> FindByNameFullExp(ObservableCollection<TnvedTree> source, string name)
@@ -639,12 +640,19 @@ namespace DALRETRO.Spr
             List<TnvedTree> result = new List<TnvedTree>();
             if (name != null && name.Trim().Length > 0)
             {
-                for (int i = 0, length = source.Count; i < length; ++i)
+                try
                 {
-                    if (Regex.IsMatch(source[i].TreeName, name, RegexOptions.IgnoreCase))
+                    for (int i = 0, length = source.Count; i < length; ++i)
                     {
-                        result.Add(source[i]);
+                        if (Regex.IsMatch(source[i].TreeName, name, RegexOptions.IgnoreCase))
+                        {
+                            result.Add(source[i]);
+                        }
                     }
+                }
+                catch (ArgumentException)
+                {
+                    result.Clear();
                 }
             }
             return result;
@@ -661,18 +669,25 @@ namespace DALRETRO.Spr
                 var words = name.Split(' ');
                 if (words.Length > 0)
                 {
-                    for (int i = 0; i < sourceCount; ++i)
+                    try
                     {
-                        foreach (string word in words)
+                        for (int i = 0; i < sourceCount; ++i)
                         {
-                            if (Regex.IsMatch(source[i].TreeName, word, RegexOptions.IgnoreCase))
+                            foreach (string word in words)
                             {
-                                // break keeps each row to a single entry even when several words
-                                // match it.
-                                result.Add(source[i]);
-                                break;
+                                if (Regex.IsMatch(source[i].TreeName, word, RegexOptions.IgnoreCase))
+                                {
+                                    // break keeps each row to a single entry even when several words
+                                    // match it.
+                                    result.Add(source[i]);
+                                    break;
+                                }
                             }
                         }
+                    }
+                    catch (ArgumentException)
+                    {
+                        result.Clear();
                     }
                 }
             }
@@ -691,22 +706,29 @@ namespace DALRETRO.Spr
                 var words = name.Split(' ');
                 if (words.Length > 0)
                 {
-                    for (int i = 0; i < sourceCount; ++i)
+                    try
                     {
-                        bool allFinded = true;
-                        foreach (string word in words)
+                        for (int i = 0; i < sourceCount; ++i)
                         {
-                            if (!Regex.IsMatch(source[i].TreeName, word, RegexOptions.IgnoreCase))
+                            bool allFinded = true;
+                            foreach (string word in words)
                             {
-                                allFinded = false;
-                                break;
+                                if (!Regex.IsMatch(source[i].TreeName, word, RegexOptions.IgnoreCase))
+                                {
+                                    allFinded = false;
+                                    break;
+                                }
+                            }
+
+                            if (allFinded)
+                            {
+                                result.Add(source[i]);
                             }
                         }
-
-                        if (allFinded)
-                        {
-                            result.Add(source[i]);
-                        }
+                    }
+                    catch (ArgumentException)
+                    {
+                        result.Clear();
                     }
                 }
             }
