@@ -683,11 +683,21 @@ namespace DALRETRO.UserConfiguration
         private async void bUpdate_Click(object sender, RoutedEventArgs e)
         {
             IsBusy = true;
-            await UpdateVolumeConsumption(false);
-            // Passing true records the memory change since the previous reading. The volume
-            // refresh passes false, so VolumeConsumptionDelta stays untouched.
-            UpdateRamConsumption(true);
-            IsBusy = false;
+            try
+            {
+                await UpdateVolumeConsumption(false);
+                // Passing true records the memory change since the previous reading. The volume
+                // refresh passes false, so VolumeConsumptionDelta stays untouched.
+                UpdateRamConsumption(true);
+            }
+            catch (Exception ex)
+            {
+                FileLogger.GetLogger().LogException(ex, Context.GetVersion());
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         /// <summary>
