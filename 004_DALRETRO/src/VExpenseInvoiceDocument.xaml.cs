@@ -59,13 +59,14 @@ namespace DALRETRO
         }
 
         /// <summary>
-        /// Only the FreeStores reload handler is detached here; the SpecialProcedures subscription
-        /// made in the constructor stays attached.
+        /// Detaches the FreeStores reload handler and the SpecialProcedures subscription
+        /// made in the constructor.
         /// </summary>
         public void Unsubscribe()
         {
             //Отписка от событий
             Context.SessionManager.Catalogs.FreeStores.Reloaded -= FreeStores_Reloaded;
+            Context.SessionManager.UserSettingsManager.SpecialProcedures.PropertyChanged -= SpecialProcedures_PropertyChanged;
         }
 
         private void FreeStores_Reloaded(object sender, EventArgs e)
