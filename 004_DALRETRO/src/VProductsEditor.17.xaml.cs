@@ -512,7 +512,10 @@ namespace DALRETRO
                     }
                 }
 
-                ((TableView)grid.View).CloseEditor();
+                if (grid.View is TreeListView fsTreeView)
+                    fsTreeView.CloseEditor();
+                else
+                    ((TableView)grid.View).CloseEditor();
             }
         }
 
