@@ -73,6 +73,9 @@ namespace DALRETRO
                     listItems.Add(displayValue);
             }
             e.ComboBoxEdit.ItemsSource = listItems;
+            e.ComboBoxEdit.SelectedItems.Clear();
+            foreach (object o in saveSelectedItems)
+                e.ComboBoxEdit.SelectedItems.Add(o);
             // Marking the event handled makes the grid use this list instead of building its own.
             e.Handled = true;
         }

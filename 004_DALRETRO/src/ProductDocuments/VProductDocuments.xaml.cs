@@ -963,6 +963,10 @@ namespace DALRETRO.ProductDocuments {
 			}
 
 			e.ComboBoxEdit.ItemsSource = ComboboxItemSource;
+			e.ComboBoxEdit.SelectedItems.Clear();
+			foreach(object item in items) {
+				e.ComboBoxEdit.SelectedItems.Add(item);
+			}
 			e.Handled = true;
 		}
 
