@@ -910,6 +910,7 @@ namespace DALRETRO
                                 view.FocusedColumn = currentColumn;
                                 return;
                             }
+                            currentColumn = GetNextColumn(currentColumn);
                         }
                         else
                         {
@@ -966,11 +967,15 @@ namespace DALRETRO
 
             // The loop variable and currentRow both move back one product each pass, so the outer
             // loop steps two products at a time while the column tests use currentRow.
+            bool testCurrentColumn = false;
             for (Product product = currentRow; product != null; product = GetPrevProduct(product))
             {
                 while (currentColumn != null)
                 {
-                    currentColumn = GetPrevColumn(currentColumn);
+                    if (testCurrentColumn)
+                        testCurrentColumn = false;
+                    else
+                        currentColumn = GetPrevColumn(currentColumn);
 
                     if (currentColumn != null && IsStatus(currentRow, currentColumn, status))
                     {
@@ -986,6 +991,7 @@ namespace DALRETRO
 
                 currentRow = GetPrevProduct(currentRow);
                 currentColumn = GetLastColumn();
+                testCurrentColumn = true;
             }
 
             if (products.Count > 0 && counter == 0)
