@@ -87,11 +87,11 @@ namespace DALRETRO
                 return;
             }
 
-            // DefaultExt and Filter name different extensions; the filter decides what the dialog
+            // DefaultExt and Filter name the same extension; the filter decides what the dialog
             // offers and shows.
             var saveDialog = new SaveFileDialog
             {
-                DefaultExt = ".s3c",
+                DefaultExt = ".s3m",
                 Filter = "Файл шаблона (*.s3m)|*.s3m",
                 OverwritePrompt = true
             };
