@@ -805,72 +805,73 @@ namespace DALRETRO
                         }
 
                         // Unlike the other cloud errors in this file, this one does not return, so
-                        // the conflict dialog is still offered after a failed revision check.
+                        // the local copy is opened below without the conflict dialog.
                         CloudErrorWindow.Show(WindowHelper.GetWindow(this), message, cloudErrorInfo.Message, cloudErrorInfo.IsResponseError);
                     }
-
-                    DocumentConfilcWindow confilcWindow = new DocumentConfilcWindow(DALRETRO.AppServices.Cloud.DocumentConflictType.NewVersionExist, AppServices.Utils.DateTimeHelper.DateTimeToLocalString(revisionDescription.RevisionDate, revisionDescription.Num), revisionDescription.WorkPlace, revisionDescription.RevisionComment);
-                    // When the revision check failed, this dialog still reads revisionDescription
-                    // and documentActualId, so it relies on both calls having returned before any
-                    // error was recorded in cloudErrorInfo.
-                    confilcWindow.Owner = WindowHelper.GetWindow(this);
-                    if (confilcWindow.ShowDialog() == true)
+                    else
                     {
-                        // Event1 pulls the cloud version over the local copy, Event2 keeps the
-                        // local copy as is, and any other result cancels the open without adding a
-                        // tab.
-                        if (confilcWindow.ConflictResultType == DALRETRO.AppServices.Cloud.ConflictResultType.Event1)
+                        DocumentConfilcWindow confilcWindow = new DocumentConfilcWindow(DALRETRO.AppServices.Cloud.DocumentConflictType.NewVersionExist, AppServices.Utils.DateTimeHelper.DateTimeToLocalString(revisionDescription.RevisionDate, revisionDescription.Num), revisionDescription.WorkPlace, revisionDescription.RevisionComment);
+                        // This dialog is shown only when the revision check succeeded, so
+                        // revisionDescription and documentActualId are both valid here.
+                        confilcWindow.Owner = WindowHelper.GetWindow(this);
+                        if (confilcWindow.ShowDialog() == true)
                         {
-                            BeginWaitCursor();
-                            try
+                            // Event1 pulls the cloud version over the local copy, Event2 keeps the
+                            // local copy as is, and any other result cancels the open without adding a
+                            // tab.
+                            if (confilcWindow.ConflictResultType == DALRETRO.AppServices.Cloud.ConflictResultType.Event1)
                             {
-                                // The actual cloud ID can differ from the local one; the download
-                                // is then stored under the local ID passed as the third argument,
-                                // and docInfo.ID is switched so the load below opens the actual
-                                // document.
-                                if (documentActualId != docInfo.ID)
+                                BeginWaitCursor();
+                                try
                                 {
-                                    AppServices.Vsklad.DocumentsManager.DocumentsManagerContext.SaveDocumentFromCloud(documentActualId, cloudErrorInfo, docInfo.ID);
-                                    docInfo.ID = documentActualId;
+                                    // The actual cloud ID can differ from the local one; the download
+                                    // is then stored under the local ID passed as the third argument,
+                                    // and docInfo.ID is switched so the load below opens the actual
+                                    // document.
+                                    if (documentActualId != docInfo.ID)
+                                    {
+                                        AppServices.Vsklad.DocumentsManager.DocumentsManagerContext.SaveDocumentFromCloud(documentActualId, cloudErrorInfo, docInfo.ID);
+                                        docInfo.ID = documentActualId;
+                                    }
+                                    else
+                                    {
+                                            AppServices.Vsklad.DocumentsManager.DocumentsManagerContext.SaveDocumentFromCloud(docInfo.ID, cloudErrorInfo);
+                                    }
                                 }
-                                else
+                                finally
                                 {
-                                        AppServices.Vsklad.DocumentsManager.DocumentsManagerContext.SaveDocumentFromCloud(docInfo.ID, cloudErrorInfo);
-                                }
-                            }
-                            finally
-                            {
-                                EndWaitCursor();
-                            }
-
-                            // A failed download here does not stop the open: the local version is
-                            // loaded below, as the message tells the user.
-                            if (cloudErrorInfo.IsError)
-                            {
-                                string message;
-                                if (cloudErrorInfo.IsResponseError)
-                                {
-                                    message = "Невозможно загрузить документ из облачного хранилища. Произошла ошибка. Будет открыта локальная версия документа.";
-                                }
-                                else
-                                {
-                                    message = "Во время загрузки документа из облачного хранилища произошла ошибка. Возможно, нет соединения с Интернетом, либо сервис временно не доступен. Будет открыта локальная версия документа.";
+                                    EndWaitCursor();
                                 }
 
-                                CloudErrorWindow.Show(WindowHelper.GetWindow(this), message, cloudErrorInfo.Message, cloudErrorInfo.IsResponseError);
+                                // A failed download here does not stop the open: the local version is
+                                // loaded below, as the message tells the user.
+                                if (cloudErrorInfo.IsError)
+                                {
+                                    string message;
+                                    if (cloudErrorInfo.IsResponseError)
+                                    {
+                                        message = "Невозможно загрузить документ из облачного хранилища. Произошла ошибка. Будет открыта локальная версия документа.";
+                                    }
+                                    else
+                                    {
+                                        message = "Во время загрузки документа из облачного хранилища произошла ошибка. Возможно, нет соединения с Интернетом, либо сервис временно не доступен. Будет открыта локальная версия документа.";
+                                    }
+
+                                    CloudErrorWindow.Show(WindowHelper.GetWindow(this), message, cloudErrorInfo.Message, cloudErrorInfo.IsResponseError);
+                                }
                             }
-                        }
-                        else if (confilcWindow.ConflictResultType == DALRETRO.AppServices.Cloud.ConflictResultType.Event2)
-                        {
+                            else if (confilcWindow.ConflictResultType == DALRETRO.AppServices.Cloud.ConflictResultType.Event2)
+                            {
+                            }
+                            else
+                            {
+                                return;
+                            }
                         }
                         else
                         {
                             return;
                         }
-                    }
-                    else
-                    {
-                        return;
                     }
                 }
             }
