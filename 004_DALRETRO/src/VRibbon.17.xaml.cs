@@ -75,6 +75,7 @@ namespace DALRETRO
                     string error = cloudErrorInfo.IsResponseError ? "Невозможно загрузить документ из облачного хранилища. Произошла ошибка." : "Во время загрузки документа из облачного хранилища произошла ошибка. Возможно, нет соединения с Интернетом, либо сервис временно не доступен. Попробуйте позже.";
                     Window window = WindowHelper.GetWindow(this);
                     CloudErrorWindow.Show(window, error, cloudErrorInfo.Message, cloudErrorInfo.IsResponseError);
+                    return;
                 }
                 try
                 {
