@@ -436,7 +436,7 @@ namespace DALRETRO
         {
             if (this.tabs.SelectedItem == this)
             {
-                ribbon.statusCountProducts.Content = string.Format("Кол-во товаров: {0}; (Кол-во записей: {1})", specification.Items.Count, 10);
+                ribbon.statusCountProducts.Content = string.Format("Кол-во товаров: {0}; (Кол-во записей: {1})", specification.Items.Count, specification.Items.Count);
             }
         }
 
