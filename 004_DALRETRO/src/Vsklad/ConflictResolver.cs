@@ -54,7 +54,7 @@ namespace DALRETRO.Vsklad
             dtInfo.Consignee = document.Consignee;
             
 
-            DocumentConfilcWindow wnd = new DocumentConfilcWindow(DocumentConflictType.SaveWithDiffrentNumber,
+            DocumentConfilcWindow wnd = new DocumentConfilcWindow(documentConflictType,
                 DateTimeHelper.DateTimeToLocalString (revisionDate, revisionNum), workplace, revisionComment);
             // The dialog receives this same DTInfo instance, so the values read from dtInfo after
             // it closes reflect any edits made there.
