@@ -91,7 +91,12 @@ namespace DALRETRO.Vsklad
         //обработка происходит перед выполнением непосредственно вводом. здесь вводим текст в момент отпускания мыши 
         private void eExpression_Drop(object sender, DragEventArgs e)
         {
-            string data = e.Data.GetData(DataFormats.StringFormat).ToString();
+            object dropped = e.Data.GetData(DataFormats.StringFormat);
+            if (dropped == null)
+            {
+                return;
+            }
+            string data = dropped.ToString();
             AddTextToExpression(data);
             e.Handled = true;
         }
