@@ -31,8 +31,11 @@ namespace DALRETRO.Vsklad
         {
             if (DXMessageBox.Show(this, "При восстановлении документа из облачного хранилища, все несохраненные изменения в текущем документе будут потеряны. Продолжить восстановление?", "Внимание!", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
-                // Assumes a row is focused; the restore button does not check for an empty grid.
-                Revision = ((RevItem)view.FocusedRow).RevisionDescription;
+                // Nothing is restored when no row is focused, for example when the grid is empty.
+                var item = view.FocusedRow as RevItem;
+                if (item == null)
+                    return;
+                Revision = item.RevisionDescription;
                 DialogResult = true;
             }
         }
