@@ -901,8 +901,8 @@ namespace DALRETRO.Search
 
 
             int rowsCount = GetRowCount();
-            // A lone minus sign is rejected here because Convert.ToInt32 would throw on it.
-            if ((e.Value).ToString() == "-")
+            // A lone minus sign or other text that is not a whole number is rejected here.
+            if (!int.TryParse((e.Value).ToString(), out int newValue))
             {
                 e.IsValid = false;
                 e.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;
@@ -912,7 +912,6 @@ namespace DALRETRO.Search
             }
             // The end good must lie between 1 and the visible row count, and must not be less than
             // the begin good.
-            var newValue = Convert.ToInt32(e.Value);
             if (newValue > rowsCount)
             {
                 e.IsValid = false;
@@ -969,7 +968,7 @@ namespace DALRETRO.Search
 
 
             int rowsCount = GetRowCount();
-            if ((e.Value).ToString() == "-")
+            if (!int.TryParse((e.Value).ToString(), out int newValue))
             {
                 e.IsValid = false;
                 e.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;
@@ -979,7 +978,6 @@ namespace DALRETRO.Search
             }
             // The begin good must lie between 1 and the visible row count, and must not be greater
             // than the end good.
-            var newValue = Convert.ToInt32(e.Value);
             if (newValue > rowsCount)
             {
                 e.IsValid = false;

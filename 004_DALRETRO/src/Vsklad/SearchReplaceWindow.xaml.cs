@@ -452,7 +452,7 @@ namespace DALRETRO.Vsklad
         {
           // выполняем не точное (побуквенное) совпадение, а часть строки находим
           findStr = Regex.Escape(findStr);
-          cellValue = Regex.Replace(cellValue, findStr, replaceStr, RegexOptions.IgnoreCase);
+          cellValue = Regex.Replace(cellValue, findStr, replaceStr, IsCaseSensitive() ? RegexOptions.None : RegexOptions.IgnoreCase);
           return SetReplacement(node, currentColumn, cellValue);
         }
 
@@ -529,6 +529,7 @@ namespace DALRETRO.Vsklad
       }
       lastProduct = currentRow;
 
+      bool advanceColumn = counter == 0;
       while (currentRow != null)
       {
         while (currentColumn != null)
@@ -536,10 +537,11 @@ namespace DALRETRO.Vsklad
           // When searching all columns, the column is advanced before the check. The search
           // therefore starts at the column after the focused one and never re-checks the current
           // cell.
-          if (!isCurrentColumn)
+          if (!isCurrentColumn && advanceColumn)
           {
             currentColumn = GetNextColumn(currentColumn);
           }
+          advanceColumn = true;
           if (currentColumn != null)
           {
             var node = view.GetNodeByContent(currentRow);
@@ -564,6 +566,7 @@ namespace DALRETRO.Vsklad
         if (!isCurrentColumn)
         {
           currentColumn = GetFirstColumn();
+          advanceColumn = false;
         }
         currentRow = GetNextProduct(currentRow);
         lastProduct = currentRow;
@@ -938,9 +941,9 @@ namespace DALRETRO.Vsklad
         e.ErrorContent = null;
         return;
       }
-      int num = Convert.ToInt32(e.Value);
+      int num;
 
-      if (e.Value.ToString() == "-")
+      if (!int.TryParse(e.Value.ToString(), out num))
       {
         e.IsValid = false;
         e.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;
@@ -989,9 +992,9 @@ namespace DALRETRO.Vsklad
         e.ErrorContent = null;
         return;
       }
-      int num = Convert.ToInt32(e.Value);
+      int num;
 
-      if (e.Value.ToString() == "-")
+      if (!int.TryParse(e.Value.ToString(), out num))
       {
         e.IsValid = false;
         e.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;
