@@ -90,6 +90,7 @@ namespace DALRETRO.Vsklad
             // ItemsSource is set to null before the list is rebuilt, because the same List
             // instance is cleared and refilled in place and a plain List raises no change
             // notification; reassigning it afterwards makes the combo box re-read the items.
+            eSbor.SelectedIndexChanged -= eSbor_SelectedIndexChanged;
             eSbor.ItemsSource = null;
             allocationAlgorithmListForSbor.Clear();
             allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.Cost, Name = "Пропорционально стоимости в товаре ДТ" });
@@ -105,6 +106,7 @@ namespace DALRETRO.Vsklad
                 allocationAlgorithmListForSbor.Add(new AllocationAlgorithmItem { AllocationAlgorithm = AllocationAlgorithm.CostAllProductsDT, Name = "Пропорционально стоимости по всем товарам ДТ" });
             }
             eSbor.ItemsSource = allocationAlgorithmListForSbor;
+            eSbor.SelectedIndexChanged += eSbor_SelectedIndexChanged;
         }
         /// <summary>
         /// Enables or disables only the fee box; the other boxes are unaffected.
