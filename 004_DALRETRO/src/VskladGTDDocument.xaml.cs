@@ -404,7 +404,10 @@ namespace DALRETRO
         /// </summary>
         public void CloseDocument()
         {
-            document.PropertyChanged -= this.Document_PropertyChanged;
+            if (document != null)
+            {
+                document.PropertyChanged -= this.Document_PropertyChanged;
+            }
             totalCustomsCostCalculator.DoUnbinding();
             if (this.gbCalc != null)
             {
