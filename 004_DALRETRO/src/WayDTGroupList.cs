@@ -54,9 +54,10 @@ namespace DALRETRO
         /// </summary>
         private void RecalcTable()
         {
-            // Rows are counted only while RowsNumber is 0; once set, later changes to the children
-            // do not recount them. Example: 7 children in 3 columns give ceil(7/3) = 3 rows.
-            if (this.RowsNumber == 0)
+            // Rows are counted while RowsNumber is 0 or too small to hold all the children.
+            // Example: 7 children in 3 columns give ceil(7/3) = 3 rows.
+            if (this.RowsNumber == 0 ||
+                (this.ColumnsNumber > 0 && this.RowsNumber * this.ColumnsNumber < this.Children.Count))
             {
                 int totalCount = this.Children.Count;
                 this.RowsNumber = (int)Math.Ceiling((double)totalCount / (double)this.ColumnsNumber);
