@@ -11,7 +11,7 @@ namespace DALRETRO.Info.Utils
             {
                 return false;
             }
-            var regex = new Regex(@"\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*");
+            var regex = new Regex(@"^\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*\z");
             var result = regex.IsMatch(s);
             return result && !s.EndsWith(".");
         }
