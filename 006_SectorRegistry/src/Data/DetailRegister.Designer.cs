@@ -18,6 +18,7 @@ namespace Sector.Registry.Data
         public override void Up()
         {
             AddColumn("Registries.DetailParts", "Attributes_OriginCountry", c => c.String());
+            Sql("UPDATE Registries.DetailParts SET Attributes_OriginCountry = Dimensions_OriginCountry");
             DropColumn("Registries.DetailParts", "Dimensions_OriginCountry");
             DropColumn("Registries.DetailPartRemains", "Dimensions_OriginCountry");
             DropColumn("Registries.DetailPartTurnovers", "Dimensions_OriginCountry");
