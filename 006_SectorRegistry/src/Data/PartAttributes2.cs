@@ -70,9 +70,9 @@ namespace Sector.Registry.Data
             AlterColumn("Registries.PartTurnovers", "Expense_Netto", c => c.Decimal(nullable: false, precision: 24, scale: 6));
             AlterColumn("Registries.PartTurnovers", "Expense_CustomCost", c => c.Decimal(nullable: false, precision: 20, scale: 2));
             AlterColumn("Registries.PartTurnovers", "Expense_InvoiceCost", c => c.Decimal(nullable: false, precision: 20, scale: 2));
-            // This runs after Dimensions_Product is added, but nothing here copies values across.
-            // Whatever Attributes_Product held is gone once this line runs, and Dimensions_Product
-            // starts out null on every row.
+            // This runs after Dimensions_Product is added and filled from Attributes_Product, so
+            // the stored values carry over before the old column is dropped.
+            Sql("UPDATE Registries.Parts SET Dimensions_Product = Attributes_Product");
             DropColumn("Registries.Parts", "Attributes_Product");
         }
         

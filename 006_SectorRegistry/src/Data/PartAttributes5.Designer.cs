@@ -18,6 +18,7 @@ namespace Sector.Registry.Data
         public override void Up()
         {
             AddColumn("Registries.Parts", "Attributes_Product", c => c.String());
+            Sql("UPDATE Registries.Parts SET Attributes_Product = Dimensions_Product");
             DropColumn("Registries.Parts", "Dimensions_Product");
             DropColumn("Registries.PartRemains", "Dimensions_Product");
             DropColumn("Registries.PartTurnovers", "Dimensions_Product");
