@@ -14,7 +14,7 @@ namespace Sector.Registry.Data
         /// The parameterless constructor reads this value, so it must be set before the first such
         /// context is created.
         /// </summary>
-        public static string DefaultConnection { get; set; } = "Persist Security Info=True;Data Source=dbserver.example\\SQLINSTANCE;Initial Catalog=StockDb;User ID=sa;Password=<password>;MultipleActiveResultSets=true";
+        public static string DefaultConnection { get; set; } = "Persist Security Info=True;Data Source=dbserver.example\\SQLINSTANCE;Initial Catalog=StockDb;Integrated Security=True;MultipleActiveResultSets=true";
 
         public StockContext() : this(DefaultConnection)
         {
