@@ -51,9 +51,8 @@ namespace Sector.Registry.Models {
     /// <param name="dimension">Other Dimension</param>
     /// <returns>Returns the whether the current object's dimension is same as another's</returns>
     public virtual bool IsEqualDimension(BasePartDimension dimension) {
-      // This compares references, so distinct objects with equal hashes are still unequal unless
-      // overridden.
-      return this == dimension;
+      // This compares the computed hashes, so distinct objects with equal dimension data are equal.
+      return dimension != null && Hash == dimension.Hash;
     }
   }
 
