@@ -76,7 +76,11 @@ namespace DALRETRO.Tests
 
 				// The null check covers a callback that fires before DbOptimization has created
 				// the source.
-				cancellationTokenSource?.Cancel();
+				try {
+					cancellationTokenSource?.Cancel();
+				} catch (ObjectDisposedException) {
+					// The run already finished and released the source, so there is nothing to cancel.
+				}
 			}), null, new Random().Next(0, 10) * 1000, -1);
 
 			DALRETRO.UserConfiguration.VDbOptimization.OptimizationCompletedResult result = await DbOptimization();
