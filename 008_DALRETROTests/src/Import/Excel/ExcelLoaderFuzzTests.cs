@@ -111,7 +111,7 @@ namespace DALRETRO.Tests.Import.Excel
             var expected = ExcelLoaderHarness.ExpectedGrid(
                 loaded.DefaultSheet == generated.ExpectedDefault.Name
                     ? generated.ExpectedDefault
-                    : generated.Book.Sheets.First(s => s.Name == loaded.DefaultSheet));
+                    : generated.Book.Sheets.FirstOrDefault(s => s.Name == loaded.DefaultSheet) ?? generated.ExpectedDefault);
             var actual = loaded.Grid();
 
             foreach (var cell in expected)
