@@ -13,23 +13,27 @@ namespace DALRETRO.Tests.Import.Excel
     {
         private string tempDir;
         private string savedTemp;
+        private string savedTmp;
 
         [TestInitialize]
         public void SetUp()
         {
             tempDir = ExcelLoaderHarness.NewTempDirectory();
             savedTemp = Environment.GetEnvironmentVariable("TEMP");
-            // Points TEMP at this test's own folder so any temp file the loader creates shows up
-            // in the checks.
+            savedTmp = Environment.GetEnvironmentVariable("TMP");
+            // Points TEMP and TMP at this test's own folder so any temp file the loader creates
+            // shows up in the checks.
             Environment.SetEnvironmentVariable("TEMP", tempDir);
+            Environment.SetEnvironmentVariable("TMP", tempDir);
         }
 
         [TestCleanup]
         public void TearDown()
         {
-            // TEMP is restored first so later tests get the old value even if deleting the folder
-            // fails.
+            // TEMP and TMP are restored first so later tests get the old values even if deleting
+            // the folder fails.
             Environment.SetEnvironmentVariable("TEMP", savedTemp);
+            Environment.SetEnvironmentVariable("TMP", savedTmp);
 
             // Сбросить атрибуты файлов — иначе Directory.Delete может не удалить каталог.
             foreach (var file in Directory.GetFiles(tempDir))
