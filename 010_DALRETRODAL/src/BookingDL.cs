@@ -61,7 +61,7 @@ namespace DALRETRO.DAL
                         IsApproved=_Booking.IsApproved,
                         BranchId=_Booking.BranchId,
                         UserId = _Booking.UserId,
-                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, System.TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                     };
                     _dbContext.tblBookings.Add(_tblBooking);
                     // This save has to come first: if it fails, no notification is written for the
@@ -88,7 +88,7 @@ namespace DALRETRO.DAL
                         NotificationForRoleId = (int)Role.TransportMgr,
                         IsRead = false,
                         GeneratorUserId = _Booking.UserId,
-                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, System.TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                     };
                     _dbContext.tblNotifications.Add(_tblNotification);
                     _dbContext.SaveChanges();
@@ -134,7 +134,7 @@ namespace DALRETRO.DAL
                 _tblBooking.UpdateUserId = _Booking.UpdateUserId;
                 // The insert time and user are left untouched; only the update stamp and update
                 // user change.
-                _tblBooking.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, System.TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _tblBooking.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
@@ -280,7 +280,7 @@ namespace DALRETRO.DAL
                 // The count covers all rows in all branches and drops after a delete, so two calls
                 // can return the same number.
                 Int64 NoCount = _dbContext.tblBookings.LongCount() + 1;
-                string Prefix = "CB" + TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, System.TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time").ToString("yyyyMMdd");
+                string Prefix = "CB" + TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time").ToString("yyyyMMdd");
                 return Prefix + Convert.ToInt64(NoCount).ToString("00000");
             }
             catch (Exception ex)

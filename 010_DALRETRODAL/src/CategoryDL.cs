@@ -42,7 +42,7 @@ namespace DALRETRO.DAL
                     IsActive = _Category.IsActive,
                     BranchId = _Category.BranchId,
                     UserId = _Category.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
                 _dbContext.tblCategories.Add(_tblCategory);
                 _dbContext.SaveChanges();
@@ -68,7 +68,7 @@ namespace DALRETRO.DAL
                 // left to IsUniqueCategory.
                 b.BranchId = _Category.BranchId;
                 b.UpdateUserId = _Category.UpdateUserId;
-                b.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                b.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }

@@ -60,7 +60,7 @@ namespace DALRETRO.DAL
                     IsActive = _CheckListItem.IsActive,
                     UserId = _CheckListItem.UserId,
                     BranchId = _CheckListItem.BranchId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
 
                 };
                 // Nothing is written until SaveChanges, so the item and its timestamp are stored
@@ -105,7 +105,7 @@ namespace DALRETRO.DAL
                 _tblCheckListItem.BranchId = _CheckListItem.BranchId;
                 // Uses the same Central European conversion as the insert path, so both timestamps
                 // share one time zone.
-                _tblCheckListItem.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _tblCheckListItem.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }

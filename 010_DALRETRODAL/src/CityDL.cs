@@ -46,7 +46,7 @@ namespace DALRETRO.DAL
                     CityName = _City.CityName,
                     IsActive = _City.IsActive,
                     UserId = _City.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(System.DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(System.DateTime.Now, "Central European Standard Time")
                 };
                 _dbContext.tblCities.Add(_tblCity);
                 _dbContext.SaveChanges();
@@ -75,7 +75,7 @@ namespace DALRETRO.DAL
                 _tblCity.UpdateUserId = _City.UpdateUserId;
                 // Only the audit timestamp field is named LastUpdateDateTime here, unlike
                 // checklist items.
-                _tblCity.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _tblCity.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }

@@ -54,7 +54,7 @@ namespace DALRETRO.DAL
                     CountryName = _Country.CountryName,
                     IsActive = _Country.IsActive,
                     UserId = _Country.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                 };
                 _dbContext.tblCountries.Add(_tblCountry);
                 _dbContext.SaveChanges();
@@ -85,7 +85,7 @@ namespace DALRETRO.DAL
                 Countrys.IsActive = _Country.IsActive;
                 Countrys.UpdateUserId = _Country.UpdateUserId;
                 // This writes LastUpdateDateTime, the field the download method reads back.
-                Countrys.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                Countrys.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }

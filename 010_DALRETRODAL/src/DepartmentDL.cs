@@ -21,7 +21,7 @@ namespace DALRETRO.DAL
         {
             try
             {
-                tblDepartment oDepartment = new tblDepartment { DepartmentName = _Department.DepartmentName, IsActive = _Department.IsActive, BranchId = _Department.BranchId, UserId = _Department.UserId, InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time") };
+                tblDepartment oDepartment = new tblDepartment { DepartmentName = _Department.DepartmentName, IsActive = _Department.IsActive, BranchId = _Department.BranchId, UserId = _Department.UserId, InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time") };
                 _dbContext.tblDepartments.Add(oDepartment);
                 _dbContext.SaveChanges();
                 return true;
@@ -40,7 +40,7 @@ namespace DALRETRO.DAL
                 oDepartment.IsActive = _Department.IsActive;
                 oDepartment.BranchId = _Department.BranchId;
                 oDepartment.UpdateUserId = _Department.UpdateUserId;
-                oDepartment.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                oDepartment.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }

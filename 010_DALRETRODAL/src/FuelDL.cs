@@ -36,7 +36,7 @@ namespace DALRETRO.DAL
                    IsActive =_Fuel.IsActive,
                    BranchId=_Fuel.BranchId,
                    UserId=_Fuel.UserId,
-                   InsertedDateTime= TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                   InsertedDateTime= TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
                 _dbContext.tblFuels.Add(objFuel);
                 _dbContext.SaveChanges();
@@ -60,7 +60,7 @@ namespace DALRETRO.DAL
                 fuel.IsActive = _Fuel.IsActive;
                 fuel.BranchId = _Fuel.BranchId;
                 fuel.UpdateUserId = _Fuel.UpdateUserId;
-                fuel.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                fuel.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
 
                 return true;

@@ -49,7 +49,7 @@ namespace DALRETRO.DAL
                         LocationofTroubleshooting = _JobsheetDetail.LocationofTroubleshooting,
                         BranchId = _JobsheetDetail.BranchId,
                         UserId = _JobsheetDetail.UserId,
-                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                     };
                     _dbContext.tblJobsheetDetails.Add(_tblJobsheetDetail);
                     // The detail is saved first so the database assigns JobsheetDetailId, which
@@ -72,7 +72,7 @@ namespace DALRETRO.DAL
                             TaxPrice = item.TaxPrice,
                             ProductAmount = item.ProductAmount,
                             UserId = _JobsheetDetail.UserId,
-                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                         };
                         _dbContext.tblJobsheetProductRequests.Add(_tblJobsheetProductRequest);
                         _dbContext.SaveChanges();
@@ -86,10 +86,10 @@ namespace DALRETRO.DAL
                         {
                             JobsheetId = _JobsheetDetail.JobsheetId,
                             SupplierId = GetSupplierId.SupplierId,
-                            ProcurementDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                            ProcurementDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                             BranchId = _JobsheetDetail.BranchId,
                             UserId = _JobsheetDetail.UserId,
-                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                         };
                         _dbContext.tblProcurements.Add(_tblProcurement);
                         // The procurement is saved first so ProcurementId is assigned before the
@@ -153,7 +153,7 @@ namespace DALRETRO.DAL
                     _tblJobsheetDetail.LocationofTroubleshooting = _JobsheetDetail.LocationofTroubleshooting;
                     _tblJobsheetDetail.BranchId = _JobsheetDetail.BranchId;
                     _tblJobsheetDetail.UpdateUserId = _JobsheetDetail.UpdateUserId;
-                    _tblJobsheetDetail.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                    _tblJobsheetDetail.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                     // The detail row is saved before its product request rows are removed and
                     // re-added.
                     _dbContext.SaveChanges();
@@ -180,7 +180,7 @@ namespace DALRETRO.DAL
                             ProductId = item.ProductId,
                             Quantity = item.Quantity,
                             UserId = _JobsheetDetail.UserId,
-                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                         };
                         _dbContext.tblJobsheetProductRequests.Add(_tblJobsheetProductRequest);
                         _dbContext.SaveChanges();
@@ -193,10 +193,10 @@ namespace DALRETRO.DAL
                         {
                             JobsheetId = _JobsheetDetail.JobsheetId,
                             SupplierId = GetProduct.SupplierId,
-                            ProcurementDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                            ProcurementDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                             BranchId = _JobsheetDetail.BranchId,
                             UserId = _JobsheetDetail.UserId,
-                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                         };
                         _dbContext.tblProcurements.Add(_tblProcurement);
                         _dbContext.SaveChanges();

@@ -33,7 +33,7 @@ namespace DALRETRO.DAL
                     IsActive = _LicenseType.IsActive,
                     BranchId = _LicenseType.BranchId,
                     UserId = _LicenseType.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
 
                 _dbContext.tblLicenseTypes.Add(licenseType);
@@ -59,7 +59,7 @@ namespace DALRETRO.DAL
                 // another branch.
                 licenseType.BranchId = _LicenseType.BranchId;
                 licenseType.UpdateUserId = _LicenseType.UpdateUserId;
-                licenseType.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                licenseType.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
 
                 _dbContext.SaveChanges();
                 return true;

@@ -31,7 +31,7 @@ namespace DALRETRO.DAL
                     IsActive = _Make.IsActive,
                     UserId = _Make.UserId,
                     BranchId = _Make.BranchId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
 
                 _dbContext.tblMakes.Add(Make);
@@ -55,7 +55,7 @@ namespace DALRETRO.DAL
                 Make.UpdateUserId = _Make.UpdateUserId;
                 // BranchId is overwritten from the input, so a make can change branch on update.
                 Make.BranchId = _Make.BranchId;
-                Make.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                Make.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
 
                 _dbContext.SaveChanges();
                 return true;

@@ -40,9 +40,8 @@ namespace DALRETRO.DAL
                 tblStatu.IsActive = _Status.IsActive;
                 tblStatu.UserId = _Status.UserId;
                 tblStatu.BranchId = _Status.BranchId;
-                // Takes the local clock, read through the machine's standard zone name, and
-                // converts it to Central European time before storing it.
-                tblStatu.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                // Takes the local clock and converts it to Central European time before storing it.
+                tblStatu.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 // Nothing is written until SaveChanges. If that call throws, the row is not stored
                 // and the method returns false.
                 _dbContext.tblStatus.Add(tblStatu);
@@ -70,7 +69,7 @@ namespace DALRETRO.DAL
                 // UserId and InsertedDateTime are left as they are, so the original creator and
                 // creation time survive an update.
                 _tblStatu.UpdateUserId = _Status.UpdateUserId;
-                _tblStatu.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _tblStatu.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }

@@ -50,9 +50,8 @@ namespace DALRETRO.DAL
                 tblSupplier.Remark = _supplier.Remark;
                 tblSupplier.BranchId = _supplier.BranchId;
                 tblSupplier.UserId = _supplier.UserId;
-                // Takes the local clock, read through the machine's standard zone name, and
-                // converts it to Central European time before storing it.
-                tblSupplier.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                // Takes the local clock and converts it to Central European time before storing it.
+                tblSupplier.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.tblSuppliers.Add(tblSupplier);
                 _dbContext.SaveChanges();
                 return true;
@@ -94,7 +93,7 @@ namespace DALRETRO.DAL
                 tblSupplier.UpdateUserId = _supplier.UpdateUserId;
                 // The update time goes to LastUpdateDateTime, which is a different column name
                 // from the one statuses use.
-                tblSupplier.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                tblSupplier.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }

@@ -37,7 +37,7 @@ namespace DALRETRO.DAL
                     BranchId = _Unit.BranchId,
                     Remark = _Unit.Remark,
                     UserId = _Unit.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                 };
                 _dbContext.tblUnits.Add(_tblUnit);
                 _dbContext.SaveChanges();
@@ -67,7 +67,7 @@ namespace DALRETRO.DAL
                 _tblUnit.BranchId = _Unit.BranchId;
                 _tblUnit.Remark = _Unit.Remark;
                 _tblUnit.UpdateUserId = _Unit.UpdateUserId;
-                _tblUnit.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _tblUnit.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
 
                 _dbContext.SaveChanges();
                 return true;

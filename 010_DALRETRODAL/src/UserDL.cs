@@ -50,9 +50,9 @@ namespace DALRETRO.DAL
                 var _useractivity = new tblUserActivity
                 {
                     UserId = userActivity.UserId,
-                    LoginDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                    LoginDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                     IsSuccessful = true,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                 };
                 _dbContext.tblUserActivities.Add(_useractivity);
                 _dbContext.SaveChanges();
