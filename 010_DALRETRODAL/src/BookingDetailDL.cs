@@ -37,14 +37,14 @@ namespace DALRETRO.DAL
             {
                 using (var scope = new TransactionScope())
                 {
-                    // Both timestamps take the server's local clock, read as its standard time
-                    // zone, and convert it to Central European Standard Time. Every timestamp
+                    // Both timestamps take the server's local clock and convert it to Central
+                    // European Standard Time. Every timestamp
                     // written by this class follows the same rule, so stored times stay
                     // comparable.
                     var bookingDetail = new tblBookingDetail()
                     {
                         BookingId = _BookingDetaill.BookingId,
-                        DetailDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                        DetailDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                         VehicleId = _BookingDetaill.VehicleId,
                         IsSelfDriver = _BookingDetaill.IsSelfDriver,
                         DriverId = _BookingDetaill.DriverId,
@@ -52,7 +52,7 @@ namespace DALRETRO.DAL
                         IsApproved = _BookingDetaill.IsApproved,
                         BranchId = _BookingDetaill.BranchId,
                         UserId = _BookingDetaill.UserId,
-                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                     };
                     _dbContext.tblBookingDetails.Add(bookingDetail);
                     // This save must come before the booklet and checklist rows. It makes the
@@ -123,7 +123,7 @@ namespace DALRETRO.DAL
                                 IsProper = item.IsProper,
                                 IsProperInReturn = item.IsProper,
                                 UserId = _BookingDetaill.UserId,
-                                InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                                InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                             };
                             _dbContext.tblBookingCheckLists.Add(bookingcheckListItem);
                             _dbContext.SaveChanges();
@@ -146,7 +146,7 @@ namespace DALRETRO.DAL
                             NotificationMessage = " Booking request approved on date " + bookDate,
                             IsRead = false,
                             GeneratorUserId = bookingEntry.UserId,
-                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                         };
                         _dbContext.tblNotifications.Add(tblNote);
                         _dbContext.SaveChanges();
@@ -165,7 +165,7 @@ namespace DALRETRO.DAL
                             NotificationMessage = " Booking request rejected on date " + bookDate,
                             IsRead = false,
                             GeneratorUserId = bookingEntry.UserId,
-                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                         };
                         _dbContext.tblNotifications.Add(tblNote);
                         _dbContext.SaveChanges();
@@ -200,7 +200,7 @@ namespace DALRETRO.DAL
                     bookingDetail.IsApproved = _BookingDetaill.IsApproved;
                     bookingDetail.BranchId = _BookingDetaill.BranchId;
                     bookingDetail.UpdateUserId = _BookingDetaill.UpdateUserId;
-                    bookingDetail.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                    bookingDetail.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
 
                     _dbContext.SaveChanges();
 
@@ -224,7 +224,7 @@ namespace DALRETRO.DAL
                             IsProper = item.IsProper,
                             Remark = item.Remark,
                             UserId = _BookingDetaill.UserId,
-                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                         };
                         _dbContext.tblBookingCheckLists.Add(bookingcheckListItem);
                         _dbContext.SaveChanges();
@@ -295,7 +295,7 @@ namespace DALRETRO.DAL
                 }).ToList();
 
             // BookingDetailId itself is not copied onto the result.
-            return _dbContext.tblBookingDetails.Where(s => s.BookingDetailId == BookingDetailId).
+            return _dbContext.tblBookingDetails.Where(s => s.BookingDetailId == BookingDetailId).AsEnumerable().
                 Select(s => new BookingDetail
                 {
                     BookingId = s.BookingId,

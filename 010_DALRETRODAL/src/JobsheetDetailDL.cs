@@ -244,7 +244,7 @@ namespace DALRETRO.DAL
                                                             ProductId = s.ProductId,
                                                             Quantity = s.Quantity
                                                         }).ToList();
-            return _dbContext.tblJobsheetDetails.Where(s => s.JobsheetDetailId == JobsheetDetailId).Select(s => new JobsheetDetail
+            return _dbContext.tblJobsheetDetails.Where(s => s.JobsheetDetailId == JobsheetDetailId).AsEnumerable().Select(s => new JobsheetDetail
             {
                 JobsheetId = s.JobsheetId,
                 IssueDate = s.IssueDate,
