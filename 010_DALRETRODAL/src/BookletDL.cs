@@ -43,7 +43,7 @@ namespace DALRETRO.DAL
                         IsActive = _Booklet.IsActive,
                         BranchId = _Booklet.BranchId,
                         UserId = _Booklet.UserId,
-                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, System.TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
 
                     };
                     _dbContext.tblBooklets.Add(_tblBooklet);
@@ -64,7 +64,7 @@ namespace DALRETRO.DAL
                             IsUsed=false,
                             IsActive= _Booklet.IsActive,
                             UserId = _Booklet.UserId,
-                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, System.TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                            InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                         };
                         _dbContext.tblBookletDetails.Add(_tblBooketDetail);
                         _dbContext.SaveChanges();
@@ -96,7 +96,7 @@ namespace DALRETRO.DAL
                 _tblBooklet.IsActive = _Booklet.IsActive;
                 _tblBooklet.BranchId = _Booklet.BranchId;
                 _tblBooklet.UpdateUserId = _Booklet.UpdateUserId;
-                _tblBooklet.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, System.TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _tblBooklet.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
