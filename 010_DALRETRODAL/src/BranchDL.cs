@@ -47,7 +47,7 @@ namespace DALRETRO.DAL
                     Zipcode = _Branch.Zipcode,
                     IsActive = _Branch.IsActive,
                     UserId = _Branch.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
                 // The row is written only by SaveChanges; Add alone only tracks it in the context.
                 _dbContext.tblBranches.Add(_tblBranch);
@@ -79,7 +79,7 @@ namespace DALRETRO.DAL
                 b.UpdateUserId = _Branch.UpdateUserId;
                 // Only the update stamp and updating user change here; the insert stamp and
                 // original user are left as they were.
-                b.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                b.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
