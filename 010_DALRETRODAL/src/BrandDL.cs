@@ -40,7 +40,7 @@ namespace DALRETRO.DAL
                     IsActive = _Brand.IsActive,
                     BranchId = _Brand.BranchId,
                     UserId = _Brand.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
                 _dbContext.tblBrands.Add(_tblBrand);
                 _dbContext.SaveChanges();
@@ -66,7 +66,7 @@ namespace DALRETRO.DAL
                 // branch without a fresh uniqueness check here.
                 b.BranchId = _Brand.BranchId;
                 b.UpdateUserId = _Brand.UpdateUserId;
-                b.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                b.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
