@@ -46,7 +46,7 @@ namespace DALRETRO.DAL
                     BranchId = _Color.BranchId,
                     Remark = _Color.Remark,
                     UserId = _Color.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
 
                 };
                 _dbContext.tblColors.Add(_tblColor);
@@ -76,7 +76,7 @@ namespace DALRETRO.DAL
                 _tblColor.Remark = _Color.Remark;
                 // Colours record the editor in LastUpdateUserId, not UpdateUserId.
                 _tblColor.LastUpdateUserId = _Color.LastUpdateUserId;
-                _tblColor.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _tblColor.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
