@@ -73,7 +73,7 @@ namespace DALRETRO.DAL
                     PANNo = s.PANNo,
                     URL = s.URL,
                     UserId = s.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                 };
                 // The row is written only when SaveChanges succeeds; the new CompanyId is not
                 // passed back to the caller.
@@ -119,7 +119,7 @@ namespace DALRETRO.DAL
                 _Company.UpdateUserId = s.UpdateUserId;
                 // The timestamp converts local server time into Central European time, so stored
                 // times do not follow the server's own zone.
-                _Company.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _Company.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
