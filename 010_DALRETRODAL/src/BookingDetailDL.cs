@@ -501,7 +501,8 @@ namespace DALRETRO.DAL
         /// destination and the branch, newest first. The text matches the booking number or the
         /// employee's name; DateTime.MinValue leaves that end of the booking-date range open.
         /// ProcessId picks the status in the order of the dashboard statistics: 1 new requests (in
-        /// process), 2 approved, 3 not approved, 4 completed; any other value lists them all.
+        /// process), 2 approved, 3 rejected (handled, not approved), 4 completed; any other value
+        /// lists them all.
         /// </summary>
         public BookingList GetBookingList(string SearchText, DateTime From, DateTime To, int BranchId, int ProcessId)
         {
@@ -528,7 +529,7 @@ namespace DALRETRO.DAL
             else if (ProcessId == 2)
                 query = query.Where(x => x.s.IsApproved);
             else if (ProcessId == 3)
-                query = query.Where(x => !x.s.IsApproved);
+                query = query.Where(x => !x.s.IsApproved && !x.s.IsInProcess);
             else if (ProcessId == 4)
                 query = query.Where(x => x.s.IsCompleted);
 

@@ -88,9 +88,9 @@ namespace DALRETRO.DAL
 
                 bg = new BookingStatistics();
                 bg.Status = "Rejected";
-                // Any booking not approved, including one whose IsApproved is null, counts as
-                // rejected, so new requests also fall under Rejected.
-                bg.Count = _dbContext.tblBookings.Where(s => s.IsApproved != true && s.BranchId == BranchId).Count();
+                // Only handled bookings that were not approved count as rejected; a new request,
+                // still in process, is not counted here.
+                bg.Count = _dbContext.tblBookings.Where(s => s.IsApproved != true && s.IsInProcess != true && s.BranchId == BranchId).Count();
                 Bg.Add(bg);
 
                 bg = new BookingStatistics();
