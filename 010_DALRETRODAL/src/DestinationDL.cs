@@ -28,7 +28,7 @@ namespace DALRETRO.DAL
                     IsActive = _Destination.IsActive,
                     BranchId = _Destination.BranchId,
                     UserId = _Destination.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
 
                 _dbContext.tblDestinations.Add(oDestination);
@@ -51,7 +51,7 @@ namespace DALRETRO.DAL
                 oDestination.IsActive = _Destination.IsActive;
                 oDestination.BranchId = _Destination.BranchId;
                 oDestination.UpdateUserId = _Destination.UpdateUserId;
-                oDestination.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                oDestination.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
 
                 return true;
