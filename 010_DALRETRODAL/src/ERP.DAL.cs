@@ -78,7 +78,7 @@ namespace DALRETRO.DAL
                     IsActive = _MakeModel.IsActive,
                     BranchId = _MakeModel.BranchId,
                     UserId = _MakeModel.UserId,
-                    InsertedDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
 
                 _dbContext.tblMakeModels.Add(_MakeModelTbl);
@@ -104,7 +104,7 @@ namespace DALRETRO.DAL
                 _MakeModelTbl.BranchId = _MakeModel.BranchId;
                 _MakeModelTbl.IsActive = _MakeModel.IsActive;
                 _MakeModelTbl.UpdateUserId = _MakeModel.UpdateUserId;
-                _MakeModelTbl.LastUpdateDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _MakeModelTbl.LastUpdateDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
@@ -346,7 +346,7 @@ namespace DALRETRO.DAL
                 _NotificationTbl.IsRead = notification.IsRead;
                 _NotificationTbl.ReaderUserId = notification.ReaderUserId;
                 // The read time is always set to now, even when IsRead is being set to false.
-                _NotificationTbl.ReadDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _NotificationTbl.ReadDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
@@ -556,7 +556,7 @@ namespace DALRETRO.DAL
                     IsActive = _Permit.IsActive,
                     UserId = _Permit.UserId,
                     BranchId = _Permit.BranchId,
-                    InsertedDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
 
                 _dbContext.tblPermits.Add(_PermitTbl);
@@ -578,7 +578,7 @@ namespace DALRETRO.DAL
                 _PermitTbl.IsActive = _Permit.IsActive;
                 _PermitTbl.BranchId = _Permit.BranchId;
                 _PermitTbl.UpdateUserId = _Permit.UpdateUserId;
-                _PermitTbl.LastUpdateDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _PermitTbl.LastUpdateDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
@@ -751,7 +751,7 @@ namespace DALRETRO.DAL
                 {
                     BackgroundImage = _Theme.BackgroundImage,
                     UserId = _Theme.UserId,
-                    InsertedDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
 
                 _dbContext.tblPersonaliseandThemes.Add(_ThemeTbl);
@@ -773,7 +773,7 @@ namespace DALRETRO.DAL
                 _ThemeTbl.UserId = _Theme.UserId;
                 // The update rewrites InsertedDateTime, so the stored time reflects the last
                 // change rather than creation.
-                _ThemeTbl.InsertedDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _ThemeTbl.InsertedDateTime = System.TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
