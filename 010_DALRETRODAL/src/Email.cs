@@ -41,7 +41,7 @@ namespace DALRETRO.DAL
 
                 objSMTPClient.DeliveryMethod = SmtpDeliveryMethod.Network;
                 objSMTPClient.Host = _MailHost;
-                objSMTPClient.Credentials = new NetworkCredential(_MailFrom, _Password);
+                objSMTPClient.Credentials = new NetworkCredential(string.IsNullOrEmpty(_Username) ? _MailFrom : _Username, _Password);
                 EmailLog = EmailLog + "Host :" + _MailHost + Environment.NewLine;
                 EmailLog = EmailLog + "Mail From :" + _MailFrom + Environment.NewLine;
                 EmailLog = EmailLog + "Password :" + "******" + Environment.NewLine;
