@@ -29,7 +29,7 @@ namespace DALRETRO.DAL
                     PortNo = _EmailSetting.PortNo,
                     UserId = _EmailSetting.UserId,
                     BranchId = _EmailSetting.BranchId,
-                    InsertedDateTime =TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime =TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
                 _dbContext.tblEmailSettings.Add(oEmailSetting);
                 _dbContext.SaveChanges();
@@ -52,7 +52,7 @@ namespace DALRETRO.DAL
                 oEmailSetting.PortNo = _EmailSetting.PortNo;
                 oEmailSetting.BranchId = _EmailSetting.BranchId;
                 oEmailSetting.UpdateUserId = _EmailSetting.UpdateUserId;
-                oEmailSetting.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                oEmailSetting.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
