@@ -63,7 +63,7 @@ namespace DALRETRO.DAL
                     tblEmployee.IsActive = _Employee.IsActive;
                     tblEmployee.BranchId = _Employee.BranchId;
                     tblEmployee.UserId = _Employee.UserId;
-                    tblEmployee.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, System.TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                    tblEmployee.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                     _dbContext.tblEmployees.Add(tblEmployee);
                     _dbContext.SaveChanges();
 
@@ -76,7 +76,7 @@ namespace DALRETRO.DAL
                     tblUser.IsLoginActive = true;
                     tblUser.IsActive = _Employee.IsActive;
                     tblUser.BranchId = _Employee.BranchId;
-                    tblUser.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, System.TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                    tblUser.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                     _dbContext.tblUsers.Add(tblUser);
                     _dbContext.SaveChanges();
 
@@ -131,7 +131,7 @@ namespace DALRETRO.DAL
                 tblEmployee.CanDrive = _Employee.CanDrive;
                 tblEmployee.BranchId = _Employee.BranchId;
                 tblEmployee.UpdateUserId = _Employee.UpdateUserId;
-                tblEmployee.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, System.TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                tblEmployee.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
@@ -161,7 +161,7 @@ namespace DALRETRO.DAL
                 tblEmployee.DateofBirth = _Employee.DateofBirth;
                 tblEmployee.BloodGroup = _Employee.BloodGroup;
                 tblEmployee.UpdateUserId = _Employee.UpdateUserId;
-                tblEmployee.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, System.TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                tblEmployee.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
@@ -238,15 +238,19 @@ namespace DALRETRO.DAL
         {
             try
             {
-                var EmployeeUser = _dbContext.tblUsers.Where(s => s.EmployeeId == EmployeeId).SingleOrDefault();
-                _dbContext.tblUsers.Remove(EmployeeUser);
-                _dbContext.SaveChanges();
+                using (TransactionScope scope = new TransactionScope())
+                {
+                    var EmployeeUser = _dbContext.tblUsers.Where(s => s.EmployeeId == EmployeeId).SingleOrDefault();
+                    _dbContext.tblUsers.Remove(EmployeeUser);
+                    _dbContext.SaveChanges();
 
-                var Employee = _dbContext.tblEmployees.Find(EmployeeId);
-                _dbContext.tblEmployees.Remove(Employee);
-                _dbContext.SaveChanges();
+                    var Employee = _dbContext.tblEmployees.Find(EmployeeId);
+                    _dbContext.tblEmployees.Remove(Employee);
+                    _dbContext.SaveChanges();
 
-                return true;
+                    scope.Complete();
+                    return true;
+                }
             }
             catch
             {
