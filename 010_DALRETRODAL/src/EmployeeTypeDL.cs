@@ -29,7 +29,7 @@ namespace DALRETRO.DAL
                 tblEmployeetype.IsActive = _EmployeeType.IsActive;
                 tblEmployeetype.BranchId = _EmployeeType.BranchId;
                 tblEmployeetype.UserId = _EmployeeType.UserId;
-                tblEmployeetype.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, System.TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                tblEmployeetype.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
 
                 _dbContext.tblEmployeeTypes.Add(tblEmployeetype);
                 _dbContext.SaveChanges();
@@ -50,7 +50,7 @@ namespace DALRETRO.DAL
                 tblEmployeetype.IsActive = _EmployeeType.IsActive;
                 tblEmployeetype.BranchId = _EmployeeType.BranchId;
                 tblEmployeetype.UpdateUserId = _EmployeeType.UpdateUserId;
-                tblEmployeetype.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, System.TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                tblEmployeetype.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
