@@ -208,7 +208,7 @@ namespace DALRETRO.DAL
                     InsertedDateTime = s.InsertedDateTime,
                     UpdateUserId = s.UpdateUserId,
                     LastUpdateDateTime = s.LastUpdateDateTime
-                }).OrderBy(s => s.CountryName).ThenBy(s => s.StateName).ThenBy(s => s.CityName).ToList();
+                }).OrderBy(s => s.CityName).ToList();
 
                 // The JSON round trip turns the list into a DataTable with one column per
                 // property.

@@ -34,7 +34,7 @@ namespace DALRETRO.DAL
                     IsActive = _InsuranceType.IsActive,
                     BranchId = _InsuranceType.BranchId,
                     UserId = _InsuranceType.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
                 _dbContext.tblInsuranceTypes.Add(objInsuranceType);
                 _dbContext.SaveChanges();
@@ -58,7 +58,7 @@ namespace DALRETRO.DAL
                 InsuranceType.IsActive = _InsuranceType.IsActive;
                 InsuranceType.BranchId = _InsuranceType.BranchId;
                 InsuranceType.UpdateUserId = _InsuranceType.UpdateUserId;
-                InsuranceType.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                InsuranceType.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
 
                 return true;
@@ -136,18 +136,19 @@ namespace DALRETRO.DAL
         public DataTable InsuranceTypeList_Download(string SearchText, int BranchId)
         {
             InsuranceTypeList objInsuranceTypeList = new InsuranceTypeList();
-            // InsertedDateTime is not copied into the projection, so ordering by it here sorts on
-            // the default value and the list ends up ordered by name alone.
+            // InsertedDateTime is not copied into the projection, so the rows are ordered on the
+            // table columns before projecting.
             objInsuranceTypeList.InsuranceTypeLists = (from s in _dbContext.tblInsuranceTypes
                                      where s.BranchId == BranchId
                                      && s.InsuranceTypeName.Contains(SearchText)
+                                     orderby s.InsertedDateTime, s.InsuranceTypeName
                                      select new InsuranceType
                                      {
                                          InsuranceTypeId = s.InsuranceTypeId,
                                          InsuranceTypeName = s.InsuranceTypeName,
                                          IsActive = s.IsActive,
                                          BranchId = s.BranchId
-                                     }).OrderBy(s => s.InsertedDateTime).ThenBy(s => s.InsuranceTypeName).ToList();
+                                     }).ToList();
             // Round trip through JSON so Json.NET infers the DataTable columns from the object's
             // properties.
             string JsonString = JsonConvert.SerializeObject(objInsuranceTypeList.InsuranceTypeLists);
