@@ -45,7 +45,7 @@ namespace DALRETRO.DAL
                         IsInProcess = _Intervention.IsInProcess,
                         IsApproved = _Intervention.IsApproved,
                         UserId = _Intervention.UserId,
-                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                     };
                     _dbContext.tblInterventions.Add(objIntervention);
                     // Saving first makes the database assign InterventionId, which the item rows
@@ -107,7 +107,7 @@ namespace DALRETRO.DAL
                 intervention.FindingsRemark = _Intervention.FindingsRemark;
                 intervention.BranchId = _Intervention.BranchId;
                 intervention.UpdateUserId = _Intervention.UpdateUserId;
-                intervention.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                intervention.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
 
                 List<tblInterventionItem> checklist = _dbContext.tblInterventionItems
