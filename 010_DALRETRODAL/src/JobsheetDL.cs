@@ -43,7 +43,7 @@ namespace DALRETRO.DAL
                     VehicleId = _Jobsheet.VehicleId,
                     BranchId = _Jobsheet.BranchId,
                     UserId = _Jobsheet.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
                 _dbContext.tblJobSheets.Add(_tblJobSheet);
                 _dbContext.SaveChanges();
@@ -73,7 +73,7 @@ namespace DALRETRO.DAL
                 _tblJobSheet.VehicleId = _Jobsheet.VehicleId;
                 _tblJobSheet.BranchId = _Jobsheet.BranchId;
                 _tblJobSheet.UpdateUserId = _Jobsheet.UpdateUserId;
-                _tblJobSheet.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _tblJobSheet.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
 
                 return true;
@@ -202,7 +202,7 @@ namespace DALRETRO.DAL
                         JobsheetId = s.JobsheetId,
                         JobsheetNo = s.JobsheetNo,
                         JobsheetDate = s.JobsheetDate,
-                       
+                        VehicleId = s.VehicleId,
                         TechnicianId = s.TechnicianId,
                         CarManagerId=s.CarManagerId,
                         ServiceTypeId = s.ServiceTypeId,
@@ -238,7 +238,7 @@ namespace DALRETRO.DAL
                 // day.
                 long _TransRecCnt = _dbContext.tblJobSheets.LongCount();
                 string _Incr = Convert.ToString(_TransRecCnt + 1);
-                string _MainString = "JBS" + TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time").ToString("yyyyMMdd");
+                string _MainString = "JBS" + TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time").ToString("yyyyMMdd");
                 // A count of 42 gives the suffix "00043". Once the count passes 99999, the "00000"
                 // format simply prints more digits, so the number gets longer.
                 string _ReturnString = _MainString + Convert.ToInt64(_Incr).ToString("00000");
