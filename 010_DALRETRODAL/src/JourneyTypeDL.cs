@@ -32,7 +32,7 @@ namespace DALRETRO.DAL
                     IsActive = _JourneyType.IsActive,
                     UserId = _JourneyType.UserId,
                     BranchId = _JourneyType.BranchId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
 
                 _dbContext.tblJourneyTypes.Add(jourtype);
@@ -57,7 +57,7 @@ namespace DALRETRO.DAL
                 // branch.
                 jtype.BranchId = _JourneyType.BranchId;
                 jtype.UpdateUserId = _JourneyType.UpdateUserId;
-                jtype.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                jtype.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
 
                 _dbContext.SaveChanges();
                 return true;
