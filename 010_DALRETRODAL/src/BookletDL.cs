@@ -237,25 +237,29 @@ namespace DALRETRO.DAL
 
         /// <summary>
         /// Leaves are removed before the booklet so that their rows no longer refer to it. The
-        /// deletes are not wrapped in one transaction, so a failure after the leaves are gone
-        /// leaves the booklet without leaves and returns false.
+        /// deletes run in one transaction, so a failure after the leaves are gone restores them
+        /// and returns false.
         /// </summary>
         public bool DeleteBooklet(int BookletId)
         {
             try
             {
-                var objBookletDetail = _dbContext.tblBookletDetails.Where(s => s.BookletId == BookletId).ToList();
-                foreach (tblBookletDetail item in objBookletDetail)
+                using (var scope = new TransactionScope())
                 {
-                    _dbContext.tblBookletDetails.Remove(item);
-                    _dbContext.SaveChanges();
-                }
+                    var objBookletDetail = _dbContext.tblBookletDetails.Where(s => s.BookletId == BookletId).ToList();
+                    foreach (tblBookletDetail item in objBookletDetail)
+                    {
+                        _dbContext.tblBookletDetails.Remove(item);
+                        _dbContext.SaveChanges();
+                    }
 
-                var _tblBooklet = _dbContext.tblBooklets.Find(BookletId);
-                //  Delete from database
-                _dbContext.tblBooklets.Remove(_tblBooklet);
-                _dbContext.SaveChanges();
-                return true;
+                    var _tblBooklet = _dbContext.tblBooklets.Find(BookletId);
+                    //  Delete from database
+                    _dbContext.tblBooklets.Remove(_tblBooklet);
+                    _dbContext.SaveChanges();
+                    scope.Complete();
+                    return true;
+                }
             }
             catch
             {

@@ -363,20 +363,24 @@ namespace DALRETRO.DAL
         {
             try
             {
-                List<tblInterventionItem> checklist = _dbContext.tblInterventionItems
-                                                           .Where(s => s.InterventionId == InterventionId).ToList();
-
-                foreach (tblInterventionItem item in checklist)
+                using (TransactionScope scope = new TransactionScope())
                 {
-                    _dbContext.tblInterventionItems.Remove(item);
+                    List<tblInterventionItem> checklist = _dbContext.tblInterventionItems
+                                                               .Where(s => s.InterventionId == InterventionId).ToList();
+
+                    foreach (tblInterventionItem item in checklist)
+                    {
+                        _dbContext.tblInterventionItems.Remove(item);
+                        _dbContext.SaveChanges();
+                    }
+                    // An unknown id gives null; Remove then throws and the method returns false, and
+                    // the item deletes are rolled back.
+                    var intervention = _dbContext.tblInterventions.Find(InterventionId);
+                    _dbContext.tblInterventions.Remove(intervention);
                     _dbContext.SaveChanges();
+                    scope.Complete();
+                    return true;
                 }
-                // An unknown id gives null; Remove then throws and the method returns false, after
-                // any item rows were already deleted.
-                var intervention = _dbContext.tblInterventions.Find(InterventionId);
-                _dbContext.tblInterventions.Remove(intervention);
-                _dbContext.SaveChanges();
-                return true;
             }
             catch
             {

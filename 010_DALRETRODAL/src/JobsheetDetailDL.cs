@@ -364,20 +364,24 @@ namespace DALRETRO.DAL
         {
             try
             {
-                List<tblJobsheetProductRequest> _tblJobsheetProductRequestList = _dbContext.tblJobsheetProductRequests.Where(s => s.JobsheetDetailId == JobsheetDetailId).ToList();
-
-                foreach (var item in _tblJobsheetProductRequestList)
+                using (TransactionScope scope = new TransactionScope())
                 {
-                    _dbContext.tblJobsheetProductRequests.Remove(item);
-                    _dbContext.SaveChanges();
-                }
+                    List<tblJobsheetProductRequest> _tblJobsheetProductRequestList = _dbContext.tblJobsheetProductRequests.Where(s => s.JobsheetDetailId == JobsheetDetailId).ToList();
 
-                // Find returns null for an unknown id, and Remove then throws. The catch reports
-                // that case as false.
-                tblJobsheetDetail _tblJobsheetDetail = _dbContext.tblJobsheetDetails.Find(JobsheetDetailId);
-                _dbContext.tblJobsheetDetails.Remove(_tblJobsheetDetail);
-                _dbContext.SaveChanges();
-                return true;
+                    foreach (var item in _tblJobsheetProductRequestList)
+                    {
+                        _dbContext.tblJobsheetProductRequests.Remove(item);
+                        _dbContext.SaveChanges();
+                    }
+
+                    // Find returns null for an unknown id, and Remove then throws. The catch reports
+                    // that case as false.
+                    tblJobsheetDetail _tblJobsheetDetail = _dbContext.tblJobsheetDetails.Find(JobsheetDetailId);
+                    _dbContext.tblJobsheetDetails.Remove(_tblJobsheetDetail);
+                    _dbContext.SaveChanges();
+                    scope.Complete();
+                    return true;
+                }
             }
             catch
             {

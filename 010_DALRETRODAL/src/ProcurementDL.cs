@@ -48,7 +48,7 @@ namespace DALRETRO.DAL
 
                     tblPurchaseOrder _tblPurchaseOrder = new tblPurchaseOrder
                     {
-                        PurchaseDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                        PurchaseDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                         SupplierId = _Procurement.SupplierId,
                         PaymentMode = _Procurement.PaymentMode,
                         TotalAmount = 0,
@@ -57,7 +57,7 @@ namespace DALRETRO.DAL
                         BankName = _Procurement.BankName,
                         BranchId = _Procurement.BranchId,
                         UserId = _Procurement.UserId,
-                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                     };
                     _dbContext.tblPurchaseOrders.Add(_tblPurchaseOrder);
                     // Must save here so the database assigns PurchaseOrderId, which every detail
@@ -135,7 +135,7 @@ namespace DALRETRO.DAL
                     _tblProcurement.SupplierId = _Procurement.SupplierId;
                     _tblProcurement.BranchId = _Procurement.BranchId;
                     _tblProcurement.UpdateUserId = _Procurement.UpdateUserId;
-                    _tblProcurement.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                    _tblProcurement.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                     _dbContext.SaveChanges();
 
                     #endregion
@@ -210,8 +210,9 @@ namespace DALRETRO.DAL
                     ProcurementDate = s.ProcurementDate,
                     SupplierId = s.SupplierId,
                     BranchId = s.BranchId,
-                    ProcurementDetailLists = ProcurementDetailLists,
                 }).FirstOrDefault();
+            if (Procurement != null)
+                Procurement.ProcurementDetailLists = ProcurementDetailLists;
 
             return Procurement;
             #endregion
@@ -321,18 +322,22 @@ namespace DALRETRO.DAL
         {
             try
             {
-                //Procurement Item Detail
-                List<tblProcurementDetail> _ListProcurementDetails = _dbContext.tblProcurementDetails.Where(s => s.ProcurementId == ProcurementId).ToList();
-                foreach (var detailItem in _ListProcurementDetails)
+                using (TransactionScope scope = new TransactionScope())
                 {
-                    _dbContext.tblProcurementDetails.Remove(detailItem);
+                    //Procurement Item Detail
+                    List<tblProcurementDetail> _ListProcurementDetails = _dbContext.tblProcurementDetails.Where(s => s.ProcurementId == ProcurementId).ToList();
+                    foreach (var detailItem in _ListProcurementDetails)
+                    {
+                        _dbContext.tblProcurementDetails.Remove(detailItem);
+                        _dbContext.SaveChanges();
+                    }
+                    //Procurement
+                    tblProcurement _tblProcurement = _dbContext.tblProcurements.Find(ProcurementId);
+                    _dbContext.tblProcurements.Remove(_tblProcurement);
                     _dbContext.SaveChanges();
+                    scope.Complete();
+                    return true;
                 }
-                //Procurement
-                tblProcurement _tblProcurement = _dbContext.tblProcurements.Find(ProcurementId);
-                _dbContext.tblProcurements.Remove(_tblProcurement);
-                _dbContext.SaveChanges();
-                return true;
             }
             catch
             {
