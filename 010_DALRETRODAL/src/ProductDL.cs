@@ -56,7 +56,7 @@ namespace DALRETRO.DAL
                 _tblProduct.BranchId = _Product.BranchId;
                 // The insert time is stored as Central European time converted from local server
                 // time, the same as the other inserts.
-                _tblProduct.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _tblProduct.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.tblProducts.Add(_tblProduct);
                 _dbContext.SaveChanges();
 
@@ -100,7 +100,7 @@ namespace DALRETRO.DAL
                 // from the insert are kept.
                 _tblProduct.UpdateUserId = _Product.UpdateUserId;
                 _tblProduct.BranchId = _Product.BranchId;
-                _tblProduct.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _tblProduct.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
 
                 return true;
