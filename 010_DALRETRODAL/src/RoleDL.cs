@@ -45,7 +45,7 @@ namespace DALRETRO.DAL
                 _tblRole.IsActive = _Role.IsActive;
                 _tblRole.BranchId = _Role.BranchId;
                 _tblRole.UserId = _Role.UserId;
-                _tblRole.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _tblRole.InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.tblRoles.Add(_tblRole);
                 _dbContext.SaveChanges();
                 return true;
@@ -75,7 +75,7 @@ namespace DALRETRO.DAL
                 _tblRole.IsActive = _Role.IsActive;
                 _tblRole.BranchId = _Role.BranchId;
                 _tblRole.UpdateUserId = _Role.UpdateUserId;
-                _tblRole.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _tblRole.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
