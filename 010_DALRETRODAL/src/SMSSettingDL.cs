@@ -38,7 +38,7 @@ namespace DALRETRO.DAL
                     IsDefault = _SMSSetting.IsDefault,
                     UserId = _SMSSetting.UserId,
                     BranchId = _SMSSetting.BranchId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                 };
 
                 _dbContext.tblSMSSettings.Add(_TblSMSSetting);
@@ -65,7 +65,7 @@ namespace DALRETRO.DAL
                 _DbSMSSetting.IsDefault = _SMSSetting.IsDefault;
                 _DbSMSSetting.BranchId = _SMSSetting.BranchId;
                 _DbSMSSetting.UpdateUserId = _SMSSetting.UpdateUserId;
-                _DbSMSSetting.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _DbSMSSetting.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
 
                 _dbContext.SaveChanges();
                 return true;
