@@ -37,7 +37,7 @@ namespace DALRETRO.DAL
                     IsActive = _ServiceType.IsActive,
                     BranchId = _ServiceType.BranchId,
                     UserId = _ServiceType.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                 };
 
                 _dbContext.tblServiceTypes.Add(_TblServiceType);
@@ -61,7 +61,7 @@ namespace DALRETRO.DAL
                 _DbServiceType.IsActive = _ServiceType.IsActive;
                 _DbServiceType.BranchId = _ServiceType.BranchId;
                 _DbServiceType.UpdateUserId = _ServiceType.UpdateUserId;
-                _DbServiceType.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _DbServiceType.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
 
                 _dbContext.SaveChanges();
                 return true;
