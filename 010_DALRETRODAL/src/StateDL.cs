@@ -37,7 +37,7 @@ namespace DALRETRO.DAL
                     StateName = _state.StateName,
                     IsActive = _state.IsActive,
                     UserId = _state.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                 };
 
                 _dbContext.tblStates.Add(_tblState);
@@ -61,7 +61,7 @@ namespace DALRETRO.DAL
                 _DbState.StateName = _state.StateName;
                 _DbState.IsActive = _state.IsActive;
                 _DbState.UpdateUserId = _state.UpdateUserId;
-                _DbState.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _DbState.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
