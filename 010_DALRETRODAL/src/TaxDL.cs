@@ -36,7 +36,7 @@ namespace DALRETRO.DAL
                     UserId = _tax.UserId,
                     IsActive = _tax.IsActive,
                     BranchId = _tax.BranchId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time"),
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time"),
                 };
                 _dbContext.tblTaxes.Add(_tblTax);
                 // Any failure, including a database error, is swallowed and reported only as
@@ -64,7 +64,7 @@ namespace DALRETRO.DAL
                 // BranchId is assigned from the stored row, not from the input, so a tax never
                 // moves branch on update.
                 _tblTax.BranchId = _tblTax.BranchId;
-                _tblTax.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                _tblTax.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
