@@ -72,7 +72,7 @@ namespace DALRETRO.DAL
                     IsActive = _Vehicle.IsActive,
                     BranchId = _Vehicle.BranchId,
                     UserId = _Vehicle.UserId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
 
                 };
                 // Any failure while adding or saving is reported only as false, and the exception
@@ -139,7 +139,7 @@ namespace DALRETRO.DAL
                 EditVehicle.UpdateUserId = _Vehicle.UpdateUserId;
                 // UpdateDateTime uses the same Central European conversion as InsertedDateTime, so
                 // the two can be compared directly.
-                EditVehicle.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                EditVehicle.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
