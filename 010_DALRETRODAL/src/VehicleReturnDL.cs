@@ -44,7 +44,7 @@ namespace DALRETRO.DAL
                         FinalReading = _VehicleReturn.FinalReading,
                         BranchId = _VehicleReturn.BranchId,
                         UserId = _VehicleReturn.UserId,
-                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                     };
                     _dbContext.tblVehicleReturns.Add(tblVehicleReturn);
                     // Saving here stores the return row before the booking is closed. Both writes
@@ -72,7 +72,7 @@ namespace DALRETRO.DAL
                         var qry3 = _dbContext.tblBookingCheckLists.Where(s => s.BookingId == item.BookingId && s.CheckListItemId == item.CheckListItemId).SingleOrDefault();
                         qry3.IsProperInReturn = item.IsProperInReturn;
                         qry3.ReturnUserId = _VehicleReturn.UserId;
-                        qry3.ReturnInsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                        qry3.ReturnInsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                         _dbContext.SaveChanges();
                     }
 
@@ -89,7 +89,7 @@ namespace DALRETRO.DAL
                         var qry4 = _dbContext.tblBookingBookletDetails.Where(s => s.BookletId == item.BookletId && s.BookingId == item.BookingId && s.BookletId == item.BookletId && s.BookletLeafNo == item.BookletLeafNo).SingleOrDefault();
                         qry4.IsUsed = item.IsUsed;
                         qry4.ReturnUserId = _VehicleReturn.UserId;
-                        qry4.ReturnInsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                        qry4.ReturnInsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                         _dbContext.SaveChanges();
 
 
@@ -111,7 +111,7 @@ namespace DALRETRO.DAL
                         NotificationForRoleId = 6,
                         IsRead = false,
                         GeneratorUserId = _VehicleReturn.UserId,
-                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                        InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                     };
                     _dbContext.tblNotifications.Add(_Notification);
                     _dbContext.SaveChanges();
@@ -146,7 +146,7 @@ namespace DALRETRO.DAL
                     qry.FinalReading = _VehicleReturn.FinalReading;
                     qry.BranchId = _VehicleReturn.BranchId;
                     qry.UpdateUserId = _VehicleReturn.UpdateUserId;
-                    qry.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                    qry.UpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                     _dbContext.SaveChanges();
 
 
@@ -154,7 +154,7 @@ namespace DALRETRO.DAL
                     {
                         var qry1 = _dbContext.tblBookingCheckLists.Where(s => s.BookingId == item.BookingId && s.CheckListItemId == item.CheckListItemId).SingleOrDefault();
                         qry1.IsProperInReturn = item.IsProperInReturn;
-                        qry1.ReturnUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                        qry1.ReturnUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                         _dbContext.SaveChanges();
                     }
 
@@ -165,7 +165,7 @@ namespace DALRETRO.DAL
                         var qry1 = _dbContext.tblBookingBookletDetails.Where(s => s.BookletId == item.BookletId && s.BookingId == item.BookingId
                                           && s.BookletLeafNo == item.BookletLeafNo).SingleOrDefault();
                         qry1.IsUsed = item.IsUsed;
-                        qry1.ReturnUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                        qry1.ReturnUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                         _dbContext.SaveChanges();
                     }
                     Trans.Complete();
@@ -340,7 +340,7 @@ namespace DALRETRO.DAL
                                 InsertedDateTime = s.InsertedDateTime,
                                 UpdateUserId = s.UpdateUserId,
                                 UpdateDateTime = s.UpdateDateTime
-                            }).OrderBy(s => s.BookingDetailId).ToList();
+                            }).OrderBy(s => s.VehicleReturnId).ToList();
 
                 var returnData = JsonConvert.SerializeObject(vehicleReturnList.VehicleReturnLists);
                 var serializedPO = JsonConvert.DeserializeObject<DataTable>(returnData);
@@ -371,7 +371,7 @@ namespace DALRETRO.DAL
                         query3.IsProperInReturn = item.IsProper;
                         query3.ReturnRemark = null;
                         query3.ReturnUpdateUserId = item.ReturnUserId;
-                        query3.ReturnUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                        query3.ReturnUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                         _dbContext.SaveChanges();
                     }
 
@@ -385,7 +385,7 @@ namespace DALRETRO.DAL
                         var query5 = _dbContext.tblBookingBookletDetails.Where(s => s.BookingDetailId == item.BookingDetailId && s.BookingId == item.BookingId && s.BookletId == item.BookletId && s.BookletLeafNo == item.BookletLeafNo).SingleOrDefault();
                         query5.IsUsed = false;
                         query5.ReturnUpdateUserId = item.ReturnUserId;
-                        query5.ReturnUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                        query5.ReturnUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                         _dbContext.SaveChanges();
                     }
 
@@ -472,8 +472,8 @@ namespace DALRETRO.DAL
             Booklet = Booklet.TrimEnd(',');
             // The LEFT JOIN keeps the return even when its booking has no detail row, in which
             // case the start reading is null. A booking with several detail rows gives one row per
-            // detail. The leaf column is always returned as an empty string.
-            sQuery = "SELECT tvr.BookingId,tbl.StartReading AS OdometerStartReading,tvr.FinalReading AS OdometerEndReading,'' As BookletLeafNo\r\n" +
+            // detail. The leaf column carries the used leaves joined by commas.
+            sQuery = "SELECT tvr.BookingId,tbl.StartReading AS OdometerStartReading,tvr.FinalReading AS OdometerEndReading,@BookletLeafNo As BookletLeafNo\r\n" +
                      "FROM tblVehicleReturn tvr \r\n" +
                      "JOIN tblBooking tb ON tvr.BookingId = tb.BookingId\r\n" +
                      "LEFT JOIN tblBookingDetail tbl ON tb.BookingId = tbl.BookingId\r\n" +
@@ -487,6 +487,10 @@ namespace DALRETRO.DAL
             prm.ParameterName = "@VehicleReturnId";
             prm.Value = VehicleReturnId;
             cmd.Parameters.Add(prm);
+            var leafPrm = cmd.CreateParameter();
+            leafPrm.ParameterName = "@BookletLeafNo";
+            leafPrm.Value = Booklet;
+            cmd.Parameters.Add(leafPrm);
             if (cmd.Connection.State == ConnectionState.Open)
             {
                 cmd.Connection.Close();
