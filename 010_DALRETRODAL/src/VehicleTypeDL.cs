@@ -34,7 +34,7 @@ namespace DALRETRO.DAL
                     IsActive = _vehicleType.IsActive,                    
                     UserId = _vehicleType.UserId,
                     BranchId = _vehicleType.BranchId,
-                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time")
+                    InsertedDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time")
                 };
                 _dbContext.tblVehicleTypes.Add(tblobj);
                 _dbContext.SaveChanges();
@@ -61,7 +61,7 @@ namespace DALRETRO.DAL
                 tblobj.IsActive = _vehicleType.IsActive;                
                 tblobj.UpdateUserId = _vehicleType.UpdateUserId;
                 tblobj.BranchId = _vehicleType.BranchId;
-                tblobj.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, TimeZone.CurrentTimeZone.StandardName, "Central European Standard Time");
+                tblobj.LastUpdateDateTime = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time");
                 _dbContext.SaveChanges();
                 return true;
             }
