@@ -23,7 +23,7 @@ namespace DALRETRO.Domain.Catalog.Internal
 
         public override ContainerLength GetById( System.Guid? id )
         {
-            return this.GetById( id.Value );
+            return id.HasValue ? this.GetById( id.Value ) : null;
         }
 
         public override ContainerLength GetById( System.Guid id )

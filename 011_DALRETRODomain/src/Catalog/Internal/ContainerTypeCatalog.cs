@@ -27,7 +27,7 @@ namespace DALRETRO.Domain.Catalog.Internal
 
         public override ContainerType GetById( System.Guid? id )
         {
-            return this.GetById( id.Value );
+            return id.HasValue ? this.GetById( id.Value ) : null;
         }
 
         /// <summary>
