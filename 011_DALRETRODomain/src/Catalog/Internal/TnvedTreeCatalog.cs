@@ -154,7 +154,9 @@ namespace DALRETRO.Domain.Catalog.Internal
             appliacleCounrtyCodes.ForEach(e => e.IsActive = true);
             var byDateCodes = new HashSet<string>(appliacleCounrtyCodes.Select(e => e.Code));
             var list = GetAll().Where(item => item.Is10 && item.StartDate <= eventDate && item.StopDate.HasValue);
-            appliacleCounrtyCodes.AddRange(list.Where(e => !byDateCodes.Contains(e.Code)));
+            var stoppedCodes = list.Where(e => !byDateCodes.Contains(e.Code)).ToList();
+            stoppedCodes.ForEach(e => e.IsActive = false);
+            appliacleCounrtyCodes.AddRange(stoppedCodes);
             return appliacleCounrtyCodes.OrderBy(e => e.Code).ThenBy(e => e.IsActive).ToList();
         }
         
