@@ -33,7 +33,11 @@ namespace DALRETRO.Domain.Catalog.Internal
 
 	    public override UnitEEC GetById(Guid? id)
 	    {
-		    // A null id throws InvalidOperationException from Value.
+		    // A null id gives null.
+		    if (!id.HasValue)
+		    {
+			    return null;
+		    }
 		    return GetById(id.Value);
 	    }
 
