@@ -84,6 +84,7 @@ namespace DALRETRO.Domain.Internal
 		{
 			CloseSession(CurrentSession);
 			CurrentSession = null;
+			CurrentUser = null;
 		}
 
 		public bool IsUserLoggedIn { get { return CurrentUser != null; } }
