@@ -105,7 +105,7 @@ namespace DALRETRO.Domain.Models.Catalogs
         public Guid? DocumentID
         {
             get { return this.documentId; }
-            set { this.documentId = null; }
+            set { this.documentId = value; }
         }              
 
         public string Name
