@@ -113,5 +113,14 @@ namespace DALRETRO.Tests.Domain
             line.Name.Should().Be("Ноутбук");
             line.DocHeader.Should().BeSameAs(clone.DocHeader);
         }
+
+        [TestMethod]
+        public void DocHeader_Clone_KeepsAuthorOfLoadedHeader()
+        {
+            // A header read from the database has its author id but no User object.
+            var source = new DocHeader { AuthorId = System.Guid.NewGuid() };
+
+            source.Clone().AuthorId.Should().Be(source.AuthorId);
+        }
     }
 }

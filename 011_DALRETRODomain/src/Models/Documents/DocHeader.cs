@@ -469,8 +469,9 @@ namespace DALRETRO.Domain.Models.Documents
             ProductCount = entity.ProductCount;
             Number = entity.Number;
             ModifyDate = null;
-            // Sets AuthorId from the source user when there is one; otherwise AuthorId keeps its
-            // current value.
+            AuthorId = entity.AuthorId;
+            // Sets AuthorId from the source user when there is one; otherwise AuthorId keeps the
+            // value copied from the source.
             User = entity.User;
 
             // Products are appended without clearing existing ones, so Assign is meant for a fresh
