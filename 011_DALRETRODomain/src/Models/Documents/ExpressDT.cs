@@ -245,21 +245,21 @@ namespace DALRETRO.Domain.Models.Documents
         }
 
         /// <summary>
-        /// The waybill is copied through its field, so no change is raised for it. Both headers are
-        /// copied into new DocHeader instances, so the result shares no header objects with the
-        /// entity.
+        /// The waybill is copied through its field, so no change is raised for it. Each header that
+        /// is set is copied into a new DocHeader instance, so the result shares no header objects
+        /// with the entity.
         /// </summary>
         public void Assign(ExpressDT entity)
         {
             this.generalWaybill = entity.generalWaybill;
 
-            DocHeader docHeader1 = new DocHeader();
-            docHeader1.Assign(entity.Header1);
+            DocHeader docHeader1 = entity.Header1 == null ? null : new DocHeader();
+            if (docHeader1 != null) docHeader1.Assign(entity.Header1);
 
             Header1 = docHeader1;
 
-            DocHeader docHeader2 = new DocHeader();
-            docHeader2.Assign(entity.Header2);
+            DocHeader docHeader2 = entity.Header2 == null ? null : new DocHeader();
+            if (docHeader2 != null) docHeader2.Assign(entity.Header2);
 
             Header2 = docHeader2;
         }
