@@ -122,5 +122,20 @@ namespace DALRETRO.Tests.Domain
 
             source.Clone().AuthorId.Should().Be(source.AuthorId);
         }
+
+        [TestMethod]
+        public void FSExpense_Clone_KeepsRegistrationNumberAndPaymentCode()
+        {
+            var source = new FSExpense { DocHeader = new DocHeader(), FormatDt = new FormatDt { DocHeader = new DocHeader() } };
+            source.RegNum1 = "55201";
+            source.RegNum3 = "0001234";
+            source.PaymentCode = "1010";
+
+            var clone = source.Clone();
+
+            clone.RegNum1.Should().Be("55201");
+            clone.RegNum3.Should().Be("0001234");
+            clone.PaymentCode.Should().Be("1010");
+        }
     }
 }

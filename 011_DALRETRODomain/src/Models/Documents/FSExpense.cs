@@ -373,6 +373,9 @@ namespace DALRETRO.Domain.Models.Documents
             this.IsHeld = entity.IsHeld;
             this.IsPartReserve = entity.IsPartReserve;
             this.IsPT = entity.IsPT;
+            this.RegNum1 = entity.RegNum1;
+            this.RegNum3 = entity.RegNum3;
+            this.PaymentCode = entity.PaymentCode;
             this.QtyWriteOffSum = entity.QtyWriteOffSum;
         }
 
