@@ -760,9 +760,10 @@ namespace DALRETRO.Domain.Models.Documents
                 // InvCostCurrency's setter has already set this id. The second assignment leaves
                 // the same value.
                 this.InvCostCurrencyId = this.InvCostCurrency != null ? (Guid?)this.InvCostCurrency.ID : null;
-                // This needs Items to exist, which happens only after a DocHeader has been set.
-                // Without a header, Items is null and the loop in SetCurrencyOnProducts throws.
-                this.SetCurrencyOnProducts(this.InvCostCurrency);
+                // Items exists only after a DocHeader has been set. Without a header, Items is null
+                // and there are no products to update.
+                if (this.Items != null)
+                    this.SetCurrencyOnProducts(this.InvCostCurrency);
                 OnPropertyChanged("InvCostCurrencyBind");
             }
         }
