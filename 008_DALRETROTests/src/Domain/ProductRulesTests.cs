@@ -137,5 +137,18 @@ namespace DALRETRO.Tests.Domain
             clone.RegNum3.Should().Be("0001234");
             clone.PaymentCode.Should().Be("1010");
         }
+
+        [TestMethod]
+        public void ProductItems_SetByIndex_ReplacesLineAtThatPosition()
+        {
+            var header = new DocHeader();
+            var items = new ProductItems(header);
+            items.Add().Name = "Ноутбук";
+            items.Add().Name = "Мышь";
+
+            items[0] = new DALRETRO.Domain.Models.Documents.Product { Name = "Монитор" };
+
+            header.Products.OrderBy(p => p.OrderView).Select(p => p.Name).Should().Equal("Монитор", "Мышь");
+        }
     }
 }

@@ -455,7 +455,9 @@ namespace DALRETRO.Domain.Models.Documents
 
 				value.DocHeader = Header;
 				var products = (IList<Product>)Header.Products;
-				products[products.IndexOf(value)] = value;
+				var old = Header.Products.OrderBy(pl => pl.OrderView).ElementAt(index);
+				value.OrderView = old.OrderView;
+				products[products.IndexOf(old)] = value;
 			}
 		}
 	}
