@@ -89,8 +89,8 @@ namespace DALRETRO.Domain.Models.Vsklad
                 throw new Exception(string.Format("Не найдено пользовательское поле \"{0}\".", userFieldName));
             }
 
-            // Double and Decimal both map to decimal here, even though CreateType stores Double
-            // columns as double?.
+            // Double maps to double and Decimal to decimal, matching how CreateType stores these
+            // columns.
             switch (userField.FieldType)
             {
                 case VskladUserFieldType.Bool:
@@ -98,6 +98,7 @@ namespace DALRETRO.Domain.Models.Vsklad
                 case VskladUserFieldType.DateTime:
                     return typeof(DateTime);
                 case VskladUserFieldType.Double:
+                    return typeof(double);
                 // These are the non-nullable forms; the generated fields use DateTime?, decimal?,
                 // double? and int?.
                 case VskladUserFieldType.Decimal:
