@@ -113,9 +113,8 @@ namespace DALRETRO.Domain.Repository.Internal
 
             if (document.DocHeader != null)
             {
-                // First throws when the author id matches no loaded user; the list path uses
-                // FirstOrDefault and leaves User null instead.
-                document.DocHeader.User = this.usersRepo.First(c => c.ID == document.DocHeader.AuthorId);
+                // When the author id matches no loaded user, User is left null, as in the list path.
+                document.DocHeader.User = this.usersRepo.FirstOrDefault(c => c.ID == document.DocHeader.AuthorId);
             }
 
             if (document.FreeStoreID != null)

@@ -130,9 +130,9 @@ namespace DALRETRO.Domain.Repository.Internal
 
             if (document.DocHeader != null)
             {
-                // First throws if the author is not among the cached users, whereas
-                // PrepareDocument uses FirstOrDefault and leaves User null.
-                document.DocHeader.User = this.UsersRepo.First(c => c.ID == document.DocHeader.AuthorId);
+                // As in PrepareDocument, User stays null if the author is not among the cached
+                // users.
+                document.DocHeader.User = this.UsersRepo.FirstOrDefault(c => c.ID == document.DocHeader.AuthorId);
             }
 
             if (document.FreeStoreID != null)

@@ -165,8 +165,8 @@ namespace DALRETRO.Domain.Repository.Internal
 
       if (document.DocHeader != null)
       {
-        // Throws if the author ID matches no user.
-        document.DocHeader.User = this.UsersRepo.First(c => c.ID == document.DocHeader.AuthorId);
+        // User stays null if the author ID matches no user.
+        document.DocHeader.User = this.UsersRepo.FirstOrDefault(c => c.ID == document.DocHeader.AuthorId);
       }
 
       LoadProducts(document);

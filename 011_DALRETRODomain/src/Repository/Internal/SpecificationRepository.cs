@@ -114,9 +114,9 @@ namespace DALRETRO.Domain.Repository.Internal
             if (document.GtdRegimeId != null)
                 document.GtdRegime = UnitOfWork.Catalogs.GtdRegime.GetById(document.GtdRegimeId);
 
-            // Throws when the author id matches no loaded user.
+            // User stays null when the author id matches no loaded user.
             if (document.DocHeader != null)
-                document.DocHeader.User = usersRepo.First(c => c.ID == document.DocHeader.AuthorId);
+                document.DocHeader.User = usersRepo.FirstOrDefault(c => c.ID == document.DocHeader.AuthorId);
 
             LoadProducts(document, true);
 
