@@ -100,14 +100,14 @@ namespace DALRETRO.Domain.Repository.Internal
 
             if (document.Header1 != null)
             {
-                // First throws if the author is missing from the cached users, unlike
-                // PrepareDocument, which leaves User null; PrepareDocument below then assigns User
+                // An author missing from the cached users leaves User null, as in
+                // PrepareDocument; PrepareDocument below then assigns User
                 // again with the same result.
-                document.Header1.User = usersRepo.First(c => c.ID == document.Header1.AuthorId);
+                document.Header1.User = usersRepo.FirstOrDefault(c => c.ID == document.Header1.AuthorId);
             }
             if (document.Header2 != null)
             {
-                document.Header2.User = usersRepo.First(c => c.ID == document.Header2.AuthorId);
+                document.Header2.User = usersRepo.FirstOrDefault(c => c.ID == document.Header2.AuthorId);
             }
 
             PrepareDocument(document);
