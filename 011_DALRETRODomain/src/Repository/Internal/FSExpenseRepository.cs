@@ -150,7 +150,7 @@ namespace DALRETRO.Domain.Repository.Internal
             }
             if (document.DocHeader != null)
             {
-                document.DocHeader.User = UsersRepo.First(c => c.ID == document.DocHeader.AuthorId);
+                document.DocHeader.User = UsersRepo.FirstOrDefault(c => c.ID == document.DocHeader.AuthorId);
             }
             if (document.FreeStoreID != null)
             {
@@ -159,7 +159,7 @@ namespace DALRETRO.Domain.Repository.Internal
             this.LoadProducts(document);
             if (document.FormatDt != null)
             {
-                document.FormatDt = this.formatDtRepo.GetDocumentById(document.ID);
+                document.FormatDt = this.formatDtRepo.GetDocumentById(document.FormatDt.ID);
             }
             if (document.DocHeader != null)
             {
