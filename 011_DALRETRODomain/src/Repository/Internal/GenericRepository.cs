@@ -134,6 +134,10 @@ namespace DALRETRO.Domain.Repository.Internal
                     break;
 
                 case PersistentState.Unchanged:
+                    // An entry already pending insert or update in the context keeps its pending state.
+                    var entryState = Context.Entry(entity).State;
+                    if (entryState == EntityState.Added || entryState == EntityState.Modified)
+                        break;
                     DbSet.Attach(entity);
                     Context.Entry(entity).State = EntityState.Unchanged;
                     entity.State = PersistentState.Unchanged;
