@@ -98,10 +98,10 @@ namespace DALRETRO.Domain.Repository.Internal
             if (document == null)
                 return null;
 
-            // Unlike PrepareDocument, this uses First, which throws when the author ID matches no
-            // cached user.
+            // Like PrepareDocument, this uses FirstOrDefault, which leaves User null when the author
+            // ID matches no cached user.
             if (document.DocHeader != null)
-                document.DocHeader.User = this.usersRepo.First(c => c.ID == document.DocHeader.AuthorId);
+                document.DocHeader.User = this.usersRepo.FirstOrDefault(c => c.ID == document.DocHeader.AuthorId);
 
             this.LoadProducts(document);
 
