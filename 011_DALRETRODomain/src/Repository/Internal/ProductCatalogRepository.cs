@@ -199,8 +199,11 @@ namespace DALRETRO.Domain.Repository.Internal
                     Context.Entry(entity).State = EntityState.Deleted;
                     break;
                 case PersistentState.Unchanged:
-                    DbSet.Attach(entity);
-                    Context.Entry(entity).State = EntityState.Unchanged;
+                    if (Context.Entry(entity).State == EntityState.Detached)
+                    {
+                        DbSet.Attach(entity);
+                        Context.Entry(entity).State = EntityState.Unchanged;
+                    }
                     entity.State = PersistentState.Unchanged;
                     break;
             }
