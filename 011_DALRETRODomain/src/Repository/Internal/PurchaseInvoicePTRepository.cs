@@ -96,9 +96,9 @@ namespace DALRETRO.Domain.Repository.Internal
             }
             if (document.DocHeader != null)
             {
-                // Unlike PrepareDocument, this uses First, so it throws when the header's author
-                // is not among the users read at construction.
-                document.DocHeader.User = usersRepo.First(c => c.ID == document.DocHeader.AuthorId);
+                // As in PrepareDocument, the user stays null when the header's author is not
+                // among the users read at construction.
+                document.DocHeader.User = usersRepo.FirstOrDefault(c => c.ID == document.DocHeader.AuthorId);
             }
             LoadProducts(document);
             if (document.DocHeader != null)
