@@ -124,9 +124,7 @@ namespace DALRETRO.Domain.Repository.Internal
 
         public ExpenseInvoice GetDocumentById(Guid id)
         {
-            // First throws when no document has this id, so the null check on the next line never
-            // returns.
-            var document = GetAll(e => e.ID == id).Include("DocHeader").Select(e => e).First();
+            var document = GetAll(e => e.ID == id).Include("DocHeader").Select(e => e).FirstOrDefault();
             if (document == null) return null;
 
             if (document.RegimeId != null)
@@ -145,9 +143,9 @@ namespace DALRETRO.Domain.Repository.Internal
 
             if (document.DocHeader != null)
             {
-                // First throws when the author is not among the users cached in the constructor,
-                // whereas PrepareDocument uses FirstOrDefault and leaves User null instead.
-                document.DocHeader.User = usersRepo.First(c => c.ID == document.DocHeader.AuthorId);
+                // As in PrepareDocument, User stays null when the author is not among the users
+                // cached in the constructor.
+                document.DocHeader.User = usersRepo.FirstOrDefault(c => c.ID == document.DocHeader.AuthorId);
             }
 
             LoadProducts(document);

@@ -170,12 +170,11 @@ namespace DALRETRO.Domain.Repository.Internal
         /// <returns></returns>
         public PurchaseInvoice GetDocumentById(Guid id)
         {
-            // First() throws when no document has this id, so the null check below never returns
-            // null for a missing row.
+            // FirstOrDefault() gives null when no document has this id, and null is then returned.
             var document = GetAll(e => e.ID == id)
                         .Include(nameof(DocHeader))
                         .Select(e => e)
-                        .First();
+                        .FirstOrDefault();
 
             if (document == null)
             {
@@ -211,9 +210,9 @@ namespace DALRETRO.Domain.Repository.Internal
 
             if (document.DocHeader != null)
             {
-                // Unlike PrepareDocument, First() throws here if the author is not in the cached
-                // user list.
-                document.DocHeader.User = usersRepo.First(c => c.ID == document.DocHeader.AuthorId);
+                // As in PrepareDocument, User stays null if the author is not in the cached user
+                // list.
+                document.DocHeader.User = usersRepo.FirstOrDefault(c => c.ID == document.DocHeader.AuthorId);
             }
 
             LoadProducts(document, true);
