@@ -192,7 +192,7 @@ namespace DALRETRO.Domain
                 // would make the new thread exit at once.
                 isExitPingThread = false;
                 // Таймер, поддерживающий соединение с сервером после его отключения.
-                Thread th = new Thread(PingConnection) { Priority = ThreadPriority.Lowest };
+                Thread th = new Thread(PingConnection) { Priority = ThreadPriority.Lowest, IsBackground = true };
                 th.Start();                
             }            
 
