@@ -89,12 +89,12 @@ namespace DALRETRO.Domain
 
                 //Единицы измерения
                 var unit1Cs = new Dictionary<Guid, Unit>();
-                var unitValues = new List<UnitValue>();
                 foreach (var record in _Session.Connection.Query<Unit1C>("select * from Catalogs.Units1C"))
                 {
                     // 1C units carry no validity period, so the widest DateTime range is used.
                     // This makes them valid on any date.
                     var unit = new Unit { ID = record.ID, Code = record.Code, StartDate = DateTime.MinValue, StopDate = DateTime.MaxValue };
+                    var unitValues = new List<UnitValue>();
                     var unitValue = new UnitValue { OwnerId = record.ID, LanguageId = LangID, Name = record.Name };
                     unitValue.DisplayName = record.CodeNat;
                     // The display name falls back in this order: national code, national name,
@@ -122,7 +122,7 @@ namespace DALRETRO.Domain
                 var allExceptValues = _Session.Connection.Query<ExceptTnvedValue>("select * from Catalogs.ExceptTnvedValues").ToList();
                 // ToDictionary throws if two rows share an ID.
                 ExceptTnved = new GenericCatalog<ExceptTnved>(_Session.Connection.Query<ExceptTnved>("select * from Catalogs.ExceptTnveds").ToDictionary(e => e.ID, e => e));
-                foreach (var pair in ExceptTnved) pair.Value.ExceptTnvedValues = allExceptValues;
+                foreach (var pair in ExceptTnved) pair.Value.ExceptTnvedValues = allExceptValues.Where(v => v.OwnerId == pair.Key).ToList();
 
                 //Поставщики
                 Supplier = new GenericCatalog<Supplier>(uow.Context.Set<Supplier>().Select(e => e).ToDictionary(e => e.ID, e => e));
