@@ -42,7 +42,7 @@ namespace InterfaceExtension
         {
             var type = typeof(T);
             var assemblyName = AssemblyName.GetAssemblyName(Path.Combine(path, fileName));
-            var assembly = Assembly.LoadFrom(Path.Combine(path, fileName));
+            var assembly = Assembly.Load(File.ReadAllBytes(Path.Combine(path, fileName)));
             // Takes the first type assignable to T; returns null when the library has none.
             var classType = assembly.GetTypes().FirstOrDefault(type.IsAssignableFrom);
             if (classType == null) return null;
