@@ -14,7 +14,7 @@ namespace DALRETRO
 {
     public partial class VDocumentsManager : UserControl
     {
-#if false // repeat: the *Documents dependency properties stand in VDocumentsManager.2.xaml.cs (the fuller copies, typed ObservableCollection<DocumentInfoView> as RefreshDocumentsManager assigns them, with change callbacks that fill the grids)
+#if false // repeat: the *Documents dependency properties stand in VDocumentsManager.DocumentLists.xaml.cs (the fuller copies, typed ObservableCollection<DocumentInfoView> as RefreshDocumentsManager assigns them, with change callbacks that fill the grids)
         /// <summary>
         /// Each document list below is exposed as a dependency property so the view can bind one
         /// tab to one view model. All of them default to null until a view model is assigned.
