@@ -51,7 +51,7 @@ namespace DALRETRO
         private bool isSorting = false;
         public bool AllowCustomsSort { get; set; }
 
-#if false // repeat: AllowCustomRowFilter stands in VProductsEditor.16.xaml.cs (the fuller copy, over allowCustomRowFilter)
+#if false // repeat: AllowCustomRowFilter stands in VProductsEditor.SortingAndFiltering.xaml.cs (the fuller copy, over allowCustomRowFilter)
         /// <summary>
         /// The public switch and the private field below are separate values, and setting one does
         /// not change the other.
