@@ -18,14 +18,14 @@ namespace DALRETRO
 	{
 		#region variables
 
-#if false // repeat: isReadOnly stands in VRibbon.2.xaml.cs
+#if false // repeat: isReadOnly stands in VRibbon.ReadOnlyAndPages.xaml.cs
 		private bool isReadOnly;
 #endif
 
 		private DocumentsManagerWindow documentsManagerWindow;
 		private VDocumentsManager vDocumentsManager = new VDocumentsManager();
 		private global::DALRETRO.Search.SearchReplaceWindow replaceWindow;
-#if false // repeat: nomenclatureWindow stands in VRibbon.10.xaml.cs
+#if false // repeat: nomenclatureWindow stands in VRibbon.OpenFileAndWarnings.xaml.cs
 		private global::DALRETRO.Spr.NomenclatureWindow nomenclatureWindow;
 #endif
 
@@ -47,7 +47,7 @@ namespace DALRETRO
 
 		#region vsclad variables
 
-#if false // repeat: searchVskladReplaceWindow stands in VRibbon.10.xaml.cs
+#if false // repeat: searchVskladReplaceWindow stands in VRibbon.OpenFileAndWarnings.xaml.cs
 		private global::DALRETRO.Vsklad.SearchReplaceWindow searchVskladReplaceWindow;
 #endif
 

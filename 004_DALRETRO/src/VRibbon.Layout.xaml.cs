@@ -787,7 +787,7 @@ namespace DALRETRO
             w.ShowDialog();
         }
 
-#if false // repeat: mainMenu_SelectedTabChanged stands in VRibbon.11.xaml.cs (the fuller copy)
+#if false // repeat: mainMenu_SelectedTabChanged stands in VRibbon.SchemasAndFlk.xaml.cs (the fuller copy)
         /// <summary>
         /// Runs each time a backstage tab is selected.
         /// </summary>
