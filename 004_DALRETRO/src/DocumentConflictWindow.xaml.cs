@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using DALRETRO.AppServices.Cloud;
 using DALRETRO.AppServices.Vsklad;
+using DALRETRO.Domain.Enum.Vsklad;
 using DALRETRO.Vsklad;
 
 
@@ -101,14 +102,14 @@ namespace DALRETRO
 
         private void bCreateCopy_Click(object sender, RoutedEventArgs e)
         {
-            // A null DTInfo falls into the plain-copy path, as does document type 2. Type 1 needs
-            // a registry number first; any other type makes this button do nothing.
-            if (DTInfo == null || DTInfo.DocumentType == 2)
+            // A null DTInfo falls into the plain-copy path, as does an export declaration. An import
+            // one needs a registry number first; any other type makes this button do nothing.
+            if (DTInfo == null || DTInfo.DocumentType == VskladDocumentType.Export)
             {
                 ConflictResultType = ConflictResultType.CopySaveVariant;
                 DialogResult = true;
             }
-            else if (DTInfo != null && DTInfo.DocumentType == 1)
+            else if (DTInfo != null && DTInfo.DocumentType == VskladDocumentType.Import)
             {
                 // AllowRewrite is off so the copy gets a new registry number rather than
                 // overwriting the existing one; cancelling that window leaves this dialog open.

@@ -42,9 +42,9 @@ namespace DALRETRO.Vsklad
         public void LoadData()
         {        
             listDocs = DocumentsManagerContext.GetDocsFromTrash();
-            // Only documents with DocumentType 1 are shown in the grid, but listDocs keeps every
+            // Only import declarations are shown in the grid, but listDocs keeps every
             // document returned from the trash, so BClear_Click acts on hidden types as well.
-            listDT = listDocs.Where(a => (a.DocumentType == 1)).ToList();
+            listDT = listDocs.Where(a => (a.DocumentType == DocumentType.Import)).ToList();
 
             gridDTDocs.ItemsSource = listDT;
         }

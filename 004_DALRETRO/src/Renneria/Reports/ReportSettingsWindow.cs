@@ -2,6 +2,7 @@ namespace DALRETRO.Renneria.Reports;
 
 using DevExpress.Xpf.Editors;
 using DALRETRO.AppServices.Vsklad.Reports;
+using DALRETRO.Domain.Enum.Vsklad;
 using DALRETRO.Domain.Models.Vsklad;
 using DALRETRO.Helpers;
 using System;
@@ -29,9 +30,9 @@ public partial class ReportSettingsWindow : Window
 		this.reportBuilder = reportBuilder;
 		this.openedDocument = openedDocument;
 		InitializeComponent();
-		if (reportBuilder.DocumentType == 1)
+		if (reportBuilder.DocumentType == VskladDocumentType.Import)
 			Title = "Отчет по таможенным декларациям";
-		else if (reportBuilder.DocumentType == 2)
+		else if (reportBuilder.DocumentType == VskladDocumentType.Export)
 			Title = "Отчет по товарам таможенного союза";
 
 		// The post, consignor and consignee filters stay hidden until the caller supplies their
@@ -114,7 +115,7 @@ public partial class ReportSettingsWindow : Window
 		reportBuilder.Refresh(_startDate, _stopDate, _statusFilter, postItems, consignorItems, consigneeItems);
 
 		SaveFileDialog dlg = new SaveFileDialog();
-		if (reportBuilder.DocumentType == 1)
+		if (reportBuilder.DocumentType == VskladDocumentType.Import)
 		{
 			dlg.FileName = string.Format("Отчет_по_таможенным_декларациям_{0}", DateTime.Now.ToString("yyyyMMdd_HHmmss"));
 		}
