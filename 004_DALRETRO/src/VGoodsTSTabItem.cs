@@ -208,7 +208,7 @@ namespace DALRETRO
                 }
                 this.vGoodsTS.vProductsEditor.SetExpression(value);
                 this.goodsTS.StateChanged += new PropertyChangedEventHandler(this.goodsTS_StateChanged);
-                ((EntityBase) this.goodsTS.DocHeader).PropertyChanged += new PropertyChangedEventHandler(this.Header_PropertyChanged);
+                this.goodsTS.DocHeader.PropertyChanged += new PropertyChangedEventHandler(this.Header_PropertyChanged);
                 this.goodsTS.Items.CollectionChanged += new NotifyCollectionChangedEventHandler(this.Items_CollectionChanged);
                 this.tabs.SelectionChanged += new TabControlSelectionChangedEventHandler(this.tabs_SelectionChanged);
                 this.RefreshWarnings();
@@ -300,7 +300,7 @@ namespace DALRETRO
             // Every handler added in the constructor and the GoodsTS setter is removed here, so
             // the closed tab no longer receives events or stays in memory through them.
             this.goodsTS.StateChanged -= new PropertyChangedEventHandler(this.goodsTS_StateChanged);
-            ((EntityBase) this.goodsTS.DocHeader).PropertyChanged -= new PropertyChangedEventHandler(this.Header_PropertyChanged);
+            this.goodsTS.DocHeader.PropertyChanged -= new PropertyChangedEventHandler(this.Header_PropertyChanged);
             this.goodsTS.Items.CollectionChanged -= new NotifyCollectionChangedEventHandler(this.Items_CollectionChanged);
             this.tabs.SelectionChanged -= new TabControlSelectionChangedEventHandler(this.tabs_SelectionChanged);
             DALRETRO.Buffer.BufferChanged -= new EventHandler(this.Buffer_BufferChanged);

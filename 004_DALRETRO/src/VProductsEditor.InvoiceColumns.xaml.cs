@@ -74,7 +74,7 @@ namespace DALRETRO
             // Visibility is switched off only after the column joins the grid, and the column
             // still stays in grid.Columns.
             grid.Columns.Add(clmIsWarning);
-            ((GridColumn)clmIsWarning).Visible = false;
+            clmIsWarning.Visible = false;
             // Runs after every column exists. A column added after this call would not get the
             // read-only state from this pass.
             SetReadOnlyColumns(isReadOnly);
@@ -120,7 +120,7 @@ namespace DALRETRO
             clmIsWarning.FieldName = "IsWarning";
             clmIsWarning.ShowInColumnChooser = false;
             grid.Columns.Add(clmIsWarning);
-            ((GridColumn)clmIsWarning).Visible = false;
+            clmIsWarning.Visible = false;
             // Kept as the last step so it covers every column added above.
             SetReadOnlyColumns(isReadOnly);
         }
@@ -162,7 +162,7 @@ namespace DALRETRO
             clmIsWarning.FieldName = "IsWarning";
             clmIsWarning.ShowInColumnChooser = false;
             grid.Columns.Add(clmIsWarning);
-            ((GridColumn)clmIsWarning).Visible = false;
+            clmIsWarning.Visible = false;
             // Last step, so all columns above get the read-only state.
             SetReadOnlyColumns(isReadOnly);
         }
@@ -217,7 +217,7 @@ namespace DALRETRO
             clmIsWarning.FieldName = "IsWarning";
             clmIsWarning.ShowInColumnChooser = false;
             grid.Columns.Add(clmIsWarning);
-            ((GridColumn)clmIsWarning).Visible = false;
+            clmIsWarning.Visible = false;
             // Must stay after every Add so the read-only state covers the full expense column set.
             SetReadOnlyColumns(isReadOnly);
         }

@@ -60,7 +60,7 @@ namespace DALRETRO
             columnIndex = int.MinValue;
 
             Product product = grid.View.FocusedRow as Product;
-            if ((EntityBase)product != null && Products != null)
+            if (product != null && Products != null)
             {
                 int index = Products.IndexOf(product);
                 int order;

@@ -409,7 +409,7 @@ namespace DALRETRO
                 return false;
             }
 
-            var rowHandles = this.GetRowHandleList((GridControl)grid);
+            var rowHandles = this.GetRowHandleList(grid);
 
             // The copied block must fit: the row at first handle plus count minus one must be
             // visible. Example: 3 values pasted from handle 4 require that handle 6 exists.

@@ -30,7 +30,7 @@ namespace DALRETRO.CommonControls
 
 
             EditValueProperty = DependencyProperty.Register("EditValue",
-                typeof(object), typeof(RestrictionSignEditor), (PropertyMetadata)metadata);
+                typeof(object), typeof(RestrictionSignEditor), metadata);
         }
 
         /// <summary>

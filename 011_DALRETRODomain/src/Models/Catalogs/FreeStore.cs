@@ -52,7 +52,7 @@ namespace DALRETRO.Domain.Models.Catalogs
 			{
 				// Compared as int?, so two nulls count as equal. The display name is announced
 				// along with the value.
-				if ((int?)freeStoreTypeByte == (int?)value) return;
+				if (freeStoreTypeByte == value) return;
 				freeStoreTypeByte = value;
 				OnPropertyChanged("FreeStoreTypeByte");
 				OnPropertyChanged("FreeStoreTypeName");

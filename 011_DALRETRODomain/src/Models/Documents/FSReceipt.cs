@@ -177,7 +177,7 @@ namespace DALRETRO.Domain.Models.Documents
             {
                 // Compared as int? so that null equals null. Assigning the same value or null
                 // again raises nothing.
-                if ((int?)fsProcedure == (int?)value) return;
+                if (fsProcedure == value) return;
                 fsProcedure = value;
                 OnPropertyChanged("FSProcedure");
             }

@@ -70,7 +70,7 @@ namespace DALRETRO.Domain.Models.Documents
             set
             {
                 // Compared as int? so that null equals null and a null never matches a set value.
-                if ((int?)fsProcedure == (int?)value) return;
+                if (fsProcedure == value) return;
                 fsProcedure = value;
                 OnPropertyChanged("FSProcedure");
                 DocumentHeaderUpdate();

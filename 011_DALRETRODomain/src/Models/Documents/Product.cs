@@ -194,7 +194,7 @@ namespace DALRETRO.Domain.Models.Documents
             {
                 // Both sides are cast to int? so null compares equal only to null. A byte value of
                 // 0 is still a distinct, non-null value here.
-                if ((int?)isPacking == (int?)value) return;
+                if (isPacking == value) return;
                 isPacking = value;
                 OnPropertyChanged("IsPacking");
                 DocumentHeaderUpdate();

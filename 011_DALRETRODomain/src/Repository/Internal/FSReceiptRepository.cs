@@ -426,7 +426,7 @@ namespace DALRETRO.Domain.Repository.Internal
             {
                 // The currency is resolved only when the code is present, otherwise Currency stays
                 // unset.
-                document.Currency = UnitOfWork.Catalogs.Currency.GetByAlpha3Code((string)xmldoc.AmountG22CurrencyCode);
+                document.Currency = UnitOfWork.Catalogs.Currency.GetByAlpha3Code(xmldoc.AmountG22CurrencyCode);
             }
 
             document.DocHeader.User = this.UnitOfWork.Session.UserManager.CurrentUser;
@@ -488,7 +488,7 @@ namespace DALRETRO.Domain.Repository.Internal
 
             if (!string.IsNullOrEmpty(goody.OriginCountryCodeG34))
             {
-                productDT.Country = UnitOfWork.Catalogs.Country.GetByAlpha2Code(docDateTime, ((string)goody.OriginCountryCodeG34).Trim());
+                productDT.Country = UnitOfWork.Catalogs.Country.GetByAlpha2Code(docDateTime, goody.OriginCountryCodeG34.Trim());
             }
 
             productDT.CustomsCost = goody.CustomsCost;
@@ -514,7 +514,7 @@ namespace DALRETRO.Domain.Repository.Internal
 
             if (!string.IsNullOrEmpty(unit))
             {
-                productDT.Unit = UnitOfWork.Catalogs.Unit.GetByCode(((string)unit).Trim());
+                productDT.Unit = UnitOfWork.Catalogs.Unit.GetByCode(unit.Trim());
             }
 
             //спецприметы
@@ -1010,7 +1010,7 @@ namespace DALRETRO.Domain.Repository.Internal
             var curr = reader.GetCurrencyG22();
             if (!string.IsNullOrEmpty(curr))
             {
-                document.Currency = UnitOfWork.Catalogs.Currency.GetByAlpha3Code((string)curr);
+                document.Currency = UnitOfWork.Catalogs.Currency.GetByAlpha3Code(curr);
             }
 
             document.DocHeader.User = this.UnitOfWork.Session.UserManager.CurrentUser;
