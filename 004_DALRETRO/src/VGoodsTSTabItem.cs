@@ -451,10 +451,10 @@ namespace DALRETRO
                 // Paste is enabled only when the shared buffer holds Product data.
                 this.ribbon.bPasteProducts.IsEnabled = (!isReadOnly && (DALRETRO.Buffer.DataType != null)) && (DALRETRO.Buffer.DataType == typeof(Product));
                 // Copy, cut and delete need at least one selected row in the products grid.
-                bool flag2 = GridHelper.GetSelectedRows(this.vGoodsTS.vProductsEditor.grid).Count > 0;
-                this.ribbon.bCopyProducts.IsEnabled = !isReadOnly & flag2;
-                this.ribbon.bCutProducts.IsEnabled = !isReadOnly & flag2;
-                this.ribbon.bDeleteGoodsTSProduct.IsEnabled = !isReadOnly & flag2;
+                bool hasSelectedRows = GridHelper.GetSelectedRows(this.vGoodsTS.vProductsEditor.grid).Count > 0;
+                this.ribbon.bCopyProducts.IsEnabled = !isReadOnly & hasSelectedRows;
+                this.ribbon.bCutProducts.IsEnabled = !isReadOnly & hasSelectedRows;
+                this.ribbon.bDeleteGoodsTSProduct.IsEnabled = !isReadOnly & hasSelectedRows;
                 this.ribbon.bFLK.IsEnabled = !isReadOnly;
                 this.ribbon.bVersions.IsEnabled = !isReadOnly;
                 this.ribbon.bNomenclature.IsEnabled = !isReadOnly;

@@ -593,7 +593,7 @@ namespace DALRETRO.ProductCatalog
             // specification goods, and a value is written to it only when every Different row in
             // the group agrees. For example, if two goods share a record and have Model "A" and
             // "B", Model is skipped for that record and the message is shown.
-            List<IGrouping<DALRETRO.Domain.Models.Catalogs.ProductCatalog, ProductCatalogAggregate>> list2 = (from a in productCatalogAggregateList
+            List<IGrouping<DALRETRO.Domain.Models.Catalogs.ProductCatalog, ProductCatalogAggregate>> catalogGroups = (from a in productCatalogAggregateList
                                                                                                          join l in (from b in list
                                                                                                                     select b.ProductCatalog).Distinct<DALRETRO.Domain.Models.Catalogs.ProductCatalog>() on a.ProductCatalog equals l
                                                                                                          group a by a.ProductCatalog into g
@@ -603,9 +603,9 @@ namespace DALRETRO.ProductCatalog
             errorsNavigator.BeginUpdate();
             try
             {
-                foreach (IGrouping<DALRETRO.Domain.Models.Catalogs.ProductCatalog, ProductCatalogAggregate> grouping in list2)
+                foreach (IGrouping<DALRETRO.Domain.Models.Catalogs.ProductCatalog, ProductCatalogAggregate> grouping in catalogGroups)
                 {
-                    bool flag = true;
+                    bool allAgree = true;
                     List<ProductCatalogAggregate> lst = (from a in grouping
                                                          where a.State == ProductCatalogState.Different
                                                          select a).ToList<ProductCatalogAggregate>();
@@ -629,7 +629,7 @@ namespace DALRETRO.ProductCatalog
                         else
                         {
                             showMessage = true;
-                            flag = false;
+                            allAgree = false;
                         }
                     }
                     if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.ProductModel))
@@ -645,7 +645,7 @@ namespace DALRETRO.ProductCatalog
                         else
                         {
                             showMessage = true;
-                            flag = false;
+                            allAgree = false;
                         }
                     }
                     if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.ProductBrand))
@@ -661,7 +661,7 @@ namespace DALRETRO.ProductCatalog
                         else
                         {
                             showMessage = true;
-                            flag = false;
+                            allAgree = false;
                         }
                     }
                     // Trademark is checked for existence as well, because that column is missing
@@ -679,7 +679,7 @@ namespace DALRETRO.ProductCatalog
                         else
                         {
                             showMessage = true;
-                            flag = false;
+                            allAgree = false;
                         }
                     }
                     if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.Name))
@@ -695,7 +695,7 @@ namespace DALRETRO.ProductCatalog
                         else
                         {
                             showMessage = true;
-                            flag = false;
+                            allAgree = false;
                         }
                     }
                     if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.TnvedCode))
@@ -717,7 +717,7 @@ namespace DALRETRO.ProductCatalog
                         else
                         {
                             showMessage = true;
-                            flag = false;
+                            allAgree = false;
                         }
                     }
                     if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.DopCode))
@@ -735,7 +735,7 @@ namespace DALRETRO.ProductCatalog
                         else
                         {
                             showMessage = true;
-                            flag = false;
+                            allAgree = false;
                         }
                     }
                     if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.GoodyName))
@@ -751,7 +751,7 @@ namespace DALRETRO.ProductCatalog
                         else
                         {
                             showMessage = true;
-                            flag = false;
+                            allAgree = false;
                         }
                     }
                     // User fields are read from the configuration settings. CreateColumns builds
@@ -772,14 +772,14 @@ namespace DALRETRO.ProductCatalog
                             else
                             {
                                 showMessage = true;
-                                flag = false;
+                                allAgree = false;
                             }
                         }
                     }
                     // Rows are marked Equal only when no visible parameter conflicted. Otherwise
                     // they stay Different, even though the fields that agreed were already
                     // written.
-                    if (flag)
+                    if (allAgree)
                     {
                         lst.ToList<ProductCatalogAggregate>().ForEach(delegate (ProductCatalogAggregate i)
                         {
