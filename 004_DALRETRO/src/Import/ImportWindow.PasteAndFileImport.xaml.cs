@@ -486,9 +486,8 @@ namespace DALRETRO.Import
 						flag = (exDataColumn.ParameterInfo != null);
 					}
 				}
-				bool flag2 = flag;
 				int countAssignedColumns = GetCountAssignedColumns();
-				if (flag2)
+				if (flag)
 				{
 					BarButtonItem barButtonItem = new BarButtonItem
 					{
@@ -500,7 +499,7 @@ namespace DALRETRO.Import
           ((DataViewBase)view).ColumnMenuCustomizations.Insert(0, (IBarManagerControllerAction)barButtonItem);
 				}
 				// Swapping needs at least two mapped columns.
-				if (flag2 && countAssignedColumns > 1)
+				if (flag && countAssignedColumns > 1)
 				{
 					BarSubItem barSubItem = new BarSubItem
 					{
@@ -532,7 +531,7 @@ namespace DALRETRO.Import
 						}
 					}
 				}
-				if (flag2)
+				if (flag)
 				{
           ((DataViewBase)view).ColumnMenuCustomizations.Insert(2, (IBarManagerControllerAction)new BarItemLinkSeparator());
 				}
