@@ -496,20 +496,20 @@ namespace DALRETRO
                 List<Product> list = new List<Product>();
                 foreach (Product item in currentFSExpsense.Items.ToList())
                 {
-                    bool flag = true;
-                    foreach (FLKResult item2 in fLKResults)
+                    bool isReservable = true;
+                    foreach (FLKResult flkResult in fLKResults)
                     {
                         // A product named in an FLK2 result is left out of the reserve list. Any
                         // such hit sets the mode to AllowReserve, which FLKWindow2 receives and
                         // which is passed on as the partial-reserve flag.
-                        if (item2.Area == FLKArea.FLK2 && item2.Products != null && item2.Products.Contains(item))
+                        if (flkResult.Area == FLKArea.FLK2 && flkResult.Products != null && flkResult.Products.Contains(item))
                         {
-                            flag = false;
+                            isReservable = false;
                             reserveMode = ReserveMode.AllowReserve;
                             break;
                         }
                     }
-                    if (flag)
+                    if (isReservable)
                     {
                         list.Add(item);
                     }

@@ -434,14 +434,14 @@ public partial class ImportWindow : DXRibbonWindow
         }
         // Cells must lie in consecutive row handles with no gaps. The list is sorted above, so
         // each handle must be exactly the previous handle plus one.
-        var num = list[0].RowHandle;
+        var previousRowHandle = list[0].RowHandle;
         for (var i = 1; i < list.Count; i++)
         {
-            if (list[i].RowHandle != num + 1)
+            if (list[i].RowHandle != previousRowHandle + 1)
             {
                 return false;
             }
-            num = list[i].RowHandle;
+            previousRowHandle = list[i].RowHandle;
         }
         return true;
     }
@@ -449,13 +449,13 @@ public partial class ImportWindow : DXRibbonWindow
     private void CopyParameters()
     {
         List<object> list = new List<object>();
-        List<GridCell> list2 = ((TableView)grid.View).GetSelectedCells().OrderBy((GridCell a) => a.RowHandle).ToList();
-        foreach (GridCell item in list2)
+        List<GridCell> selectedCells = ((TableView)grid.View).GetSelectedCells().OrderBy((GridCell a) => a.RowHandle).ToList();
+        foreach (GridCell item in selectedCells)
         {
             var value = grid.GetCellValue(item.RowHandle, item.Column);
             list.Add(value);
         }
-        Buffer.SetData(list, list2[0].Column.FieldType);
+        Buffer.SetData(list, selectedCells[0].Column.FieldType);
         // A single string value is also placed on the clipboard as plain text, so that other
         // programs receive the real value. A null value becomes an empty string.
         if (Buffer.DataType == typeof(string) && list.Count == 1)
@@ -501,14 +501,14 @@ public partial class ImportWindow : DXRibbonWindow
         {
             return false;
         }
-        var num = list[0].RowHandle;
+        var previousRowHandle = list[0].RowHandle;
         for (var i = 1; i < list.Count; i++)
         {
-            if (list[i].RowHandle != num + 1)
+            if (list[i].RowHandle != previousRowHandle + 1)
             {
                 return false;
             }
-            num = list[i].RowHandle;
+            previousRowHandle = list[i].RowHandle;
         }
         if (!list.All((GridCell a) => a.Column == list[0].Column))
         {
@@ -543,7 +543,7 @@ public partial class ImportWindow : DXRibbonWindow
             return;
         }
         string text = Clipboard.GetText().Replace("DALRETRO_OBJECT_", "");
-        List<GridCell> list2 = ((TableView)grid.View).GetSelectedCells().OrderBy((GridCell a) => a.RowHandle).ToList();
+        List<GridCell> selectedCells = ((TableView)grid.View).GetSelectedCells().OrderBy((GridCell a) => a.RowHandle).ToList();
         // The buffered list is used only when the clipboard still holds this buffer's marker. If
         // another program changed the clipboard, or text pasting is forced, the text path runs
         // instead.
@@ -557,7 +557,7 @@ public partial class ImportWindow : DXRibbonWindow
             {
                 // Multi-line text, or a paste with no selected cell, goes through the table
                 // splitter, because the code below needs a start cell and writes only one column.
-                if (text.Contains('\r') || text.Contains('\n') || list2.Count == 0)
+                if (text.Contains('\r') || text.Contains('\n') || selectedCells.Count == 0)
                 {
                     PasteAsText(text);
                     return;
@@ -574,19 +574,19 @@ public partial class ImportWindow : DXRibbonWindow
             };
         }
 
-        var num = list2[0].RowHandle;
-        List<int> list3 = new List<int>();
+        var rowHandle = selectedCells[0].RowHandle;
+        List<int> writtenRowHandles = new List<int>();
         // If the selection length is a whole multiple of the copied values, they are repeated to
         // fill it; otherwise they are pasted once. For example, 6 selected cells and 2 values give
         // 3 passes, while 5 cells and 2 values give 1 pass.
-        int num3 = list2.Count % list.Count == 0 ? list2.Count / list.Count : 1;
-        for (int j = 0; j < num3; j++)
+        int passes = selectedCells.Count % list.Count == 0 ? selectedCells.Count / list.Count : 1;
+        for (int j = 0; j < passes; j++)
         {
             for (int k = 0; k < list.Count; k++)
             {
-                list3.Add(num);
-                grid.SetCellValue(num, list2[0].Column, list[k]);
-                num++;
+                writtenRowHandles.Add(rowHandle);
+                grid.SetCellValue(rowHandle, selectedCells[0].Column, list[k]);
+                rowHandle++;
             }
         }
         grid.RefreshData();
@@ -594,9 +594,9 @@ public partial class ImportWindow : DXRibbonWindow
         // the written cells selected.
         grid.View.BeginSelection();
         grid.View.ClearSelection();
-        foreach (int item in list3)
+        foreach (int writtenRowHandle in writtenRowHandles)
         {
-            ((TableView)grid.View).SelectCell(item, list2[0].Column);
+            ((TableView)grid.View).SelectCell(writtenRowHandle, selectedCells[0].Column);
         }
         grid.View.EndSelection();
     }

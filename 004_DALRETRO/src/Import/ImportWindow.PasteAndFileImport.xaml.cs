@@ -40,68 +40,68 @@ namespace DALRETRO.Import
 			if (rows != null)
 			{
 				List<string[]> list = ClipboardTable.WithoutBlankRows(rows);
-				// num is the widest row's cell count; rows may be ragged, so shorter rows are
+				// pasteWidth is the widest row's cell count; rows may be ragged, so shorter rows are
 				// padded with empty strings below.
-				int num = (list.Count > 0) ? list.Max((string[] r) => r.Length) : 0;
+				int pasteWidth = (list.Count > 0) ? list.Max((string[] r) => r.Length) : 0;
 				if (list.Count > 0)
 				{
-					int num2 = -1;
+					int startColumn = -1;
 					if (view.FocusedColumn != null)
 					{
-						num2 = ((DataTable)dataTable).Columns.IndexOf((DataColumn)view.FocusedColumn.Tag);
+						startColumn = ((DataTable)dataTable).Columns.IndexOf((DataColumn)view.FocusedColumn.Tag);
 					}
-					int num3 = -1;
+					int startRow = -1;
 					if (view.FocusedRow != null)
 					{
-						num3 = ((DataTable)dataTable).Rows.IndexOf(((DataRowView)view.FocusedRow).Row);
+						startRow = ((DataTable)dataTable).Rows.IndexOf(((DataRowView)view.FocusedRow).Row);
 					}
 					// With no focused cell the table is rebuilt as a single empty cell and the
 					// paste is anchored at its top-left corner, so existing data is discarded.
-					if (num2 == -1 || num3 == -1)
+					if (startColumn == -1 || startRow == -1)
 					{
 						((DataTable)dataTable).Rows.Clear();
 						((DataTable)dataTable).Columns.Clear();
 						dataTable.AddColumn();
 						dataTable.AddRow();
-						num2 = 0;
-						num3 = 0;
+						startColumn = 0;
+						startRow = 0;
 					}
 					// Columns to add so the paste fits to the right of the anchor. Example: 5
 					// values wide, 4 columns, anchor at column 2 leaves 2 free, so 3 are added; a
 					// negative result means enough room already.
-					int num4 = num - (((DataTable)dataTable).Columns.Count - num2);
-					if (num4 < 0)
+					int columnsToAdd = pasteWidth - (((DataTable)dataTable).Columns.Count - startColumn);
+					if (columnsToAdd < 0)
 					{
-						num4 = 0;
+						columnsToAdd = 0;
 					}
 					// Same rule for rows: 3 pasted rows, 10 rows, anchor at row 8 leaves 2 below,
 					// so 1 row is added.
-					int num5 = list.Count - (((DataTable)dataTable).Rows.Count - num3);
-					if (num5 < 0)
+					int rowsToAdd = list.Count - (((DataTable)dataTable).Rows.Count - startRow);
+					if (rowsToAdd < 0)
 					{
-						num5 = 0;
+						rowsToAdd = 0;
 					}
-					for (int i = 0; i < num4; i++)
+					for (int i = 0; i < columnsToAdd; i++)
 					{
 						dataTable.AddColumn();
 					}
-					for (int j = 0; j < num5; j++)
+					for (int j = 0; j < rowsToAdd; j++)
 					{
 						dataTable.AddRow();
 					}
-					// Every cell in the num-wide block is written, so cells past the end of a
+					// Every cell in the pasteWidth-wide block is written, so cells past the end of a
 					// short row are cleared rather than keeping old values.
 					for (int k = 0; k < list.Count; k++)
 					{
-						for (int l = 0; l < num; l++)
+						for (int l = 0; l < pasteWidth; l++)
 						{
 							if (l < list[k].Length)
 							{
-								((CellDataType)((DataTable)dataTable).Rows[num3 + k][num2 + l]).StrValue = list[k][l];
+								((CellDataType)((DataTable)dataTable).Rows[startRow + k][startColumn + l]).StrValue = list[k][l];
 							}
 							else
 							{
-								((CellDataType)((DataTable)dataTable).Rows[num3 + k][num2 + l]).StrValue = string.Empty;
+								((CellDataType)((DataTable)dataTable).Rows[startRow + k][startColumn + l]).StrValue = string.Empty;
 							}
 						}
 					}
@@ -110,9 +110,9 @@ namespace DALRETRO.Import
 					PopulateColumns(grid, dataTable);
 					// Selects exactly the pasted rectangle; the corners are list indexes turned
 					// into row handles because handles need not match table order.
-					view.SelectCells(grid.GetRowHandleByListIndex(num3), grid.Columns[num2], grid.GetRowHandleByListIndex(num3 + list.Count - 1), grid.Columns[num2 + num - 1]);
-					view.FocusedRow = grid.GetRowByListIndex(num3);
-					view.FocusedColumn = grid.Columns[num2];
+					view.SelectCells(grid.GetRowHandleByListIndex(startRow), grid.Columns[startColumn], grid.GetRowHandleByListIndex(startRow + list.Count - 1), grid.Columns[startColumn + pasteWidth - 1]);
+					view.FocusedRow = grid.GetRowByListIndex(startRow);
+					view.FocusedColumn = grid.Columns[startColumn];
 					RefreshGridHeader();
 				}
 			}
@@ -125,9 +125,9 @@ namespace DALRETRO.Import
 		private List<int> GetRowHandleList(GridControl grid)
 		{
 			List<int> list = new List<int>();
-			for (int num = 0; num < grid.VisibleRowCount; num++)
+			for (int visibleIndex = 0; visibleIndex < grid.VisibleRowCount; visibleIndex++)
 			{
-				list.Add(grid.GetRowHandleByVisibleIndex(num));
+				list.Add(grid.GetRowHandleByVisibleIndex(visibleIndex));
 			}
 			return list.OrderBy((int a) => a).ToList();
 		}
@@ -174,11 +174,11 @@ namespace DALRETRO.Import
 		{
 			OpenFileDialog openFileDialog = new OpenFileDialog();
 			openFileDialog.Filter = "*Файлы CSV,CVS|*.cvs;*.csv";
-			bool? flag = openFileDialog.ShowDialog(WindowHelper.GetWindow(this));
+			bool? dialogResult = openFileDialog.ShowDialog(WindowHelper.GetWindow(this));
 			// The dialog is accepted only when ShowDialog returns true; false and null both return
 			// here.
-			bool valueOrDefault = flag.GetValueOrDefault() == true;
-			if (!valueOrDefault || !flag.HasValue)
+			bool valueOrDefault = dialogResult.GetValueOrDefault() == true;
+			if (!valueOrDefault || !dialogResult.HasValue)
 			{
 				return;
 			}
@@ -209,12 +209,12 @@ namespace DALRETRO.Import
 					IDataConverter dataConverter = new DataConverterFinder(this).FindMachConverter(dataTable);
 					if (dataConverter != null)
 					{
-						bool flag2 = dataConverter.IsAllPreRquestsComplete(out string text);
-						if (!string.IsNullOrEmpty(text))
+						bool preRequestsComplete = dataConverter.IsAllPreRquestsComplete(out string preRequestsMessage);
+						if (!string.IsNullOrEmpty(preRequestsMessage))
 						{
-							DXMessageBox.Show(this, text, "Внимание", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK);
+							DXMessageBox.Show(this, preRequestsMessage, "Внимание", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK);
 						}
-						if (flag2)
+						if (preRequestsComplete)
 						{
 							dataTable = dataConverter.Convert(dataTable);
 						}
@@ -238,8 +238,8 @@ namespace DALRETRO.Import
 					{
 						// The converter's result message is always shown; the icon is a warning on
 						// success and an error glyph otherwise.
-						bool flag3 = dataConverter.IsConvertComplete(out string message);
-						DXMessageBox.Show(this, message, "Внимание", MessageBoxButton.OK, flag3 ? MessageBoxImage.Exclamation : MessageBoxImage.Hand, MessageBoxResult.OK);
+						bool convertComplete = dataConverter.IsConvertComplete(out string message);
+						DXMessageBox.Show(this, message, "Внимание", MessageBoxButton.OK, convertComplete ? MessageBoxImage.Exclamation : MessageBoxImage.Hand, MessageBoxResult.OK);
 					}
 				}
 				finally
@@ -265,9 +265,9 @@ namespace DALRETRO.Import
 		{
 			OpenFileDialog openFileDialog = new OpenFileDialog();
 			openFileDialog.Filter = "*Файлы Excel|*.xlsx;*.xlsm;*.xltx;*.xltm;*.xls";
-			bool? flag = openFileDialog.ShowDialog(WindowHelper.GetWindow(this));
-			bool valueOrDefault = flag.GetValueOrDefault() == true;
-			if (!(valueOrDefault && flag.HasValue))
+			bool? dialogResult = openFileDialog.ShowDialog(WindowHelper.GetWindow(this));
+			bool valueOrDefault = dialogResult.GetValueOrDefault() == true;
+			if (!(valueOrDefault && dialogResult.HasValue))
 			{
 				return;
 			}
@@ -283,24 +283,24 @@ namespace DALRETRO.Import
 				string defaultSheetName = excelLoader.GetDefaultSheetName();
 				// The sheet chooser is shown only when the workbook has more than one sheet;
 				// cancelling it leaves the name empty and nothing loads.
-				bool flag2 = allSheetNames.Count > 1;
-				string text = string.Empty;
-				if (!flag2)
+				bool hasSeveralSheets = allSheetNames.Count > 1;
+				string sheetName = string.Empty;
+				if (!hasSeveralSheets)
 				{
-					text = defaultSheetName;
+					sheetName = defaultSheetName;
 				}
 				else
 				{
 					ExcelChooseTableSheetWindow excelChooseTableSheetWindow = new ExcelChooseTableSheetWindow(allSheetNames, defaultSheetName);
 					excelChooseTableSheetWindow.Owner = this;
-					flag = ((Window)excelChooseTableSheetWindow).ShowDialog();
-					bool valueOrDefault2 = flag.GetValueOrDefault() == true;
-					if (valueOrDefault2 && flag.HasValue)
+					dialogResult = ((Window)excelChooseTableSheetWindow).ShowDialog();
+					bool valueOrDefault2 = dialogResult.GetValueOrDefault() == true;
+					if (valueOrDefault2 && dialogResult.HasValue)
 					{
-						text = excelChooseTableSheetWindow.SelectedSheet;
+						sheetName = excelChooseTableSheetWindow.SelectedSheet;
 					}
 				}
-				if (!string.IsNullOrEmpty(text))
+				if (!string.IsNullOrEmpty(sheetName))
 				{
 					importWindowState = ImportWindowState.ImportFile;
 					// Shows the bar before loading; ExcelLoader's progress events then move it
@@ -310,7 +310,7 @@ namespace DALRETRO.Import
 					{
 						dataTable.ErrorCells.CollectionChanged -= ErrorCells_CollectionChanged;
 						dataTable.WarningCells.CollectionChanged -= WarningCells_CollectionChanged;
-						dataTable = excelLoader.LoadFromFile(text);
+						dataTable = excelLoader.LoadFromFile(sheetName);
 						if (isInterrupt)
 						{
 							return;
@@ -318,12 +318,12 @@ namespace DALRETRO.Import
 						IDataConverter dataConverter = new DataConverterFinder(this).FindMachConverter(dataTable);
 						if (dataConverter != null)
 						{
-							bool flag3 = dataConverter.IsAllPreRquestsComplete(out string text2);
-							if (!string.IsNullOrEmpty(text2))
+							bool preRequestsComplete = dataConverter.IsAllPreRquestsComplete(out string preRequestsMessage);
+							if (!string.IsNullOrEmpty(preRequestsMessage))
 							{
-								DXMessageBox.Show(this, text2, "Внимание", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK);
+								DXMessageBox.Show(this, preRequestsMessage, "Внимание", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK);
 							}
-							if (flag3)
+							if (preRequestsComplete)
 							{
 								dataTable = dataConverter.Convert(dataTable);
 							}
@@ -343,8 +343,8 @@ namespace DALRETRO.Import
 						RefreshSendDataButtons();
 						if (dataConverter != null)
 						{
-							bool flag4 = dataConverter.IsConvertComplete(out string message);
-							DXMessageBox.Show(this, message, "Внимание", MessageBoxButton.OK, flag4 ? MessageBoxImage.Exclamation : MessageBoxImage.Hand, MessageBoxResult.OK);
+							bool convertComplete = dataConverter.IsConvertComplete(out string message);
+							DXMessageBox.Show(this, message, "Внимание", MessageBoxButton.OK, convertComplete ? MessageBoxImage.Exclamation : MessageBoxImage.Hand, MessageBoxResult.OK);
 						}
 					}
 					finally
@@ -475,19 +475,19 @@ namespace DALRETRO.Import
 				{
 					InitColumnMenuEnsTruIdentifiers();
 				}
-				// flag is true only when the active column is already mapped to a parameter;
+				// isColumnMapped is true only when the active column is already mapped to a parameter;
 				// removal and swapping are offered only then.
-				bool flag = false;
+				bool isColumnMapped = false;
 				if (activeColumn != null)
 				{
 					DALRETRO.Infrastructure.Import.ExDataColumn exDataColumn = activeColumn.Tag as DALRETRO.Infrastructure.Import.ExDataColumn;
 					if (exDataColumn != null)
 					{
-						flag = (exDataColumn.ParameterInfo != null);
+						isColumnMapped = (exDataColumn.ParameterInfo != null);
 					}
 				}
 				int countAssignedColumns = GetCountAssignedColumns();
-				if (flag)
+				if (isColumnMapped)
 				{
 					BarButtonItem barButtonItem = new BarButtonItem
 					{
@@ -499,7 +499,7 @@ namespace DALRETRO.Import
           ((DataViewBase)view).ColumnMenuCustomizations.Insert(0, (IBarManagerControllerAction)barButtonItem);
 				}
 				// Swapping needs at least two mapped columns.
-				if (flag && countAssignedColumns > 1)
+				if (isColumnMapped && countAssignedColumns > 1)
 				{
 					BarSubItem barSubItem = new BarSubItem
 					{
@@ -514,24 +514,24 @@ namespace DALRETRO.Import
 					{
 						if (item != activeColumn)
 						{
-							DALRETRO.Infrastructure.Import.ExDataColumn exDataColumn2 = item.Tag as DALRETRO.Infrastructure.Import.ExDataColumn;
-							if (exDataColumn2 != null && exDataColumn2.ParameterInfo != null && exDataColumn2.ParameterInfo.ParameterType != 0)
+							DALRETRO.Infrastructure.Import.ExDataColumn otherExDataColumn = item.Tag as DALRETRO.Infrastructure.Import.ExDataColumn;
+							if (otherExDataColumn != null && otherExDataColumn.ParameterInfo != null && otherExDataColumn.ParameterInfo.ParameterType != 0)
 							{
-								swapParameters.Add($"{exDataColumn2.ParameterInfo.ParameterType}_{exDataColumn2.ParameterInfo.UserFieldName}_{exDataColumn2.ParameterInfo.Index}");
+								swapParameters.Add($"{otherExDataColumn.ParameterInfo.ParameterType}_{otherExDataColumn.ParameterInfo.UserFieldName}_{otherExDataColumn.ParameterInfo.Index}");
 							}
 						}
 					}
 					// Menu items tagged with those parameters are copied into the swap submenu.
-					foreach (IBarManagerControllerAction item2 in ((DataViewBase)view).ColumnMenuCustomizations)
+					foreach (IBarManagerControllerAction menuAction in ((DataViewBase)view).ColumnMenuCustomizations)
 					{
-            BarButtonItem barButtonItem2 = item2 as BarButtonItem;
+            BarButtonItem barButtonItem2 = menuAction as BarButtonItem;
 						if (barButtonItem2 != null)
 						{
 							ProcessSwapItem(barSubItem, barButtonItem2, swapParameters);
 						}
 					}
 				}
-				if (flag)
+				if (isColumnMapped)
 				{
           ((DataViewBase)view).ColumnMenuCustomizations.Insert(2, (IBarManagerControllerAction)new BarItemLinkSeparator());
 				}
@@ -612,18 +612,18 @@ namespace DALRETRO.Import
 					// are redone for both columns.
 					if (exDataColumn.ParameterInfo != null && exDataColumn.ParameterInfo.IsSame(parameterInfo))
 					{
-						DALRETRO.Infrastructure.Import.ExDataColumn exDataColumn2 = (DALRETRO.Infrastructure.Import.ExDataColumn)activeColumn.Tag;
-						DALRETRO.Infrastructure.Import.ParameterInfo parameterInfo2 = exDataColumn2.ParameterInfo;
-						string caption = ((DataColumn)exDataColumn2).Caption;
-						exDataColumn2.ParameterInfo = exDataColumn.ParameterInfo;
-						((DataColumn)exDataColumn2).Caption = ((DataColumn)exDataColumn).Caption;
-						exDataColumn.ParameterInfo = parameterInfo2;
+						DALRETRO.Infrastructure.Import.ExDataColumn activeExDataColumn = (DALRETRO.Infrastructure.Import.ExDataColumn)activeColumn.Tag;
+						DALRETRO.Infrastructure.Import.ParameterInfo activeParameterInfo = activeExDataColumn.ParameterInfo;
+						string caption = ((DataColumn)activeExDataColumn).Caption;
+						activeExDataColumn.ParameterInfo = exDataColumn.ParameterInfo;
+						((DataColumn)activeExDataColumn).Caption = ((DataColumn)exDataColumn).Caption;
+						exDataColumn.ParameterInfo = activeParameterInfo;
 						((DataColumn)exDataColumn).Caption = caption;
-						((HeaderObj)activeColumn.Header).Title = GetHeaderTitle(((DataColumn)exDataColumn2).ColumnName, ((DataColumn)exDataColumn2).Caption);
+						((HeaderObj)activeColumn.Header).Title = GetHeaderTitle(((DataColumn)activeExDataColumn).ColumnName, ((DataColumn)activeExDataColumn).Caption);
 						((HeaderObj)item.Header).Title = GetHeaderTitle(((DataColumn)exDataColumn).ColumnName, ((DataColumn)exDataColumn).Caption);
 						RecalcExpressions();
 						RefreshGridHeader();
-						exDataColumn2.Validate();
+						activeExDataColumn.Validate();
 						exDataColumn.Validate();
 						((DataControlBase)grid).RefreshData();
 						RefreshSendDataButtons();

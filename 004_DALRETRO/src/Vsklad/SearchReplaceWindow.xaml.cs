@@ -941,9 +941,9 @@ namespace DALRETRO.Vsklad
         e.ErrorContent = null;
         return;
       }
-      int num;
+      int endRow;
 
-      if (!int.TryParse(e.Value.ToString(), out num))
+      if (!int.TryParse(e.Value.ToString(), out endRow))
       {
         e.IsValid = false;
         e.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;
@@ -952,21 +952,21 @@ namespace DALRETRO.Vsklad
       }
       // A bound must lie between 1 and rowCount and must not be below the start bound. Once valid,
       // the button label switches to the range wording.
-      if (num > rowCount)
+      if (endRow > rowCount)
       {
         e.IsValid = false;
         e.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;
         e.ErrorContent = "Число больше кол-ва товаров. Введите допустимое значение.";
         return;
       }
-      if (num < 1)
+      if (endRow < 1)
       {
         e.IsValid = false;
         e.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;
         e.ErrorContent = "Число должно быть больше нуля. Введите допустимое значение.";
         return;
       }
-      if (eReplaceBeginRow.NumericValue.HasValue && num < eReplaceBeginRow.NumericValue.Value)
+      if (eReplaceBeginRow.NumericValue.HasValue && endRow < eReplaceBeginRow.NumericValue.Value)
       {
         e.IsValid = false;
         e.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;
@@ -992,23 +992,23 @@ namespace DALRETRO.Vsklad
         e.ErrorContent = null;
         return;
       }
-      int num;
+      int beginRow;
 
-      if (!int.TryParse(e.Value.ToString(), out num))
+      if (!int.TryParse(e.Value.ToString(), out beginRow))
       {
         e.IsValid = false;
         e.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;
         e.ErrorContent = "Недопустимые символы (знак минус недоступен). Введите допустимое значение.";
         return;
       }
-      if (num > rowCount)
+      if (beginRow > rowCount)
       {
         e.IsValid = false;
         e.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;
         e.ErrorContent = "Число больше кол-ва товаров. Введите допустимое значение.";
         return;
       }
-      if (num < 1)
+      if (beginRow < 1)
       {
         e.IsValid = false;
         e.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;
@@ -1017,7 +1017,7 @@ namespace DALRETRO.Vsklad
       }
       // The start bound must not exceed the end bound when one is set, matching the check in
       // eReplaceEndRow_Validate.
-      if (eReplaceEndRow.NumericValue.HasValue && num > eReplaceEndRow.NumericValue.Value)
+      if (eReplaceEndRow.NumericValue.HasValue && beginRow > eReplaceEndRow.NumericValue.Value)
       {
         e.IsValid = false;
         e.ErrorType = DevExpress.XtraEditors.DXErrorProvider.ErrorType.Critical;

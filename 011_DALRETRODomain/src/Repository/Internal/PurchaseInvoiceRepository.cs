@@ -640,15 +640,15 @@ namespace DALRETRO.Domain.Repository.Internal
                             Guid totalGoodyId = elID == null || string.IsNullOrEmpty(elID.Value) ? Guid.Empty : Guid.Parse(elID.Value);
                             if (totalGoodyId != Guid.Empty && elList != null)
                             {
-                                var items2 = elList.Elements("Item");
-                                if (items2 != null)
+                                var listItems = elList.Elements("Item");
+                                if (listItems != null)
                                 {
                                     // This counter numbers the sub-lines of one total line from 1,
                                     // in the order they appear in ListGoodys.
                                     int dtListNumeric = 0;
-                                    foreach (var item2 in items2)
+                                    foreach (var listItem in listItems)
                                     {
-                                        XElement elTotalGoodyID = item2.Element("TotalGoodyID");
+                                        XElement elTotalGoodyID = listItem.Element("TotalGoodyID");
                                         Guid totalGoodyIDOfList = elTotalGoodyID == null || string.IsNullOrEmpty(elTotalGoodyID.Value) ? Guid.Empty : Guid.Parse(elTotalGoodyID.Value);
                                         // The ListGoodys entries that belong to this total line
                                         // are matched by TotalGoodyID. This scans the whole list
@@ -656,8 +656,8 @@ namespace DALRETRO.Domain.Repository.Internal
                                         if (totalGoodyId == totalGoodyIDOfList)
                                         {
                                             dtListNumeric++;
-                                            Product subProduct = AddProductFromXD3(document, totalProduct, ProductType.SubProduct, item2, catalogDate, dtListNumeric);
-                                            FillProductsFromG31XD3(document, subProduct, totalProduct, item2, catalogDate);
+                                            Product subProduct = AddProductFromXD3(document, totalProduct, ProductType.SubProduct, listItem, catalogDate, dtListNumeric);
+                                            FillProductsFromG31XD3(document, subProduct, totalProduct, listItem, catalogDate);
                                         }
                                     }
                                 }
@@ -1384,16 +1384,16 @@ namespace DALRETRO.Domain.Repository.Internal
                                 XElement elSecrTags = item.Element("DalretroSecretTags");        // Прочие тайные теги
                                 if (elSecrTags != null)
                                 {
-                                    var items2 = elSecrTags.Elements("Item");
-                                    if (items2 != null)
+                                    var tagItems = elSecrTags.Elements("Item");
+                                    if (tagItems != null)
                                     {
-                                        foreach (var item2 in items2)
+                                        foreach (var tagItem in tagItems)
                                         {
-                                            XElement element = item2.Element("Name");
+                                            XElement element = tagItem.Element("Name");
                                             if (element != null
                                             && element.Value == "SpecificationData")
                                             {
-                                                XElement elValue = item2.Element("Value");
+                                                XElement elValue = tagItem.Element("Value");
                                                 if (elValue == null)
                                                 {
                                                     break;
