@@ -270,7 +270,7 @@ namespace GoodsInfo
                 bool FComment = (info.Comment != null) && (info.Comment.Trim().Length > 0);
                 // A comment or a country list adds a second row, so the rate cell spans two rows
                 // and the extra cell spans the two date columns.
-                bool flag3 = FComment || FCountryList;
+                bool hasSecondRow = FComment || FCountryList;
                 builder.AppendLine("<tr>");
                 // Null or blank rate strings become a non-breaking space so the cell still
                 // renders.
@@ -280,11 +280,11 @@ namespace GoodsInfo
                 {
                     rateStr = rateStr + "<BR>(Ставка не действует)";
                 }
-                builder.AppendFormat("<td width=\"20%\" rowspan=\"{0}\"><font size=\"3\" color=\"{1}\"><b>{2}</font></b></td>\r\n", flag3 ? "2" : "1", info.IsOld ? "gray" : "black", rateStr);
+                builder.AppendFormat("<td width=\"20%\" rowspan=\"{0}\"><font size=\"3\" color=\"{1}\"><b>{2}</font></b></td>\r\n", hasSecondRow ? "2" : "1", info.IsOld ? "gray" : "black", rateStr);
                 builder.AppendFormat("<td width=\"40%\">{0}</td>\r\n", GetRateString(info.BeginDateStr, info.PPBegins));
                 builder.AppendFormat("<td width=\"*\">{0}</td>\r\n", GetRateString(info.EndDateStr, info.PPEnds));
                 builder.AppendLine("</tr>");
-                if (flag3)
+                if (hasSecondRow)
                 {
                     builder.AppendLine("<tr>");
                     builder.Append("<td colspan=\"2\"><font size=\"3\" color=\"black\">" + info.Comment + "</font>");

@@ -224,8 +224,8 @@ namespace DALRETRO.CommonControls
             {
                 // A zero ForeignQty is treated as 1 to avoid dividing by zero; for example,
                 // BaseQty 7500 with ForeignQty 100 gives a rate of 75.
-                int num = (rate.ForeignQty != 0) ? rate.ForeignQty : 1;
-                currencyRateView.Rate = (decimal)rate.BaseQty / (decimal)num;
+                int foreignQty = (rate.ForeignQty != 0) ? rate.ForeignQty : 1;
+                currencyRateView.Rate = (decimal)rate.BaseQty / (decimal)foreignQty;
                 currencyRateView.RequestDate = this.RequestDate;
                 currencyRateView.EventDate = rate.EventDate;
                 currencyRateView.IsManual = rate.IsManual;

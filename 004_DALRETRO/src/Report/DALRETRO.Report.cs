@@ -165,14 +165,14 @@ namespace DALRETRO.Report
                     // Only templates of the same report type are checked, so equal names under
                     // different report types are allowed.
                     ObservableCollection<ReportTemplate> reportTemplates = DALRETRO.AppServices.Context.GetReportTemplates(this.reportTemplate.ReportType);
-                    int num = 0;
+                    int sameNameCount = 0;
                     foreach (ReportTemplate template in reportTemplates)
                     {
                         // Names are compared trimmed and case-insensitively, so "Report " and
                         // "report" count as the same name.
                         if (string.Compare(template.Name.Trim(), this.reportTemplate.Name.Trim(), true) == 0)
                         {
-                            num++;
+                            sameNameCount++;
                         }
                     }
                     // A new template needs a name that no stored template uses. An existing
@@ -180,8 +180,8 @@ namespace DALRETRO.Report
                     // stored record, so exactly one match is allowed. A renamed template must
                     // match none. For example, renaming "Sales" to "sales" is treated as unchanged
                     // and needs one match.
-                    bool flag = (this.reportTemplate.State == PersistentState.Added) ? (num == 0) : ((string.Compare(this.originalName, this.reportTemplate.Name, true) == 0) ? (num == 1) : (num == 0));
-                    if (!flag)
+                    bool isNameFree = (this.reportTemplate.State == PersistentState.Added) ? (sameNameCount == 0) : ((string.Compare(this.originalName, this.reportTemplate.Name, true) == 0) ? (sameNameCount == 1) : (sameNameCount == 0));
+                    if (!isNameFree)
                     {
                         DXMessageBox.Show(this, "Шаблон отчета с таким названием уже существует.", "Внимание!", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         return false;

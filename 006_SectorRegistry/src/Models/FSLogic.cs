@@ -39,9 +39,9 @@ namespace Sector.Registry.Models
                         };
                         // Each entry in the group adds its own RecorderId, so RecorderIds holds
                         // Count ids.
-                        foreach (var item2 in item)
+                        foreach (var receipt in item)
                         {
-                            newDupItem.RecorderIds.Add(item2.RecorderId);
+                            newDupItem.RecorderIds.Add(receipt.RecorderId);
                         }
                         dupResults.Add(newDupItem);
                     }

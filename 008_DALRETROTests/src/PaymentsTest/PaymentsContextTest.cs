@@ -61,7 +61,7 @@ namespace DALRETRO.Tests.PaymentsTest
 
             var parametersWithValueOfZero = new List<ParameterType>();
 
-            var list1 = paymentsContext.GetPayments(
+            var payments = paymentsContext.GetPayments(
                 list,
                 regime,
                 System.DateTime.Today,
@@ -76,12 +76,12 @@ namespace DALRETRO.Tests.PaymentsTest
 
             // Rows with IsTotal are excluded so that each remaining row is one product; there must
             // be exactly one per code in tnvedlist.
-            List<BaseProductPayments> list2 = list1.Where(e => !e.IsTotal).ToList();
-            Assert.AreEqual(tnvedlist.Count, list2.Count);
+            List<BaseProductPayments> productPayments = payments.Where(e => !e.IsTotal).ToList();
+            Assert.AreEqual(tnvedlist.Count, productPayments.Count);
             decimal sum = 0;
             // The cast to ProductPayments throws if GetPayments returns any other non-total row
             // type, failing the test before the sums are compared.
-            foreach (ProductPayments paym in list2)
+            foreach (ProductPayments paym in productPayments)
             {
                 sum += paym.TotalCost;
                 if (paym.ErrorList.Count > 0)
@@ -92,7 +92,7 @@ namespace DALRETRO.Tests.PaymentsTest
 
             // The single total row must equal the sum of per-item TotalCost, so any rounding done
             // only at total level shows up here as a mismatch.
-            var total = list1.Single(e => e.IsTotal);
+            var total = payments.Single(e => e.IsTotal);
             Assert.AreEqual(sum, total.TotalCost);
         }
     }

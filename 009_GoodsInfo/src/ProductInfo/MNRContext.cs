@@ -41,9 +41,9 @@ namespace GoodsInfo.ProductInfo
             }
 
             MnrService session = new MnrService(conn);
-            int flag = (direction == GtdDirectionEnum.Import) ? 0 : 1;
+            int directionCode = (direction == GtdDirectionEnum.Import) ? 0 : 1;
             // date.Date drops the time part, so the lookup covers the whole day.
-            var result = session.GetMeras(tnved, flag, date.Date, countryWorkID,
+            var result = session.GetMeras(tnved, directionCode, date.Date, countryWorkID,
                         regimeCode);
             List<System.Guid> exceptionList = new List<Guid>();
             // A document with even one exception row is dropped entirely, including its

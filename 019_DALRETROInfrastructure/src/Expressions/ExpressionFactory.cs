@@ -110,11 +110,11 @@ namespace DALRETRO.Infrastructure.Expressions
             }
             if (name == "STARTWITH")
             {
-                object str1 = args.Parameters[0].Evaluate();
-                object str2 = args.Parameters[1].Evaluate();
+                object textValue = args.Parameters[0].Evaluate();
+                object prefixValue = args.Parameters[1].Evaluate();
 
-                string arg1 = str1 == null ? "" : str1.ToString();
-                string arg2 = str2 == null ? "" : str2.ToString();
+                string arg1 = textValue == null ? "" : textValue.ToString();
+                string arg2 = prefixValue == null ? "" : prefixValue.ToString();
 
                 args.Result = arg1.StartsWith(arg2);
             }

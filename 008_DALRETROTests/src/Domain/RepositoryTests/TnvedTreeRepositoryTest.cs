@@ -82,17 +82,17 @@ namespace DALRETRO.Tests.Domain.RepositoryTests
 
             // The first and second calls are timed separately so the cost of a repeated call can
             // be compared; only the second result is asserted.
-            var list = SessionManager.Catalogs.TnvedTree.GetAllOrdered(DateTime.Now);
+            var firstResult = SessionManager.Catalogs.TnvedTree.GetAllOrdered(DateTime.Now);
 
             perfTimer.Finish();
 
             perfTimer.Start();
 
-            var list2 = SessionManager.Catalogs.TnvedTree.GetAllOrdered(DateTime.Now);
+            var secondResult = SessionManager.Catalogs.TnvedTree.GetAllOrdered(DateTime.Now);
 
             perfTimer.Finish();
 
-            Assert.IsTrue(list2.Any());
+            Assert.IsTrue(secondResult.Any());
         }
 
 

@@ -368,7 +368,7 @@ namespace DALRETRO.Domain.Repository.Internal
                 List<XD3GoodGroupInformation> inf31s = doc31.GetGoodsGroupInformation();
                 XD3GoodsPacking packing31 = doc31.GetGoodsPacking();
                 string regNoOIS = doc31.GetRegNoOIS();
-                int? num = goody.GetGoodyNum();
+                int? goodyNum = goody.GetGoodyNum();
                 XD3G41 g41 = goody.GetG41();
                 decimal? G41_count = g41.GetG41Count();
                 String G41_unitCode = g41.GetUnitCode();
@@ -381,13 +381,13 @@ namespace DALRETRO.Domain.Repository.Internal
                 // children come from those entries.
                 if(inf31s.Count == 0)
                 {
-                    throw new Exception(string.Format("На товаре №{0} в графе 31.1 нет записей.", num));
+                    throw new Exception(string.Format("На товаре №{0} в графе 31.1 нет записей.", goodyNum));
                 }
 
                 Product p = doc.Items.Add();
                 p.ProductType = ProductType.SimpleProduct;
                 p.KeyId = Guid.NewGuid();
-                p.FSGoodyNum = num;
+                p.FSGoodyNum = goodyNum;
                 p.Brutto = goody.GetBrutto();
                 p.Netto = goody.GetNetto();
                 p.InvoiceCost = goody.GetInvoiceCost();
@@ -475,7 +475,7 @@ namespace DALRETRO.Domain.Repository.Internal
                     Product t = doc.Items.Add();
                     t.KeyId = Guid.NewGuid();
                     t.ParentKeyId = p.KeyId;
-                    t.FSGoodyNum = num;
+                    t.FSGoodyNum = goodyNum;
                     t.ProductType = ProductType.InvoiceProduct;
                     t.Name = inf31.GetName();
                     // An entry name of only ":" means the line takes the commercial name from 31.
