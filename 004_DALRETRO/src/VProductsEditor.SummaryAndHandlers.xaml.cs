@@ -298,7 +298,7 @@ namespace DALRETRO
 
                 // Remains are recalculated for the whole document, not just this item, after the
                 // product has been changed.
-                RegistryContext.CalcRemains(doc, (RegistryProgress)null);
+                RegistryContext.CalcRemains(doc, null);
 
                 // The row is refreshed only when the click came from a button inside a grid cell
                 // that has a row handle.

@@ -149,7 +149,7 @@ namespace DALRETRO
            
             // Errors from the old schema are cleared before the new one replaces ExpressionsMap,
             // so stale marks do not stay on items the new schema no longer touches.
-            UserFieldsHelper.ClearAllErrors(expressionDocument.Items.Select(p => (object)p.UserFieldsObject).ToList());
+            UserFieldsHelper.ClearAllErrors(expressionDocument.Items.Select(p => p.UserFieldsObject).ToList());
             // The map is set first because ExpressionList is read from the document right after;
             // the calculator then runs over the new list.
             expressionDocument.ExpressionsMap = content;

@@ -60,7 +60,7 @@ namespace DALRETRO
                 (this.ColumnsNumber > 0 && this.RowsNumber * this.ColumnsNumber < this.Children.Count))
             {
                 int totalCount = this.Children.Count;
-                this.RowsNumber = (int)Math.Ceiling((double)totalCount / (double)this.ColumnsNumber);
+                this.RowsNumber = (int)Math.Ceiling((double)totalCount / this.ColumnsNumber);
                 if (totalCount - (this.RowsNumber * this.ColumnsNumber) == 1)
                 {
                     this.RowsNumber++;

@@ -48,19 +48,19 @@ namespace DALRETRO.Import
 					int startColumn = -1;
 					if (view.FocusedColumn != null)
 					{
-						startColumn = ((DataTable)dataTable).Columns.IndexOf((DataColumn)view.FocusedColumn.Tag);
+						startColumn = dataTable.Columns.IndexOf((DataColumn)view.FocusedColumn.Tag);
 					}
 					int startRow = -1;
 					if (view.FocusedRow != null)
 					{
-						startRow = ((DataTable)dataTable).Rows.IndexOf(((DataRowView)view.FocusedRow).Row);
+						startRow = dataTable.Rows.IndexOf(((DataRowView)view.FocusedRow).Row);
 					}
 					// With no focused cell the table is rebuilt as a single empty cell and the
 					// paste is anchored at its top-left corner, so existing data is discarded.
 					if (startColumn == -1 || startRow == -1)
 					{
-						((DataTable)dataTable).Rows.Clear();
-						((DataTable)dataTable).Columns.Clear();
+						dataTable.Rows.Clear();
+						dataTable.Columns.Clear();
 						dataTable.AddColumn();
 						dataTable.AddRow();
 						startColumn = 0;
@@ -69,14 +69,14 @@ namespace DALRETRO.Import
 					// Columns to add so the paste fits to the right of the anchor. Example: 5
 					// values wide, 4 columns, anchor at column 2 leaves 2 free, so 3 are added; a
 					// negative result means enough room already.
-					int columnsToAdd = pasteWidth - (((DataTable)dataTable).Columns.Count - startColumn);
+					int columnsToAdd = pasteWidth - (dataTable.Columns.Count - startColumn);
 					if (columnsToAdd < 0)
 					{
 						columnsToAdd = 0;
 					}
 					// Same rule for rows: 3 pasted rows, 10 rows, anchor at row 8 leaves 2 below,
 					// so 1 row is added.
-					int rowsToAdd = list.Count - (((DataTable)dataTable).Rows.Count - startRow);
+					int rowsToAdd = list.Count - (dataTable.Rows.Count - startRow);
 					if (rowsToAdd < 0)
 					{
 						rowsToAdd = 0;
@@ -97,11 +97,11 @@ namespace DALRETRO.Import
 						{
 							if (l < list[k].Length)
 							{
-								((CellDataType)((DataTable)dataTable).Rows[startRow + k][startColumn + l]).StrValue = list[k][l];
+								((CellDataType)dataTable.Rows[startRow + k][startColumn + l]).StrValue = list[k][l];
 							}
 							else
 							{
-								((CellDataType)((DataTable)dataTable).Rows[startRow + k][startColumn + l]).StrValue = string.Empty;
+								((CellDataType)dataTable.Rows[startRow + k][startColumn + l]).StrValue = string.Empty;
 							}
 						}
 					}
@@ -141,7 +141,7 @@ namespace DALRETRO.Import
 		{
 			foreach (GridCell selectedCell in view.GetSelectedCells())
 			{
-				grid.SetCellValue(selectedCell.RowHandle, selectedCell.Column, (object)string.Empty);
+				grid.SetCellValue(selectedCell.RowHandle, selectedCell.Column, string.Empty);
 			}
 		}
 
@@ -255,7 +255,7 @@ namespace DALRETRO.Import
 			view.Focus();
 			// The first cell is selected only when the table has both columns and rows, since list
 			// index 0 and column 0 must exist.
-			if (grid.Columns.Count > 0 && ((DataTable)dataTable).Rows.Count > 0)
+			if (grid.Columns.Count > 0 && dataTable.Rows.Count > 0)
 			{
 				view.SelectCell(grid.GetRowHandleByListIndex(0), grid.Columns[0]);
 			}
@@ -359,7 +359,7 @@ namespace DALRETRO.Import
 			}
 			grid.Focus();
 			view.Focus();
-			if (grid.Columns.Count > 0 && ((DataTable)dataTable).Rows.Count > 0)
+			if (grid.Columns.Count > 0 && dataTable.Rows.Count > 0)
 			{
 				view.SelectCell(grid.GetRowHandleByListIndex(0), grid.Columns[0]);
 			}
@@ -614,13 +614,13 @@ namespace DALRETRO.Import
 					{
 						DALRETRO.Infrastructure.Import.ExDataColumn activeExDataColumn = (DALRETRO.Infrastructure.Import.ExDataColumn)activeColumn.Tag;
 						DALRETRO.Infrastructure.Import.ParameterInfo activeParameterInfo = activeExDataColumn.ParameterInfo;
-						string caption = ((DataColumn)activeExDataColumn).Caption;
+						string caption = activeExDataColumn.Caption;
 						activeExDataColumn.ParameterInfo = exDataColumn.ParameterInfo;
-						((DataColumn)activeExDataColumn).Caption = ((DataColumn)exDataColumn).Caption;
+						activeExDataColumn.Caption = exDataColumn.Caption;
 						exDataColumn.ParameterInfo = activeParameterInfo;
-						((DataColumn)exDataColumn).Caption = caption;
-						((HeaderObj)activeColumn.Header).Title = GetHeaderTitle(((DataColumn)activeExDataColumn).ColumnName, ((DataColumn)activeExDataColumn).Caption);
-						((HeaderObj)item.Header).Title = GetHeaderTitle(((DataColumn)exDataColumn).ColumnName, ((DataColumn)exDataColumn).Caption);
+						exDataColumn.Caption = caption;
+						((HeaderObj)activeColumn.Header).Title = GetHeaderTitle(activeExDataColumn.ColumnName, activeExDataColumn.Caption);
+						((HeaderObj)item.Header).Title = GetHeaderTitle(exDataColumn.ColumnName, exDataColumn.Caption);
 						RecalcExpressions();
 						RefreshGridHeader();
 						activeExDataColumn.Validate();
@@ -652,7 +652,7 @@ namespace DALRETRO.Import
 		{
 			// With no columns, Shift-arrow keys are swallowed because there is no cell to extend a
 			// selection to.
-			if (Keyboard.Modifiers == ModifierKeys.Shift && (e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.Up || e.Key == Key.Down) && ((DataTable)dataTable).Columns.Count == 0)
+			if (Keyboard.Modifiers == ModifierKeys.Shift && (e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.Up || e.Key == Key.Down) && dataTable.Columns.Count == 0)
 			{
 				e.Handled = true;
 			}
