@@ -632,7 +632,7 @@ namespace DALRETRO.Spr
 
         /// <summary>
         /// The text is used as a .NET regular expression, not a literal, so characters such as "("
-        /// or "+" change the match and a malformed pattern finds nothing. Blank input
+        /// or "+" change the match and a malformed pattern throws ArgumentException. Blank input
         /// returns an empty list.
         /// </summary>
         private List<TnvedTree> FindByNameFullExp(ObservableCollection<TnvedTree> source, string name)
@@ -640,19 +640,12 @@ namespace DALRETRO.Spr
             List<TnvedTree> result = new List<TnvedTree>();
             if (name != null && name.Trim().Length > 0)
             {
-                try
+                for (int i = 0, length = source.Count; i < length; ++i)
                 {
-                    for (int i = 0, length = source.Count; i < length; ++i)
+                    if (Regex.IsMatch(source[i].TreeName, name, RegexOptions.IgnoreCase))
                     {
-                        if (Regex.IsMatch(source[i].TreeName, name, RegexOptions.IgnoreCase))
-                        {
-                            result.Add(source[i]);
-                        }
+                        result.Add(source[i]);
                     }
-                }
-                catch (ArgumentException)
-                {
-                    result.Clear();
                 }
             }
             return result;
@@ -669,25 +662,18 @@ namespace DALRETRO.Spr
                 var words = name.Split(' ');
                 if (words.Length > 0)
                 {
-                    try
+                    for (int i = 0; i < sourceCount; ++i)
                     {
-                        for (int i = 0; i < sourceCount; ++i)
+                        foreach (string word in words)
                         {
-                            foreach (string word in words)
+                            if (Regex.IsMatch(source[i].TreeName, word, RegexOptions.IgnoreCase))
                             {
-                                if (Regex.IsMatch(source[i].TreeName, word, RegexOptions.IgnoreCase))
-                                {
-                                    // break keeps each row to a single entry even when several words
-                                    // match it.
-                                    result.Add(source[i]);
-                                    break;
-                                }
+                                // break keeps each row to a single entry even when several words
+                                // match it.
+                                result.Add(source[i]);
+                                break;
                             }
                         }
-                    }
-                    catch (ArgumentException)
-                    {
-                        result.Clear();
                     }
                 }
             }
@@ -706,29 +692,22 @@ namespace DALRETRO.Spr
                 var words = name.Split(' ');
                 if (words.Length > 0)
                 {
-                    try
+                    for (int i = 0; i < sourceCount; ++i)
                     {
-                        for (int i = 0; i < sourceCount; ++i)
+                        bool allFinded = true;
+                        foreach (string word in words)
                         {
-                            bool allFinded = true;
-                            foreach (string word in words)
+                            if (!Regex.IsMatch(source[i].TreeName, word, RegexOptions.IgnoreCase))
                             {
-                                if (!Regex.IsMatch(source[i].TreeName, word, RegexOptions.IgnoreCase))
-                                {
-                                    allFinded = false;
-                                    break;
-                                }
-                            }
-
-                            if (allFinded)
-                            {
-                                result.Add(source[i]);
+                                allFinded = false;
+                                break;
                             }
                         }
-                    }
-                    catch (ArgumentException)
-                    {
-                        result.Clear();
+
+                        if (allFinded)
+                        {
+                            result.Add(source[i]);
+                        }
                     }
                 }
             }
@@ -873,21 +852,29 @@ namespace DALRETRO.Spr
             try
             {
                 int index = comboSearchType.SelectedIndex;
-                switch (index)
+                try
                 {
-                    case 0:
-                        searchList = FindByNameFullExp(tnvedTree, eName.Text);
-                        break;
-                    case 1:
-                        searchList = FindByNameWordsAny(tnvedTree, eName.Text);
-                        break;
-                    case 2:
-                        searchList = FindByNameWordsAll(tnvedTree, eName.Text);
-                        break;
-                    // An unknown index keeps the previous searchList, so the old results and
-                    // counter stay.
-                    default:
-                        break;
+                    switch (index)
+                    {
+                        case 0:
+                            searchList = FindByNameFullExp(tnvedTree, eName.Text);
+                            break;
+                        case 1:
+                            searchList = FindByNameWordsAny(tnvedTree, eName.Text);
+                            break;
+                        case 2:
+                            searchList = FindByNameWordsAll(tnvedTree, eName.Text);
+                            break;
+                        // An unknown index keeps the previous searchList, so the old results and
+                        // counter stay.
+                        default:
+                            break;
+                    }
+                }
+                catch (ArgumentException)
+                {
+                    // A malformed pattern in any search mode finds nothing.
+                    searchList = new List<TnvedTree>();
                 }
 
                 if (searchList != null && searchList.Count > 0)
