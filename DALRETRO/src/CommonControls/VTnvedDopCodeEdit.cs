@@ -180,12 +180,6 @@ namespace DALRETRO.CommonControls
         /// </summary>
         private bool isOpenedSpr = false;
 
-        /// <summary>
-        /// Key event last processed by VTnvedEdit_PreviewKeyDown; the handler is attached twice, so
-        /// the same event must be processed only once.
-        /// </summary>
-        private KeyEventArgs lastKeyEventArgs = null;
-
         private ObservableCollection<TnvedTree> tnved10;
         private ObservableCollection<TnvedTree> tnvedTree;
         private ObservableCollection<TnvedTree> tnved10All;
@@ -220,7 +214,6 @@ namespace DALRETRO.CommonControls
             this.PreviewTextInput += this.VTnvedEdit_PreviewTextInput;
 
             // Обработка нажатия Enter в редакторе ввода значения
-            this.PreviewKeyDown += VTnvedEdit_PreviewKeyDown;
             // Перехват нажатия клавиш и в том случае, если событие уже обработано сеткой
             this.AddHandler(Keyboard.PreviewKeyDownEvent, new KeyEventHandler(VTnvedEdit_PreviewKeyDown), true);
         }
@@ -232,15 +225,11 @@ namespace DALRETRO.CommonControls
         }
 
         /// <summary>
-        /// Also registered with handledEventsToo, so Enter reaches this even when the grid has
+        /// Registered once, with handledEventsToo, so Enter reaches this even when the grid has
         /// already handled it.
         /// </summary>
         void VTnvedEdit_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (ReferenceEquals(e, this.lastKeyEventArgs))
-                return;
-            this.lastKeyEventArgs = e;
-
             if (e.Key == Key.Return)
             {
                 // Строго проверяем код на корректность
