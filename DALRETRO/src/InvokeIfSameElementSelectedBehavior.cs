@@ -12,7 +12,6 @@ namespace DALRETRO
     public class InvokeIfSameElementSelectedBehavior : Behavior<ComboBoxEdit>
     {
         public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(InvokeIfSameElementSelectedBehavior), new PropertyMetadata(null));
-        private object _previousValue;
         private bool _isDropDownOpen;
 
         public ICommand Command
@@ -60,25 +59,14 @@ namespace DALRETRO
         private void AssociatedObjectOnPopupOpening(object sender, OpenPopupEventArgs e)
         {
             _isDropDownOpen = true;
-            // The value at popup opening is remembered so that closing can tell whether the same
-            // item was picked.
-            _previousValue = AssociatedObject.EditValue;
         }
 
         private void AssociatedObjectOnPopupClosed(object sender, ClosePopupEventArgs e)
         {
             _isDropDownOpen = false;
-            // An unchanged value runs the command. Closing the popup without picking anything also
-            // leaves it unchanged.
-            if (object.Equals(AssociatedObject.EditValue, _previousValue))
-            {
-                InvokeChangeCommand(AssociatedObject.EditValue);
-            }
-            else
-            {
-                // A value changed while the popup was open runs the command here.
-                InvokeChangeCommand(AssociatedObject.EditValue);
-            }
+            // Closing the popup runs the command whether the value changed while it was open or
+            // not, so a re-pick of the current item, or closing without picking, runs it too.
+            InvokeChangeCommand(AssociatedObject.EditValue);
         }
 
         private void AssociatedObjectOnEditValueChanged(object sender, EditValueChangedEventArgs e)
