@@ -119,10 +119,10 @@ namespace DALRETRO.Domain
                 }
 
                 //Освобождение от мониторинга
-                var allExceptValues = _Session.Connection.Query<ExceptTnvedValue>("select * from Catalogs.ExceptTnvedValues").ToList();
+                var exceptValuesByOwner = _Session.Connection.Query<ExceptTnvedValue>("select * from Catalogs.ExceptTnvedValues").ToLookup(v => v.OwnerId);
                 // ToDictionary throws if two rows share an ID.
                 ExceptTnved = new GenericCatalog<ExceptTnved>(_Session.Connection.Query<ExceptTnved>("select * from Catalogs.ExceptTnveds").ToDictionary(e => e.ID, e => e));
-                foreach (var pair in ExceptTnved) pair.Value.ExceptTnvedValues = allExceptValues.Where(v => v.OwnerId == pair.Key).ToList();
+                foreach (var pair in ExceptTnved) pair.Value.ExceptTnvedValues = exceptValuesByOwner[pair.Key].ToList();
 
                 //Поставщики
                 Supplier = new GenericCatalog<Supplier>(uow.Context.Set<Supplier>().Select(e => e).ToDictionary(e => e.ID, e => e));
