@@ -118,12 +118,12 @@ namespace DALRETRO.Models
 
         public Nullable<decimal> PerMonth { get; set; }
         /// <summary>
-        /// Letters and spaces only, up to 30 characters; an empty value passes.
+        /// Letters, digits and spaces only, up to 30 characters; an empty value passes.
         /// </summary>
-        [RegularExpression("^[a-zA-Z ]*$$", ErrorMessage = "Only Alphabets allowed.")]
+        [RegularExpression("^[a-zA-Z0-9 ]*$", ErrorMessage = "Only Alphabets and Numbers allowed.")]
         [MaxLength(30, ErrorMessage = "Max length 30 characters")]
         public string ChasisNo { get; set; }
-        [RegularExpression("^[a-zA-Z ]*$$", ErrorMessage = "Only Alphabets allowed.")]
+        [RegularExpression("^[a-zA-Z0-9 ]*$", ErrorMessage = "Only Alphabets and Numbers allowed.")]
         [MaxLength(30, ErrorMessage = "Max length 30 characters")]
         public string EngineNo { get; set; }
         /// <summary>
