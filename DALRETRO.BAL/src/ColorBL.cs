@@ -21,7 +21,7 @@ namespace DALRETRO.BAL
 
         public bool UpdateColor(Color _Colors)
         {
-            return _Color.AddColor(_Colors);
+            return _Color.UpdateColor(_Colors);
         }
 
         public Color GetColor(int ColorId)
