@@ -60,7 +60,7 @@ namespace DALRETRO.Controllers
             procurementDetailModel.ProcurementDetailLists = new List<Models.ProcurementDetail>();
 
             ProcurementDetailList procurementDetailList = null;
-            procurementDetailList = _procurementBL.GetProcurementDetailList(string.Empty, Convert.ToInt32(SupplierId), startdate, enddate, Convert.ToInt32(Session["BranchId"]));
+            procurementDetailList = _procurementBL.GetProcurementDetailList(searchText ?? string.Empty, Convert.ToInt32(SupplierId), startdate, enddate, Convert.ToInt32(Session["BranchId"]));
 
             if (procurementDetailList != null)
             {
@@ -145,7 +145,7 @@ namespace DALRETRO.Controllers
             procurementDetailModel.SupplierId = Convert.ToInt32(SupplierId);
             procurementDetailModel.ProcurementDetailLists = new List<Models.ProcurementDetail>();
             ProcurementDetailList procurementDetailList = null;
-            procurementDetailList = _procurementBL.GetProcurementDetailList(string.Empty, Convert.ToInt32(SupplierId), startdate, enddate, Convert.ToInt32(Session["BranchId"]));
+            procurementDetailList = _procurementBL.GetProcurementDetailList(searchText ?? string.Empty, Convert.ToInt32(SupplierId), startdate, enddate, Convert.ToInt32(Session["BranchId"]));
 
             if (procurementDetailList != null)
             {
