@@ -227,19 +227,19 @@ namespace DALRETRO.DAL
             }
         }
         /// <summary>
-        /// Builds "JBS" plus today's Central European date as yyyyMMdd plus the total job sheet
-        /// count plus one, padded to five digits.
+        /// Builds "JBS" plus today's Central European date as yyyyMMdd plus the highest job sheet
+        /// id plus one, padded to five digits.
         /// </summary>
         public string GetMaxJobsheetNo()
         {
             try
             {
-                // The count covers all branches and all dates, so the suffix does not restart each
-                // day.
-                long _TransRecCnt = _dbContext.tblJobSheets.LongCount();
+                // The highest id covers all branches and all dates and does not drop after a
+                // delete, so the suffix neither restarts each day nor repeats an earlier one.
+                long _TransRecCnt = _dbContext.tblJobSheets.Max(s => (long?)s.JobsheetId) ?? 0;
                 string _Incr = Convert.ToString(_TransRecCnt + 1);
                 string _MainString = "JBS" + TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time").ToString("yyyyMMdd");
-                // A count of 42 gives the suffix "00043". Once the count passes 99999, the "00000"
+                // A highest id of 42 gives the suffix "00043". Once it passes 99999, the "00000"
                 // format simply prints more digits, so the number gets longer.
                 string _ReturnString = _MainString + Convert.ToInt64(_Incr).ToString("00000");
 
