@@ -1023,9 +1023,8 @@ namespace DALRETRO.ProductCatalog
                         }
                         break;
                     case ParameterType.UserField:
-                        // The loop covers every user field, not only this column's, so one header
-                        // button syncs all agreeing user fields.
-                        foreach (UserFieldSettings userField in UserFieldsHelper.ConfigurationManager.Settings)
+                        // Only this column's user field is synced, as in the up direction.
+                        foreach (UserFieldSettings userField in UserFieldsHelper.ConfigurationManager.Settings.Where((UserFieldSettings s) => s.FieldName == columnInfo.UserFieldName))
                         {
                             if (lst.All((ProductCatalogAggregate a) => UserFieldsHelper.IsEqualUserField(firstItem.Product.UserFieldsObject, a.Product.UserFieldsObject, userField.FieldName)))
                             {
@@ -1144,7 +1143,7 @@ namespace DALRETRO.ProductCatalog
                     });
                     break;
                 case ParameterType.UserField:
-                    // Unlike the down direction, only this column's user field is copied.
+                    // As in the down direction, only this column's user field is copied.
                     list.ForEach(delegate (ProductCatalogAggregate i)
                     {
                         object userFieldValue = UserFieldsHelper.GetData(i.ProductCatalog.UserFieldsObject, columnInfo.UserFieldName, false);
