@@ -269,17 +269,17 @@ namespace DALRETRO.DAL
         }
 
         /// <summary>
-        /// Builds a number as "CB", then today's Central European date, then the total booking
-        /// count plus one, padded to five digits. For example, with 41 rows on 5 March 2024 the
-        /// result is CB2024030500042.
+        /// Builds a number as "CB", then today's Central European date, then the highest booking
+        /// id plus one, padded to five digits. For example, with 41 as the highest id on 5 March 2024
+        /// the result is CB2024030500042.
         /// </summary>
         public string GetMaxBookingNo()
         {
             try
             {
-                // The count covers all rows in all branches and drops after a delete, so two calls
-                // can return the same number.
-                Int64 NoCount = _dbContext.tblBookings.LongCount() + 1;
+                // The highest id covers all rows in all branches and does not drop after a delete;
+                // two calls at the same moment can still return the same number.
+                Int64 NoCount = (_dbContext.tblBookings.Max(s => (Int64?)s.BookingId) ?? 0) + 1;
                 string Prefix = "CB" + TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.Now, "Central European Standard Time").ToString("yyyyMMdd");
                 return Prefix + Convert.ToInt64(NoCount).ToString("00000");
             }
