@@ -878,6 +878,7 @@ namespace DALRETRO.ProductCatalog
                                                   where a.State == ProductCatalogState.Different
                                                   select a).ToList<ProductCatalogAggregate>();
             bool showMessage = false;
+            bool warningAccepted = false;
             List<IGrouping<DALRETRO.Domain.Models.Catalogs.ProductCatalog, ProductCatalogAggregate>> groups = (from a in productCatalogAggregateList
                                                                                                           join l in (from b in list
                                                                                                                      select b.ProductCatalog).Distinct<DALRETRO.Domain.Models.Catalogs.ProductCatalog>() on a.ProductCatalog equals l
@@ -965,9 +966,8 @@ namespace DALRETRO.ProductCatalog
                         }
                         break;
                     case ParameterType.TnvedCode:
-                        // This return exits the whole handler partway through the group loop, so
-                        // anything already written to earlier groups in memory is not saved.
-                        if (list.Any((ProductCatalogAggregate a) => a.Product.TnvedCode != null && a.Product.TnvedCode.Trim().Length > 0 && a.Product.TnvedTree == null) && !ShowWarning())
+                        // The warning is asked once, at the first group, before anything is written.
+                        if (!warningAccepted && list.Any((ProductCatalogAggregate a) => a.Product.TnvedCode != null && a.Product.TnvedCode.Trim().Length > 0 && a.Product.TnvedTree == null) && !(warningAccepted = ShowWarning()))
                         {
                             return;
                         }
@@ -989,7 +989,7 @@ namespace DALRETRO.ProductCatalog
                         }
                         break;
                     case ParameterType.DopCode:
-                        if (list.Any((ProductCatalogAggregate a) => a.Product.DopCode != null && a.Product.DopCode.Trim().Length > 0 && a.Product.TnvedDopCode == null) && !ShowWarning())
+                        if (!warningAccepted && list.Any((ProductCatalogAggregate a) => a.Product.DopCode != null && a.Product.DopCode.Trim().Length > 0 && a.Product.TnvedDopCode == null) && !(warningAccepted = ShowWarning()))
                         {
                             return;
                         }
