@@ -186,14 +186,19 @@ namespace DALRETRO.CommonControls
             BeginWaitCursor();
             grid.View.FocusedRow = null;
 
-            foreach(var rate in rates)
+            try
             {
-                UpdateRate(rate);
+                foreach(var rate in rates)
+                {
+                    UpdateRate(rate);
+                }
             }
-
-            EnableEditors();
-            grid.ApplyTemplate();
-            EndWaitCursor();
+            finally
+            {
+                EnableEditors();
+                grid.ApplyTemplate();
+                EndWaitCursor();
+            }
 
             OnUpdateAsyncComplete();
             OnRatesChanged();
@@ -203,9 +208,6 @@ namespace DALRETRO.CommonControls
         {
             if(currencyInterface == null)
                 return;
-            // The handler is detached while the rate is filled, so a refresh does not raise
-            // CurrencyChanged for each property it sets.
-            currencyRateView.PropertyChanged -= rateView_PropertyChanged;
             ICurrencyConnector connector = currencyInterface.GetCurrencyConnector();
             var alpha3Code = Context.BaseCurrencyCode;
             CurrencyRate rate;
@@ -220,6 +222,9 @@ namespace DALRETRO.CommonControls
                 rate = connector.CurrencyRate(RequestDate, alpha3Code, currencyRateView.NameAlpha3, false);
             }
 
+            // The handler is detached while the rate is filled, so a refresh does not raise
+            // CurrencyChanged for each property it sets.
+            currencyRateView.PropertyChanged -= rateView_PropertyChanged;
             if(rate != null)
             {
                 // A zero ForeignQty is treated as 1 to avoid dividing by zero; for example,
