@@ -119,10 +119,10 @@ namespace DALRETRO.Import
                             return (DataTemplate)gridControl.FindResource("traceableGoodsUnitTemplate");
 
                         case ParameterType.ContainerSize:
-                            return (DataTemplate)gridControl.FindResource("containerTypeTemplate");
+                            return (DataTemplate)gridControl.FindResource("containerSizeTemplate");
 
                         case ParameterType.ContainerType:
-                            return (DataTemplate)gridControl.FindResource("containerSizeTemplate");
+                            return (DataTemplate)gridControl.FindResource("containerTypeTemplate");
 
                         case ParameterType.ContainerFullIndicator:
                             return (DataTemplate)gridControl.FindResource("containerFullIndicator");
