@@ -285,7 +285,7 @@ namespace DALRETRO
 
         public void MovePrevWarning()
         {
-            vProductsEditor2.MoveToNextWarning();
+            vProductsEditor2.MoveToPrevWarning();
         }
 
         private void tabExpressDTControl_SelectionChanged(object sender, TabControlSelectionChangedEventArgs e)
