@@ -188,6 +188,7 @@ namespace DALRETRO
             grid.Columns.Add(CreateColumn(ParameterType.DocOrder));
             // The TnvedCode column gets a caption of its own in this layout only.
             grid.Columns.Add(CreateColumn(ParameterType.TnvedCode, "Код ТНВЭД товара в ДТ по приходу"));
+            grid.Columns.Add(CreateColumn(ParameterType.Cost));
             grid.Columns.Add(CreateColumn(ParameterType.RealCost));
             grid.Columns.Add(CreateColumn(ParameterType.OperationalCost));
             grid.Columns.Add(CreateColumn(ParameterType.InvoiceCostCurrency, "Валюта"));
