@@ -87,8 +87,8 @@ namespace DALRETRO.Domain.Catalog.Internal
         }
 
         /// <summary>
-        /// Code editing is refused when held FS receipts or expenses refer to the store. For CS
-        /// receipts and change-free-store documents the test is on IsHeld being false.
+        /// Code editing is refused when held FS receipts, FS expenses, CS receipts or
+        /// change-free-store documents refer to the store.
         /// </summary>
         public bool AllowEditCode(FreeStore freeStore)
         {
@@ -98,9 +98,9 @@ namespace DALRETRO.Domain.Catalog.Internal
                     return false;
                 if (unitOfWork.FSExpenseRepository().GetDocuments(a => a.FreeStoreID == freeStore.ID && a.IsHeld == true).Count > 0)
                     return false;
-                if (unitOfWork.CSReceiptRepository().GetDocuments(a => a.FreeStoreID == freeStore.ID && a.IsHeld == false).Count > 0)
+                if (unitOfWork.CSReceiptRepository().GetDocuments(a => a.FreeStoreID == freeStore.ID && a.IsHeld == true).Count > 0)
                     return false;
-                if (unitOfWork.FormatDtRepository().GetDocuments(a => a.DocHeader.DocTypeInt == (int)DocType.ChangeFreeStore && a.FreeStoreID == freeStore.ID && a.IsHeld == false).Count > 0)
+                if (unitOfWork.FormatDtRepository().GetDocuments(a => a.DocHeader.DocTypeInt == (int)DocType.ChangeFreeStore && a.FreeStoreID == freeStore.ID && a.IsHeld == true).Count > 0)
                     return false;
             }
             return true;
