@@ -1116,14 +1116,14 @@ namespace Cat.Desktop.SDK.Services
             {
                 // A missing bound is replaced by a date one day past @date, so open-ended rows
                 // still match. With several matches, the row taken depends on row order, since
-                // there is no ORDER BY. With no match, rate is null and goes into Decrypt as null.
+                // there is no ORDER BY. With no match the fee is 0.
                 var rate = connection.QueryFirstOrDefault<Rate>(@"SELECT *
                                     FROM Rates
                                     WHERE RateID = 8
                                     AND @date BETWEEN IFNULL(BeginDate, DATE(@date, '-1 day')) 
                                                     AND IFNULL(EndDate, DATE(@date, '+1 day'))", new { date = date.ToString("yyyy-MM-dd") });
 
-                return СatalogDencryptionHelper.Decrypt(
+                return rate == null ? 0 : СatalogDencryptionHelper.Decrypt(
                     rate, 
                     _encryptionService)
                     .TaxAdvalor;

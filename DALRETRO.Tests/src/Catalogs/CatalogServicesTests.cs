@@ -90,6 +90,16 @@ namespace DALRETRO.Tests.Catalogs
             requests["8471500000"].Rates.Select(r => r.TaxAdvalor).Should().Equal(10m);
         }
 
+        [TestMethod]
+        public void GetSborOnDate_WithNoFeeRowOnTheDate_ReturnsZero()
+        {
+            using var image = new CatalogImage(RatesSchema);
+            image.Insert("Rates", new { ID = Guid.NewGuid(), RateID = 8, BeginDate = new DateTime(2020, 1, 1), EndDate = new DateTime(2023, 12, 31),
+                CData = CatalogImage.CData(new { TaxAdvalor = 0.5 }) });
+
+            new RatesService(image.Path, new EncryptionService(CatalogImage.TestKey)).GetSborOnDate(Date).Should().Be(0m);
+        }
+
         private const string TreeSchema = "CREATE TABLE TnvedTree (ID TEXT, Code TEXT, TreeName TEXT, Name TEXT, StartDate TEXT, EndDate TEXT, CData TEXT);";
 
         [TestMethod]
