@@ -92,6 +92,13 @@ namespace DALRETRO.Tests.GoodsInfo
         }
 
         [TestMethod]
+        public void RateTypeStr_NamesTheSpecialDutyAndTheCustomsFeeApart()
+        {
+            new RateInfo { RateType = (RateType)7 }.RateTypeStr.Should().Be("Специальная пошлина");
+            new RateInfo { RateType = (RateType)8 }.RateTypeStr.Should().Be("Таможенный сбор");
+        }
+
+        [TestMethod]
         public void FillMNR_ListsActsWithAmendingActAndMeasuresWithCodeComments()
         {
             var act = new ActInfo

@@ -25,12 +25,9 @@ namespace GoodsInfo.Domain
         ImpTaxSafe = 5,
         [Description("Антидемпинговая пошлина")]
         Antideping = 6,
-        /// <summary>
-        /// Special and Sbor have the same value, 7, so they are one key in RatesContext's map.
-        /// </summary>
         [Description("Специальная пошлина")]
         Special = 7,
         [Description("Таможенный сбор")]
-        Sbor = 7
+        Sbor = 8
     }
 }
