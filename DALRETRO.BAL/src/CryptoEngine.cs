@@ -6,7 +6,7 @@ namespace DALRETRO.BAL
 {
     public class CryptoEngine
     {
-        private static string key = "REPLACE_ME_KEY16";
+        private static string key = "PLACEHOLDERKEY16";
 
         public static string Encrypt(string password)
         {
