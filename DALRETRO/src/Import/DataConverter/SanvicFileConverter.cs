@@ -216,17 +216,17 @@ namespace DALRETRO.Import.DataConverter
             // Column 5, the file's own unit, stays unmapped: column 4 gives the unit.
             ((ExDataColumn)spesDataTable.Columns[6]).ParameterInfo = ParameterInfo.Create(ParameterType.InvoiceCostCurrency);
             ((ExDataColumn)spesDataTable.Columns[7]).ParameterInfo = ParameterInfo.Create(ParameterType.QtyTransp);
-            // Without both custom fields, columns 8 and 11 get no ParameterInfo, so the invoice
+            // Without both custom fields, columns 10 and 11 get no ParameterInfo, so the invoice
             // number and date are still copied into the rows but are not mapped to any item field.
             if (isAllUserFieldsExists)
             {
-                ((ExDataColumn)spesDataTable.Columns[8]).ParameterInfo = ParameterInfo.Create(ParameterType.GoodsUserField);
-                ((ExDataColumn)spesDataTable.Columns[8]).ParameterInfo.UserFieldType = UserColumnType.String;
-                ((ExDataColumn)spesDataTable.Columns[8]).ParameterInfo.UserFieldName = InvoiceNumberString;
+                ((ExDataColumn)spesDataTable.Columns[10]).ParameterInfo = ParameterInfo.Create(ParameterType.GoodsUserField);
+                ((ExDataColumn)spesDataTable.Columns[10]).ParameterInfo.UserFieldType = UserColumnType.String;
+                ((ExDataColumn)spesDataTable.Columns[10]).ParameterInfo.UserFieldName = InvoiceNumberString;
             }
             ((ExDataColumn)spesDataTable.Columns[9]).ParameterInfo = ParameterInfo.Create(ParameterType.InvoiceCost);
 
-            ((ExDataColumn)spesDataTable.Columns[10]).ParameterInfo = ParameterInfo.Create(ParameterType.TnvedCode);
+            ((ExDataColumn)spesDataTable.Columns[8]).ParameterInfo = ParameterInfo.Create(ParameterType.TnvedCode);
 
             if (isAllUserFieldsExists)
             {
