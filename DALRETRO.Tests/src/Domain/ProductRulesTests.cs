@@ -150,5 +150,29 @@ namespace DALRETRO.Tests.Domain
 
             header.Products.OrderBy(p => p.OrderView).Select(p => p.Name).Should().Equal("Монитор", "Мышь");
         }
+
+        [TestMethod]
+        public void ProductItems_IndexOfInsertRemoveAtAndCopy_UseTheShownPositions()
+        {
+            var header = new DocHeader();
+            var items = new ProductItems(header);
+            var laptop = items.Add();
+            laptop.Name = "Ноутбук";
+            var mouse = items.Add();
+            mouse.Name = "Мышь";
+            // A grouping sum line is hidden and ordered first; the monitor is stored last but shown second.
+            header.Products.Add(new DALRETRO.Domain.Models.Documents.Product { IsVirtual = true });
+            var monitor = new DALRETRO.Domain.Models.Documents.Product { Name = "Монитор" };
+            items.Insert(laptop, monitor);
+
+            items.IndexOf(monitor).Should().Be(1);
+            items[items.IndexOf(mouse)].Should().BeSameAs(mouse);
+            items.ToList().Select(p => p.Name).Should().Equal("Ноутбук", "Монитор", "Мышь");
+
+            items.Insert(1, new DALRETRO.Domain.Models.Documents.Product { Name = "Клавиатура" });
+            items.RemoveAt(2);
+
+            items.Select(p => p.Name).Should().Equal("Ноутбук", "Клавиатура", "Мышь");
+        }
     }
 }

@@ -380,7 +380,7 @@ namespace DALRETRO.Domain.Models.Documents
 			}
 			if (arrayIndex == 0)
 			{
-				Header.Products.CopyTo(array, arrayIndex);
+				ItemsIe.ToList().CopyTo(array, arrayIndex);
 			}
 		}
 
@@ -411,18 +411,24 @@ namespace DALRETRO.Domain.Models.Documents
 
 		public int IndexOf(Product item)
 		{
-			return ((IList<Product>)Header.Products).IndexOf(item);
+			return ItemsIe.ToList().IndexOf(item);
 		}
 
 		public void Insert(int index, Product item)
 		{
 			item.DocHeader = Header;
+			// The item takes the order of the one shown at index, which moves up by one with
+			// every item after it; at the end it is ordered as Add orders it.
+			var orderViewAt = index < Count ? ItemsIe.ElementAt(index).OrderView : ++orderView;
+			foreach (var product in Header.Products.Where(p => p.OrderView >= orderViewAt))
+				product.OrderView++;
+			item.OrderView = orderViewAt;
 			((IList<Product>)Header.Products).Insert(index, item);
 		}
 
 		public void RemoveAt(int index)
 		{
-			((IList<Product>)Header.Products).RemoveAt(index);
+			Header.Products.Remove(ItemsIe.ElementAt(index));
 		}
 		public Product this[int index]
 		{
@@ -438,7 +444,7 @@ namespace DALRETRO.Domain.Models.Documents
 				}
 
 				// Position is set 1-based here, so index 0 gives Position 1.
-				var item = Header.Products.OrderBy(pl => pl.OrderView).ElementAt(index);
+				var item = ItemsIe.ElementAt(index);
 				item.Position = index + 1;
 				return item;
 			}
@@ -455,7 +461,7 @@ namespace DALRETRO.Domain.Models.Documents
 
 				value.DocHeader = Header;
 				var products = (IList<Product>)Header.Products;
-				var old = Header.Products.OrderBy(pl => pl.OrderView).ElementAt(index);
+				var old = ItemsIe.ElementAt(index);
 				value.OrderView = old.OrderView;
 				products[products.IndexOf(old)] = value;
 			}
