@@ -340,7 +340,7 @@ namespace DALRETRO.ProductCatalog
             grid.Columns.Add(CreateColumn(ParameterType.DopCode));
             grid.Columns.Add(CreateColumn(ParameterType.Name));
             // The GoodyName, Model, Brand and Trademark columns exist only in FormatDT mode. Code
-            // that touches Trademark must check ExistsColumn first, as WriteAllToDictionary does.
+            // that touches them must check ExistsColumn first, as WriteAllToDictionary does.
             if (productCatalogMode == ProductCatalogMode.FormatDT)
             {
                 grid.Columns.Add(CreateColumn(ParameterType.GoodyName));
@@ -632,7 +632,7 @@ namespace DALRETRO.ProductCatalog
                             allAgree = false;
                         }
                     }
-                    if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.ProductModel))
+                    if (ProductCatalogAggregate.ExistsColumn(grid, ParameterType.ProductModel) && !hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.ProductModel))
                     {
                         if (lst.All((ProductCatalogAggregate a) => a.Product.Model == firstItem.Product.Model))
                         {
@@ -648,7 +648,7 @@ namespace DALRETRO.ProductCatalog
                             allAgree = false;
                         }
                     }
-                    if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.ProductBrand))
+                    if (ProductCatalogAggregate.ExistsColumn(grid, ParameterType.ProductBrand) && !hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.ProductBrand))
                     {
                         if (lst.All((ProductCatalogAggregate a) => a.Product.Brand == firstItem.Product.Brand))
                         {
@@ -664,8 +664,8 @@ namespace DALRETRO.ProductCatalog
                             allAgree = false;
                         }
                     }
-                    // Trademark is checked for existence as well, because that column is missing
-                    // outside FormatDT mode. GoodyName, Model and Brand are not checked here.
+                    // Trademark, like Model, Brand and GoodyName, is checked for existence as well,
+                    // because those columns are missing outside FormatDT mode.
                     if (ProductCatalogAggregate.ExistsColumn(grid, ParameterType.Trademark) && !hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.Trademark))
                     {
                         if (lst.All((ProductCatalogAggregate a) => a.Product.Trademark == firstItem.Product.Trademark))
@@ -738,7 +738,7 @@ namespace DALRETRO.ProductCatalog
                             allAgree = false;
                         }
                     }
-                    if (!hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.GoodyName))
+                    if (ProductCatalogAggregate.ExistsColumn(grid, ParameterType.GoodyName) && !hiddenColumns.Any((ColumnInfo a) => a.ParameterType == ParameterType.GoodyName))
                     {
                         if (lst.All((ProductCatalogAggregate a) => a.Product.GoodyName == firstItem.Product.GoodyName))
                         {
