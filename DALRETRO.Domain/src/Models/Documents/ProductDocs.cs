@@ -419,7 +419,7 @@ namespace DALRETRO.Domain.Models.Documents
 			item.DocHeader = Header;
 			// The item takes the order of the one shown at index, which moves up by one with
 			// every item after it; at the end it is ordered as Add orders it.
-			var orderViewAt = index < Count ? ItemsIe.ElementAt(index).OrderView : ++orderView;
+			var orderViewAt = ItemsIe.ElementAtOrDefault(index)?.OrderView ?? ++orderView;
 			foreach (var product in Header.Products.Where(p => p.OrderView >= orderViewAt))
 				product.OrderView++;
 			item.OrderView = orderViewAt;
